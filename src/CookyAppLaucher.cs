@@ -1,0 +1,12 @@
+/*
+ * Gives the launcher a new CookyApplication as the app to run.
+ */
+using UI;
+
+public class CookyAppLaucher : BaseAppLauncher
+{
+    protected override BaseApplication CreateApp()
+    {
+        return new CookyApplication();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+internal class CustomCameraEffect
+{
+    public MonoBehaviour effect;
+    public float startTime;
+    public float endStateStartTime;
+}

@@ -1,0 +1,1827 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class FlyEffectManager
+{
+	private List<FlyEffectData> m_effectList = new List<FlyEffectData>();
+
+	private Dictionary<string, FlyEffectAnimationParameter> m_animCurveMaps = new Dictionary<string, FlyEffectAnimationParameter>();
+
+	private Dictionary<string, TweenAttchmentParameter> m_attchmentAnimMaps = new Dictionary<string, TweenAttchmentParameter>();
+
+	private GameObject m_flyImgOnGameCamera;
+
+	private GameObject m_flyImgOnUICamera;
+
+	private Camera m_gameCamera;
+
+	private Camera m_uiCamera;
+
+	private GameObject m_curveManager;
+
+	public bool NeedWaitFlyingToCheckStageFinish;
+
+	public GameObject overlayWindow;
+
+	public GameObject flyPanel;
+
+	private Dictionary<string, List<DelayParticle>> m_particleMap = new Dictionary<string, List<DelayParticle>>();
+
+	private List<DelayParticle> m_delayStartParticles = new List<DelayParticle>();
+
+	private List<FlyEffectData> dataToRemoveList = new List<FlyEffectData>();
+
+	public static FlyEffectManager Singleton
+	{
+		get;
+		private set;
+	}
+
+	public FlyEffectManager()
+	{
+		if (FlyEffectManager.Singleton == null)
+		{
+			FlyEffectManager.Singleton = this;
+			this.OnCreate();
+		}
+		else
+		{
+			throw new Exception();
+		}
+	}
+
+	public int GetFlyingEffectCount()
+	{
+		return this.m_effectList.Count;
+	}
+
+	public static void CheckInit()
+	{
+		if (FlyEffectManager.Singleton == null)
+		{
+			FlyEffectManager flyEffectManager = new FlyEffectManager();
+			EffectAnimationManager effectAnimationManager = new EffectAnimationManager();
+		}
+	}
+
+	public void ReleasePartilePool()
+	{
+	}
+
+	public void AddParticleToFreeList(string name, ParticleSystem par)
+	{
+		GameObjectPool.Instance.FreeToPool(par.gameObject);
+	}
+
+	public void AddParticleToFreeList(string name, Transform trans, int count, bool resetScale = false)
+	{
+		if (GlobalVars.LowMemMode)
+		{
+			return;
+		}
+		GameObjectPool.Instance.PreLoadResource("Effects/" + name, trans, count, GameObjectPool.CacheLevel.NoRelease);
+	}
+
+	public ParticleSystem GetAPartile(string name, Transform trans)
+	{
+		GameObject gameObject = null;
+		ParticleSystem component = null;
+		bool flag = false;
+		if (!GameObjectPool.Instance.IsCacheResource("Effects/" + name))
+		{
+			flag = true;
+		}
+		gameObject = GameObjectPool.Instance.InstantiateResource("Effects/" + name, GameObjectPool.CacheLevel.NoRelease);
+		gameObject.transform.parent = trans;
+		component = gameObject.GetComponent<ParticleSystem>();
+		ParticleSystem[] componentsInChildren = gameObject.GetComponentsInChildren<ParticleSystem>();
+		if (flag)
+		{
+			ParticleSystem[] array = componentsInChildren;
+			foreach (ParticleSystem particleSystem in array)
+			{
+				particleSystem.Stop();
+
+				particleSystem.startSize *= BaseApplication.BaseSingleton.Factor3D;
+
+				particleSystem.startSpeed *= BaseApplication.BaseSingleton.Factor3D;
+			}
+		}
+		gameObject.SetActive(false);
+		return component;
+	}
+
+	public ParticleSystem AddPartile(string name, string audio, int x, int y, Transform trans, float delay = 0f, int layer = 1)
+	{
+		Vector3 scale = new Vector3(580f * BaseApplication.BaseSingleton.Factor3D, 580f * BaseApplication.BaseSingleton.Factor3D, 1f);
+		return this.AddPartileWithScale(name, audio, x, y, trans, delay, layer, scale);
+	}
+
+	public ParticleSystem AddPartileWithScale(string name, string audio, int x, int y, Transform trans, float delay, int layer, Vector3 scale)
+	{
+		if (string.IsNullOrEmpty(name))
+		{
+			return null;
+		}
+		ParticleSystem aPartile = this.GetAPartile(name, trans);
+		if (aPartile == null)
+		{
+			return null;
+		}
+		ParticleSystem.EmissionModule em = aPartile.emission;
+		em.enabled = true;
+		aPartile.gameObject.SetActive(true);
+		float z = -200f;
+		if (layer == 0)
+		{
+			z = -150f;
+		}
+		aPartile.transform.localPosition = new Vector3((float)x, (float)(-(float)y), z);
+
+		aPartile.transform.localScale = scale;
+
+		List<DelayParticle> list;
+		if (!this.m_particleMap.TryGetValue(name, out list))
+		{
+			list = new List<DelayParticle>();
+			this.m_particleMap.Add(name, list);
+		}
+		DelayParticle delayParticle = new DelayParticle();
+		delayParticle.name = name;
+		delayParticle.par = aPartile;
+		if (delay == 0f)
+		{
+			aPartile.gameObject.SetActive(true);
+			aPartile.Play();
+			if (!string.IsNullOrEmpty(audio))
+			{
+				AudioController.Play(audio);
+			}
+			delayParticle.startTime = 0f;
+			list.Add(delayParticle);
+		}
+		else
+		{
+			aPartile.gameObject.SetActive(false);
+			delayParticle.startTime = Timer.GetGameTimeSinceStartUp() + delay;
+			delayParticle.audio = audio;
+			this.m_delayStartParticles.Add(delayParticle);
+		}
+		return aPartile;
+	}
+
+	private float lastRemoveTime = 0f;
+
+	public void FixedUpdate()
+	{
+		if (Timer.GetSysTimeSinceStartUp()-lastRemoveTime >3.0f)
+		{
+			lastRemoveTime = Timer.GetSysTimeSinceStartUp();
+			using (Dictionary<string, List<DelayParticle>>.Enumerator enumerator = this.m_particleMap.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					KeyValuePair<string, List<DelayParticle>> current = enumerator.Current;
+					List<DelayParticle> value = current.Value;
+					for (int i = value.Count - 1; i >= 0; i--)
+					{
+						DelayParticle delayParticle = value[i];
+						if (delayParticle.startTime == 0f && delayParticle.par.isStopped)
+						{
+							GameObjectPool.Instance.FreeToPool(delayParticle.par.gameObject);
+							delayParticle.par.Stop();
+							delayParticle.par.gameObject.SetActive(false);
+							value.RemoveAt(i);
+						}
+					}
+
+				}
+			}
+		}
+	}
+
+	public void Update()
+	{
+		if (this.dataToRemoveList.Count > 0)
+		{
+
+			for (int i = 0; i < this.dataToRemoveList.Count; i++) 
+			{
+				this.RemoveData (this.dataToRemoveList[i]);
+			}
+
+			this.dataToRemoveList.Clear ();
+		}
+		if (this.m_effectList.Count > 0)
+		{
+			Vector2 b;
+			Vector2 vector = default(Vector2);
+			for (int i = 0; i < this.m_effectList.Count; i++)
+			{
+				FlyEffectData flyEffectData = this.m_effectList[i];
+				if (flyEffectData.effectCase == EffectCase.Attractor)
+				{
+					if (flyEffectData.effectWaitTime > 0f && Timer.GetGameTimeSinceStartUp() > flyEffectData.effectWaitTime)
+					{
+						flyEffectData.effectWaitTime = 0f;
+						this.dataToRemoveList.Add(flyEffectData);
+					}
+					else
+					{
+						b = new Vector2(flyEffectData.trans.localPosition.x, flyEffectData.trans.localPosition.y);
+						if (Time.realtimeSinceStartup > flyEffectData.attractor.startTime + flyEffectData.attractor.startAttractWaitTime)
+						{
+							flyEffectData.curSpeed *= 1f - Time.deltaTime * 2f;
+							float num = 1.5f;
+							vector = flyEffectData.attractor.attractor - b;
+							if (vector.magnitude < 1500f)
+							{
+								num = (1500f - (flyEffectData.attractor.attractor - b).magnitude) / 300f;
+							}
+							flyEffectData.curSpeed += (flyEffectData.attractor.attractor - b).normalized * num * flyEffectData.attractor.attractorAcc * Time.deltaTime * 2f;
+						}
+						else
+						{
+							flyEffectData.curSpeed -= Vector2.up * (flyEffectData.attractor.gravity * ((flyEffectData.attractor.startTime + flyEffectData.attractor.startAttractWaitTime - Time.realtimeSinceStartup) / flyEffectData.attractor.startAttractWaitTime)) * Time.deltaTime * 3f;
+						}
+						if (flyEffectData.curSpeed.magnitude > 600f)
+						{
+							flyEffectData.curSpeed = flyEffectData.curSpeed.normalized * 600f;
+						}
+						flyEffectData.trans.localPosition = new Vector3(flyEffectData.trans.localPosition.x + flyEffectData.curSpeed.x * Time.deltaTime * 2f, flyEffectData.trans.localPosition.y + flyEffectData.curSpeed.y * Time.deltaTime * 2f, flyEffectData.trans.localPosition.z);
+						b = new Vector2(flyEffectData.trans.localPosition.x, flyEffectData.trans.localPosition.y);
+						if (b.y > flyEffectData.attractor.attractor.y)
+						{
+							if (flyEffectData.effectSprite == EffectSprite.Particle)
+							{
+								if (flyEffectData.effectWaitTime == 0f)
+								{
+									flyEffectData.effectWaitTime = Timer.GetGameTimeSinceStartUp() + 0.8f;
+									ParticleSystem.EmissionModule emissionModule = flyEffectData.particle.emission;
+
+                                    emissionModule.enabled = false;
+                                    flyEffectData.particle.gameObject.SetActive(false);
+								}
+							}
+							else
+							{
+								this.dataToRemoveList.Add(flyEffectData);
+							}
+						}
+
+					}
+				}
+				else if (flyEffectData.effectCase == EffectCase.AttractorReverse)
+				{
+					if (flyEffectData.effectWaitTime > 0f && Timer.GetGameTimeSinceStartUp() > flyEffectData.effectWaitTime)
+					{
+						flyEffectData.effectWaitTime = 0f;
+						this.dataToRemoveList.Add(flyEffectData);
+					}
+					else
+					{
+						vector = new Vector2(flyEffectData.trans.localPosition.x, flyEffectData.trans.localPosition.y);
+						if (Time.realtimeSinceStartup > flyEffectData.attractor.startTime + flyEffectData.attractor.startAttractWaitTime)
+						{
+							flyEffectData.curSpeed *= 1f - Time.deltaTime * 2f;
+							float num = 1.5f;
+							if ((flyEffectData.attractor.attractor - vector).magnitude < 1500f)
+							{
+								num = (1500f - (flyEffectData.attractor.attractor - vector).magnitude) / 300f;
+							}
+							flyEffectData.curSpeed += (flyEffectData.attractor.attractor - vector).normalized * num * flyEffectData.attractor.attractorAcc * Time.deltaTime * 2f;
+						}
+						else
+						{
+							flyEffectData.curSpeed -= Vector2.up * (flyEffectData.attractor.gravity * ((flyEffectData.attractor.startTime + flyEffectData.attractor.startAttractWaitTime - Time.realtimeSinceStartup) / flyEffectData.attractor.startAttractWaitTime)) * Time.deltaTime * 3f;
+						}
+						if (flyEffectData.curSpeed.magnitude > 600f)
+						{
+							flyEffectData.curSpeed = flyEffectData.curSpeed.normalized * 600f;
+						}
+						
+						flyEffectData.trans.localPosition = new Vector3(flyEffectData.trans.localPosition.x + flyEffectData.curSpeed.x * Time.deltaTime * 2f, flyEffectData.trans.localPosition.y + flyEffectData.curSpeed.y * Time.deltaTime * 2f, flyEffectData.trans.localPosition.z);
+						vector = new Vector2(flyEffectData.trans.localPosition.x, flyEffectData.trans.localPosition.y);
+						if (vector.y < flyEffectData.attractor.attractor.y)
+						{
+							if (flyEffectData.effectSprite == EffectSprite.Particle)
+							{
+								if (flyEffectData.effectWaitTime == 0f)
+								{
+									flyEffectData.effectWaitTime = Timer.GetGameTimeSinceStartUp() + 0.8f;
+									ParticleSystem.EmissionModule emissionModule = flyEffectData.particle.emission;
+                                    
+									emissionModule.enabled = false;
+									flyEffectData.particle.gameObject.SetActive(false);
+								}
+							}
+							else
+							{
+								this.dataToRemoveList.Add(flyEffectData);
+							}
+						}
+
+					}
+				}
+				else if (flyEffectData.effectCase == EffectCase.Straight)
+				{
+					float num = (flyEffectData.effectSprite != EffectSprite.UIBoardSpriteOnUI && flyEffectData.effectSprite != EffectSprite.UISingleSpriteOnUI) ? Timer.GetGameTimeSinceStartUp() : Timer.GetSysTimeSinceStartUp();
+					if (num > flyEffectData.startTime)
+					{
+						if (flyEffectData.particle != null && !flyEffectData.particle.gameObject.activeSelf)
+						{
+							flyEffectData.particle.gameObject.SetActive(true);
+							flyEffectData.particle.Play();
+						}
+						if (num > flyEffectData.startTime + flyEffectData.lifeTime + flyEffectData.effectWaitTime)
+						{
+							this.dataToRemoveList.Add(flyEffectData);
+						}
+						else
+						{
+							flyEffectData.trans.localPosition = Vector3.Lerp(flyEffectData.start, flyEffectData.end, (num - flyEffectData.startTime) / flyEffectData.duration);
+							if (flyEffectData.sprite != null)
+							{
+								flyEffectData.sprite.alpha = 1f - (num - flyEffectData.startTime) / flyEffectData.duration;
+							}
+						}
+					}
+				}
+				else if (flyEffectData.effectCase == EffectCase.TweenerFly)
+				{
+					float num = (flyEffectData.effectSprite != EffectSprite.UIBoardSpriteOnUI && flyEffectData.effectSprite != EffectSprite.UISingleSpriteOnUI) ? Timer.GetGameTimeSinceStartUp() : Timer.GetSysTimeSinceStartUp();
+					if (num > flyEffectData.startTime)
+					{
+						if (num > flyEffectData.startTime + flyEffectData.lifeTime + flyEffectData.effectWaitTime)
+						{
+							this.dataToRemoveList.Add(flyEffectData);
+						}
+						else if (flyEffectData.displayDelyTime > 0f && num > flyEffectData.startTime + flyEffectData.displayDelyTime)
+						{
+							flyEffectData.displayDelyTime = 0f;
+							flyEffectData.trans.gameObject.SetActive(true);
+						}
+						else if (flyEffectData.audioTime > 0f && num > flyEffectData.startTime + flyEffectData.audioTime)
+						{
+							if (!string.IsNullOrEmpty(flyEffectData.audioName))
+							{
+								AudioController.Play(flyEffectData.audioName);
+								flyEffectData.audioName = null;
+							}
+							flyEffectData.audioTime = 0f;
+						}
+						else if (flyEffectData.callbackTime > 0f && num > flyEffectData.startTime + flyEffectData.callbackTime)
+						{
+							if (flyEffectData.action != null)
+							{
+								Action action = flyEffectData.action;
+								action();
+								flyEffectData.action = null;
+								flyEffectData.shadow.gameObject.SetActive(false);
+							}
+							if (flyEffectData.trailing != null && flyEffectData.playingTrailing && flyEffectData.finishedTweenerLifeTime > 0f)
+							{
+								List<ParticleSystem> list = new List<ParticleSystem>();
+								UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trailing, list);
+								foreach (ParticleSystem current2 in list)
+								{
+									ParticleSystem.EmissionModule emissionModule2 = current2.emission;
+									emissionModule2.enabled = false;
+								}
+								flyEffectData.playingTrailing = false;
+							}
+							float num2 = (flyEffectData.callbackTime != flyEffectData.lifeTime) ? flyEffectData.lifeTime : flyEffectData.callbackTime;
+							if (num > flyEffectData.startTime + num2 + flyEffectData.finishedTweenerLifeTime)
+							{
+								List<UISprite> list2 = new List<UISprite>();
+								UIToolkits.FindComponents<UISprite>(flyEffectData.trans, list2);
+								foreach (UISprite current3 in list2)
+								{
+									current3.enabled = false;
+								}
+								if (flyEffectData.effectWaitTime > 0f)
+								{
+									List<ParticleSystem> list3 = new List<ParticleSystem>();
+									UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trans, list3);
+									foreach (ParticleSystem current4 in list3)
+									{
+										ParticleSystem.EmissionModule emissionModule3 = current4.emission;
+										emissionModule3.enabled = false;
+									}
+								}
+								flyEffectData.callbackTime = 0f;
+								flyEffectData.finishedTweenerLifeTime = 0f;
+							}
+						}
+					}
+				}
+				else if (flyEffectData.effectCase == EffectCase.TweenerAttach)
+				{
+					float num = (flyEffectData.effectSprite != EffectSprite.UIBoardSpriteOnUI && flyEffectData.effectSprite != EffectSprite.UISingleSpriteOnUI) ? Timer.GetGameTimeSinceStartUp() : Timer.GetSysTimeSinceStartUp();
+					if (num > flyEffectData.startTime)
+					{
+						if (num > flyEffectData.startTime + flyEffectData.lifeTime + flyEffectData.effectWaitTime)
+						{
+							this.dataToRemoveList.Add(flyEffectData);
+						}
+						else if (flyEffectData.displayDelyTime > 0f && num > flyEffectData.startTime + flyEffectData.displayDelyTime)
+						{
+							flyEffectData.displayDelyTime = 0f;
+							flyEffectData.trans.gameObject.SetActive(true);
+							if (flyEffectData.tweenAttachTrans != null && flyEffectData.hideSelf && flyEffectData.tweenAttachTrans.gameObject.activeSelf)
+							{
+								flyEffectData.tweenAttachTrans.gameObject.SetActive(false);
+							}
+						}
+						else if (flyEffectData.audioTime > 0f && num > flyEffectData.startTime + flyEffectData.audioTime)
+						{
+							if (!string.IsNullOrEmpty(flyEffectData.audioName))
+							{
+								AudioController.Play(flyEffectData.audioName);
+								flyEffectData.audioName = null;
+							}
+							flyEffectData.audioTime = 0f;
+						}
+						else if (flyEffectData.tweenParticleTime > 0f && flyEffectData.tweenParticle != null && num > flyEffectData.startTime + flyEffectData.tweenParticleTime && !flyEffectData.tweenParticle.gameObject.activeSelf)
+						{
+							flyEffectData.tweenParticle.gameObject.SetActive(true);
+							Debug.Log("tweenParticle:" + num + " tween:" + (flyEffectData.startTime + flyEffectData.tweenParticleTime));
+						}
+						else if (flyEffectData.callbackTime > 0f && flyEffectData.action != null && num > flyEffectData.startTime + flyEffectData.callbackTime)
+						{
+							flyEffectData.callbackTime = -1f;
+							Action action2 = flyEffectData.action;
+							action2();
+							flyEffectData.action = null;
+							if (flyEffectData.effectWaitTime > 0f)
+							{
+								List<ParticleSystem> list4 = new List<ParticleSystem>();
+								UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trans, list4);
+								foreach (ParticleSystem current5 in list4)
+								{
+									ParticleSystem.EmissionModule emissionModule4 = current5.emission;
+									emissionModule4.enabled = false;
+								}
+							}
+						}
+						else if (flyEffectData.callbackTime == 0f && flyEffectData.effectWaitTime > 0f && num > flyEffectData.startTime + flyEffectData.lifeTime)
+						{
+							flyEffectData.callbackTime = -1f;
+							if (flyEffectData.action != null)
+							{
+								Action action3 = flyEffectData.action;
+								action3();
+								flyEffectData.action = null;
+							}
+							List<ParticleSystem> list5 = new List<ParticleSystem>();
+							UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trans, list5);
+							foreach (ParticleSystem current6 in list5)
+							{
+								ParticleSystem.EmissionModule emissionModule5 = current6.emission;
+								emissionModule5.enabled = false;
+							}
+						}
+						else if (flyEffectData.displayDelyTime == 0f && num < flyEffectData.startTime + flyEffectData.lifeTime)
+						{
+							if (flyEffectData.tweenAttachTrans != null && flyEffectData.hideSelf && flyEffectData.tweenAttachTrans.gameObject.activeSelf)
+							{
+								flyEffectData.tweenAttachTrans.gameObject.SetActive(false);
+							}
+						}
+					}
+				}
+			}
+		}
+		for (int i = this.m_delayStartParticles.Count - 1; i >= 0; i--)
+		{
+			DelayParticle delayParticle = this.m_delayStartParticles[i];
+			if (Timer.GetGameTimeSinceStartUp() > delayParticle.startTime)
+			{
+				delayParticle.par.gameObject.SetActive(true);
+				delayParticle.par.Play();
+				delayParticle.startTime = 0f;
+				if (!string.IsNullOrEmpty(delayParticle.audio))
+				{
+					AudioController.Play(delayParticle.audio);
+				}
+				this.m_delayStartParticles.RemoveAt(i);
+				this.m_particleMap[delayParticle.name].Add(delayParticle);
+			}
+		}
+	}
+
+	private void RemoveData(FlyEffectData data)
+	{
+		data.startTime = 0f;
+		bool flag = false;
+		if (data.scaleTweener != null)
+		{
+			data.scaleTweener.onFinished.Clear();
+			data.scaleTweener.enabled = false;
+			data.scaleTweener.from = Vector3.one;
+			data.scaleTweener.to = Vector3.one;
+		}
+		if (data.posTweener != null)
+		{
+			data.posTweener.onFinished.Clear();
+			data.posTweener.enabled = false;
+			data.posTweener.from = Vector3.zero;
+			data.posTweener.to = Vector3.zero;
+		}
+		if (data.alphaTweener != null)
+		{
+			data.alphaTweener.onFinished.Clear();
+			data.alphaTweener.enabled = false;
+			data.alphaTweener.from = 1f;
+			data.alphaTweener.to = 1f;
+		}
+		if (data.rotationTweener != null)
+		{
+			data.rotationTweener.onFinished.Clear();
+			data.rotationTweener.enabled = false;
+			data.rotationTweener.from = Vector3.zero;
+			data.rotationTweener.to = Vector3.zero;
+		}
+
+		if (data.curvePosTweener != null)
+		{
+			data.curvePosTweener.onFinished.Clear();
+			data.curvePosTweener.enabled = false;
+			data.curvePosTweener.from = Vector3.zero;
+			data.curvePosTweener.to = Vector3.zero;
+		}
+
+		if (data.shadowScaleTweener != null)
+		{
+			data.shadowScaleTweener.onFinished.Clear();
+			data.shadowScaleTweener.enabled = false;
+			data.shadowScaleTweener.from = Vector3.one;
+			data.shadowScaleTweener.to = Vector3.one;
+		}
+		if (data.particle != null)
+		{
+			data.particle.Stop();
+			data.particle.gameObject.SetActive(false);
+			GameObjectPool.Instance.FreeToPool(data.particle.gameObject);
+			data.particle = null;
+		}
+		else if (data.trans != null)
+		{
+			flag = true;
+		}
+		for (int i = 0; i < this.m_effectList.Count; i++)
+		{
+			if (this.m_effectList[i] == data)
+			{
+				this.m_effectList.RemoveAt(i);
+			}
+		}
+		if (data.tweenAttachTrans != null)
+		{
+			if (data.tweenAttachTrans.gameObject.activeSelf == false)
+			{
+				data.tweenAttachTrans.gameObject.SetActive(true);
+			}
+			data.tweenAttachTrans = null;
+		}
+		if (data.action != null)
+		{
+			Action action = data.action;
+			data.action = null;
+			action();
+		}
+		if (data.trailing != null)
+		{
+			GameObjectPool.Instance.FreeToPool(data.trailing);
+		}
+		if (data.arrivedEffect != null)
+		{
+			GameObjectPool.Instance.FreeToPool(data.arrivedEffect);
+		}
+		data.effectWaitTime = 0f;
+		if (data.tweenParticle != null)
+		{
+			GameObjectPool.Instance.FreeToPool(data.tweenParticle);
+			data.tweenParticle = null;
+		}
+		if (flag)
+		{
+			if(GameObjectPool.Instance.IsCacheObject(data.trans.gameObject))
+			{
+				GameObjectPool.Instance.FreeToPool(data.trans.gameObject);
+			}
+			else
+			{
+				UnityEngine.Object.Destroy(data.trans.gameObject);
+			}
+		}
+	}
+
+	public void OnCreate()
+	{
+		this.overlayWindow = (UnityEngine.Object.Instantiate(Resources.Load("StartObjects/OverLayWindow")) as GameObject);
+		this.overlayWindow.transform.parent = UIWindowManager.Singleton.UIAnchorObject[1].transform;
+		this.overlayWindow.name = "OverLayWindow";
+		this.overlayWindow.transform.localPosition = Vector3.zero;
+		this.overlayWindow.transform.localScale = Vector3.one;
+		this.flyPanel = (UnityEngine.Object.Instantiate(Resources.Load("StartObjects/FlyPanel")) as GameObject);
+		this.flyPanel.transform.parent = UIWindowManager.Singleton.GameAnchorObject[1].transform;
+		this.flyPanel.name = "FlyPanel";
+		this.flyPanel.transform.localPosition = Vector3.zero;
+		this.flyPanel.transform.localScale = Vector3.one;
+		this.m_curveManager = (UnityEngine.Object.Instantiate(Resources.Load("StartObjects/CurvesManager")) as GameObject);
+		this.m_flyImgOnGameCamera = UIToolkits.FindComponent<Transform>(this.flyPanel.transform, "FlyObj").gameObject;
+		this.m_flyImgOnGameCamera.SetActive(false);
+		this.m_flyImgOnUICamera = UIToolkits.FindComponent<Transform>(this.overlayWindow.transform, "FlyObj").gameObject;
+		this.m_flyImgOnUICamera.gameObject.SetActive(false);
+		this.m_gameCamera = UIToolkits.FindComponent<Camera>(GameObject.Find("NGUIRootGameArea").transform, "Camera");
+		this.m_uiCamera = UIToolkits.FindComponent<Camera>(GameObject.Find("NGUIRootUI").transform, "CameraUI");
+		List<FlyEffectAnimationParameter> list = new List<FlyEffectAnimationParameter>();
+		UIToolkits.FindComponents<FlyEffectAnimationParameter>(this.m_curveManager.transform, list);
+		foreach (FlyEffectAnimationParameter current in list)
+		{
+			if (string.IsNullOrEmpty(current.curveName))
+			{
+				Debug.LogError("物件 CurvesManager/AnimationCurves 中有动画的CurveName未设定!");
+			}
+			if (!this.m_animCurveMaps.ContainsKey(current.curveName.ToLower()))
+			{
+				this.m_animCurveMaps.Add(current.curveName.ToLower(), current);
+			}
+			else
+			{
+				Debug.LogError("物件 CurvesManager/AnimationCurves 中有重复的动画配置! " + current.curveName);
+			}
+		}
+		List<TweenAttchmentParameter> list2 = new List<TweenAttchmentParameter>();
+		UIToolkits.FindComponents<TweenAttchmentParameter>(this.m_curveManager.transform, list2);
+		foreach (TweenAttchmentParameter current2 in list2)
+		{
+			if (string.IsNullOrEmpty(current2.attachName))
+			{
+				Debug.LogError("物件 CurvesManager/AttachmentCurves 中有动画的attachName未设定!");
+			}
+			if (!this.m_attchmentAnimMaps.ContainsKey(current2.attachName.ToLower()))
+			{
+				this.m_attchmentAnimMaps.Add(current2.attachName.ToLower(), current2);
+			}
+			else
+			{
+				Debug.LogError("物件 CurvesManager/AttachmentCurves 中有重复的动画配置! " + current2.attachName);
+			}
+		}
+	}
+
+	public void AddFreeFlySprite(int num, Transform parent)
+	{
+		for (int i = 0; i < num; i++)
+		{
+			FlyEffectData flyEffectData = new FlyEffectData();
+			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_flyImgOnGameCamera);
+			gameObject.transform.parent = this.m_flyImgOnGameCamera.transform.parent;
+			gameObject.transform.localScale = Vector3.one;
+			gameObject.transform.localPosition = Vector3.zero;
+			flyEffectData.trans = gameObject.transform;
+			flyEffectData.sprite = UI_Extensions.FindChild<UISprite>(gameObject.transform, "UISingle");
+			flyEffectData.posTweener = gameObject.GetComponent<TweenPosition>();
+			flyEffectData.curvePosTweener = flyEffectData.sprite.GetComponent<TweenPosition>();
+			flyEffectData.scaleTweener = flyEffectData.sprite.GetComponent<TweenScale>();
+			flyEffectData.alphaTweener = flyEffectData.sprite.GetComponent<TweenAlpha>();
+			flyEffectData.rotationTweener = flyEffectData.sprite.GetComponent<TweenRotation>();
+			flyEffectData.effectSprite = EffectSprite.GameElemSprite;
+		}
+	}
+	private FlyEffectData GetFreeFlyEffect(EffectSprite flyCase, string name, Transform parent)
+	{
+		FlyEffectData flyEffectData = new FlyEffectData();
+		if (flyCase != EffectSprite.Particle)
+		{
+			GameObject gameObject;
+			switch (flyCase)
+			{
+			case EffectSprite.GameElemSprite:
+			case EffectSprite.GameElemSprite1:
+				gameObject = GameObjectPool.Instance.Instantiate(this.m_flyImgOnGameCamera, GameObjectPool.CacheLevel.Cache5min);
+				gameObject.transform.parent = this.m_flyImgOnGameCamera.transform.parent;
+				break;
+			case EffectSprite.UISIngleSprite:
+				gameObject = GameObjectPool.Instance.Instantiate(this.m_flyImgOnGameCamera, GameObjectPool.CacheLevel.Cache5min);
+				gameObject.transform.parent = this.m_flyImgOnGameCamera.transform.parent;
+				break;
+			case EffectSprite.UISingleSpriteOnUI:
+				gameObject = GameObjectPool.Instance.Instantiate(this.m_flyImgOnUICamera, GameObjectPool.CacheLevel.Cache5min);
+				gameObject.transform.parent = this.m_flyImgOnUICamera.transform.parent;
+				break;
+			case EffectSprite.UIBoardSpriteOnUI:
+				gameObject = GameObjectPool.Instance.Instantiate(this.m_flyImgOnUICamera, GameObjectPool.CacheLevel.Cache5min);
+				gameObject.transform.parent = this.m_flyImgOnUICamera.transform.parent;
+				break;
+			case EffectSprite.UIRiddleSprite:
+				gameObject = GameObjectPool.Instance.Instantiate(this.m_flyImgOnUICamera, GameObjectPool.CacheLevel.Cache5min);
+				gameObject.transform.parent = this.m_flyImgOnUICamera.transform.parent;
+				break;
+			case EffectSprite.UIActivitySpriteOnUI:
+				gameObject = GameObjectPool.Instance.Instantiate(this.m_flyImgOnUICamera, GameObjectPool.CacheLevel.Cache5min);
+				gameObject.transform.parent = this.m_flyImgOnUICamera.transform.parent;
+				break;
+			default:
+				gameObject = GameObjectPool.Instance.Instantiate(this.m_flyImgOnUICamera, GameObjectPool.CacheLevel.Cache5min);
+				gameObject.transform.parent = this.m_flyImgOnUICamera.transform.parent;
+				break;
+			}
+			gameObject.transform.localScale = Vector3.one;
+			gameObject.transform.localPosition = Vector3.zero;
+			gameObject.transform.localEulerAngles = Vector3.zero;
+			Transform[] componentsInChildren = gameObject.GetComponentsInChildren<Transform>();
+			Transform[] array = componentsInChildren;
+			for (int i = 0; i < array.Length; i++)
+			{
+				Transform transform = array[i];
+				transform.gameObject.SetActive(false);
+			}
+			if (flyCase == EffectSprite.GameElemSprite || flyCase == EffectSprite.UISIngleSprite || flyCase == EffectSprite.UISingleSpriteOnUI)
+			{
+				flyEffectData.sprite = UI_Extensions.FindChild<UISprite>(gameObject.transform, "UISingle");
+				flyEffectData.shadow = UI_Extensions.FindChild<UISprite>(gameObject.transform, "UISingleShadow");
+			}
+			if (flyCase == EffectSprite.UIBoardSpriteOnUI)
+			{
+				flyEffectData.sprite = UI_Extensions.FindChild<UISprite>(gameObject.transform, "UIBoard");
+				flyEffectData.shadow = UI_Extensions.FindChild<UISprite>(gameObject.transform, "UIBoardShadow");
+			}
+			if (flyCase == EffectSprite.GameElemSprite1)
+			{
+				flyEffectData.sprite = UI_Extensions.FindChild<UISprite>(gameObject.transform, "UIGameElement");
+				flyEffectData.shadow = UI_Extensions.FindChild<UISprite>(gameObject.transform, "UIGameElementShadow");
+			}
+			if (flyCase == EffectSprite.UIRiddleSprite)
+			{
+				flyEffectData.sprite = UI_Extensions.FindChild<UISprite>(gameObject.transform, "UIRiddle");
+				flyEffectData.shadow = UI_Extensions.FindChild<UISprite>(gameObject.transform, "UIBoardShadow");
+			}
+			if (flyCase == EffectSprite.UIActivitySpriteOnUI)
+			{
+				flyEffectData.sprite = UI_Extensions.FindChild<UISprite>(gameObject.transform, "UIActivity");
+				flyEffectData.shadow = UI_Extensions.FindChild<UISprite>(gameObject.transform, "UIBoardShadow");
+			}
+			flyEffectData.sprite.gameObject.SetActive(true);
+			flyEffectData.shadow.gameObject.SetActive(false);
+			flyEffectData.trans = gameObject.transform;
+			flyEffectData.trans.gameObject.SetActive(true);
+			flyEffectData.posTweener = gameObject.GetComponent<TweenPosition>();
+			flyEffectData.curvePosTweener = flyEffectData.sprite.GetComponent<TweenPosition>();
+			flyEffectData.scaleTweener = flyEffectData.sprite.GetComponent<TweenScale>();
+			flyEffectData.alphaTweener = flyEffectData.sprite.GetComponent<TweenAlpha>();
+			flyEffectData.rotationTweener = flyEffectData.sprite.GetComponent<TweenRotation>();
+			flyEffectData.shadowScaleTweener = flyEffectData.shadow.GetComponent<TweenScale>();
+			flyEffectData.posTweener.style = UITweener.Style.Once;
+			flyEffectData.curvePosTweener.style = UITweener.Style.Once;
+			flyEffectData.scaleTweener.style = UITweener.Style.Once;
+			flyEffectData.alphaTweener.style = UITweener.Style.Once;
+			flyEffectData.rotationTweener.style = UITweener.Style.Once;
+			flyEffectData.sprite.spriteName = name;
+			flyEffectData.curvePosTweener.transform.localPosition = Vector3.zero;
+			flyEffectData.sprite.transform.localEulerAngles = Vector3.zero;
+			flyEffectData.sprite.transform.localPosition = Vector3.zero;
+			flyEffectData.sprite.transform.localScale = Vector3.one;
+		}
+		else if (flyCase == EffectSprite.Particle)
+		{
+			flyEffectData.particle = this.GetAPartile(name, parent);
+			flyEffectData.trans = flyEffectData.particle.transform;
+			flyEffectData.partileName = name;
+			flyEffectData.trans.parent = this.m_flyImgOnGameCamera.transform.parent;
+			flyEffectData.trans.localScale = Vector3.one;
+		}
+		flyEffectData.effectSprite = flyCase;
+		return flyEffectData;
+	}
+	public void AddFlyEffectWithAttractor(FlyAttractor attractor, EffectSprite flyEffectCase, string name, Vector2 startPos, Action action, float scale = 1f)
+	{
+		FlyEffectData freeFlyEffect = this.GetFreeFlyEffect(flyEffectCase, name, null);
+		freeFlyEffect.trans.gameObject.SetActive(true);
+		freeFlyEffect.sprite.gameObject.SetActive(true);
+		freeFlyEffect.sprite.enabled = true;
+		freeFlyEffect.sprite.MakePixelPerfect();
+		freeFlyEffect.trans.localPosition = new Vector3(startPos.x, startPos.y, 0f);
+		freeFlyEffect.trans.localScale = new Vector3(scale, scale, 1f);
+		freeFlyEffect.attractor = attractor;
+		freeFlyEffect.curSpeed = attractor.startSpeed;
+		freeFlyEffect.action = action;
+		freeFlyEffect.effectCase = EffectCase.Attractor;
+		this.m_effectList.Add(freeFlyEffect);
+		this.NeedWaitFlyingToCheckStageFinish = true;
+	}
+	public void AddFlyEffectWithAttractor(FlyAttractor attractor, string name, Vector2 startPos, Action action, float scale = 1f)
+	{
+		this.AddFlyEffectWithAttractor(attractor, EffectSprite.GameElemSprite, name, startPos, action, scale);
+	}
+	public void AddFlyPartileWithAttractor(FlyAttractor attractor, string name, Vector2 startPos, Action action)
+	{
+		FlyEffectData freeFlyEffect = this.GetFreeFlyEffect(EffectSprite.Particle, name, null);
+		freeFlyEffect.particle.gameObject.SetActive(true);
+		ParticleSystem.EmissionModule emissionModule = freeFlyEffect.particle.emission;
+		emissionModule.enabled = true;
+		freeFlyEffect.particle.transform.localScale = new Vector3(580f * BaseApplication.BaseSingleton.Factor3D, 580f * BaseApplication.BaseSingleton.Factor3D, 200f);
+		freeFlyEffect.particle.transform.localPosition = new Vector3(startPos.x, startPos.y, 0f);
+		freeFlyEffect.attractor = attractor;
+		freeFlyEffect.curSpeed = attractor.startSpeed;
+		freeFlyEffect.action = action;
+		freeFlyEffect.effectCase = EffectCase.Attractor;
+		this.m_effectList.Add(freeFlyEffect);
+		this.NeedWaitFlyingToCheckStageFinish = false;
+	}
+	public void AddFloatEffect(string spriteName, Vector2 pos)
+	{
+		FlyEffectData freeFlyEffect = this.GetFreeFlyEffect(EffectSprite.UISingleSpriteOnUI, spriteName, null);
+		freeFlyEffect.sprite.MakePixelPerfect();
+		freeFlyEffect.sprite.gameObject.SetActive(true);
+		freeFlyEffect.start = pos;
+		freeFlyEffect.end = new Vector2(pos.x, pos.y + 100f);
+		freeFlyEffect.effectSprite = EffectSprite.UISingleSpriteOnUI;
+		freeFlyEffect.startTime = Timer.GetSysTimeSinceStartUp();
+		freeFlyEffect.effectCase = EffectCase.Straight;
+		freeFlyEffect.duration = 0.5f;
+		freeFlyEffect.lifeTime = 0.5f;
+		freeFlyEffect.attractor = null;
+		this.m_effectList.Add(freeFlyEffect);
+	}
+	public Transform AddTweenerAnim(string attachName, Transform attachTrans, float delay = 0f, Action callback = null)
+	{
+		AnimParameter animParameter = new AnimParameter();
+		animParameter.effectName = attachName;
+		animParameter.callback = callback;
+		animParameter.delay = delay;
+		return this.AddTweenerAnim(animParameter, attachTrans);
+	}
+	public Transform AddTweenerAnim(string attachName, Transform attachTrans, Action callback = null)
+	{
+		AnimParameter animParameter = new AnimParameter();
+		animParameter.effectName = attachName;
+		animParameter.callback = callback;
+		animParameter.delay = 0f;
+		return this.AddTweenerAnim(animParameter, attachTrans);
+	}
+
+	private TweenAttchmentParameter GetTweenerAttachmentParameter(string attachName)
+	{
+		if (this.m_attchmentAnimMaps.ContainsKey(attachName.ToLower()))
+		{
+			return this.m_attchmentAnimMaps[attachName.ToLower()];
+		}
+		throw new Exception("not found attach anim " + attachName);
+	}
+
+	public Transform AddTweenerAnim(AnimParameter pars, Transform attachTrans)
+	{
+		TweenAttchmentParameter tweenerAttachmentParameter = this.GetTweenerAttachmentParameter(pars.effectName);
+		if (tweenerAttachmentParameter == null)
+		{
+			return null;
+		}
+		if (tweenerAttachmentParameter.hideSelfOnPlay && attachTrans != null)
+		{
+			attachTrans.gameObject.SetActive(false);
+		}
+		Vector3 vector = Vector3.zero;
+		Vector3 vector2 = Vector3.zero;
+		FlyEffectData flyEffectData = null;
+		if (!pars.justImg)
+		{
+			flyEffectData = new FlyEffectData();
+			GameObject gameObject = null;
+			gameObject = UIToolkits.Instantiate(attachTrans.gameObject);
+			ShowSimpleUIEffect component = gameObject.GetComponent<ShowSimpleUIEffect>();
+			if (component != null)
+			{
+				UnityEngine.Object.Destroy(component);
+			}
+			vector = attachTrans.localPosition;
+			vector2 = attachTrans.localPosition;
+			flyEffectData.tweenAttachTrans = attachTrans;
+			flyEffectData.posTweener = gameObject.GetComponent<TweenPosition>();
+			if (flyEffectData.posTweener == null)
+			{
+				flyEffectData.posTweener = gameObject.AddComponent<TweenPosition>();
+			}
+			flyEffectData.scaleTweener = gameObject.GetComponent<TweenScale>();
+			if (flyEffectData.scaleTweener == null)
+			{
+				flyEffectData.scaleTweener = gameObject.AddComponent<TweenScale>();
+			}
+			flyEffectData.alphaTweener = gameObject.GetComponent<TweenAlpha>();
+			if (flyEffectData.alphaTweener == null)
+			{
+				flyEffectData.alphaTweener = gameObject.AddComponent<TweenAlpha>();
+			}
+			flyEffectData.rotationTweener = gameObject.GetComponent<TweenRotation>();
+			if (flyEffectData.rotationTweener == null)
+			{
+				flyEffectData.rotationTweener = gameObject.AddComponent<TweenRotation>();
+			}
+			flyEffectData.trans = gameObject.transform;
+			if (gameObject.GetComponent<UIWidget>() == null)
+			{
+				gameObject.AddComponent<UIWidget>();
+			}
+			List<UIButton> list = new List<UIButton>();
+			UIToolkits.FindComponents<UIButton>(gameObject.transform, list);
+			foreach (UIButton current in list)
+			{
+				current.enabled = false;
+			}
+			if (tweenerAttachmentParameter.depth > 0)
+			{
+				List<UIWidget> list2 = new List<UIWidget>();
+				UIToolkits.FindComponents<UIWidget>(flyEffectData.trans, list2);
+				for (int i = 0; i < list2.Count; i++)
+				{
+					list2[i].depth += tweenerAttachmentParameter.depth;
+                    list2[i].depth += i;
+				}
+			}
+		}
+		else
+		{
+			Vector3 vector3 = Vector3.zero;
+			flyEffectData = this.GetFreeFlyEffect(pars.spriteAtlast, pars.imgName, null);
+			if (attachTrans != null)
+			{
+				if (flyEffectData.effectSprite == EffectSprite.GameElemSprite || flyEffectData.effectSprite == EffectSprite.UISIngleSprite || flyEffectData.effectSprite == EffectSprite.GameElemSprite1)
+				{
+					vector = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_gameCamera);
+					vector2 = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_gameCamera);
+				}
+				else
+				{
+					vector = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_uiCamera);
+					vector2 = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_uiCamera);
+				}
+				vector3 = attachTrans.position;
+			}
+			else
+			{
+				vector = pars.posFrom;
+				vector2 = pars.posFrom;
+				vector3 = vector;
+			}
+			flyEffectData.sprite.spriteName = pars.imgName;
+			flyEffectData.sprite.gameObject.SetActive(true);
+			flyEffectData.sprite.enabled = true;
+			flyEffectData.sprite.alpha = 1f;
+			flyEffectData.trans.position = vector3;
+			if (tweenerAttachmentParameter.spriteSize != Vector2.zero)
+			{
+				flyEffectData.sprite.width = (int)tweenerAttachmentParameter.spriteSize.x;
+				flyEffectData.sprite.height = (int)tweenerAttachmentParameter.spriteSize.y;
+			}
+			else
+			{
+				flyEffectData.sprite.MakePixelPerfect();
+			}
+		}
+		flyEffectData.hideSelf = tweenerAttachmentParameter.hideSelfOnPlay;
+		flyEffectData.posTweener.ignoreTimeScale = false;
+		flyEffectData.scaleTweener.ignoreTimeScale = false;
+		flyEffectData.alphaTweener.ignoreTimeScale = false;
+		flyEffectData.rotationTweener.ignoreTimeScale = false;
+		flyEffectData.posTweener.enabled = false;
+		flyEffectData.scaleTweener.enabled = false;
+		flyEffectData.alphaTweener.enabled = false;
+		flyEffectData.rotationTweener.enabled = false;
+		float num = 0f;
+		float num2 = 0f;
+		flyEffectData.action = pars.callback;
+		if (tweenerAttachmentParameter.particle != null)
+		{
+			GameObject gameObject2 = GameObjectPool.Instance.Instantiate(tweenerAttachmentParameter.particle, GameObjectPool.CacheLevel.Cache5min);
+			if (GameObjectPool.Instance.IsCacheObject(gameObject2))
+			{
+				List<ParticleSystem> list3 = new List<ParticleSystem>();
+				UIToolkits.FindComponents<ParticleSystem>(gameObject2.transform, list3);
+				foreach (ParticleSystem current2 in list3)
+				{
+					ParticleSystem.EmissionModule emissionModule = current2.emission;
+					emissionModule.enabled = true;
+				}
+			}
+			if (pars.justImg)
+			{
+				gameObject2.transform.parent = flyEffectData.sprite.transform;
+			}
+			else
+			{
+				gameObject2.transform.parent = flyEffectData.trans;
+			}
+			gameObject2.transform.localScale = Vector3.one;
+			gameObject2.transform.localPosition = tweenerAttachmentParameter.particlePos;
+			flyEffectData.tweenParticle = gameObject2;
+			flyEffectData.tweenParticle.gameObject.SetActive(false);
+			flyEffectData.tweenParticleTime = tweenerAttachmentParameter.particleTime;
+			if (tweenerAttachmentParameter.totalTime > 1f)
+			{
+				flyEffectData.effectWaitTime = 1f;
+			}
+			else
+			{
+				flyEffectData.effectWaitTime = tweenerAttachmentParameter.totalTime;
+			}
+		}
+		if (tweenerAttachmentParameter.useAlpha)
+		{
+			num = ((pars.alphaDuration != 0f) ? Mathf.Max(num, pars.alphaDuration) : Mathf.Max(num, tweenerAttachmentParameter.alphaDuration));
+			num2 = ((pars.alphaDely != 0f) ? Mathf.Max(num2, pars.alphaDely) : Mathf.Max(num2, tweenerAttachmentParameter.alphaDely));
+			flyEffectData.alphaTweener.style = tweenerAttachmentParameter.alphaType;
+			if (pars.alphaFrom == 0f)
+			{
+				flyEffectData.alphaTweener.from = tweenerAttachmentParameter.alphaFrom;
+			}
+			else
+			{
+				flyEffectData.alphaTweener.from = pars.alphaFrom;
+			}
+			if (pars.alphaTo == 0f)
+			{
+				flyEffectData.alphaTweener.to = tweenerAttachmentParameter.alphaTo;
+			}
+			else
+			{
+				flyEffectData.alphaTweener.to = pars.alphaTo;
+			}
+			if (pars.alphaDuration == 0f)
+			{
+				flyEffectData.alphaTweener.duration = tweenerAttachmentParameter.alphaDuration;
+			}
+			else
+			{
+				flyEffectData.alphaTweener.duration = pars.alphaDuration;
+			}
+			if (pars.alphaDely == 0f)
+			{
+				flyEffectData.alphaTweener.delay = tweenerAttachmentParameter.alphaDely;
+			}
+			else
+			{
+				flyEffectData.alphaTweener.delay = pars.alphaDely;
+			}
+			flyEffectData.alphaTweener.animationCurve = tweenerAttachmentParameter.alphaCure;
+			flyEffectData.alphaTweener.ResetToBeginning();
+			flyEffectData.alphaTweener.PlayForward();
+		}
+		if (tweenerAttachmentParameter.usePos)
+		{
+			num = ((pars.posDuration != 0f) ? Mathf.Max(num, pars.posDuration) : Mathf.Max(num, tweenerAttachmentParameter.posDuration));
+			num2 = ((pars.posDely != 0f) ? Mathf.Max(num2, pars.posDely) : Mathf.Max(num2, tweenerAttachmentParameter.posDely));
+			flyEffectData.posTweener.style = tweenerAttachmentParameter.posType;
+			if (tweenerAttachmentParameter.posReverse)
+			{
+				if (pars.posFrom == Vector3.zero)
+				{
+					flyEffectData.posTweener.from = new Vector3(vector.x + tweenerAttachmentParameter.posMoveOffset.x, vector.y + tweenerAttachmentParameter.posMoveOffset.y, vector.z + tweenerAttachmentParameter.posMoveOffset.z);
+				}
+				else
+				{
+					flyEffectData.posTweener.from = new Vector3(vector.x + pars.posFrom.x, vector.y + pars.posFrom.y, vector.z + pars.posFrom.z);
+				}
+				flyEffectData.posTweener.to = vector2;
+			}
+			else
+			{
+				flyEffectData.posTweener.from = vector;
+				if (pars.posTo == Vector3.zero)
+				{
+					flyEffectData.posTweener.to = new Vector3(vector2.x + tweenerAttachmentParameter.posMoveOffset.x, vector2.y + tweenerAttachmentParameter.posMoveOffset.y, vector2.z + tweenerAttachmentParameter.posMoveOffset.z);
+				}
+				else
+				{
+					flyEffectData.posTweener.to = new Vector3(vector2.x + pars.posTo.x, vector2.y + pars.posTo.y, vector2.z + pars.posTo.z);
+				}
+			}
+			if (pars.posDuration == 0f)
+			{
+				flyEffectData.posTweener.duration = tweenerAttachmentParameter.posDuration;
+			}
+			else
+			{
+				flyEffectData.posTweener.duration = pars.posDuration;
+			}
+			if (pars.posDely == 0f)
+			{
+				flyEffectData.posTweener.delay = tweenerAttachmentParameter.posDely;
+			}
+			else
+			{
+				flyEffectData.posTweener.delay = pars.posDely;
+			}
+			flyEffectData.posTweener.animationCurve = tweenerAttachmentParameter.posCure;
+			flyEffectData.posTweener.ResetToBeginning();
+			flyEffectData.posTweener.PlayForward();
+		}
+		if (tweenerAttachmentParameter.useScale)
+		{
+			Vector3 one = Vector3.one;
+			if (attachTrans != null)
+			{
+				one = attachTrans.localScale;
+			}
+			num = ((pars.scaleDuration != 0f) ? Mathf.Max(num, pars.scaleDuration) : Mathf.Max(num, tweenerAttachmentParameter.scaleDuration));
+			num2 = ((pars.scaleDely != 0f) ? Mathf.Max(num2, pars.scaleDely) : Mathf.Max(num2, tweenerAttachmentParameter.scaleDely));
+			flyEffectData.scaleTweener.style = tweenerAttachmentParameter.scaleType;
+			if (pars.scaleFrom != Vector3.zero)
+			{
+				flyEffectData.scaleTweener.from = new Vector3(pars.scaleFrom.x * one.x, pars.scaleFrom.y * one.y, pars.scaleFrom.z * one.z);
+			}
+			else
+			{
+				flyEffectData.scaleTweener.from = new Vector3(tweenerAttachmentParameter.scaleFrom.x * one.x, tweenerAttachmentParameter.scaleFrom.y * one.y, tweenerAttachmentParameter.scaleFrom.z * one.z);
+			}
+			if (pars.scaleTo != Vector3.zero)
+			{
+				flyEffectData.scaleTweener.to = new Vector3(pars.scaleTo.x * one.x, pars.scaleTo.y * one.y, pars.scaleTo.z * one.z);
+			}
+			else
+			{
+				flyEffectData.scaleTweener.to = new Vector3(tweenerAttachmentParameter.scaleTo.x * one.x, tweenerAttachmentParameter.scaleTo.y * one.y, tweenerAttachmentParameter.scaleTo.z * one.z);
+			}
+			if (pars.scaleDuration > 0f)
+			{
+				flyEffectData.scaleTweener.duration = pars.scaleDuration;
+			}
+			else
+			{
+				flyEffectData.scaleTweener.duration = tweenerAttachmentParameter.scaleDuration;
+			}
+			if (pars.scaleDely > 0f)
+			{
+				flyEffectData.scaleTweener.delay = pars.scaleDely;
+			}
+			else
+			{
+				flyEffectData.scaleTweener.delay = tweenerAttachmentParameter.scaleDely;
+			}
+			flyEffectData.scaleTweener.animationCurve = tweenerAttachmentParameter.scaleCure;
+			flyEffectData.scaleTweener.ResetToBeginning();
+			flyEffectData.scaleTweener.PlayForward();
+		}
+		if (tweenerAttachmentParameter.useRotation)
+		{
+			num = ((pars.roattionDuration != 0f) ? Mathf.Max(num, pars.roattionDuration) : Mathf.Max(num, tweenerAttachmentParameter.rotationDuration));
+			num2 = ((pars.rotationDely != 0f) ? Mathf.Max(num2, pars.rotationDely) : Mathf.Max(num2, tweenerAttachmentParameter.rotationDely));
+			flyEffectData.rotationTweener.style = tweenerAttachmentParameter.rotationType;
+			if (pars.rotationFrom != Vector3.zero)
+			{
+				flyEffectData.rotationTweener.from = new Vector3(pars.rotationFrom.x + flyEffectData.trans.localEulerAngles.x, pars.rotationFrom.y + flyEffectData.trans.localEulerAngles.y, pars.rotationFrom.z + flyEffectData.trans.localEulerAngles.z);
+			}
+			else
+			{
+				flyEffectData.rotationTweener.from = new Vector3(tweenerAttachmentParameter.rotationFrom.x + flyEffectData.trans.localEulerAngles.x, tweenerAttachmentParameter.rotationFrom.y + flyEffectData.trans.localEulerAngles.y, tweenerAttachmentParameter.rotationFrom.z + flyEffectData.trans.localEulerAngles.z);
+			}
+			if (pars.rotationTo != Vector3.zero)
+			{
+				flyEffectData.rotationTweener.to = new Vector3(pars.rotationTo.x + flyEffectData.trans.localEulerAngles.x, pars.rotationTo.y + flyEffectData.trans.localEulerAngles.y, pars.rotationTo.z + flyEffectData.trans.localEulerAngles.z);
+			}
+			else
+			{
+				flyEffectData.rotationTweener.to = new Vector3(tweenerAttachmentParameter.rotationTo.x + flyEffectData.trans.localEulerAngles.x, tweenerAttachmentParameter.rotationTo.y + flyEffectData.trans.localEulerAngles.y, tweenerAttachmentParameter.rotationTo.z + flyEffectData.trans.localEulerAngles.z);
+			}
+			if (pars.roattionDuration > 0f)
+			{
+				flyEffectData.rotationTweener.duration = pars.roattionDuration;
+			}
+			else
+			{
+				flyEffectData.rotationTweener.duration = tweenerAttachmentParameter.rotationDuration;
+			}
+			if (pars.rotationDely > 0f)
+			{
+				flyEffectData.rotationTweener.delay = pars.rotationDely;
+			}
+			else
+			{
+				flyEffectData.rotationTweener.delay = tweenerAttachmentParameter.rotationDely;
+			}
+			flyEffectData.rotationTweener.animationCurve = tweenerAttachmentParameter.rotationCure;
+			flyEffectData.rotationTweener.ResetToBeginning();
+			flyEffectData.rotationTweener.PlayForward();
+		}
+		flyEffectData.startTime = Timer.GetSysTimeSinceStartUp();
+		flyEffectData.displayDelyTime = pars.delay;
+		flyEffectData.effectSprite = EffectSprite.UISingleSpriteOnUI;
+		if (pars.duration == 0f)
+		{
+			if (tweenerAttachmentParameter.totalTime > 0f)
+			{
+				flyEffectData.lifeTime = tweenerAttachmentParameter.totalTime + pars.delay;
+			}
+			else
+			{
+				flyEffectData.lifeTime = num2 + num + pars.delay;
+			}
+		}
+		else
+		{
+			flyEffectData.lifeTime = pars.duration + pars.delay;
+		}
+		flyEffectData.effectCase = EffectCase.TweenerAttach;
+		flyEffectData.trans.gameObject.SetActive(flyEffectData.displayDelyTime == 0f);
+		flyEffectData.attractor = null;
+		if (tweenerAttachmentParameter.callbackTime > 0f)
+		{
+			flyEffectData.callbackTime = tweenerAttachmentParameter.callbackTime + pars.delay;
+		}
+		else
+		{
+			flyEffectData.callbackTime = flyEffectData.lifeTime;
+		}
+		this.m_effectList.Add(flyEffectData);
+		if (tweenerAttachmentParameter.delyButShow)
+		{
+			flyEffectData.trans.gameObject.gameObject.SetActive(true);
+			if (attachTrans != null)
+			{
+				attachTrans.gameObject.SetActive(true);
+			}
+		}
+		return flyEffectData.trans;
+	}
+	public void AddTweenerImgAnim(EffectSprite flyCase, string imgName, string attachName, Transform attachTrans, float dely = 0f, Action callback = null)
+	{
+		AnimParameter animParameter = new AnimParameter();
+		animParameter.justImg = true;
+		animParameter.spriteAtlast = flyCase;
+		animParameter.imgName = imgName;
+		animParameter.effectName = attachName;
+		animParameter.delay = dely;
+		animParameter.callback = callback;
+		this.AddTweenerAnim(animParameter, attachTrans);
+	}
+	public float AddFlyEffect(EffectSprite flyCase, string flyImgName, Vector3 from, Vector3 to, float duration = 0f, float startDelay = 0f, Action callback = null)
+	{
+		AnimParameter animParameter = new AnimParameter();
+		animParameter.effectName = "default";
+		animParameter.imgName = flyImgName;
+		animParameter.spriteAtlast = flyCase;
+		animParameter.posFrom = from;
+		animParameter.posTo = to;
+		animParameter.duration = duration;
+		animParameter.delay = startDelay;
+		animParameter.callback = callback;
+		return this.AddFlyEffect(animParameter);
+	}
+	public float AddFlyEffect(EffectSprite flyCase, string flyImgName, string effectName, Vector3 from, Vector3 to, float duration = 0f, float startDelay = 0f, Action callback = null)
+	{
+		AnimParameter animParameter = new AnimParameter();
+		animParameter.effectName = effectName;
+		animParameter.imgName = flyImgName;
+		animParameter.spriteAtlast = flyCase;
+		animParameter.posFrom = from;
+		animParameter.posTo = to;
+		animParameter.duration = duration;
+		animParameter.delay = startDelay;
+		animParameter.callback = callback;
+		return this.AddFlyEffect(animParameter);
+	}
+	public float AddFlyEffect(EffectSprite flyCase, string flyImgName, string effectName, string audio, Vector3 from, Vector3 to, float duration = 0f, float startDelay = 0f, Action callback = null)
+	{
+		AnimParameter animParameter = new AnimParameter();
+		animParameter.effectName = effectName;
+		animParameter.imgName = flyImgName;
+		animParameter.spriteAtlast = flyCase;
+		animParameter.posFrom = from;
+		animParameter.posTo = to;
+		animParameter.duration = duration;
+		animParameter.delay = startDelay;
+		animParameter.callback = callback;
+		animParameter.audio = audio;
+		return this.AddFlyEffect(animParameter);
+	}
+	private FlyEffectAnimationParameter GetFlyEffectParameters(string parameterName)
+	{
+		if (this.m_animCurveMaps.ContainsKey(parameterName.ToLower()))
+		{
+			return this.m_animCurveMaps[parameterName.ToLower()];
+		}
+		return this.m_animCurveMaps["default"];
+	}
+	public float AddFlyEffect(AnimParameter paras)
+	{
+		FlyEffectData data = this.GetFreeFlyEffect(paras.spriteAtlast, paras.imgName, null);
+		FlyEffectAnimationParameter flyEffectParameters = this.GetFlyEffectParameters(paras.effectName);
+		if (flyEffectParameters == null)
+		{
+			return -1f;
+		}
+		float num = paras.duration;
+		float num2 = paras.delay;
+		if (paras.duration == 0f)
+		{
+			num = flyEffectParameters.flyDuration;
+		}
+		if (num2 == 0f)
+		{
+			num2 = flyEffectParameters.flyDely;
+		}
+		float num3 = num + num2;
+		data.displayDelyTime = num2;
+		data.trans.localPosition = paras.posFrom;
+		data.flyTweenerLifeTime = flyEffectParameters.flyDuration;
+		if (flyEffectParameters.useMoving)
+		{
+			data.sprite.gameObject.SetActive(true);
+			data.sprite.alpha = 1f;
+			data.sprite.enabled = true;
+			if (flyEffectParameters.flySize == Vector2.zero)
+			{
+				data.sprite.MakePixelPerfect();
+			}
+			else
+			{
+				data.sprite.width = (int)flyEffectParameters.flySize.x;
+				data.sprite.height = (int)flyEffectParameters.flySize.y;
+			}
+			int num4 = (int)(num3 * 30f);
+			if (data.sprite.depth != num4)
+			{
+				data.sprite.depth = num4;
+			}
+			data.finishedTweenerLifeTime = 0f;
+			data.sprite.spriteName = paras.imgName;
+			data.posTweener.from = paras.posFrom;
+			data.posTweener.to = paras.posTo;
+			data.posTweener.duration = num;
+			data.posTweener.animationCurve = flyEffectParameters.movingPos;
+			data.posTweener.onFinished.Clear();
+			if (flyEffectParameters.withCurveFly)
+			{
+				data.curvePosTweener.transform.localPosition = Vector3.zero;
+				data.curvePosTweener.duration = num;
+				data.curvePosTweener.animationCurve = flyEffectParameters.curvePos;
+				if (flyEffectParameters.curveFlyCase == CurveFlyCase.UpDown)
+				{
+					data.curvePosTweener.from = Vector3.zero;
+					data.curvePosTweener.to = flyEffectParameters.curvePosTo;
+				}
+				else if (flyEffectParameters.curveFlyCase == CurveFlyCase.XY)
+				{
+					data.posTweener.to = new Vector3(paras.posTo.x, paras.posFrom.y, 0f);
+					data.curvePosTweener.from = Vector3.zero;
+					data.curvePosTweener.to = new Vector3(0f, paras.posTo.y - paras.posFrom.y, 0f);
+				}
+			}
+			if (flyEffectParameters.trailing != null)
+			{
+				GameObject gameObject = GameObjectPool.Instance.Instantiate(flyEffectParameters.trailing, GameObjectPool.CacheLevel.Cache5min);
+				if (GameObjectPool.Instance.IsCacheObject(gameObject))
+				{
+					List<ParticleSystem> list = new List<ParticleSystem>();
+					UIToolkits.FindComponents<ParticleSystem>(gameObject.transform, list);
+					foreach (ParticleSystem current in list)
+					{
+						ParticleSystem.EmissionModule emissionModule = current.emission;
+						emissionModule.enabled = true;
+					}
+				}
+				gameObject.transform.parent = data.sprite.transform;
+				gameObject.transform.localScale = Vector3.one;
+				gameObject.transform.localPosition = Vector3.zero;
+				gameObject.name = "trailing";
+				gameObject.gameObject.SetActive(true);
+				if (flyEffectParameters.trailingDuration == 0f)
+				{
+					data.effectWaitTime = 1f;
+				}
+				else
+				{
+					data.effectWaitTime = flyEffectParameters.trailingDuration;
+				}
+				data.trailing = gameObject.transform;
+				data.playingTrailing = true;
+			}
+			if (flyEffectParameters.useMovingScale)
+			{
+				if (paras.scaleDuration == 0f)
+				{
+					if (flyEffectParameters.movingScaleDuration == 0f)
+					{
+						data.scaleTweener.duration = flyEffectParameters.flyDuration;
+					}
+					else
+					{
+						data.scaleTweener.duration = flyEffectParameters.movingScaleDuration;
+					}
+				}
+				else
+				{
+					data.scaleTweener.duration = paras.scaleDuration;
+				}
+				data.scaleTweener.animationCurve = flyEffectParameters.movingScale;
+				if (paras.scaleFrom == Vector3.zero)
+				{
+					data.scaleTweener.from = flyEffectParameters.movingScaleFrom;
+				}
+				else
+				{
+					data.scaleTweener.from = paras.scaleFrom;
+				}
+				if (paras.scaleTo == Vector3.zero)
+				{
+					data.scaleTweener.to = flyEffectParameters.movingScaleTo;
+				}
+				else
+				{
+					data.scaleTweener.to = paras.scaleTo;
+				}
+				data.scaleTweener.style = flyEffectParameters.movingScaleType;
+				AnimationOrTween.Direction direction = data.scaleTweener.direction;
+				direction = AnimationOrTween.Direction.Forward;
+				data.scaleTweener.ResetToBeginning();
+				data.scaleTweener.PlayForward();
+				data.scaleTweener.enabled = true;
+			}
+			if (flyEffectParameters.useMovingRatation)
+			{
+				if (paras.roattionDuration == 0f)
+				{
+					if (flyEffectParameters.movingRotationDuration == 0f)
+					{
+						data.rotationTweener.duration = flyEffectParameters.flyDuration;
+					}
+					else
+					{
+						data.rotationTweener.duration = flyEffectParameters.movingRotationDuration;
+					}
+				}
+				else
+				{
+					data.rotationTweener.duration = paras.roattionDuration;
+				}
+				data.rotationTweener.animationCurve = flyEffectParameters.movingRatation;
+				if (paras.rotationFrom == Vector3.zero)
+				{
+					data.rotationTweener.from = flyEffectParameters.movingRotationFrom;
+				}
+				else
+				{
+					data.rotationTweener.from = paras.rotationFrom;
+				}
+				if (paras.rotationTo == Vector3.zero)
+				{
+					data.rotationTweener.to = flyEffectParameters.movingRotationTo;
+				}
+				else
+				{
+					data.rotationTweener.to = paras.rotationTo;
+				}
+				data.rotationTweener.style = flyEffectParameters.movingRotationType;
+				AnimationOrTween.Direction direction2 = data.rotationTweener.direction;
+				direction2 = AnimationOrTween.Direction.Forward;
+				data.rotationTweener.ResetToBeginning();
+				data.rotationTweener.PlayForward();
+				data.rotationTweener.enabled = true;
+			}
+			if (flyEffectParameters.useMovingAlpha)
+			{
+				if (paras.alphaDuration == 0f)
+				{
+					if (flyEffectParameters.movingAlphaDuration == 0f)
+					{
+						data.alphaTweener.duration = flyEffectParameters.flyDuration;
+					}
+					else
+					{
+						data.alphaTweener.duration = flyEffectParameters.movingAlphaDuration;
+					}
+				}
+				else
+				{
+					data.alphaTweener.duration = paras.alphaDuration;
+				}
+				data.alphaTweener.animationCurve = flyEffectParameters.movingAlpha;
+				if (paras.alphaFrom == 0f)
+				{
+					data.alphaTweener.from = flyEffectParameters.movingAlphaFrom;
+				}
+				else
+				{
+					data.alphaTweener.from = paras.alphaFrom;
+				}
+				if (paras.alphaTo == 0f)
+				{
+					data.alphaTweener.to = flyEffectParameters.movingAlphaTo;
+				}
+				else
+				{
+					data.alphaTweener.to = paras.alphaTo;
+				}
+				data.alphaTweener.style = flyEffectParameters.movingAlphaType;
+				AnimationOrTween.Direction direction3 = data.alphaTweener.direction;
+				direction3 = AnimationOrTween.Direction.Forward;
+				data.alphaTweener.ResetToBeginning();
+				data.alphaTweener.PlayForward();
+				data.alphaTweener.enabled = true;
+			}
+			float num5 = 0f;
+			float num6 = 0f;
+			if (flyEffectParameters.useFinishedScale || flyEffectParameters.useFinishedAlpha || flyEffectParameters.useFinishedRotation || flyEffectParameters.arrivedEffect != null)
+			{
+				num5 = Math.Max(flyEffectParameters.finishedAlphaDuration, flyEffectParameters.finishedScaleDuration);
+				num5 = Math.Max(num5, flyEffectParameters.finishedRotationDuration);
+				num5 = Math.Max(num5, flyEffectParameters.finishedRotationDuration);
+				num6 = Math.Max(flyEffectParameters.finishedAlphaDely, flyEffectParameters.finishedScaleDely);
+				num6 = Math.Max(num6, flyEffectParameters.finishedRotationDely);
+				num3 += num6 + num5;
+				if (flyEffectParameters.arrivedEffect != null)
+				{
+					data.effectWaitTime = Math.Max(flyEffectParameters.arrivedDuration, data.effectWaitTime);
+				}
+				data.finishedTweenerLifeTime = num5;
+				EventDelegate.Set(data.posTweener.onFinished, delegate {
+					data.rotationTweener.style = UITweener.Style.Once;
+					data.scaleTweener.style = UITweener.Style.Once;
+					data.alphaTweener.style = UITweener.Style.Once;
+					if (flyEffectParameters.arrivedEffect != null)
+					{
+						GameObject gameObject2 = GameObjectPool.Instance.Instantiate(flyEffectParameters.arrivedEffect, GameObjectPool.CacheLevel.Cache5min);
+						if (GameObjectPool.Instance.IsCacheObject(gameObject2))
+						{
+							List<ParticleSystem> list2 = new List<ParticleSystem>();
+							UIToolkits.FindComponents<ParticleSystem>(gameObject2.transform, list2);
+							foreach (ParticleSystem current2 in list2)
+							{
+								ParticleSystem.EmissionModule emissionModule2 = current2.emission;
+								emissionModule2.enabled = true;
+							}
+						}
+						gameObject2.transform.parent = data.sprite.transform;
+						gameObject2.transform.localScale = Vector3.one;
+						gameObject2.transform.localPosition = Vector3.zero;
+						gameObject2.name = "arrived";
+						gameObject2.gameObject.SetActive(true);
+						data.arrivedEffect = gameObject2.transform;
+					}
+					if (flyEffectParameters.useFinishedRotation)
+					{
+						data.rotationTweener.animationCurve = flyEffectParameters.finishedRotation;
+						data.rotationTweener.from = flyEffectParameters.finishedRotationFrom;
+						data.rotationTweener.to = flyEffectParameters.finishedRotationTo;
+						data.rotationTweener.duration = flyEffectParameters.finishedRotationDuration;
+						data.rotationTweener.delay = flyEffectParameters.finishedRotationDely;
+						AnimationOrTween.Direction direction4 = data.rotationTweener.direction;
+						direction4 = AnimationOrTween.Direction.Forward;
+						data.rotationTweener.ResetToBeginning();
+						data.rotationTweener.PlayForward();
+						data.rotationTweener.enabled = true;
+					}
+					if (flyEffectParameters.useFinishedScale)
+					{
+						data.scaleTweener.animationCurve = flyEffectParameters.finishedScale;
+						data.scaleTweener.from = flyEffectParameters.finishedScaleFrom;
+						data.scaleTweener.to = flyEffectParameters.finishedScaleTo;
+						data.scaleTweener.duration = flyEffectParameters.finishedScaleDuration;
+						data.scaleTweener.delay = flyEffectParameters.finishedScaleDely;
+						AnimationOrTween.Direction direction5 = data.scaleTweener.direction;
+						direction5 = AnimationOrTween.Direction.Forward;
+						data.scaleTweener.ResetToBeginning();
+						data.scaleTweener.PlayForward();
+						data.scaleTweener.enabled = true;
+					}
+					if (flyEffectParameters.useFinishedAlpha)
+					{
+						data.alphaTweener.animationCurve = flyEffectParameters.finishedAlpha;
+						data.alphaTweener.from = flyEffectParameters.finishedAlphaFrom;
+						data.alphaTweener.to = flyEffectParameters.finishedAlphaTo;
+						data.alphaTweener.duration = flyEffectParameters.finishedAlphaDuration;
+						data.alphaTweener.delay = flyEffectParameters.finishedAlphaDely;
+						AnimationOrTween.Direction direction6 = data.alphaTweener.direction;
+						direction6 = AnimationOrTween.Direction.Forward;
+						data.alphaTweener.ResetToBeginning();
+						data.alphaTweener.PlayForward();
+						data.alphaTweener.enabled = true;
+					}
+				});
+			}
+			AnimationOrTween.Direction direction7 = data.posTweener.direction;
+			direction7 = AnimationOrTween.Direction.Forward;
+			data.posTweener.ResetToBeginning();
+			data.posTweener.PlayForward();
+			data.posTweener.enabled = true;
+			if (flyEffectParameters.withCurveFly)
+			{
+				AnimationOrTween.Direction direction8 = data.curvePosTweener.direction;
+				direction8 = AnimationOrTween.Direction.Forward;
+				data.curvePosTweener.ResetToBeginning();
+				data.curvePosTweener.PlayForward();
+				data.curvePosTweener.enabled = true;
+			}
+			if (!string.IsNullOrEmpty(flyEffectParameters.shadowImg))
+			{
+				data.shadow.gameObject.SetActive(true);
+				data.shadow.enabled = true;
+				data.shadow.spriteName = flyEffectParameters.shadowImg;
+				if (flyEffectParameters.shadowSize != Vector2.zero)
+				{
+					data.shadow.width = (int)flyEffectParameters.shadowSize.x;
+					data.shadow.height = (int)flyEffectParameters.shadowSize.y;
+				}
+				else
+				{
+					data.shadow.width = data.sprite.width;
+					data.shadow.height = data.sprite.height;
+				}
+				data.shadow.transform.localPosition = Vector3.zero;
+				data.shadow.transform.localPosition = flyEffectParameters.shadowOffSet;
+				data.shadowScaleTweener.from = data.scaleTweener.from;
+				data.shadowScaleTweener.to = data.scaleTweener.to;
+				data.shadowScaleTweener.animationCurve = data.scaleTweener.animationCurve;
+				data.shadowScaleTweener.duration = data.scaleTweener.duration;
+				AnimationOrTween.Direction direction9 = data.shadowScaleTweener.direction;
+				direction9 = AnimationOrTween.Direction.Forward;
+				data.shadowScaleTweener.ResetToBeginning();
+				data.shadowScaleTweener.PlayForward();
+			}
+		}
+		else
+		{
+			if (!flyEffectParameters.useMovingObj)
+			{
+				throw new Exception(flyEffectParameters.curveName + "没有勾选任何位移动画!");
+			}
+			if (!(flyEffectParameters.movingObj != null))
+			{
+				throw new Exception(flyEffectParameters.curveName + "没有挂载任何位移动画资源!");
+			}
+			data.trans.localPosition = Vector3.zero;
+			data.sprite.gameObject.SetActive(false);
+			GameObject gameObject3 = UIToolkits.Instantiate(flyEffectParameters.movingObj);
+			gameObject3.transform.parent = data.trans;
+			gameObject3.transform.localScale = Vector3.one;
+			gameObject3.transform.localPosition = Vector3.zero;
+			gameObject3.name = "movingObj";
+			gameObject3.gameObject.SetActive(true);
+			ReplayTweener replayTweener = gameObject3.GetComponent<ReplayTweener>();
+			if (replayTweener == null)
+			{
+				replayTweener = gameObject3.AddComponent<ReplayTweener>();
+			}
+			replayTweener.enabled = true;
+			TweenPosition tweenPosition = null;
+			UISprite uISprite = UIToolkits.FindComponent<UISprite>(gameObject3.transform, "MoveItem");
+			if (uISprite == null)
+			{
+				throw new Exception(flyEffectParameters.movingObj.name + "找不到 MoveItem!");
+			}
+			tweenPosition = gameObject3.transform.GetChild(0).GetComponent<TweenPosition>();
+			if (tweenPosition == null)
+			{
+				throw new Exception(flyEffectParameters.movingObj.name + " 请保证 transform.GetChild(0) 可以获取到位移物件!");
+			}
+			tweenPosition.transform.localPosition = paras.posFrom;
+			tweenPosition.from = paras.posFrom;
+			if (tweenPosition.name == "Move-XY")
+			{
+				tweenPosition.to = paras.posTo;
+			}
+			else if (tweenPosition.name == "Move-X")
+			{
+				tweenPosition.to = new Vector3(paras.posTo.x, 0f, 0f);
+				TweenPosition tweenPosition2 = UI_Extensions.FindChild<TweenPosition>(tweenPosition.transform, "Move-Y");
+				if (tweenPosition2 != null)
+				{
+					tweenPosition2.from = Vector3.zero;
+					tweenPosition2.to = new Vector3(0f, paras.posTo.y, 0f);
+				}
+			}
+			else if (tweenPosition.name == "Move-Y")
+			{
+				tweenPosition.to = new Vector3(0f, paras.posTo.y, 0f);
+				TweenPosition tweenPosition3 = UI_Extensions.FindChild<TweenPosition>(tweenPosition.transform, "Move-X");
+				if (tweenPosition3 != null)
+				{
+					tweenPosition3.from = Vector3.zero;
+					tweenPosition3.to = new Vector3(paras.posTo.x, 0f, 0f);
+				}
+			}
+			Transform transform = UIToolkits.FindComponent<Transform>(gameObject3.transform, "Target");
+			if (transform != null)
+			{
+				transform.localPosition = paras.posTo;
+			}
+			uISprite.spriteName = paras.imgName;
+			uISprite.enabled = true;
+		}
+		data.effectSprite = paras.spriteAtlast;
+		data.action = paras.callback;
+		data.audioTime = flyEffectParameters.audioTime;
+		data.audioName = flyEffectParameters.audioName;
+		if (paras.spriteAtlast == EffectSprite.UISingleSpriteOnUI || paras.spriteAtlast == EffectSprite.UIBoardSpriteOnUI)
+		{
+			data.startTime = Timer.GetSysTimeSinceStartUp();
+		}
+		else
+		{
+			data.startTime = Timer.GetGameTimeSinceStartUp();
+		}
+		data.effectCase = EffectCase.TweenerFly;
+		data.lifeTime = num3;
+		if (flyEffectParameters.callbackTime > 0f)
+		{
+			data.callbackTime = flyEffectParameters.callbackTime + data.displayDelyTime;
+		}
+		else
+		{
+			data.callbackTime = num3;
+		}
+		data.attractor = null;
+		this.m_effectList.Add(data);
+		data.trans.gameObject.SetActive(data.displayDelyTime == 0f);
+		return data.callbackTime;
+	}
+
+	public void AddFlyEffectWithScale(EffectSprite flyCase, string name, Vector2 posFrom, Vector2 posTo, Vector2 scaleFrom, Vector2 scaleTo, float fromAlhpa, float toAlpha, float duration, float startDelay = 0f, Action callback = null)
+	{
+		FlyEffectData freeFlyEffect = this.GetFreeFlyEffect(flyCase, name, null);
+		freeFlyEffect.sprite.gameObject.SetActive(true);
+		freeFlyEffect.sprite.MakePixelPerfect();
+		freeFlyEffect.posTweener.from = posFrom;
+		freeFlyEffect.posTweener.to = posTo;
+		freeFlyEffect.posTweener.duration = duration;
+		freeFlyEffect.posTweener.delay = startDelay;
+		freeFlyEffect.posTweener.ResetToBeginning();
+		freeFlyEffect.posTweener.PlayForward();
+		freeFlyEffect.scaleTweener.from = scaleFrom;
+		freeFlyEffect.scaleTweener.to = scaleTo;
+		freeFlyEffect.scaleTweener.duration = duration;
+		freeFlyEffect.scaleTweener.ResetToBeginning();
+		freeFlyEffect.scaleTweener.delay = startDelay;
+		freeFlyEffect.scaleTweener.PlayForward();
+		freeFlyEffect.alphaTweener.duration = duration;
+		freeFlyEffect.alphaTweener.from = fromAlhpa;
+		freeFlyEffect.alphaTweener.to = toAlpha;
+		freeFlyEffect.alphaTweener.delay = startDelay;
+		freeFlyEffect.alphaTweener.ResetToBeginning();
+		freeFlyEffect.alphaTweener.PlayForward();
+		freeFlyEffect.effectSprite = flyCase;
+		freeFlyEffect.action = callback;
+		freeFlyEffect.duration = duration;
+		if (flyCase == EffectSprite.UISingleSpriteOnUI || flyCase == EffectSprite.UIBoardSpriteOnUI)
+		{
+			freeFlyEffect.startTime = Timer.GetSysTimeSinceStartUp();
+		}
+		else
+		{
+			freeFlyEffect.startTime = Timer.GetGameTimeSinceStartUp();
+		}
+		freeFlyEffect.effectCase = EffectCase.TweenerFly;
+		freeFlyEffect.lifeTime = duration;
+		freeFlyEffect.attractor = null;
+		this.m_effectList.Add(freeFlyEffect);
+	}
+	public void AddFlyPartile(string name, Vector3 from, Vector3 to, float duration, Transform parant, float startDelay = 0f, float lifeTime = 0f, string audio = "")
+	{
+		FlyEffectData freeFlyEffect = this.GetFreeFlyEffect(EffectSprite.Particle, name, parant);
+		if (startDelay == 0f)
+		{
+			freeFlyEffect.particle.gameObject.SetActive(true);
+			freeFlyEffect.particle.Play();
+		}
+		if (lifeTime == 0f)
+		{
+			lifeTime = duration;
+		}
+		if (!string.IsNullOrEmpty(audio))
+		{
+			AudioController.Play(audio);
+		}
+		freeFlyEffect.duration = duration;
+		freeFlyEffect.startTime = Timer.GetGameTimeSinceStartUp() + startDelay;
+		freeFlyEffect.start = from;
+		freeFlyEffect.end = to;
+		freeFlyEffect.lifeTime = lifeTime;
+		freeFlyEffect.effectWaitTime = 0.3f;
+		freeFlyEffect.effectCase = EffectCase.Straight;
+		this.m_effectList.Add(freeFlyEffect);
+	}
+	public float angle_360(Vector3 from, Vector3 to)
+	{
+		float num = from.x - to.x;
+		float num2 = from.y - to.y;
+		float num3 = Mathf.Sqrt(Mathf.Pow(num, 2f) + Mathf.Pow(num2, 2f));
+		float num4 = num / num3;
+		float num5 = Mathf.Acos(num4);
+		float num6 = 180f / (3.14159274f / num5);
+		if (float.IsNaN(num6))
+		{
+			num6 = 0f;
+		}
+		if (num2 < 0f)
+		{
+			num6 = -num6;
+		}
+		else if (num2 == 0f && num < 0f)
+		{
+			num6 = 180f;
+		}
+		return num6 + 90f;
+	}
+}

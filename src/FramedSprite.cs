@@ -1,0 +1,45 @@
+using System;
+using UnityEngine;
+
+public class FramedSprite : MonoBehaviour
+{
+    public string prefix;
+    public int frameCount;
+    public float frameRate;
+    public bool isPlaying;
+    private UISprite m_sprite;
+    private float m_lastFrameTime;
+    private int curFrame;
+    private int randFrameStart;
+    public string defaultSprite;
+    public bool bLoop = true;
+
+    private void Start()
+    {
+        this.m_sprite = base.GetComponent<UISprite>();
+        this.m_lastFrameTime = Timer.GetSysTimeSinceStartUp();
+        this.curFrame = UnityEngine.Random.Range(0, 8);
+    }
+
+    public void ResetToBeginningPos()
+    {
+        this.isPlaying = true;
+        this.curFrame = 0;
+    }
+
+    private void Update()
+    {
+        if (!this.bLoop && ((this.curFrame + 1) >= this.frameCount))
+        {
+            this.isPlaying = false;
+            this.m_sprite.spriteName = this.defaultSprite;
+        }
+        else if ((Timer.GetSysTimeSinceStartUp() - this.m_lastFrameTime) > (1f / this.frameRate))
+        {
+            this.m_lastFrameTime = Timer.GetSysTimeSinceStartUp();
+            this.curFrame++;
+            int num = (this.curFrame + this.randFrameStart) % this.frameCount;
+            this.m_sprite.spriteName = this.prefix + (num + 1);
+        }
+    }
+}

@@ -1,0 +1,878 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using com.F9.Utility;
+using UnityEngine;
+
+public partial class GameArea
+{
+	private void OnDropEnd()
+	{
+		if (IsGameType() && GameLogic.Singleton.GetGameFlow() != TGameFlow.EGameState_Playing)
+		{
+			return;
+		}
+		if (m_needAutoPortalMove)
+		{
+			m_needAutoPortalMove = false;
+			if (ProcessPortalMoveStart())
+			{
+				return;
+			}
+		}
+		if (m_stepChange)
+		{
+			if (m_needVirusInfect && VirusInfect())
+			{
+				return;
+			}
+			if (m_needVirusFission && VirusFission())
+			{
+				return;
+			}
+			if (m_needSuperVirusRecovery)
+			{
+				SuperVirusRecovery();
+			}
+		}
+		else if (m_needVirusFission && VirusFission())
+		{
+			return;
+		}
+		if (m_needJetingBlock && JetBlock())
+		{
+			return;
+		}
+		if (m_stepChange && m_needGrowChocolate)
+		{
+			if (m_chocolateMachineGrownLeftStep == 0)
+			{
+				GenChocolate();
+			}
+			else
+			{
+				m_chocolateMachineGrownLeftStep = Mathf.Max(0, m_chocolateMachineGrownLeftStep -= 1);
+				m_needGrowChocolate = false;
+			}
+		}
+		if (GameLogic.Singleton.m_roundDoorPos != null && GameLogic.Singleton.m_roundDoorPos.Count > 0)
+		{
+			GameLogic.Singleton.ProcessRoundDoor(m_stepChange);
+		}
+		if (m_genAreaBlocks.Count > 0)
+		{
+			GenAreaBlockWhenDropEnd();
+		}
+		if (ProcessFlamesRise())
+		{
+			return;
+		}
+		for (int i = GameLogic.BlockXStart; i <= GameLogic.BlockXEnd; i++)
+		{
+			for (int j = GameLogic.BlockYStart; j <= GameLogic.BlockYEnd; j++)
+			{
+				OnDropEndChangeBubbleColor(i, j);
+				if (!m_timeBombIsBombed)
+				{
+					m_timeBombIsBombed = OnDropEndValidateTimeBombIsBombed(i, j);
+				}
+				OnDropEndResetLogicFlag(i, j);
+			}
+		}
+		if (IsGameType())
+		{
+			GameLogic.Singleton.OnGameDropFinish(m_stepChange);
+		}
+		CalcPowerDownAndGridElements();
+		Dropping = false;
+		if (m_stepChange)
+		{
+			m_stepChange = false;
+		}
+	}
+
+	private void OnDropEndChangeBubbleColor(int x, int y)
+	{
+		if (!m_stepChange)
+		{
+			return;
+		}
+		if (m_blocks[x, y] == null)
+		{
+			return;
+		}
+
+		if (m_blocks[x, y].special != TSpecialBlock.ColorBubble)
+		{
+			return;
+		}
+		Position position = new Position(x, y);
+		TBlockColor color = m_blocks[x, y].color;
+		List<TBlockColor> list = new List<TBlockColor>();
+		for (int i = 0; i < GameLogic.Singleton.m_canUseColorList.Count; i++)
+		{
+			if (color != GameLogic.Singleton.m_canUseColorList[i])
+			{
+				list.Add(GameLogic.Singleton.m_canUseColorList[i]);
+			}
+		}
+		TBlockColor tBlockColor = list[m_gameSeed.Next(0, list.Count)];
+		m_blocks[x, y].color = tBlockColor;
+		if (IsHaveLine(position))
+		{
+			while (list.Count > 0)
+			{
+				tBlockColor = list[m_gameSeed.Next(0, list.Count)];
+				if (m_blocks[x, y].color == tBlockColor)
+				{
+					list.Remove(tBlockColor);
+					continue;
+				}
+				m_blocks[x, y].color = tBlockColor;
+				if (!IsHaveLine(position))
+				{
+					break;
+				}
+			}
+		}
+		if (PlayingStageData.CheckFlag(x, y, GridFlag.Cage) && IsGameType())
+		{
+			GameLogic.Singleton.ProcessGridSprites(x, y, true);
+		}
+		if (IsGameType())
+		{
+			m_blocks[x, y].RefreshBlockSprite();
+		}
+		else
+		{
+			m_blocks[x, y].RefreshBlockSprite();
+		}
+		if (EatLine(new Position(x, y)))
+		{
+			m_needProcessDropDownEnd = true;
+		}
+	}
+
+	private bool OnDropEndValidateTimeBombIsBombed(int x, int y)
+	{
+		return GetSpecialCounter(TSpecialBlock.TimeBomb).currentCount != 0 && m_blocks[x, y] != null && m_blocks[x, y].special == TSpecialBlock.TimeBomb && !(m_blocks[x, y].TimeBombCountDown > 0);
+	}
+
+	public void OnDropEndResetLogicFlag(int x, int y)
+	{
+		m_gridDatas[x, y].hasChangedByEat = false;
+		if (m_blocks[x, y] != null)
+		{
+			m_blocks[x, y].hitBy = HitType.None;
+			m_blocks[x, y].HasBeenHit = false;
+			m_blocks[x, y].IsRealEat = false;
+			m_blocks[x, y].eatLinePos = Position.UnAvailablePos;
+			m_blocks[x, y].hittingCount = 0;
+		}
+		m_gridDatas[x, y].hitBy = HitType.None;
+		m_gridDatas[x, y].hasProcessThingsAround = false;
+		m_gridDatas[x, y].noActionStep++;
+	}
+
+	private void ClearKeys()
+	{
+		for (int i = 0; i < GameLogic.BlockCountX; i++)
+		{
+			for (int j = 0; j < GameLogic.BlockCountY; j++)
+			{
+				if (GameLogic.Singleton.m_blocks[i, j] != null && GameLogic.Singleton.m_blocks[i, j].special == TSpecialBlock.Key)
+				{
+					GameLogic.Singleton.m_blocks[i, j].special = TSpecialBlock.Normal;
+					if (IsGameType())
+					{
+						GameLogic.Singleton.m_blocks[i, j].RefreshBlockSprite();
+					}
+				}
+			}
+		}
+	}
+
+	public bool IsGameType()
+	{
+		return type == BlockAreaType.GameBlock;
+	}
+
+	public GameBlock[,] GetGameBlocks()
+	{
+		if (type == BlockAreaType.GameBlock)
+		{
+			return (GameBlock[,])(object)m_blocks;
+		}
+		return null;
+	}
+
+	public void SetSeed(int seed)
+	{
+		Debug.Log((object)("Game Seed:" + seed));
+		m_gameSeed.SetSeed(seed);
+	}
+
+	public void Clear()
+	{
+		m_isExchangeMatch = false;
+		GetSpecialCounter(TSpecialBlock.Nut).Reset();
+		for (int i = 0; i < GameUitil.SpecialDropPrioritylevel.Length; i++)
+		{
+			GetSpecialCounter(GameUitil.SpecialDropPrioritylevel[i]).Reset();
+		}
+		m_timeBombIsBombed = false;
+		m_needAutoPortalMove = false;
+		m_needVirusInfect = false;
+		m_needSuperVirusRecovery = false;
+		m_needVirusFission = false;
+		m_needJetingBlock = false;
+		m_needGrowChocolate = false;
+		m_needProcessDropDownEnd = false;
+		m_needCheckStageFinished = false;
+		flamesRising = false;
+		StopDropping = false;
+		m_delayProcessGridSet.Clear();
+		m_idleStateCheckList.Clear();
+		m_genAreaBlocks.Clear();
+		m_genAreaGrid.Clear();
+		m_virusFissions.Clear();
+		m_genItems.Clear();
+		m_virusInfects.Clear();
+		m_superVirusInfectToList.Clear();
+		m_normalVirusInfectToList.Clear();
+		m_jetMap.Clear();
+		RuntimeStatistics = new GameRuntimeStatistics();
+	}
+
+	public void ClearLogic()
+	{
+		for (int i = 0; i < GameLogic.BlockCountX; i++)
+		{
+			for (int j = 0; j < GameLogic.BlockCountY; j++)
+			{
+				m_gridDatas[i, j].Clear();
+			}
+		}
+		for (int k = 0; k < GameLogic.BlockCountX; k++)
+		{
+			m_slopeDropLock[k] = 10;
+		}
+		m_bSlopeLocked = false;
+		m_needProcessDropDownEnd = false;
+	}
+
+	public void MakeBlockFree(int x, int y)
+	{
+		if (m_blocks[x, y] != null)
+		{
+			m_capBlockFreeList.AddLast(m_blocks[x, y]);
+			m_blocks[x, y].SetTransPos(new Vector3(2000f, 2000f));
+			m_blocks[x, y].Reset();
+			m_blocks[x, y] = null;
+		}
+	}
+
+	public virtual LogicBlock CreateBlock()
+	{
+		return new LogicBlock
+		{
+			m_myArea = this
+		};
+	}
+
+	public virtual LogicBlock GetFreeCapBlock()
+	{
+		return null;
+	}
+
+	public TBlockColor GetUnFinishedCollectColor()
+	{
+		for (int i = 0; i < 4; i++)
+		{
+			if (PlayingStageData.CollectCount[i] < GlobalVars.CurStageData.CollectCount[i])
+			{
+				return PlayingStageData.CollectColors[i];
+			}
+		}
+		return TBlockColor.None;
+	}
+
+	public int GetUnFinishedCountToCollect()
+	{
+		int num = 0;
+		for (int i = 0; i < 4; i++)
+		{
+			if (PlayingStageData.CollectCount[i] < GlobalVars.CurStageData.CollectCount[i])
+			{
+				return num + (GlobalVars.CurStageData.CollectCount[i] - PlayingStageData.CollectCount[i]);
+			}
+		}
+		return num;
+	}
+
+	public int GetUnFinishedCollectColorCount()
+	{
+		int num = 0;
+		for (int i = 0; i < 4; i++)
+		{
+			if (PlayingStageData.CollectCount[i] < GlobalVars.CurStageData.CollectCount[i])
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public int EstimateAIScore()
+	{
+		int result = 0;
+		int num = 0;
+		for (int i = GameLogic.BlockXStart; i <= GameLogic.BlockXEnd; i++)
+		{
+			for (int j = GameLogic.BlockYStart; j <= GameLogic.BlockYEnd; j++)
+			{
+				if (m_blocks[i, j] != null && m_blocks[i, j].SelectAble() && m_blocks[i, j].color <= TBlockColor.Orange + 1)
+				{
+					Position pos = new Position(i, j);
+					for (TDirection tDirection = TDirection.EDir_Up; tDirection <= TDirection.EDir_Left; tDirection++)
+					{
+						Position position = GameLogic.GoTo(pos, tDirection);
+						if (CheckPosAvailable(position) && m_blocks[position.x, position.y] != null && m_blocks[position.x, position.y].SelectAble())
+						{
+							TSpecialBlock tSpecialBlock = m_blocks[position.x, position.y].special;
+							TSpecialBlock tSpecialBlock2 = m_blocks[pos.x, pos.y].special;
+							if (tSpecialBlock == TSpecialBlock.TimeBomb || tSpecialBlock == TSpecialBlock.RandomBox || tSpecialBlock == TSpecialBlock.RandomItemBox)
+							{
+								tSpecialBlock = TSpecialBlock.Normal;
+							}
+							if (tSpecialBlock2 == TSpecialBlock.TimeBomb || tSpecialBlock2 == TSpecialBlock.RandomBox || tSpecialBlock2 == TSpecialBlock.RandomItemBox)
+							{
+								tSpecialBlock2 = TSpecialBlock.Normal;
+							}
+							if (tSpecialBlock != tSpecialBlock2 || (tSpecialBlock != TSpecialBlock.Bee && tSpecialBlock != TSpecialBlock.WenXiang))
+							{
+								bool flag = true;
+								if (tSpecialBlock == TSpecialBlock.WenXiang || tSpecialBlock2 == TSpecialBlock.WenXiang)
+								{
+									flag = false;
+								}
+								if (tSpecialBlock == TSpecialBlock.Bee || tSpecialBlock2 == TSpecialBlock.Bee)
+								{
+									flag = false;
+								}
+								if (tSpecialBlock == TSpecialBlock.Rainbow && flag && num < 100)
+								{
+									num = 100;
+								}
+								if (tSpecialBlock != 0 && tSpecialBlock2 != 0 && flag && num < 200)
+								{
+									num = 200;
+								}
+								TBlockColor blockColor = GetBlockColor(pos);
+								TBlockColor blockColor2 = GetBlockColor(position);
+								if (blockColor != blockColor2)
+								{
+									ExchangeBlock(position, pos);
+									TBlockColor unFinishedCollectColor = GetUnFinishedCollectColor();
+									int num2 = 0;
+									TSpecialBlock specialType;
+									Position bombPos;
+									int basePoints;
+									int stageScore;
+									if (CheckEatLine(position, allEatBlockPos, out specialType, out bombPos, out basePoints, out result, out stageScore))
+									{
+										allEatBlockPos[0] = pos;
+										if (unFinishedCollectColor == TBlockColor.Jelly)
+										{
+											Position[] array = allEatBlockPos;
+											foreach (Position position2 in array)
+											{
+												long num3 = PlayingStageData.GridData[position2.x, position2.y];
+												bool flag2 = (num3 & 4L) > 0L;
+												bool flag3 = (num3 & 2L) > 0L;
+												if (flag2 || flag3)
+												{
+													num2++;
+												}
+											}
+										}
+										else if (unFinishedCollectColor >= TBlockColor.Red && unFinishedCollectColor <= TBlockColor.Orange)
+										{
+											Position[] array = allEatBlockPos;
+											foreach (Position position3 in array)
+											{
+												if (m_blocks[position3.x, position3.y].color == unFinishedCollectColor)
+												{
+													num2++;
+												}
+											}
+										}
+									}
+									if (CheckEatLine(pos, allEatBlockPos, out specialType, out bombPos, out basePoints, out result, out stageScore))
+									{
+										allEatBlockPos[0] = position;
+										if (unFinishedCollectColor == TBlockColor.Jelly)
+										{
+											Position[] array = allEatBlockPos;
+											foreach (Position position2 in array)
+											{
+												long num4 = PlayingStageData.GridData[position2.x, position2.y];
+												bool flag2 = (num4 & 4L) > 0L;
+												bool flag3 = (num4 & 2L) > 0L;
+												if (flag2 || flag3)
+												{
+													num2++;
+												}
+											}
+										}
+										else if (unFinishedCollectColor >= TBlockColor.Red && unFinishedCollectColor <= TBlockColor.Orange)
+										{
+											Position[] array = allEatBlockPos;
+											foreach (Position position3 in array)
+											{
+												if (m_blocks[position3.x, position3.y].color == unFinishedCollectColor)
+												{
+													num2++;
+												}
+											}
+										}
+									}
+									if (num2 == GetUnFinishedCountToCollect())
+									{
+										return 999;
+									}
+									ExchangeBlock(position, pos);
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+		return num;
+	}
+
+	public void ProcessDelayProcessGrid()
+	{
+		if (m_delayProcessGridSet.Count <= 0)
+		{
+			return;
+		}
+		foreach (DelayProceedGrid item in m_delayProcessGridSet)
+		{
+			if (Timer.GetGameTimeSinceStartUp() > item.startTime)
+			{
+				ProcessEatChanges(item);
+				m_delayProceedClears.Add(item);
+			}
+		}
+		if (m_delayProceedClears.Count <= 0)
+		{
+			return;
+		}
+		for (int i = 0; i < m_delayProceedClears.Count; i++)
+		{
+			m_delayProcessGridSet.Remove(m_delayProceedClears[i]);
+		}
+		m_delayProceedClears.Clear();
+	}
+
+	public void ProcessDropDown()
+	{
+		if (!m_needProcessDropDownEnd)
+		{
+			return;
+		}
+		m_needProcessDropDownEnd = false;
+		DropDown();
+		ProcessMoveEnd();
+		if (DropingBlockCount == 0 && EatingBlockCount == 0 && m_idleStateCheckList.Count > 0 && IdleStateCheckEat())
+		{
+			if (IsGameType())
+			{
+				GameLogic.Singleton.ProcessTempBlocks();
+			}
+			if (DropingBlockCount == 0)
+			{
+				m_needProcessDropDownEnd = true;
+			}
+		}
+		if (UpdateSlopeLock() || DropingBlockCount != 0 || EatingBlockCount != 0 || m_bSlopeLocked || GameLogic.Singleton.timerMoveBlock.GetState() == GameTimer.TimerState.Not_Start || m_isEatingBigBlock)
+		{
+			return;
+		}
+		m_needProcessDropDownEnd = false;
+		OnDropEnd();
+	}
+
+	public int CalcAICode()
+	{
+		int num = 0;
+		for (int i = GameLogic.BlockYStart; i <= GameLogic.BlockYEnd; i++)
+		{
+			for (int j = GameLogic.BlockXStart; j <= GameLogic.BlockXEnd; j++)
+			{
+				if (m_blocks[j, i] != null)
+				{
+					num += (j + i) * (int)m_blocks[j, i].color;
+				}
+			}
+		}
+		return num;
+	}
+
+	public void ProcessPortalMoveEnd()
+	{
+		if (m_autoMoveStartTime > 0.1f && CurTime - m_autoMoveStartTime > AutoMoveDuration)
+		{
+			foreach (AutoMoveBlock autoMove in m_autoMoveList)
+			{
+				m_blocks[autoMove.to.x, autoMove.to.y] = autoMove.block;
+				if (autoMove.block != null)
+				{
+					if (!autoMove.block.IsDroping())
+					{
+						DropingBlockCount++;
+					}
+					if (autoMove.block.IsEating())
+					{
+						EatingBlockCount--;
+					}
+					autoMove.block.CurState = BlockState.MovingEnd;
+					autoMove.block.x = autoMove.to.x;
+					autoMove.block.y = autoMove.to.y;
+					autoMove.block.ResetMove();
+				}
+			}
+			if (IsGameType())
+			{
+				GameLogic.Singleton.m_gameTransporter.SetFramedLoop(false);
+			}
+			m_needProcessDropDownEnd = true;
+			m_autoMoveList.Clear();
+			m_autoMoveStartTime = 0f;
+		}
+	}
+
+	public void ProcessEatUpdate()
+	{
+		int num = int.MinValue;
+		if (EatingBlockCount <= 0)
+		{
+			return;
+		}
+		bool flag = false;
+		for (int i = GameLogic.BlockXStart; i <= GameLogic.BlockXEnd; i++)
+		{
+			for (int j = GameLogic.BlockYStart; j <= GameLogic.BlockYEnd; j++)
+			{
+				if (m_blocks[i, j] == null)
+				{
+					continue;
+				}
+				LogicBlock logicBlock = m_blocks[i, j];
+				if (!logicBlock.IsEating())
+				{
+					continue;
+				}
+				if (CurTime > logicBlock.m_eatStartTime && !logicBlock.HasBeenCollected)
+				{
+					logicBlock.HasBeenCollected = true;
+					if (IsGameType())
+					{
+						GameLogic.Singleton.PlayEatEffect(logicBlock as GameBlock, i, j);
+					}
+					else
+					{
+						GameLogic.Singleton.AICollect(logicBlock.CollectIndex);
+					}
+				}
+				if (!(CurTime - logicBlock.m_eatStartTime > logicBlock.EatDuration))
+				{
+					continue;
+				}
+				EatingBlockCount--;
+				if (IsGameType())
+				{
+					GameLogic.Singleton.OnBlockEated(logicBlock as GameBlock, i, j);
+				}
+				if (logicBlock.special != 0)
+				{
+					SpecialCounter specialCounter = GetSpecialCounter(logicBlock.special);
+					if (specialCounter.config.changeSkin)
+					{
+						specialCounter.currentCount--;
+						specialCounter.dropDownCount--;
+						if (logicBlock.special == TSpecialBlock.RandomBox)
+						{
+							HitRandomBox(new Position(i, j));
+						}
+						else if (logicBlock.special == TSpecialBlock.Virus)
+						{
+							HitVirus(new Position(i, j));
+						}
+						else if (logicBlock.special == TSpecialBlock.FissionVirus)
+						{
+							HitFissionVirus(new Position(i, j));
+						}
+						flag = true;
+						if (GameLogic.Singleton.IsStageFinish())
+						{
+							MakeBlockFree(i, j);
+						}
+						else if (m_blocks[i, j] != null && m_blocks[i, j].hittingCount > 1)
+						{
+							EatBlock(new Position(i, j), null, null, null);
+						}
+						continue;
+					}
+				}
+				else if (PlayingStageData.CheckFlag(i, j, (GridFlag)num))
+				{
+					flag = true;
+					HitFishBirth(new Position(i, j));
+					continue;
+				}
+				MakeBlockFree(i, j);
+				flag = true;
+			}
+		}
+		if (flag)
+		{
+			UpdateSwapLock();
+			m_needProcessDropDownEnd = true;
+		}
+	}
+
+	public TBlockColor GetRandomColor()
+	{
+		return (TBlockColor)(1 + m_gameSeed.Next() % PlayingStageData.ColorCount);
+	}
+
+	public bool CheckPosAvailable(Position p)
+	{
+		if (p.x >= 0 && p.x < GameLogic.BlockCountX && p.y >= 0)
+		{
+			return p.y < GameLogic.BlockCountY;
+		}
+		return false;
+	}
+
+	public bool CheckPosCanDropDown(int x, int y, bool checkRopes = true, TDirection dir = TDirection.EDir_Up)
+	{
+		if (CheckPosAvailable(new Position(x, y)) && m_blocks[x, y] == null && PlayingStageData.GridData[x, y] != 0L && (PlayingStageData.Ropes.Count <= 0 || !checkRopes || !HasRopes(x, y, dir)))
+		{
+			return PlayingStageData.CheckDropAble(x, y);
+		}
+		return false;
+	}
+
+	public void CalcSpecialCount()
+	{
+		for (int i = 0; i < GameUitil.SpecialDropPrioritylevel.Length; i++)
+		{
+			GetSpecialCounter(GameUitil.SpecialDropPrioritylevel[i]).currentCount = 0;
+		}
+		for (int j = GameLogic.BlockXStart; j <= GameLogic.BlockXEnd; j++)
+		{
+			for (int k = GameLogic.BlockXStart; k <= GameLogic.BlockYEnd; k++)
+			{
+				if (m_blocks[j, k] == null)
+				{
+					continue;
+				}
+				for (int l = 0; l < GameUitil.SpecialDropPrioritylevel.Length; l++)
+				{
+					if (GameUitil.SpecialDropPrioritylevel[l] == m_blocks[j, k].special)
+					{
+						GetSpecialCounter(GameUitil.SpecialDropPrioritylevel[l]).currentCount++;
+						break;
+					}
+				}
+			}
+		}
+	}
+
+	private Position GetFlyBombTarget(Position startPos)
+	{
+		int num = 0;
+		List<Position> list = new List<Position>();
+		List<Position> list2 = new List<Position>();
+		List<Position> list3 = new List<Position>();
+		List<Position> list4 = new List<Position>();
+		int num2 = 0;
+		bool flag = GameLogic.Singleton.IsStageFinish();
+		for (int i = GameLogic.BlockXStart; i <= GameLogic.BlockXEnd; i++)
+		{
+			for (int j = GameLogic.BlockYStart; j <= GameLogic.BlockYEnd; j++)
+			{
+				if (PlayingStageData.GridData[i, j] == 0L || m_gridDatas[i, j].hitBy == HitType.FlyBomb)
+				{
+					continue;
+				}
+				if (m_blocks[i, j] != null)
+				{
+					if (m_blocks[i, j].hitBy == HitType.FlyBomb || m_blocks[i, j].IsDroping() || m_blocks[i, j].IsEating() || PlayingStageData.CheckFlag(i, j, GridFlag.TreasureBox) || (PlayingStageData.CheckFlag(i, j, GridFlag.RoundDoor) && !m_gridDatas[i, j].doorOpen) || m_blocks[i, j].special == TSpecialBlock.Flame)
+					{
+						continue;
+					}
+				}
+				if (startPos.x == i && startPos.y == j)
+				{
+					continue;
+				}
+				Position item = new Position(i, j);
+				if (m_flyBombTargetExceptList.Contains(item))
+				{
+					continue;
+				}
+				float num3 = Mathf.Sqrt(Mathf.Pow(startPos.x - i, 2f) + Mathf.Pow(startPos.y - j, 2f));
+				int flyBomScore = GetFlyBomScore(i, j);
+				if (flyBomScore > 0)
+				{
+					if (num3 <= 5f)
+					{
+						if (flyBomScore > num2)
+						{
+							num2 = flyBomScore;
+							list3.Clear();
+						}
+						if (flyBomScore == num2)
+						{
+							list3.Add(item);
+						}
+					}
+					else
+					{
+						if (flyBomScore > num)
+						{
+							list.Clear();
+							num = flyBomScore;
+						}
+						if (flyBomScore == num)
+						{
+							list.Add(item);
+						}
+					}
+				}
+				else
+				{
+					list2.Add(item);
+				}
+				if (m_gridDatas[i, j].noActionStep > 4)
+				{
+					list4.Add(item);
+				}
+			}
+		}
+		Position position = Position.UnAvailablePos;
+		List<Position> list5 = new List<Position>();
+		if (list.Count > 0 && num >= num2)
+		{
+			if (list4.Count > 0)
+			{
+				foreach (Position item2 in list)
+				{
+					if (list4.Contains(item2))
+					{
+						list5.Add(item2);
+					}
+				}
+			}
+			if (list5.Count > 0)
+			{
+				position = list5[m_gameSeed.Next(0, list5.Count)];
+			}
+			else
+			{
+				position = list[m_gameSeed.Next(0, list.Count)];
+			}
+		}
+		else if (list3.Count > 0)
+		{
+			if (list4.Count > 0)
+			{
+				foreach (Position item3 in list3)
+				{
+					if (list4.Contains(item3))
+					{
+						list5.Add(item3);
+					}
+				}
+			}
+			if (list5.Count > 0)
+			{
+				position = list5[m_gameSeed.Next(0, list5.Count)];
+			}
+			else
+			{
+				position = list3[m_gameSeed.Next(0, list3.Count)];
+			}
+		}
+		else if (list2.Count > 0)
+		{
+			position = list2[m_gameSeed.Next(0, list2.Count)];
+		}
+		else
+		{
+			position = startPos;
+		}
+		if (PlayingStageData.IsNutStage() && m_blocks[position.x, position.y] != null && m_blocks[position.x, position.y].special == TSpecialBlock.Nut)
+		{
+			if (position.y == GameLogic.BlockYEnd)
+			{
+				m_flyBombTargetExceptList.Add(position);
+				position = GetFlyBombTarget(startPos);
+				m_flyBombTargetExceptList.Clear();
+			}
+			else
+			{
+				List<Position> list6 = new List<Position>();
+				for (int k = position.y + 1; k <= GameLogic.BlockYEnd; k++)
+				{
+					if (PlayingStageData.GridData[position.x, k] != 0L && m_gridDatas[position.x, k].hitBy != HitType.FlyBomb && !PlayingStageData.CheckFlag(position.x, k, (GridFlag)268959744L))
+					{
+						if (m_blocks[position.x, k] != null || IsIndirectionEatGrid(position.x, k))
+						{
+							if (m_blocks[position.x, k] == null || m_blocks[position.x, k].special != TSpecialBlock.Nut)
+							{
+								list6.Add(new Position(position.x, k));
+							}
+						}
+					}
+				}
+				if (list6.Count == 0)
+				{
+					m_flyBombTargetExceptList.Add(position);
+					position = GetFlyBombTarget(startPos);
+					m_flyBombTargetExceptList.Clear();
+				}
+				else
+				{
+					position = list6[m_gameSeed.Next(0, list6.Count)];
+				}
+			}
+		}
+		return position;
+	}
+
+	private void AddFlyBombCollect(float dely, string effectName, Position pos)
+	{
+		int collectIndex = GameLogic.Singleton.FindColorCollectIndex(TBlockColor.FlyBomb);
+		if (collectIndex > -1 && ((IEnumerable<TBlockColor>)PlayingStageData.CollectColors).Contains(TBlockColor.FlyBomb))
+		{
+			if (IsGameType())
+			{
+				Timer.AddDelayFunc(dely, delegate
+				{
+					GameLogic.Singleton.AddCollect(pos.x, pos.y, collectIndex, effectName, pos, null, null);
+				});
+			}
+			else
+			{
+				GameLogic.Singleton.AICollect(collectIndex);
+			}
+		}
+	}
+}

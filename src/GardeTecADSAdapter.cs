@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class GardeTecADSAdapter : AdsAdapter
+{
+
+	public GardeTecADSAdapter ()
+	{
+	}
+
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public abstract class LoginState:State
+{
+
+    public static LoginState Instance;
+    protected int m_updateCount = 0;
+
+    protected bool m_bFocus = false;
+
+    public abstract void PopChallengeListUI();
+	public abstract void PopUpInviteFriend();
+
+    protected abstract void RemoveLoadingPanel();
+}

@@ -1,0 +1,24 @@
+public class SocialUser
+{
+	public SocialUser()
+	{
+	}
+	
+	public string Name
+	{
+		get;
+		set;
+	}
+	
+	public string Id
+	{
+		get;
+		set;
+	}
+	
+	public string ImgUrl
+	{
+		get;
+		set;
+	}
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class UIMockADS : UIWindow
+{
+
+    public UIMockADS()
+        : base()
+    {
+    }
+
+    public override void OnCreate()
+    {
+        base.OnCreate();
+
+        AddChildComponentMouseClick("CancelBtn", () =>
+        {
+            HideWindow(true);
+        });
+
+    }
+
+    public void MockADS(string ads)
+    {
+        GetChildComponent<UILabel>("MockMsg").text = ads;
+        ShowWindow();
+    }
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIPayType : UIWindow {
+
+	// Use this for initialization
+	public override void OnCreate () {
+        base.OnCreate();
+	}
+
+}

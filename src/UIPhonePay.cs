@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class UIPhonePay : UIWindow {
+    UIInput m_phoneNumber;
+    UIInput m_smsCode;
+
+    UILabel m_title;
+    UILabel m_countDown;
+    UILabel m_payMsg;
+
+    float m_lastGetCodeTime = 0f;
+
+    UIButton m_getCodeBtn;
+    UIButton m_payBtn;
+}

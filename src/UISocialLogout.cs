@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class UISocialLogout : UIWindow
+{
+	private UILabel m_messageLabel;
+	private UISprite m_socialLoading;
+	private UIButton m_okBtn;
+	public override void OnCreate ()
+	{
+		base.OnCreate ();
+		m_messageLabel = GetChildComponent<UILabel> ("MessageLabel");
+		m_okBtn = GetChildComponent<UIButton>("FBOKBtn");
+		m_socialLoading = GetChildComponent<UISprite>("SocialLoadingFB");
+
+		UIToolkits.AddChildComponentMouseClick(m_okBtn.gameObject, () =>
+		  {
+			  Debug.Log("Logout clicked");
+			  m_okBtn.gameObject.SetActive(false);
+			  m_socialLoading.gameObject.SetActive(true);
+			  m_messageLabel.text=Localization.Get("WaitUploading");
+			 CloudLoginManager.Instance.UploadUserData(()=>{
+				 SocialLoginManager.Instance.LogOut();
+			 },()=>{
+				 m_socialLoading.gameObject.SetActive(false);
+				 m_okBtn.gameObject.SetActive(true);
+				 m_messageLabel.text =Localization.Get("UploadFailed");
+			 });
+		  });
+
+		AddChildComponentMouseClick ("CloseBtn", () =>
+		{
+			LoginState.Instance.ClosePopUpWindow (true, false);
+		});
+	}
+
+	public override void OnShow ()
+	{
+		base.OnShow ();
+		Debug.Log("Logout UI Showed");
+		m_okBtn.gameObject.SetActive(true);
+		m_socialLoading.gameObject.SetActive(false);
+		m_messageLabel.text = Localization.Get ("FacebookLogOut");
+	}
+}
