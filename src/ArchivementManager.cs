@@ -12,8 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GameRewards;
-using HoloLogicLib;
+using static GameRewards;
 using UnityEngine;
 
 public class ArchivementManager : BaseManager

@@ -12,17 +12,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityStandardAssets.ImageEffects;
-/// <summary>
-/// Pairs an image-effect component with its timing. startTime above 0.1 means running and 0 means
-/// finished. endStateStartTime stamps the closing phase and is used only by the widescreen-bar
-/// effect.
-/// </summary>
-class CustomCameraEffect
-{
-	public Behaviour effect;
-	public float startTime;
-	public float endStateStartTime;
-}
 public class CameraEffectManager
 {
     /// <summary>

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameEditor;
-using GameDefine;
 using UnityEngine.Analytics;
 
 //头号玩家

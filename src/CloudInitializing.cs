@@ -29,8 +29,9 @@ public class CloudInitializing : MonoBehaviour {
     private static Dictionary<string, int> afk;
 
     void Awake () {
-       
-        Url = GetUrlByServerType(ServerType);
+        // A Url set in the Inspector (or by the host's settings) points the game at that server.
+        if (string.IsNullOrEmpty(Url))
+            Url = GetUrlByServerType(ServerType);
         Token = DB.GetString("kiitoken");
     }
 

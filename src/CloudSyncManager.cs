@@ -485,7 +485,7 @@ public class CloudSyncManager
 	void Instance_OnDownloadDataToClient ()
 	{
 		LocalUser.Current.StageFTUEFinished = LocalUser.Current.FinishedStageCount;
-		if (BaseApplication.BaseSingleton.CurStateEnum == AppState.MainMenu)
+		if (BaseApplication.BaseSingleton.CurStateEnum == StateEnum.Map)
 		{
 			if (LocalUser.Current.FinishedStageCount > 0)
 			{

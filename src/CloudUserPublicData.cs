@@ -2,7 +2,6 @@
  * Stores a player's sentiment figures as a cloud record tagged SpeechData, mapping Sentiment to
  * the generic slot Value1 and SentimentChance to Value2.
  */
-using Boomlagoon.JSON;
 using BestHTTP;
 using Newtonsoft.Json.Linq;
 

@@ -3,7 +3,6 @@
  * generic slot Value1 and the redemption time in Value2.
  */
 using System;
-using Boomlagoon.JSON;
 using BestHTTP;
 using Newtonsoft.Json.Linq;
 

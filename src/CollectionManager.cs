@@ -282,7 +282,7 @@ public class CollectionManager : BaseManager
 
                 if (CollectionManager.Instance.CheckRewardState())
                 {
-                    MapPopManager.SetPopWindowInMap(UIWindowManager.Singleton.GetUIWindow<UICollectionInfo>(),TMapPopRule.S_Collection);
+                    MapPopManager.SetPopWindowInMap(UIWindowManager.Singleton.GetUIWindow<UICollectionInfo>());
                 }
             }
         }
@@ -367,11 +367,11 @@ public class CollectionManager : BaseManager
     {
         if(isLast)
         {
-            return TypeExtend.ToSingle(lastCollectCount) / TypeExtend.ToSingle(GetRweardNeedCount());
+            return (float)lastCollectCount / (float)GetRweardNeedCount();
         }
         else
         {
-            return TypeExtend.ToSingle(CollectCount) / TypeExtend.ToSingle(GetRweardNeedCount());
+            return (float)CollectCount / (float)GetRweardNeedCount();
         }
     }
 
@@ -382,7 +382,7 @@ public class CollectionManager : BaseManager
     {
         if (IsActive)
         {
-            MapPopManager.SetPopWindowInMap(UIWindowManager.Singleton.GetUIWindow<UICollectionInfo>(), TMapPopRule.S_Collection);
+            MapPopManager.SetPopWindowInMap(UIWindowManager.Singleton.GetUIWindow<UICollectionInfo>());
             AnalyticsEvent.Custom("crushtime:crushtime_popup");
         }
     }

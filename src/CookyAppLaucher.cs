@@ -1,7 +1,6 @@
 /*
  * Gives the launcher a new CookyApplication as the app to run.
  */
-using UI;
 
 public class CookyAppLaucher : BaseAppLauncher
 {

@@ -1,7 +1,6 @@
 #define STANDARD_ADS
 using UnityEngine;
 using UnityEngine.Analytics;
-using PurchaseData;
 using System;
 
 public class CookyApplication : Match3Application
@@ -29,7 +28,7 @@ public class CookyApplication : Match3Application
         string weatherPanelStr = "LoadingPanel";
         UnityEngine.Object mainPrefeb1 = Resources.Load("UIPerfab/" + weatherPanelStr);
         Timer.LogTick(1, "Loading Step 2");
-        GameObject newPanel = Instantiate(mainPrefeb1) as GameObject;
+        GameObject newPanel = GameObject.Instantiate(mainPrefeb1) as GameObject;
         newPanel.transform.parent = rootUI.transform;
 		newPanel.transform.localPosition = Vector3.zero;
 		newPanel.transform.localScale = Vector3.one;

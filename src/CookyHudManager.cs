@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using TalviLia.AB;
 using UnityEngine.Purchasing;
 using UnityEngine.Analytics;
 
@@ -143,7 +142,7 @@ public class CookyHudManager : HudManager
                     GlobalVars.ResourceSource = "WatchVideo";
                     PaymentManager.GetInstance().AddCoins(rewardCount);
                     UINewItem.AppendGold(rewardCount);
-                    UINewItem.ShowItems();
+                    UINewItem.ShowItems(null);
                     SetShowItem(true, false, false, false, false, false,false,false);
                     TDGAVirtualCurrency.OnReward(rewardCount, "Ads");
                     LocalUser.Current.ChangePayScore(PayScores.WatchRewardedVideo, 0);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Facebook.MiniJSON;
-using Facebook.Unity;
 using UnityEngine;
 
 public class FBLoginAdapter : SocialLoginAdapter

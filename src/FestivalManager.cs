@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using UnityEngine.Analytics;
-using JsonFx.Json;
 
 /// <summary>
 /// 节日活动管理类

@@ -3,6 +3,13 @@ using UnityEngine;
 
 public class FtueItem
 {
+    // The window actions (windowAction) an FTUE step is triggered by.
+    public static class FtueMode
+    {
+        public const int Pop = 0;
+        public const int Close = 1;
+    }
+
     public int moveStep { get; set; }
     public string headImage { get; set; }
     public string dialog { get; set; }

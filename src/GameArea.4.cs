@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TGame;
 using UnityEngine;
 
 /**
@@ -232,7 +231,7 @@ public partial class GameArea
     public bool IsHaveLine(Position position)
     {
         var color = GetBlockColor(position);
-        if (color == TBlockColor.EBlockColor_Invalid)
+        if (color == TBlockColor.None)
         {
             return false;
         }
@@ -316,7 +315,7 @@ public partial class GameArea
         eatBlockPos[0] = position;
         allEatBlockPos[0] = position;
         var color = GetBlockColor(position);
-        if (color > TBlockColor.EBlockColor_Virus || color == TBlockColor.EBlockColor_Invalid)
+        if (color > TBlockColor.NotInUse || color == TBlockColor.None)
         {
             return false;
         }
@@ -628,7 +627,7 @@ public partial class GameArea
                 if (m_blocks[genSpecialPoint.x, genSpecialPoint.y].CollectIndex != -1)
                 {
                     var color1 = GameUitil.GetBlockColor(m_blocks[genSpecialPoint.x, genSpecialPoint.y].special);
-                    if (color1 != TBlockColor.Gray)
+                    if (color1 != TBlockColor.None)
                     {
                         if (IsGameType())
                         {
@@ -647,7 +646,7 @@ public partial class GameArea
                 {
                     GameLogic.Singleton.AddCollectSpecialEffect(specialGen, genSpecialPoint);
                     
-                    FlyEffectManager.Singleton.AddTweenerAnim("GenSpecial", GameLogic.Singleton.m_blocks[genSpecialPoint.x, genSpecialPoint.y].m_blockSprite.transform);
+                    FlyEffectManager.Singleton.AddTweenerAnim("GenSpecial", GameLogic.Singleton.m_blocks[genSpecialPoint.x, genSpecialPoint.y].m_blockSprite.transform, null);
                 }
             }
         }
@@ -791,7 +790,7 @@ public partial class GameArea
 
                 if (IsGameType())
                 {
-                    if (GameEnviroment.Instance.CurSkin == default(TSkin))
+                    if (GameEnviroment.Instance.CurSkin == default(SkinName))
                     {
                         GameLogic.Singleton.AddGridParticleEffect("LineEatStopEffect", null, pos, i*intervalTime + startDelay);
                     }
@@ -951,7 +950,7 @@ public partial class GameArea
             float rainbowEffectStartDelay = CapsConfig.Rainbow_EffectStartDelay + delay;
             float rainbowEffectFlyDuration = CapsConfig.Rainbow_EffectFlyDuration;
 
-            if (color == TBlockColor.Gray)
+            if (color == TBlockColor.None)
             {
                 rainbowEffectStartDelay = CapsConfig.Rainbow_Rainbow_StartDelay;
                 rainbowEffectFlyDuration = CapsConfig.Rainbow_Rainbow_EffectFlyDuration;
@@ -962,14 +961,14 @@ public partial class GameArea
             {
                 for (int y = GameLogic.BlockYStart; y <= GameLogic.BlockYEnd; y++)
                 {
-                    if (color == TBlockColor.Gray)
+                    if (color == TBlockColor.None)
                     {
                         m_gridDatas[x, y].hasProcessThingsAround = true;
                         eatCount++;
                     }
                     else
                     {
-                        if (m_blocks[x, y] != null && m_blocks[x, y].color != TBlockColor.Gray && m_blocks[x, y].special != TSpecialBlock.Rainbow)
+                        if (m_blocks[x, y] != null && m_blocks[x, y].color != TBlockColor.None && m_blocks[x, y].special != TSpecialBlock.Rainbow)
                         {
                             //会破坏笼子的不消除
                             if (!PlayingStageData.CheckFlag(x, y, GridFlag.Cage) || m_blocks[x, y].CurState == BlockState.Locked)
@@ -991,7 +990,7 @@ public partial class GameArea
             {
                 for (int y = GameLogic.BlockYStart; y <= GameLogic.BlockYEnd; y++)
                 {
-                    if (color == TBlockColor.Gray)
+                    if (color == TBlockColor.None)
                     {
                         if (PlayingStageData.GridData[x, y] != 0)
                         {
@@ -1013,7 +1012,7 @@ public partial class GameArea
                     else
                     {
                         //color为其他颜色的方块
-                        if (m_blocks[x, y] != null && m_blocks[x, y].color != TBlockColor.Gray && m_blocks[x, y].color < TBlockColor.EBlockColor_Virus && m_blocks[x, y].special != TSpecialBlock.Rainbow)
+                        if (m_blocks[x, y] != null && m_blocks[x, y].color != TBlockColor.None && m_blocks[x, y].color < TBlockColor.NotInUse && m_blocks[x, y].special != TSpecialBlock.Rainbow)
                         {
                             //会破坏笼子的不消除
                             if (GetSpecialCounter(m_blocks[x, y].special).config.hasColor)

@@ -360,7 +360,7 @@ public partial class GameArea
 			}
 			else if (PlayingStageData.CheckFlag(x, y, GridFlag.Flower))
 			{
-				HitFlower(pos);
+				HitFlower(pos, TBlockColor.None);
 			}
 			else if (PlayingStageData.CheckFlag(x, y, GridFlag.JetBottle))
 			{
@@ -374,7 +374,7 @@ public partial class GameArea
 				}
 				HitChocolate(pos);
 			}
-			else if (PlayingStageData.CheckFlag(x, y, GridFlag.Stone01 | GridFlag.Stone02 | GridFlag.Stone03 | GridFlag.Stone04))
+			else if (PlayingStageData.CheckFlag(x, y, GridFlag.Stone | GridFlag.Stone2 | GridFlag.Stone3 | GridFlag.Stone4 | GridFlag.Stone5 | GridFlag.Stone6))
 			{
 				HitStone(pos);
 			}
@@ -703,7 +703,7 @@ public partial class GameArea
 						HitChocolate(position);
 						flag2 = true;
 					}
-					else if (PlayingStageData.CheckFlag(position.x, position.y, GridFlag.Stone01 | GridFlag.Stone02 | GridFlag.Stone03 | GridFlag.Stone04))
+					else if (PlayingStageData.CheckFlag(position.x, position.y, GridFlag.Stone | GridFlag.Stone2 | GridFlag.Stone3 | GridFlag.Stone4 | GridFlag.Stone5 | GridFlag.Stone6))
 					{
 						HitStone(position);
 						flag2 = true;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using com.F9.Utility;
 using UnityEngine;
 
 public partial class GameArea
@@ -332,7 +331,7 @@ public partial class GameArea
 		{
 			for (int j = GameLogic.BlockYStart; j <= GameLogic.BlockYEnd; j++)
 			{
-				if (m_blocks[i, j] != null && m_blocks[i, j].SelectAble() && m_blocks[i, j].color <= TBlockColor.Orange + 1)
+				if (m_blocks[i, j] != null && m_blocks[i, j].SelectAble() && m_blocks[i, j].color <= TBlockColor.Cyan + 1)
 				{
 					Position pos = new Position(i, j);
 					for (TDirection tDirection = TDirection.EDir_Up; tDirection <= TDirection.EDir_Left; tDirection++)
@@ -397,7 +396,7 @@ public partial class GameArea
 												}
 											}
 										}
-										else if (unFinishedCollectColor >= TBlockColor.Red && unFinishedCollectColor <= TBlockColor.Orange)
+										else if (unFinishedCollectColor >= TBlockColor.Purple && unFinishedCollectColor <= TBlockColor.Cyan)
 										{
 											Position[] array = allEatBlockPos;
 											foreach (Position position3 in array)
@@ -426,7 +425,7 @@ public partial class GameArea
 												}
 											}
 										}
-										else if (unFinishedCollectColor >= TBlockColor.Red && unFinishedCollectColor <= TBlockColor.Orange)
+										else if (unFinishedCollectColor >= TBlockColor.Purple && unFinishedCollectColor <= TBlockColor.Cyan)
 										{
 											Position[] array = allEatBlockPos;
 											foreach (Position position3 in array)
@@ -498,7 +497,7 @@ public partial class GameArea
 				m_needProcessDropDownEnd = true;
 			}
 		}
-		if (UpdateSlopeLock() || DropingBlockCount != 0 || EatingBlockCount != 0 || m_bSlopeLocked || GameLogic.Singleton.timerMoveBlock.GetState() == GameTimer.TimerState.Not_Start || m_isEatingBigBlock)
+		if (UpdateSlopeLock() || DropingBlockCount != 0 || EatingBlockCount != 0 || m_bSlopeLocked || GameLogic.Singleton.timerMoveBlock.GetState() == Timer.StateType.ENOTSTART || m_isEatingBigBlock)
 		{
 			return;
 		}

@@ -4,13 +4,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using System;
-using UnityEngine.SceneManagement;
-using Assets.Scripts.Dynamic;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
-using ZR_Cookie_Mania;
 using Newtonsoft.Json;
-using BaseApplication;
+using static BaseApplication;
 using Random = UnityEngine.Random;
 
 #endregion
@@ -328,15 +325,15 @@ public class GameEnviroment : MonoBehaviour
                 { Channel.GooglePlay, new AnalyticsItem { Name = "CookieCrush-Skin5-GP", Id = "UNITY_ANALYTICS_ID_COOKIECRUSH_GP" } },
                 { Channel.IOS, new AnalyticsItem { Name = "CookieCrush-Skin5-IOS", Id = "UNITY_ANALYTICS_ID_COOKIECRUSH_IOS" } }
             });
-            m_unityAnalyticsMap.Add(SkinName.JellyJamBlast, new Dictionary<Channel, AnalyticsItem> {
+            m_unityAnalyticsMap.Add(SkinName.JellyJam, new Dictionary<Channel, AnalyticsItem> {
                 { Channel.GooglePlay, new AnalyticsItem { Name = "JellyJamBlast-Skin10-GP", Id = "UNITY_ANALYTICS_ID_JELLYJAMBLAST_GP" } },
                 { Channel.IOS, new AnalyticsItem { Name = "JellyJamBlast-Skin10-IOS", Id = "UNITY_ANALYTICS_ID_JELLYJAMBLAST_IOS" } }
             });
-            m_unityAnalyticsMap.Add(SkinName.FarmZcrush, new Dictionary<Channel, AnalyticsItem> {
+            m_unityAnalyticsMap.Add(SkinName.FarmCrush, new Dictionary<Channel, AnalyticsItem> {
                 { Channel.GooglePlay, new AnalyticsItem { Name = "FarmCrush-Skin8-GP", Id = "UNITY_ANALYTICS_ID_FARMCRUSH_GP" } },
                 { Channel.IOS, new AnalyticsItem { Name = "FarmFrush-Skin8-IOS", Id = "UNITY_ANALYTICS_ID_FARMCRUSH_IOS" } }
             });
-            m_unityAnalyticsMap.Add(SkinName.FrutiBlast, new Dictionary<Channel, AnalyticsItem> {
+            m_unityAnalyticsMap.Add(SkinName.FruitBlast, new Dictionary<Channel, AnalyticsItem> {
                 { Channel.GooglePlay, new AnalyticsItem { Name = "FruitBlast-Skin11-GP", Id = "UNITY_ANALYTICS_ID_FRUITBLAST_GP" } },
                 { Channel.IOS, new AnalyticsItem { Name = string.Empty, Id = string.Empty } }
             });
@@ -391,7 +388,7 @@ public class GameEnviroment : MonoBehaviour
                     Name = "JellyCrush-Skin9-IOS", Id = "UNITY_ANALYTICS_ID_JELLYCRUSH"} }
             });
 
-            m_unityAnalyticsMap.Add(SkinName.BiLingCrush, new Dictionary<Channel, AnalyticsItem> {
+            m_unityAnalyticsMap.Add(SkinName.BillingCrush, new Dictionary<Channel, AnalyticsItem> {
                 { Channel.GooglePlay, new AnalyticsItem {
                     Name = "BilingCrush-Skin13-GP", Id = "UNITY_ANALYTICS_ID_BILINGCRUSH_GP"} },
                 { Channel.IOS, new AnalyticsItem {

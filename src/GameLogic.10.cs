@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Caps;
-using JsonFx.Json;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;

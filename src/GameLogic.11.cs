@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 
 public partial class GameLogic
 {

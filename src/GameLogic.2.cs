@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using JsonFx.Json;
 using HedgehogTeam.EasyTouch;
 using System.Linq;
 
@@ -544,7 +543,7 @@ public partial class GameLogic
                             m_blocks[block.x, block.y].RefreshBlockSprite();
                         }
                     }
-                    else if ((GlobalVars.EditingGrid & (long)GridFlag.BigGrid) > 0 && GlobalVars.EditingBigGrid != null)
+                    else if ((GlobalVars.EditingGrid & (long)GridFlag.BigBlock) > 0 && GlobalVars.EditingBigGrid != null)
                     {
                         PlayingStageData.BigGridsMap.Add(block.ToInt(), GlobalVars.EditingBigGrid.ID);
                         AddBigGrid(GlobalVars.EditingBigGrid, block);

@@ -295,7 +295,7 @@ public partial class GameLogic
                 while (curCounter.currentCount < curDropConfig.initNum)
                 {
                     Debug.Log (curCounter.special + " Generated!");
-                    Position pos = FindRandomPos ();
+                    Position pos = FindRandomPos (TBlockColor.None);
                     if (!pos.IsAvailable ())
                     {
                         break;
@@ -617,8 +617,6 @@ public partial class GameLogic
     }
 
     public Position LastGetProgressPos { get; set; }
-
-    Stack<StageData> m_autoSave = new Stack<StageData> ();
 
     /// <summary>
     /// 自动保存现场

@@ -226,7 +226,7 @@ public partial class GameLogic
         {
             for (int y = BlockYStart; y <= BlockYEnd; y++)
             {
-                if (m_blocks[x,y] != null && m_blocks[x,y].SelectAble() && m_blocks[x,y].color <= TBlockColor.EBC_Random)
+                if (m_blocks[x,y] != null && m_blocks[x,y].SelectAble() && m_blocks[x,y].color <= TBlockColor.Cyan)
                 {
                     if(PlayingStageData.CheckFlag(x, y, GridFlag.RoundDoor) == true && 
                         m_blockArea.m_gridDatas[x,y].doorOpen == false)
@@ -463,7 +463,7 @@ public partial class GameLogic
                 // can not resort
                 if(m_blocks[x,y] != null && m_blocks[x,y].SelectAble())
                 {
-                    if(m_blocks[x,y].special == TSpecialBlock.ENull || m_blockArea.GetSpecialCounter(m_blocks[x, y].special).config.canRestore)
+                    if(m_blocks[x,y].special == TSpecialBlock.Normal || m_blockArea.GetSpecialCounter(m_blocks[x, y].special).config.canRestore)
                     {
                         reSortBlocks[resortCount].Set(x,y);
                         resortCount++;
@@ -579,7 +579,7 @@ public partial class GameLogic
             }
             if (effectName == "Add5Step" )
             {
-                if(GameEnviroment.Instance.CurSkin == MapEnviromentType.Default )
+                if(GameEnviroment.Instance.CurSkin == default(SkinName) )
                     FlyEffectManager.Singleton.AddTweenerAnim("5StepHit", m_gameHeadUI.m_TopBoard, null);
             }
 

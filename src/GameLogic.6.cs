@@ -73,8 +73,8 @@ public partial class GameLogic
         }
         else
         {
-            if (PlayingStageData.CheckFlag(pos.x, pos.y, GridFlag.Chocolate) || PlayingStageData.CheckFlag(pos.x, pos.y, GridFlag.StingPath | GridFlag.StoneHard
-                | GridFlag.StoneGlass | GridFlag.StoneVeryHard) || PlayingStageData.CheckFlag(pos.x, pos.y, GridFlag.BigBlock) || PlayingStageData.CheckFlag(pos.x, pos.y, GridFlag.OutCrystal | GridFlag.Flower))
+            if (PlayingStageData.CheckFlag(pos.x, pos.y, GridFlag.Chocolate) || PlayingStageData.CheckFlag(pos.x, pos.y, GridFlag.Stone | GridFlag.Stone2 | GridFlag.Stone3
+                | GridFlag.Stone4 | GridFlag.Stone5 | GridFlag.Stone6) || PlayingStageData.CheckFlag(pos.x, pos.y, GridFlag.BigBlock) || PlayingStageData.CheckFlag(pos.x, pos.y, GridFlag.JetBottle | GridFlag.Flower))
             {
                 return true;
             }
@@ -125,8 +125,8 @@ public partial class GameLogic
         }
         else
         {
-            if (PlayingStageData.CheckFlag(pos.x, pos.y, GridFlag.StingPath | GridFlag.StoneHard
-                        | GridFlag.StoneGlass | GridFlag.StoneVeryHard))
+            if (PlayingStageData.CheckFlag(pos.x, pos.y, GridFlag.Stone | GridFlag.Stone2 | GridFlag.Stone3
+                        | GridFlag.Stone4 | GridFlag.Stone5 | GridFlag.Stone6))
             {
                 m_blockArea.HitStone(pos);
                 m_useHammerCount++;

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using Spine.Unity;
-using Spine;
 using UnityEngine;
-using Facebook.Unity;
-using Defines;
 
 public partial class GameLogic{
 	private void DrawGraphics(){
@@ -283,7 +279,7 @@ public partial class GameLogic{
 				var bottleImg = m_gridBackImage[bottlePos.x, bottlePos.y].bottleImg;
 				FlyEffectManager.Singleton.AddTweenerAnim("JetBottle", trans, delegate ()
 				{
-					FlyEffectManager.Singleton.AddPartile("MilkSplashEffect", "EatCream", (int)this.GetXPos(bottlePos.x), (int)this.GetYPos(bottlePos.x, bottlePos.y) - 40, this.m_capsPool.transform, 0, 1);
+					FlyEffectManager.Singleton.AddPartile("MilkSplashEffect", "EatCream", (int)GetXPos(bottlePos.x), (int)GetYPos(bottlePos.x, bottlePos.y) - 40, this.m_capsPool.transform, 0, 1);
 					m_blockArea.m_bottleHitMap.Remove(bottlePos);
 					bottleImg.spriteName = "Bottle6_0";
 					for(var i = 0 ; i < jetList.Count; i++)
@@ -321,7 +317,7 @@ public partial class GameLogic{
 				this.m_gridBackImage[newPos.x, newPos.y].layer2 = instance.GetComponent<UISprite>();
 				m_gridBackImage[newPos.x, newPos.y].layer2.transform.parent = this.m_gridInstance.transform.parent;
 				m_gridBackImage[newPos.x, newPos.y].layer2.transform.localScale = this.m_gridInstance.transform.localScale;
-				m_gridBackImage[newPos.x, newPos.y].layer2.transform.localPosition = new Vector3(this.GetXPos(newPos.x), -this.GetYPos(newPos.x, newPos.y), 0f);
+				m_gridBackImage[newPos.x, newPos.y].layer2.transform.localPosition = new Vector3(GetXPos(newPos.x), -GetYPos(newPos.x, newPos.y), 0f);
 				m_gridBackImage[newPos.x, newPos.y].layer2.depth = 4;
 			}
 			if(m_blockArea.m_chocolateMachinePos.IsAvailable())
@@ -469,9 +465,9 @@ public partial class GameLogic{
 
         if (GlobalVars.ShowXYInfo)
         {
-            for (int i = this.BlockXStart; i <= this.BlockXEnd; i++)
+            for (int i = BlockXStart; i <= BlockXEnd; i++)
             {
-                for (int j = this.BlockYStart; j <= this.BlockYEnd; j++)
+                for (int j = BlockYStart; j <= BlockYEnd; j++)
                 {
                     if (PlayingStageData.GridData[i, j] > 0L)
                     {
@@ -480,7 +476,7 @@ public partial class GameLogic{
                             i, 
                             ", ", 
                             j
-                        }), (int)this.GetXPos(i) - 15, (int)this.GetYPos(i, j) - 10, string.Concat(new object[]
+                        }), (int)GetXPos(i) - 15, (int)GetYPos(i, j) - 10, string.Concat(new object[]
                         {
                             i, 
                             ", ", 
@@ -499,18 +495,18 @@ public partial class GameLogic{
         }
         if (GlobalVars.ShowFlagInfo)
         {
-            for (int k = this.BlockXStart; k <= this.BlockXEnd; k++)
+            for (int k = BlockXStart; k <= BlockXEnd; k++)
             {
-                for (int l = this.BlockYStart; l <= this.BlockYEnd; l++)
+                for (int l = BlockYStart; l <= BlockYEnd; l++)
                 {
-                    if (PlayingStageData.CheckFlag(k, l, (GridFlag)Flag.dummyFlag))
+                    if (PlayingStageData.CheckFlag(k, l, (GridFlag)GlobalVars.EditingGrid))
                     {
                         UIDrawer.Singleton.DrawText(string.Concat(new object[]
                         {
                             k, 
                             ", ", 
                             l
-                        }), (int)this.GetXPos(k) - 15, (int)this.GetYPos(k, l) - 10, "hp:" + this.m_blockArea.m_gridDatas[k, l].hp.ToString(), null, 20);
+                        }), (int)GetXPos(k) - 15, (int)GetYPos(k, l) - 10, "hp:" + this.m_blockArea.m_gridDatas[k, l].hp.ToString(), null, 20);
                     }
                 }
             }
@@ -561,9 +557,9 @@ public partial class GameLogic{
 				m_flashBlockStartTime = 0f;
 			}
 		}
-        for (int m = this.BlockXStart; m <= this.BlockXEnd; m++)
+        for (int m = BlockXStart; m <= BlockXEnd; m++)
         {
-            for (int n = this.BlockYStart; n <= this.BlockYEnd; n++)
+            for (int n = BlockYStart; n <= BlockYEnd; n++)
             {
                 if (PlayingStageData.GridData[m, n] != 0L)
                 {
@@ -603,7 +599,7 @@ public partial class GameLogic{
                                             {
                                                 gameBlock.m_mirrorSprite.fillAmount = 1f - gameBlock.m_blockSprite.fillAmount;
                                                 Position position=PlayingStageData.PortalToMap[n*10+m].from;
-                                                gameBlock.m_mirrorSprite.transform.localPosition = new Vector3(this.GetXPos(position.x), -(gameBlock.y_move + this.GetYPos(position.x, position.y+1)), 0f);
+                                                gameBlock.m_mirrorSprite.transform.localPosition = new Vector3(GetXPos(position.x), -(gameBlock.y_move + GetYPos(position.x, position.y+1)), 0f);
                                                 float num8;
                                                 if (gameBlock.m_mirrorSprite.fillAmount >= 0.5f)
                                                 {
@@ -654,18 +650,18 @@ public partial class GameLogic{
                         {
                             if (gameBlock.m_bEatByGenSpecial){
                                 float xTime = Timer.GetGameTimeSinceStartUp() - gameBlock.m_eatStartTime;
-                                float from_X=this.GetXPos(m);
-                                float to_X=this.GetXPos(gameBlock.eatLinePos.x);
-                                float from_Y=this.GetYPos(m,n);
-                                float to_Y=this.GetYPos(gameBlock.eatLinePos);
+                                float from_X=GetXPos(m);
+                                float to_X=GetXPos(gameBlock.eatLinePos.x);
+                                float from_Y=GetYPos(m,n);
+                                float to_Y=GetYPos(gameBlock.eatLinePos);
                                 gameBlock.m_blockTransform.localPosition = new Vector3(Mathf.Lerp(from_X, to_X, xTime/CapsConfig.Instance.EatTime), -Mathf.Lerp(from_Y,to_Y, xTime/CapsConfig.Instance.EatTime), 0f);
                             }else{
-                                gameBlock.m_blockTransform.localPosition = new Vector3(this.GetXPos(m) + gameBlock.x_move + gameBlock.m_impactMove.x, -(gameBlock.y_move + gameBlock.m_impactMove.y + this.GetYPos(m, n)), 0f);
+                                gameBlock.m_blockTransform.localPosition = new Vector3(GetXPos(m) + gameBlock.x_move + gameBlock.m_impactMove.x, -(gameBlock.y_move + gameBlock.m_impactMove.y + GetYPos(m, n)), 0f);
                             }
                         }
                         else
                         {
-                            gameBlock.m_blockTransform.localPosition = new Vector3(this.GetXPos(m) + gameBlock.x_move + gameBlock.m_impactMove.x, -(gameBlock.y_move + gameBlock.m_impactMove.y + this.GetYPos(m, n)), 0f);
+                            gameBlock.m_blockTransform.localPosition = new Vector3(GetXPos(m) + gameBlock.x_move + gameBlock.m_impactMove.x, -(gameBlock.y_move + gameBlock.m_impactMove.y + GetYPos(m, n)), 0f);
                         }
 						if(gameBlock.special == TSpecialBlock.TimeBomb && gameBlock.m_blockSprite.fillAmount == 1f)
 						{
@@ -684,9 +680,9 @@ public partial class GameLogic{
                                 var imgStr = GameUitil.GetSpecialImgStr(specialBlock);
                                 if(index > 3)
                                 {
-                                    UIDrawer.Singleton.DrawSprite("InviPortalStart" + serial + "_" + index + "_" + specialBlock.ToString(), (int)this.GetXPos(m) - 34, (int)this.GetYPos(m, n) - 34 + (index - 3)*20, imgStr, 20, 20, null);
+                                    UIDrawer.Singleton.DrawSprite("InviPortalStart" + serial + "_" + index + "_" + specialBlock.ToString(), (int)GetXPos(m) - 34, (int)GetYPos(m, n) - 34 + (index - 3)*20, imgStr, 20, 20, null);
                                 }else{
-                                    UIDrawer.Singleton.DrawSprite("InviPortalStart" + serial + "_" + index + "_" + specialBlock.ToString(), (int)this.GetXPos(m) - 34 + (index)*20, (int)this.GetYPos(m, n) - 34, imgStr, 20, 20, null);
+                                    UIDrawer.Singleton.DrawSprite("InviPortalStart" + serial + "_" + index + "_" + specialBlock.ToString(), (int)GetXPos(m) - 34 + (index)*20, (int)GetYPos(m, n) - 34, imgStr, 20, 20, null);
                                 }
                                 index++;
                             }
@@ -701,10 +697,10 @@ public partial class GameLogic{
             UIDrawer.Singleton.DrawText("EditModeStr1", 100, 100, GlobalVars.EditGridModeStr, null);
             foreach (var kv in PlayingStageData.PortalToMap)
             {
-                UIDrawer.Singleton.DrawText(kv.Value.from.x + ", " + kv.Value.from.y, (int)this.GetXPos(kv.Value.from.x) - 15, (int)this.GetYPos(kv.Value.from.x, kv.Value.from.y) - 10, kv.Value.from.x + ", " + kv.Value.from.y, null, 20);
-                UIDrawer.Singleton.DrawText(kv.Value.to.x + ", " + kv.Value.to.y, (int)this.GetXPos(kv.Value.to.x) - 15, (int)this.GetYPos(kv.Value.to.x, kv.Value.to.y) - 10, kv.Value.to.x + ", " + kv.Value.to.y, null, 20);
-                UIDrawer.Singleton.DrawText("InviPortalStart" + kv.Key, (int)this.GetXPos(kv.Value.from.x) - 10,(int)this.GetYPos(kv.Value.from.x, kv.Value.from.y) + 40, kv.Value.to.x + "," + kv.Value.to.y, null, 20);
-                UIDrawer.Singleton.DrawText("InviPortalStart" + kv.Value.from.ToInt(), (int)this.GetXPos(kv.Value.to.x) - 10, (int)this.GetYPos(kv.Value.to.x, kv.Value.to.y) - 60, kv.Value.from.x + ","  + kv.Value.from.y, null, 20);
+                UIDrawer.Singleton.DrawText(kv.Value.from.x + ", " + kv.Value.from.y, (int)GetXPos(kv.Value.from.x) - 15, (int)GetYPos(kv.Value.from.x, kv.Value.from.y) - 10, kv.Value.from.x + ", " + kv.Value.from.y, null, 20);
+                UIDrawer.Singleton.DrawText(kv.Value.to.x + ", " + kv.Value.to.y, (int)GetXPos(kv.Value.to.x) - 15, (int)GetYPos(kv.Value.to.x, kv.Value.to.y) - 10, kv.Value.to.x + ", " + kv.Value.to.y, null, 20);
+                UIDrawer.Singleton.DrawText("InviPortalStart" + kv.Key, (int)GetXPos(kv.Value.from.x) - 10,(int)GetYPos(kv.Value.from.x, kv.Value.from.y) + 40, kv.Value.to.x + "," + kv.Value.to.y, null, 20);
+                UIDrawer.Singleton.DrawText("InviPortalStart" + kv.Value.from.ToInt(), (int)GetXPos(kv.Value.to.x) - 10, (int)GetYPos(kv.Value.to.x, kv.Value.to.y) - 60, kv.Value.from.x + ","  + kv.Value.from.y, null, 20);
             }
         }
 

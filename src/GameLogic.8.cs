@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
-using JsonFx.Json;
 
 public partial class GameLogic
 {
@@ -396,7 +394,7 @@ public partial class GameLogic
 					m_gameChallengeHeadUI.m_collectCountToShow[collectIndex]++;
 					m_gameChallengeHeadUI.RefreshTarget();
 					m_gameChallengeHeadUI.PlayCollectAnim(collectIndex);
-					m_gameChallengeHeadUI.AddBottleImpact();
+					m_gameChallengeHeadUI.AddBottleImpact(10f);
 				}
 				else
 				{
@@ -477,7 +475,7 @@ public partial class GameLogic
 						m_gameChallengeHeadUI.m_collectCountToShow[collectIndex]++;
 						m_gameChallengeHeadUI.RefreshTarget();
 						m_gameChallengeHeadUI.PlayCollectAnim(collectIndex);
-						m_gameChallengeHeadUI.AddBottleImpact();
+						m_gameChallengeHeadUI.AddBottleImpact(10f);
 					}
 					else
 					{
@@ -522,7 +520,7 @@ public partial class GameLogic
 							m_gameChallengeHeadUI.m_collectCountToShow[collectIndex]++;
 							m_gameChallengeHeadUI.RefreshTarget();
 							m_gameChallengeHeadUI.PlayCollectAnim(collectIndex);
-							m_gameChallengeHeadUI.AddBottleImpact();
+							m_gameChallengeHeadUI.AddBottleImpact(10f);
 						}
 						else
 						{
@@ -538,7 +536,7 @@ public partial class GameLogic
 
 				if (bindParticleStr != null)
 				{
-					FlyEffectManager.Singleton.AddFlyPartileWithAttractor(pFlyAttractor, bindParticleStr, srcPos);
+					FlyEffectManager.Singleton.AddFlyPartileWithAttractor(pFlyAttractor, bindParticleStr, srcPos, null);
 				}
 			}
 		}
@@ -546,7 +544,7 @@ public partial class GameLogic
 
 	void ProcessMoveBlock()
 	{
-		if (timerMoveBlock.GetState() == TimerState.ETimerState_Process)
+		if (timerMoveBlock.GetState() == Timer.StateType.EPROCESS)
 		{
 			if (m_exchangeItemHand.gameObject.activeSelf)
 				m_exchangeItemHand.position = m_exchangingBlock.position;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using cn;
 
-using DragonBones;
 
 public partial class GameLogic
 {
@@ -19,7 +17,7 @@ public partial class GameLogic
 					//生成爆炸特效 大片
 					Timer.AddDelayFunc (0.5f, () => {
 						FlyEffectManager.Singleton.AddPartile ("TimeBombFinalExplode", 
-							"BigBomb", (int)this.GetXPos (i), (int)this.GetYPos (i, j), 
+							"BigBomb", (int)GetXPos (i), (int)GetYPos (i, j), 
 							this.m_capsPool.transform, 0, 1);
 						this.BombExplodeEffect(new Position(i,j),3,4,false);
 					});
@@ -137,8 +135,8 @@ public partial class GameLogic
 		for (int x = BlockXStart; x <= BlockXEnd; x++) {
 			for (int y = BlockYStart; y <= BlockYEnd; y++) {
 				if (m_blocks [x, y] != null && m_blocks [x, y].CurState == BlockState.Normal) {
-					if (excludeColor == TBlockColor.ColorNone || m_blocks [x, y].color != excludeColor) {
-						if (m_blocks [x, y].special == TSpecialBlock.NoSpecial) {
+					if (excludeColor == TBlockColor.None || m_blocks [x, y].color != excludeColor) {
+						if (m_blocks [x, y].special == TSpecialBlock.Normal) {
 							Position pos = new Position (x, y);
 							bool excluded = false;
 							if (excludePos != null) {
@@ -226,7 +224,7 @@ public partial class GameLogic
 			bool hasSpecialBlock = false;
 			for (int i = GameLogic.BlockXStart; i <= GameLogic.BlockXEnd; i++) {
 				for (int j = GameLogic.BlockYStart; j <= GameLogic.BlockYEnd; j++) {
-					if (m_blocks [i, j] != null && m_blocks [i, j].special != TSpecialBlock.NoSpecial) {
+					if (m_blocks [i, j] != null && m_blocks [i, j].special != TSpecialBlock.Normal) {
 						hasSpecialBlock = true;
 						break;
 					}
@@ -293,12 +291,12 @@ public partial class GameLogic
 				Timer.AddDelayFunc (1f, () => {
 					if (GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal) {
 						UIWindowManager.Singleton.GetUIWindow<UIDialog> ().TriggerDialog (GlobalVars.CurStageNum, DialogTriggerPos.StageEnd, () => {
-							GameState.Instance.PopUpRetryUI ();
+							GameState.Instance.PopUpRetryUI (false);
 						});
 					} else if (GlobalVars.CurAppFlow == TAppFlow.GameMode_Challenge) {
 						GameState.Instance.PopUpChallengeStageUI (true);
 					} else if (GlobalVars.CurAppFlow == TAppFlow.GameMode_Riddle) {
-						GameState.Instance.PopUpRetryUI ();
+						GameState.Instance.PopUpRetryUI (false);
 					}
 				});
 			}
@@ -323,7 +321,7 @@ public partial class GameLogic
 				GameState.Instance.PopUpGameEndSpecialUI ();
 			}
 			else {
-				cn.UIGameEnd.m_confirmCanceled = false;
+				UIGameEnd.m_confirmCanceled = false;
 				GameState.Instance.PopUpGameEndUI();
 			}
 		});
@@ -361,7 +359,7 @@ public partial class GameLogic
 				}
 			}
 		}
-		RuntimeStatistics.dropEndTime = cn.Timer.GetGameTimeSinceStartUp();
+		RuntimeStatistics.dropEndTime = Timer.GetGameTimeSinceStartUp();
 		this.m_lastHelpTime = Timer.GetGameTimeSinceStartUp ();
 		m_saveHelpBlocksCount = 0;
 		//播放消除引导动画
@@ -384,7 +382,7 @@ public partial class GameLogic
 				if (RuntimeStatistics.noCollectStepCount >= 10) {
 					LocalUser.Current.ChangeHardScore (HardScores.WrongCollectNut);
 				}
-			} else if (PlayingStageData.CollectColors [0] >= TBlockColor.ColorA && PlayingStageData.CollectColors [0] <= TBlockColor.ColorF && RuntimeStatistics.noCollectStepCount >= 3) {
+			} else if (PlayingStageData.CollectColors [0] >= TBlockColor.Purple && PlayingStageData.CollectColors [0] <= TBlockColor.Cyan && RuntimeStatistics.noCollectStepCount >= 3) {
 				LocalUser.Current.ChangeHardScore (HardScores.WrongCollectColor);
 			}
 		} else {
@@ -468,7 +466,7 @@ public partial class GameLogic
 			if (i >= 0 && i < GameLogic.BlockCountX) {
 				for (int j = pos.y - 1; j < pos.y + 1; j++) {
 					if (j >= 0 && j < GameLogic.BlockCountY) {
-						float distance = (x - this.GetXPos (i)) * (x - this.GetXPos (i)) + (y - this.GetYPos (i, j)) * (y - this.GetYPos (i, j));
+						float distance = (x - GetXPos (i)) * (x - GetXPos (i)) + (y - GetYPos (i, j)) * (y - GetYPos (i, j));
 						if (tmpMinDis > distance) {
 							tmpMinDis = distance;
 							returnPos.Set (i, j);
@@ -495,21 +493,21 @@ public partial class GameLogic
 		foreach(Position pos_offset in data.PositionArray)
 		{
 			Position pos = new Position(pos_offset.x + p.x,pos_offset.y + p.y);
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.SpreadSource;
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.ColorTransformer;
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.SpecialTransformer;
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.SacredStone;
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.GrabSource;
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.OnyxToken;
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.ColorDropperSource;
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.FairyTixie;
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.BombSource;
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.VirusSource;
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.TimeBombSource;
-			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.FissionVirusSource;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.GenerateCap;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.Jelly;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.JellyDouble;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.Stone;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.Cage;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.Chocolate;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.Flower;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.JetBottle;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.Birth;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.VirusBirth;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.TimeBomberBirth;
+			PlayingStageData.GridData [pos.x, pos.y] &= ~(long)GridFlag.FissionVirusBirth;
 
-			PlayingStageData.GridData [pos.x, pos.y] |= (long)GridFlag.MaterialSource;
-			PlayingStageData.GridData [pos.x, pos.y] |= (long)GridFlag.BigGridExt;
+			PlayingStageData.GridData [pos.x, pos.y] |= (long)GridFlag.NotGenerateCap;
+			PlayingStageData.GridData [pos.x, pos.y] |= (long)GridFlag.BigBlock;
 
 			m_blockArea.m_gridDatas [pos.x, pos.y].bigGridData = data;
 			m_blockArea.m_gridDatas [pos.x, pos.y].bigGridAttachTo = p;
@@ -602,7 +600,7 @@ public partial class GameLogic
 		this.m_clickMoveSelectPos = pos;
 		if (this.m_clickMoveSelectPos.IsAvailable ()) {
 			this.m_selectFrame.gameObject.SetActive (true);
-			m_selectFrame.localPosition = new Vector3 (this.GetXPos (pos), -this.GetYPos (pos), 0);
+			m_selectFrame.localPosition = new Vector3 (GetXPos (pos), -GetYPos (pos), 0);
 		} else {
 			this.m_selectFrame.gameObject.SetActive (false);
 		}

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Fast;
 using UnityEngine;
 
 public partial class GameLogic

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using VELVATECModule;
 
 public class GameStateDefaultImpl : GameState
 {
@@ -152,7 +151,7 @@ public class GameStateDefaultImpl : GameState
     {
         if (PiggyManager.Instance.IsPiggyOpen || PiggyManager.Instance.GetOpenState(GlobalVars.CurStageNum))
         {
-            if (GameLogic.Singleton.IsStageFinish() && GameLogic.Singleton.GetFailReason() == TGameFailReason.Null)
+            if (GameLogic.Singleton.IsStageFinish() && GameLogic.Singleton.GetFailReason() == TGameFailReason.None)
             {
                 if (PiggyManager.Instance.IsPiggyFull() && PiggyManager.Instance.FinishLevelTimes < 4)
                 {
@@ -171,7 +170,7 @@ public class GameStateDefaultImpl : GameState
                     && LocalUser.Current.FinishedStageCount < GlobalVars.CurStageNum
                     && curStage != null
                     && GameLogic.Singleton.IsStageFinish()
-                    && GameLogic.Singleton.GetFailReason() == TGameFailReason.Null)
+                    && GameLogic.Singleton.GetFailReason() == TGameFailReason.None)
                 {
                     PopUpWindow(UIWindowManager.Singleton.GetUIWindow<UIDevilRewards>());
                 }
@@ -193,7 +192,7 @@ public class GameStateDefaultImpl : GameState
                 && LocalUser.Current.FinishedStageCount < GlobalVars.CurStageNum
                 && curStage != null
                 && GameLogic.Singleton.IsStageFinish()
-                && GameLogic.Singleton.GetFailReason() == TGameFailReason.Null)
+                && GameLogic.Singleton.GetFailReason() == TGameFailReason.None)
             {
                 PopUpWindow(UIWindowManager.Singleton.GetUIWindow<UIDevilRewards>());
             }

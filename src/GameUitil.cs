@@ -1,5 +1,4 @@
 using UnityEngine;
-using TopSdk;
 
 public class GameUitil
 {
@@ -45,7 +44,7 @@ public class GameUitil
 
 	static public TBlockColor GetColorByGridFlag(GridFlag flag, int gridId)
 	{
-		if (flag >= GridFlag.Jelly && flag <= GridFlag.DoubleIce)
+		if (flag >= GridFlag.Jelly && flag <= GridFlag.JellyDouble)
 		{
 			var type = (GridFlag)(flag - GridFlag.Jelly);
 			if (type == 0 || type == GridFlag.Jelly)
@@ -276,7 +275,7 @@ public class GameUitil
 
 	static public string GetGridImgStr(GridFlag flag)
 	{
-		if (flag >= GridFlag.Jelly && flag <= GridFlag.DoubleIce)
+		if (flag >= GridFlag.Jelly && flag <= GridFlag.JellyDouble)
 		{
 			var type = (GridFlag)(flag - GridFlag.Jelly);
 			if (type == 0)

@@ -293,7 +293,7 @@ public class GameUserItemManager : BaseManager
             tmp.Count += count;
         }
 
-        if ((GlobalVars.ResourceSource.IsNullOrEmpty())==false) // 添加记录行为
+        if (string.IsNullOrEmpty(GlobalVars.ResourceSource)==false) // 添加记录行为
         {
             m_analyticsCounter++;
             if (m_itemsGetAnalyticsData.ContainsKey(GlobalVars.ResourceSource) == true) // 已经有用于记录行为的项目-item字典
@@ -431,7 +431,7 @@ public class GameUserItemManager : BaseManager
                 MissionManager.Instance.InvokeMissionCumulative(MissionManager.MissionCase.UseItem, 1, (int)item);
                 Match3Application.Singleton.SubmitUseItemData(item.ToString());
                 LocalUser.Current.GameStatistics.UsedItems[(int)item] += count; // 记录使用的道具数量
-                if ((GlobalVars.ResourceSource.IsNullOrEmpty())==false) // 添加记录行为
+                if (string.IsNullOrEmpty(GlobalVars.ResourceSource)==false) // 添加记录行为
                 {
                     m_analyticsCounter++;
                     if (m_itemsConsumeAnalyticsData.ContainsKey(GlobalVars.ResourceSource) == true) // 已经有用于记录行为的项目-item字典

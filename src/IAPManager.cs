@@ -7,7 +7,6 @@ using BestHTTP;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;
-using UnityEngine.Purchasing.Extension;
 
 // use the script: `Window > Unity IAP > Receipt Validation Obfuscator`
 // then goto: Services->In-App-Purchasing-> Trany Bundle ID Key
@@ -27,7 +26,7 @@ public class IAPManager : IStoreListener, PayImplement
 
 	public IAPManager()
 	{
-		PaymentManager.GetInstance().PayingMethod = PurchaseMethod.Unity_IAP;
+		PaymentManager.GetInstance().PayingMethod = PaymentManager.PurchaseMethod.Unity_IAP;
 	}
 
 	// Unity IAP methods - START
@@ -302,7 +301,7 @@ public class IAPManager : IStoreListener, PayImplement
 		RenewSubscriptions ();
 	}
 
-	void PayImplement.Purchase(string productId, PurchaseMethod payType, string sdkPayType)
+	void PayImplement.Purchase(string productId, PaymentManager.PurchaseMethod payType, string sdkPayType)
 	{
 		// If Purchasing has been initialized ...
 		if (IsInitialized())

@@ -587,7 +587,7 @@ public class Initor  {
             }
             else if (GameEnviroment.Instance.CurSkin == SkinName.JellyCrush)
             {
-                if (GameEnviroment.Instance.CurLanguage == LanguageType.chinese)
+                if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
                 {
                     //starterpack
                     pi = PaymentManager.GetInstance().AddPaymentItem(0, "starter package", "com.jellycrush.aha.starterpack", "$0.99", 0.99f, 0, PaymentManager.PurchaseMethod.None);
@@ -871,7 +871,7 @@ public class Initor  {
             }
             else if (GameEnviroment.Instance.CurSkin == SkinName.ToyCrush)
             {
-                if (GameEnviroment.Instance.CurLanguage == LanguageType.chinese)
+                if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
                 {
                     //starterpack
                     pi = PaymentManager.GetInstance().AddPaymentItem(0, "starter package", "com.toycrush.zhcn.starterpack", "$0.99", 0.99f, 0, PaymentManager.PurchaseMethod.None);
@@ -995,7 +995,7 @@ public class Initor  {
             }
             else if (GameEnviroment.Instance.CurSkin == SkinName.JellyCrush)
             {
-                if (GameEnviroment.Instance.CurLanguage == LanguageType.chinese)
+                if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
                 {
                     //starterpack
                     pi = PaymentManager.GetInstance().AddPaymentItem(0, "starter package", "com.jellycrush.aha.starterpack", "$0.99", 0.99f, 0, PaymentManager.PurchaseMethod.None);

@@ -6,11 +6,8 @@
  * read from ChallengeManager.Comments. Comment reads and posts report their results through
  * callbacks.
  */
-using Ly;
 using System.Collections.Generic;
 using System.Linq;
-using I2.Loc;
-using PrizeWheel;
 
 public class LevelCommentManager : BaseManager
 {
@@ -132,8 +129,8 @@ public class LevelCommentManager : BaseManager
     void _ReturnEmptyComment(System.Action<CloudCommentData> callback)
     {
         CloudCommentData data = new CloudCommentData();
-        data.Comment = I2.Loc.Localization.Get("LevelCommentEmpty");
-        data.DisplayName = I2.Loc.Localization.Get("LevelCommentDefaultName");
+        data.Comment = Localization.Get("LevelCommentEmpty");
+        data.DisplayName = Localization.Get("LevelCommentDefaultName");
         callback(data);
     }
 
@@ -171,7 +168,7 @@ public class LevelCommentManager : BaseManager
     void _ReturnEmptyChallegeComment(System.Action<CloudCommentData> callback)
     {
         CloudCommentData data = new CloudCommentData();
-        data.Comment = I2.Loc.Localization.Get("LevelCommentChallengeEmpty");
+        data.Comment = Localization.Get("LevelCommentChallengeEmpty");
 
         callback(data);
     }

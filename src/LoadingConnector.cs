@@ -2,7 +2,6 @@
  * Cycles loadingLabel through zero to three dots, one step every half second.
  */
 using UnityEngine;
-using I2.Loc;
 
 public class LoadingConnector : MonoBehaviour {
 

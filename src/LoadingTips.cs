@@ -3,7 +3,6 @@
  * a UILabel it does nothing.
  */
 using UnityEngine;
-using I2.Loc;
 
 public class LoadingTips : MonoBehaviour {
     public LoadingTips()

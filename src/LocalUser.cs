@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Facebook.Unity;
 using System.Linq;
 using Newtonsoft.Json;
 using System.Collections.Generic;

@@ -1,12 +1,5 @@
 using UnityEngine;
 using System;
-using TDGA = TDGAAds;
-using TDGAMission = TDGAMissionEvent;
-using TDGACurrency = TDGACurrencyEvent;
-using SR = SDataPopAds.SRow;
-using RCS = ConfigPositionSetting;
-using RCD = ConfigDrawSpecialBangDef;
-using UnityEngine.UI;
 
 public class LoginStateDefaultImpl : LoginState
 {

@@ -33,6 +33,7 @@ public class MapController {
 		MoveToPortal,
 		StartMapFtue,
 		FlyBird,
+		Judgement = None,
 	}
 	MoveFlow m_moveToType = MoveFlow.None;
 

@@ -53,12 +53,12 @@ public class Match3Application : BaseApplication
 
     protected override State DoCreateState(int statEnum)
     {
-        switch ((TGameState)statEnum)
+        switch ((StateEnum)statEnum)
         {
-            case TGameState.GS_LOGIN:
+            case StateEnum.Login:
                 return new LoginStateDefaultImpl();
 
-            case TGameState.GS_MATCH3:
+            case StateEnum.Game:
                 return new GameStateDefaultImpl();
 
             default:
@@ -121,7 +121,7 @@ public class Match3Application : BaseApplication
         });
 
         StartCoroutine(LoadingRes("a", "b"));
-        ClipRoot = Instantiate(Resources.Load("StartObjects/NGUIClip")) as GameObject;
+        ClipRoot = GameObject.Instantiate(Resources.Load("StartObjects/NGUIClip")) as GameObject;
 
         GameObject gameRoot = GameObject.Find("NGUIRootGameArea");
         UIRoot myGameRoot = gameRoot.GetComponent<UIRoot>();
@@ -131,7 +131,7 @@ public class Match3Application : BaseApplication
         mUiRoot.maximumHeight = myGameRoot.maximumHeight;
         mUiRoot.minimumHeight = myGameRoot.minimumHeight;
 
-        Instantiate(Resources.Load("StartObjects/AudioController"));
+        GameObject.Instantiate(Resources.Load("StartObjects/AudioController"));
     }
 
     public virtual void OnInit()
@@ -926,7 +926,7 @@ public class Match3Application : BaseApplication
         SetLoadingProgress(98.0f);
         yield return 0;
 
-        ChangeState((int)TGameState.GS_LOGIN);
+        ChangeState((int)StateEnum.Login);
         SetLoadingProgress(100.0f);
         yield return 0;
 
@@ -1091,7 +1091,7 @@ public class Match3Application : BaseApplication
             return m_gameArea;
         }
 
-        GameObject goGameArea = Instantiate(Resources.Load("StartObjects/GameArea")) as GameObject;
+        GameObject goGameArea = GameObject.Instantiate(Resources.Load("StartObjects/GameArea")) as GameObject;
         goGameArea.transform.parent = UIWindowManager.Singleton.GameAnchorObject[1].transform;
         goGameArea.name = "GameArea";
 
@@ -1100,7 +1100,7 @@ public class Match3Application : BaseApplication
         goGameArea.transform.localScale = Vector3.one;
         m_gameArea = goGameArea;
 
-        GameObject goBgPrefap = Instantiate(Resources.Load("StartObjects/BgDust")) as GameObject;
+        GameObject goBgPrefap = GameObject.Instantiate(Resources.Load("StartObjects/BgDust")) as GameObject;
         if (goBgPrefap != null)
         {
             goBgPrefap.transform.parent = GlobalVars.cameraGame.transform;
@@ -1143,11 +1143,11 @@ public class Match3Application : BaseApplication
 
     protected override void OnContinuousLogin(bool interrupt)
     {
-        if (BaseSingleton.ContinuousLoginCount == 3)
+        if (ContinuousLoginCount == 3)
         {
 
         }
-        else if (BaseSingleton.ContinuousLoginCount == 7)
+        else if (ContinuousLoginCount == 7)
         {
 
         }

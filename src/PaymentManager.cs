@@ -3,14 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using Match3;
-using Match3.Animation.Scene;
-using Match3.Cookies;
-using DeviceVar = Match3.Cookies.DeviceVar;
 using CodeStage.AntiCheat.ObscuredTypes;
-using TDGAUnitySDK;
 using GameAnalyticsSDK;
-using MiniJSON;
 using Adsforce;
 public class PaymentManager
 {
@@ -775,7 +769,7 @@ public class PaymentManager
                     GameEnviroment.Instance.CurSkin == SkinName.JewelCrush)
                 {
                     string sku_type = m_currentPayingItem.isSubscription ? "subs" : "inapp";
-                    AdsforceApi.googleZFReportWithProductPrice(m_currentPayingSubItem.Price.ToString(), GameEnviroment.Instance.Currency, GameEnviroment.Instance.base64Str, jobject["signature"].ToString(), jobject["json"].ToString());
+                    AdsforceApi.googleZFReportWithProductPrice(m_currentPayingSubItem.Price.ToString(), GameEnviroment.Instance.Currency, GameEnviroment.Instance.base64Str, jobject["signature"].ToString(), jobject["json"].ToString(), null);
                 }
                 if(!m_currentPayingItem.isSubscription)
                     GameAnalytics.NewBusinessEventGooglePlay(GameEnviroment.Instance.Currency, (int)(m_currentPayingSubItem.Price * 100), i_type, m_currentPayingItem.ItemName, GlobalVars.ResourceSource, jobject["json"].ToString(), jobject["signature"].ToString());               
@@ -879,6 +873,12 @@ public class PaymentManager
             GlobalVars.ResourceSource = string.Empty;
             Match3Application.ResetCustomDimensions();
         }
+    }
+    public enum PurchaseMethod
+    {
+        None,
+        Unity_IAP,
+        WP_MG
     }
     public enum PaymentGiveType
     {

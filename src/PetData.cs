@@ -1,5 +1,4 @@
 using System;
-using telritra.pets;
 using UnityEngine;
 
 [Serializable]

@@ -601,7 +601,7 @@ public class PetManager : BaseManager
 				if (petObj != null)
 				{
 					petObj.collectPower = 0;
-					if (petObj.petData.collectColor != TBlockColor.BLOCK_NO_TYPE)
+					if (petObj.petData.collectColor != TBlockColor.None)
 					{
 						m_petsCollectColorInGame.Add(petObj.petData.collectColor, petObj);
 					}
@@ -652,7 +652,7 @@ public class PetManager : BaseManager
 
 	public bool NeedCollectPower(TBlockColor color)
 	{
-		if (color == TBlockColor.BLOCK_NO_TYPE)
+		if (color == TBlockColor.None)
 		{
 			return false;
 		}

@@ -57,7 +57,7 @@ public class UIAdsGetCoins : UIWindow
     public override void OnShow()
     {
         base.OnShow();
-        goldNum = GlobalVars.Ads.GetAdData<int>(videoid, PlacementProperty.PlacementID, "number");
+        goldNum = GlobalVars.Ads.GetAdData<int>(videoid, GameEnviroment.Instance.AdsCoins, "number");
         m_msgLbl.text = string.Format(Localization.Get("CloseStoreWatchVideo"), goldNum);
     }
 
@@ -84,7 +84,7 @@ public class UIAdsGetCoins : UIWindow
         }
 
         TDGAVirtualCurrency.OnReward(goldNum, "Ads");
-        UINewItem.ShowItems();
+        UINewItem.ShowItems(null);
     }
 
     #endregion

@@ -238,7 +238,7 @@ public class UIBaggage : UIWindow
 
     public static string GetTimeCountDownString(TimeSpan span)
     {
-        if (GameEnviroment.Instance.CurLanguage == LANGUAGE.ENGLISH)
+        if (GameEnviroment.Instance.CurLanguage == Language.English)
         {
             return StringHelper.GetTimeCountDownString(span);
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TalkingDataGA;
 
 public class UIBuyPetPosition : UIWindow
 {

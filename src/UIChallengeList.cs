@@ -3,7 +3,6 @@ using UnityEngine.Analytics;
 using System.Linq;
 using System;
 using System.Collections.Generic;
-using Game.Json;
 
 public class UIChallengeList : UIWindow
 {
@@ -252,7 +251,7 @@ public class UIChallengeList : UIWindow
             }
             else
             {
-                if(CloudLoginManager.Instance.CurrentUser.UserType == EUserType.Guest)
+                if(CloudLoginManager.Instance.CurrentUser.UserType == KiiUserType.Guest)
                 {
                     UIWindowManager.Singleton.CreateWindow<UIChangeName>().ShowChangeNameUI("需要填写昵称或进行账号登陆来参加挑战赛", TryToStartChallenge);
                 }
@@ -369,7 +368,7 @@ public class UIChallengeList : UIWindow
         {
             m_isClick = false;
 
-            if (BaseApplication.BaseSingleton.CurStateEnum == TAppState.AppLogin)
+            if (BaseApplication.BaseSingleton.CurStateEnum == StateEnum.Login)
             {
                 LoginState.Instance.PopUpStoreUI(UIStore.StoreTab.COIN, true);
             }
@@ -798,7 +797,7 @@ public class UIChallengeList : UIWindow
             //please make sure this window will not show up when game start.
             HideWindow(true);
             PetManager.Singleton.LoadPetsForGame();
-            BaseApplication.BaseSingleton.ChangeStateNextFrame((int)TAppState.AppGame);
+            BaseApplication.BaseSingleton.ChangeStateNextFrame((int)StateEnum.Game);
             CameraEffectManager.Singleton.EndBlurRapid();
             GlobalVars.EnterGame();
         }, 20, null);

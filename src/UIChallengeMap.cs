@@ -159,7 +159,7 @@ public class UIChallengeMap : UIWindow
             m_MapHead.transform.localPosition = m_stages[0].transform.localPosition;
         }
 
-        if (GameLogic.Singleton.IsStageFinish() && GameLogic.Singleton.GetFailReason() == eBonusStatus.COMPLETE)
+        if (GameLogic.Singleton.IsStageFinish() && GameLogic.Singleton.GetFailReason() == TGameFailReason.None)
         {
             m_playRoadAim = true;
         }

@@ -65,7 +65,7 @@ public class UIChallengeNotice : UIWindow
             SetReward();
         else
             SetFirstPassReward();
-        if (GameEnviroment.Instance.CurLanguage == eLanguage.ZH_CN)
+        if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
         {
             m_goldChinese.gameObject.SetActive(true);
             m_goldEnglise.gameObject.SetActive(false);

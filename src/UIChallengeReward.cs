@@ -131,7 +131,7 @@ public class UIChallengeReward : UIWindow
         {
             WindowHelper.LoadingData(this, true, () =>
             {
-                UIMessageBox.Show(LocalizationManager.instance.Get("UIChallengeRewardErr2"), true, () =>
+                UIMessageBox.Show(Localization.Get("UIChallengeRewardErr2"), true, () =>
                 {
                     BaseApplication.BaseSingleton.mCurGameState.ClosePopUpWindow();
                 }, "通知");

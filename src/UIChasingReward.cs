@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using UnityEngine.UI;
 using UnityEngine.Analytics;
 
 public class UIChasingReward : UIWindow 

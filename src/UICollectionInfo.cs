@@ -76,7 +76,7 @@ public class UICollectionInfo : UIWindow
     {
         base.OnShow();
 
-        if (GameEnviroment.Instance.CurLanguage == Data.Support_Languages.English)
+        if (GameEnviroment.Instance.CurLanguage == Language.English)
         {
             GetChildComponent<UILabel>("DesNew").SetActive(false);
         }

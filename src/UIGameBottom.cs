@@ -743,14 +743,14 @@ public class UIGameBottom : UIWindow
 		bool isHaveSpace = false;
 		bool isHavePrefer = false;
 		for (int i = 0; i < stageData.CollectSpecial.Length; i++) {
-			if (stageData.CollectColors[i] >= TBlockColor.Special1 && stageData.CollectColors[i] <= TBlockColor.Special14) {
+			if (stageData.CollectColors[i] >= TBlockColor.LineBomb && stageData.CollectColors[i] <= TBlockColor.Flame) {
 				isHaveSpace = true;
 				break;
 			}
 		}
 		
 		for (int i = 0; i < stageData.CollectColors.Length; i++) {
-			if (stageData.CollectColors[i] >= TBlockColor.Color1 && stageData.CollectColors[i] <= TBlockColor.Color6) {
+			if (stageData.CollectColors[i] >= TBlockColor.Purple && stageData.CollectColors[i] <= TBlockColor.Cyan) {
 				isHavePrefer = true;
 			}
 			if (stageData.CollectColors[i] == TBlockColor.Nut1 || stageData.CollectColors[i] == TBlockColor.Nut2) {

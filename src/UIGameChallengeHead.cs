@@ -1,18 +1,14 @@
 using System;
 using System.Linq;
-using Facebook.Unity;
 
 using Ionic.Zlib;
-using JsonFx.Json;
 
 using Newtonsoft.Json;
 
 using UnityEngine;
 using Random = System.Random;
 using Hashtable = System.Collections.Hashtable;
-using UnityEngine.UI;
 using UnityEngine.Purchasing;
-using Stores;
 using UnityEngine.Analytics;
 
 
@@ -463,7 +459,7 @@ public class UIGameChallengeHead : UIWindow
         {
             var id = PetManager.Singleton.PetsUsedInChallenge[i];
             PetObj petPower = PetManager.Singleton.GetPetObj(id);
-            if (id == PetEnum.Pet_Empty)
+            if (id == PetEnum.None)
             {
                 m_pets[i].transform.parent.gameObject.SetActive(false);
                 continue;
@@ -492,7 +488,7 @@ public class UIGameChallengeHead : UIWindow
             
                 m_petCollectImgs[i].spriteName = "GamePetCollect" + (int)petPower.petData.collectColor;
                 m_progress[i].spriteName = "ChargeBar" + (int)petPower.petData.collectColor;
-                if (petPower.petData.type != PetType.CollectPower)
+                if (petPower.petData.type != PetType.PetType_Initiative)
                 {
                     m_petCollectImgs[i].gameObject.SetActive(false);
                     m_progress[i].gameObject.SetActive(false);

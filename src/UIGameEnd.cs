@@ -510,7 +510,7 @@ public class UIGameEnd : UIWindow
                 FestivalManager.Instance.ShowFestivalMap();
             }
             else
-                GameState.Instance.PopUpRetryUI();
+                GameState.Instance.PopUpRetryUI(true);
         });
     }
 

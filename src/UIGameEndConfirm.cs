@@ -161,7 +161,7 @@ public class UIGameEndConfirm : UIWindow
 
         if (GameEnviroment.Instance.CurSkin == SkinName.ToyCrush)
         {
-            if (GameEnviroment.Instance.CurLanguage == SystemLanguage.ChineseSimplified)
+            if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
             {
                 normalItemIcon.transform.localPosition = new Vector3(-78, 124, 0);
             }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Analytics;
 using System;
-using WechatTDMiniGame;
 
 public class UIGiftGuide : UIWindow
 {

@@ -7,7 +7,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using WechatTDMiniGame;
 
 
 public class UIGiftTime : UIWindow

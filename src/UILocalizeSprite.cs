@@ -42,7 +42,7 @@ public class UILocalizeSprite : MonoBehaviour
                 sprite.spriteName = englishName;
             }
         }
-        else if (GameEnviroment.Instance.CurLanguage == Language.SimplifedChinese)
+        else if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
         {
             if(chinese != null)
             {

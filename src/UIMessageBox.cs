@@ -8,7 +8,7 @@
  */
 using System;
 using UnityEngine;
-using BaseApplication;
+using static BaseApplication;
 
 public class UIMessageBox : UIWindow
 {

@@ -1,15 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
-class RunningRoles
-{
-    public Transform trans;
-    public string name;
-    public float speed;
-    public bool bActive;
-}
 public class UIPassOthers : UIWindow {
     const float OutsidePos = -450f;
     const float IdlePos = -200f;

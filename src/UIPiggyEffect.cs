@@ -106,7 +106,7 @@ public class UIPiggyEffect : UIWindow
         if (LocalUser.Current.StageAvailableCount == GlobalVars.CurStageNum
             && LocalUser.Current.FinishedStageCount < GlobalVars.CurStageNum
             && hardStage != null && GameLogic.Singleton.IsStageFinish()
-            && GameLogic.Singleton.GetFailReason() == FailReason.NONE)
+            && GameLogic.Singleton.GetFailReason() == TGameFailReason.None)
         {
             GameState.Instance.PopUpWindow(UIWindowManager.Singleton.GetUIWindow<UIDevilRewards>());
         }
@@ -152,12 +152,12 @@ public class UIPiggyEffect : UIWindow
                 posFrom = UIToolkits.GetUIObjectScreenPos(starsPos[i], CurCamera);
                 if (PiggyManager.Instance.IsPiggyFull())
                 {
-                    FlyEffectManager.Singleton.AddFlyEffect(FlyEffectManager.EffectSprite.UISIngleSprite, "slot-star-star-big", "ItemToPiggy", "ScoreGetStar" + i,
+                    FlyEffectManager.Singleton.AddFlyEffect(EffectSprite.UISIngleSprite, "slot-star-star-big", "ItemToPiggy", "ScoreGetStar" + i,
                     posFrom, posTo, 0, i * 0.4f, () => { CoinFullEffect(); });
                 }
                 else
                 {
-                    FlyEffectManager.Singleton.AddFlyEffect(FlyEffectManager.EffectSprite.UISIngleSprite, "slot-star-star-big", "ItemToPiggy", "ScoreGetStar" + i,
+                    FlyEffectManager.Singleton.AddFlyEffect(EffectSprite.UISIngleSprite, "slot-star-star-big", "ItemToPiggy", "ScoreGetStar" + i,
                     posFrom, posTo, 0, i * 0.4f, () =>
                     {
                         currStarCount++;
@@ -223,7 +223,7 @@ public class UIPiggyEffect : UIWindow
             for (int i = 0; i < stars; i++)
             {
                 posFrom = UIToolkits.GetUIObjectScreenPos(starsPos[i], CurCamera);
-                FlyEffectManager.Singleton.AddFlyEffect(FlyEffectManager.EffectSprite.UISIngleSprite, "slot-star-star-big", "ItemToPiggy", "ScoreGetStar" + i,
+                FlyEffectManager.Singleton.AddFlyEffect(EffectSprite.UISIngleSprite, "slot-star-star-big", "ItemToPiggy", "ScoreGetStar" + i,
                     posFrom, posTo, 0, i *0.2f, () => { CoinFullEffect(); });
             }
         });
@@ -253,7 +253,7 @@ public class UIPiggyEffect : UIWindow
         Vector2 posFrom = UIToolkits.GetUIObjectScreenPos(m_coinTo, CurCamera);
         int rand = UnityEngine.Random.Range(1, 6);
         Vector2 posTo = UIToolkits.GetUIObjectScreenPos(GetChildComponent<Transform>("FullTo" + rand), CurCamera);
-        FlyEffectManager.Singleton.AddFlyEffect(FlyEffectManager.EffectSprite.UISIngleSprite, "slot-star-star-big", "PiggyCoinFull", "ScoreGetStar",
+        FlyEffectManager.Singleton.AddFlyEffect(EffectSprite.UISIngleSprite, "slot-star-star-big", "PiggyCoinFull", "ScoreGetStar",
                    posFrom, posTo, 0.3f, 0, null);
     }
 
@@ -286,7 +286,7 @@ public class UIPiggyEffect : UIWindow
             {
                 int rand = UnityEngine.Random.Range(1, 6);
                 posFrom = UIToolkits.GetUIObjectScreenPos(GetChildComponent<Transform>("ItemFrom" + rand), CurCamera);
-                FlyEffectManager.Singleton.AddFlyEffect(FlyEffectManager.EffectSprite.UISIngleSprite, item.Key.ToString(), "ItemToPiggy", "ScoreGetStar",
+                FlyEffectManager.Singleton.AddFlyEffect(EffectSprite.UISIngleSprite, item.Key.ToString(), "ItemToPiggy", "ScoreGetStar",
                    posFrom, posTo, 0, i * 0.2f, null);
             }
         }

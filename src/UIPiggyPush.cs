@@ -6,7 +6,6 @@
  * or as soon as it is shown while the bank cannot open.
  */
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.Analytics;
 
 public class UIPiggyPush : UIWindow

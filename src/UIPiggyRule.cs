@@ -3,7 +3,6 @@
  * runs before the button is looked up.
  */
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 public class UIPiggyRule : UIWindow 
 {

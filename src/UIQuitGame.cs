@@ -171,7 +171,7 @@ public class UIQuitGame : UIWindow
 		{
 			// Simplified Chinese shows the stage number through StringHelper.GetChineseNumber.
 			// Other languages use plain digits, so stage 12 shows as "第 12 关".
-			if (GameEnviroment.Instance.CurLanguage == Language.S_CH)
+			if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
 			{
 				childComponent.text = "第 " + StringHelper.GetChineseNumber(GlobalVars.CurStageNum) + " 关";
 			}

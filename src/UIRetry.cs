@@ -104,11 +104,11 @@ public class UIRetry : UIWindow
 
         AddChildComponentMouseClick("RemoveAdsBtn", () =>
         {
-            PaymentManager.GetInstance().Pay(PaymentID.RemoveAds, () =>
+            PaymentManager.GetInstance().Pay((int)PayIndex.RemoveAds, () =>
             {
                 GlobalVars.Ads.HasBuyRemoveAds = true;
                 m_removeAdsBtn.gameObject.SetActive(false);
-            }, PurchaseMethod.None);
+            }, PaymentManager.PurchaseMethod.None);
         });
 
         AddChildComponentMouseClick("CloseBtn", () =>
@@ -645,7 +645,7 @@ public class UIRetry : UIWindow
             #region 更新本地信息
             if (GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal)
             {
-                if (GameEnviroment.Instance.CurLanguage == LanguageType.CHINESE)
+                if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
                 {
                     m_levelLabel.text = "第" + StringHelper.GetChineseNumber(GlobalVars.CurStageNum) + "关";
                 }
@@ -1175,7 +1175,7 @@ public class UIRetry : UIWindow
                 LocalUser.Current.GameStatistics.GetStageStatistics().EndPlay();
 
 
-            if (GameLogic.Singleton.GetFailReason() != TGameFailReason.InvalidReason)
+            if (GameLogic.Singleton.GetFailReason() != TGameFailReason.None)
             {
                 if (GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal)
                 {
@@ -1207,7 +1207,7 @@ public class UIRetry : UIWindow
             }
 
             if (GameLogic.Singleton.IsStageFinish()
-                && GameLogic.Singleton.GetFailReason() == TGameFailReason.InvalidReason)
+                && GameLogic.Singleton.GetFailReason() == TGameFailReason.None)
             {
                 m_bWin = true;
                 DB.SetInt("ContinuousFailCount", 0);
@@ -1484,7 +1484,7 @@ public class UIRetry : UIWindow
 
         if (GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal)
         {
-            if (GameEnviroment.Instance.CurLanguage == LanguageType.CHINESE)
+            if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
             {
                 m_levelLabel.text = "第" + StringHelper.GetChineseNumber(GlobalVars.CurStageNum) + "关";
             }

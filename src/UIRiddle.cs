@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using BaseApplication;
+using static BaseApplication;
 
 /// <summary>
 /// Used to manage current window
@@ -382,7 +382,7 @@ public class UIRiddle : UIWindow
         m_progressImg.fillAmount = totalProgress / (float)maxProgress;
         m_progressTxt.text = string.Format("{0}/{1}", totalProgress, maxProgress);
         //title
-        if (GameEnviroment.Instance.CurLanguage == LanguageType.Chinese)
+        if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
         {
             m_titleTxt.text = "宝藏" + StringHelper.GetChineseNumber(stageNum);
         }

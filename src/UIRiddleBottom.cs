@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using BaseApplication;
+using static BaseApplication;
 
 public class UIRiddleBottom : UIWindow {
 
@@ -82,7 +82,7 @@ public class UIRiddleBottom : UIWindow {
         m_items = new Transform[m_rewards.Count];
         for (int i = 0; i < m_rewards.Count; ++i)
         {
-            GameObject obj = Instantiate(itemTrans.gameObject) as GameObject;
+            GameObject obj = GameObject.Instantiate(itemTrans.gameObject) as GameObject;
             obj.transform.parent = itemTrans.parent;
             obj.transform.localScale = Vector3.one;
             obj.transform.localPosition = new Vector3(-180 + i % 4 * 120, 70 - i / 4 * 140);
@@ -137,7 +137,7 @@ public class UIRiddleBottom : UIWindow {
         }
         for (int i = 0; i < m_items.Length; ++i)
         {
-            Destroy(m_items[i].gameObject);
+            GameObject.Destroy(m_items[i].gameObject);
         }
         m_items = null;
     }

@@ -74,7 +74,7 @@ public class UIRiddleReduceTime : UIWindow
         // heads.
         for (int i = 0; i < m_frientHead.Count; ++i)
         {
-            Destroy(m_frientHead[i]);
+            GameObject.Destroy(m_frientHead[i]);
         }
         m_frientHead.Clear();
     }

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
-using UnityEngine.UI;
 using UnityEngine.Analytics;
-using Kii;
 using System.Linq;
 
 public class UIStageInfo : UIWindow
@@ -488,7 +486,7 @@ public class UIStageInfo : UIWindow
             }
             else
             {
-                if (GameEnviroment.Instance.CurLanguage == eLanguage.CHINESE)
+                if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
                 {
                     stageLabel.text = "第 " + StringHelper.GetChineseNumber(GlobalVars.CurStageNum) + " 关";
                 }
@@ -792,7 +790,7 @@ public class UIStageInfo : UIWindow
             HudManager.Instance.HideAllItem();
             UILoading.ShowLoading(delegate ()
             {
-                BaseApplication.BaseSingleton.ChangeStateNextFrame(StateEnum.Game);
+                BaseApplication.BaseSingleton.ChangeStateNextFrame((int)StateEnum.Game);
                 CameraEffectManager.Singleton.EndBlurRapid();
                 GlobalVars.EnterGame();
             }

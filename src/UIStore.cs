@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Facebook.Unity;
 using UnityEngine.Analytics;
-using Kii;
 
 
 public class UIStore : UIWindow
@@ -370,7 +368,7 @@ public class UIStore : UIWindow
                     if (LocalUser.Current.Coins >= bag.Price)
                     {
                         String msg = String.Format("确定要购买 {0} 礼包吗？", bag.Name);
-                        if (GameEnviroment.Instance.CurLanguage == SystemLanguage.Afrikaans)
+                        if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
                         {
                             UIMessageBox.SetFontSize(40);
                         }

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
-using UnityEngine.UI;
 
 public class UISubscribe : UIWindow
 {
@@ -123,7 +122,7 @@ public class UISubscribe : UIWindow
                 return;
             }
             
-            PaymentManager.GetInstance().BuySubscribe(22, SubscribeManager.Instance.OnSubscribeSuccess, PurchaseMethod.None);
+            PaymentManager.GetInstance().BuySubscribe(22, SubscribeManager.Instance.OnSubscribeSuccess, PaymentManager.PurchaseMethod.None);
             AnalyticsEvent.Custom("Subscribe:click_free", null);
         }
     }

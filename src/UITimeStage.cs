@@ -10,7 +10,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class UITimeStage : UIWindow
 {
@@ -431,7 +430,7 @@ public class UITimeStage : UIWindow
                     {
                         m_stageState[i].gameObject.SetActive(false);
                         m_stageInfo[i].gameObject.SetActive(true);
-                        FlyEffectManager.Singleton.AddTweenerAnim("ShowTimeBoxStageAlpha", m_stageInfo[i].transform);
+                        FlyEffectManager.Singleton.AddTweenerAnim("ShowTimeBoxStageAlpha", m_stageInfo[i].transform, null);
                     }
                 }
                 m_btnHowToPlay.isEnabled = true;

@@ -6,7 +6,6 @@
  */
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class UITimeStageInfo : UIWindow
 {

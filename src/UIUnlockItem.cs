@@ -218,7 +218,7 @@ public class UIUnlockItem : UIWindow
 
 		UILabel countLabel = m_items[index].FindChild<UILabel>("UnlockitemCount");
 		UISprite countSprite = m_items[index].FindChild<UISprite>("UnlockitemImg");
-		if (GameEnviroment.Instance.CurLanguage == TLanguageType.SimpleChinese)
+		if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
 		{
 			countLabel.text = " x " + m_rewards[index].Value;
 		}

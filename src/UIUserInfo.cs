@@ -9,9 +9,6 @@
  */
 using System;
 using System.Collections.Generic;
-using BaseCloudData;
-using Core;
-using KiiCorp.Cloud.Storage;
 using UnityEngine;
 using UnityEngine.Analytics;
 
@@ -237,7 +234,7 @@ public class UIUserInfo : UIWindow
 		}
 		else
 		{
-			WindowHelper.LoadingData(this, val: false);
+			WindowHelper.LoadingData(this, bShowWindow: false);
 		}
 	}
 

@@ -5,7 +5,6 @@
  * the heart. OnShow restores the watch texts and picture.
  */
 using System;
-using Core;
 using UnityEngine;
 using UnityEngine.Analytics;
 

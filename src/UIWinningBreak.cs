@@ -44,11 +44,11 @@ public class UIWinningBreak : UIWindow
     {
         base.OnShow();
 
-        if (GameEnviroment.Instance.CurLanguage == LanguageType.ChineseSimplified)
+        if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
         {
             // Simplified Chinese shows the stage number through GetChineseNumber, and other
             // languages show its plain digits.
-            labelTitle.text = "第 " + GlobalVars.CurStageNum.GetChineseNumber() + " 关";
+            labelTitle.text = "第 " + StringHelper.GetChineseNumber(GlobalVars.CurStageNum) + " 关";
         }
         else
         {

@@ -6,7 +6,6 @@
  * reached reward and updates the cache; otherwise it snaps the arrow. OnUpdate refreshes the
  * countdown while the window is visible.
  */
-using Ixrotec.Helpers;
 using UnityEngine;
 
 public class UIWinningStreak : UIWindow

@@ -1,0 +1,6 @@
+// Achievement category (column 6 of the Archivement table).
+public enum ArchivementType
+{
+    Normal,
+    Special,
+}

@@ -1,0 +1,8 @@
+/*
+ * Operation a CloudBucket builds its URL for.
+ */
+public enum BucketOpt
+{
+    Query,
+    Delete
+}

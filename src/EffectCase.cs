@@ -1,0 +1,9 @@
+// How a FlyEffectData moves.
+public enum EffectCase
+{
+    Straight,
+    Attractor,
+    AttractorReverse,
+    TweenerFly,
+    TweenerAttach,
+}

@@ -1,0 +1,8 @@
+/*
+ * What HudManager.PlayFlyEffect flies to the HUD.
+ */
+public enum HudFlyEffect
+{
+    Gold,
+    PetPoint
+}

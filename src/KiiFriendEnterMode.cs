@@ -1,0 +1,6 @@
+/*
+ * How a friend came into the friend list (CloudFriendData.EnterMode).
+ */
+public enum KiiFriendEnterMode
+{
+}

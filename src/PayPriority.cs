@@ -1,0 +1,5 @@
+// Priority of PaymentManager's payment channel.
+public enum PayPriority
+{
+    Normal
+}

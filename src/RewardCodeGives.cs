@@ -1,0 +1,6 @@
+/*
+ * What a reward code gives (CloudReward.RewardType).
+ */
+public enum RewardCodeGives
+{
+}

@@ -1,0 +1,6 @@
+/*
+ * Kind of a reward code (CloudReward.CodeType).
+ */
+public enum RewardCodeType
+{
+}

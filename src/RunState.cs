@@ -1,0 +1,9 @@
+// Animation state of the running role in UIPassOthers.
+public enum RunState
+{
+    Outside,
+    Passing,
+    End,
+    FailedRunning,
+    Failed,
+}

@@ -1,0 +1,11 @@
+/*
+ * Progress of a social (Facebook) login, kept by SocialLoginManager.
+ */
+public enum SocialLoginState
+{
+    UnLogin,
+    LoginingToSDK,
+    LoginingToKii,
+    Success,
+    Failed
+}

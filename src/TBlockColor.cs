@@ -1,0 +1,43 @@
+// Colour of a block, and the kinds a stage can ask to collect (StageData.CollectColors).
+// 1..6 are the block colours (GetRandomColor: 1 + n % ColorCount), 7 the unused seventh colour;
+// sprites are "Item" + number (Nut1 = Item8, Nut2 = Item9); BigGrid n = 13 + n; Flower n = 35 + colour n.
+// LineBomb..Flame are the fourteen special kinds a stage can collect.
+public enum TBlockColor
+{
+    None = 0,
+    Purple = 1,
+    Green = 2,
+    Blue = 3,
+    Yellow = 4,
+    Red = 5,
+    Cyan = 6,
+    NotInUse = 7,
+    Nut1 = 8,
+    Nut2 = 9,
+    Jelly = 10,
+    Stone = 11,
+    SelfGrowBlock = 12,
+    WenXiang = 13,
+    BigGrid1 = 14,
+    BigGrid2 = 15,
+    BigGrid3 = 16,
+    LineBomb = 17,
+    Bomb = 18,
+    XBomb = 19,
+    ColorBomb = 20,
+    FlyBomb = 21,
+    Virus = 22,
+    FissionVirus = 23,
+    SuperVirus = 24,
+    TimeBomb = 25,
+    RandomBox = 26,
+    Syrup = 27,
+    Bee = 28,
+    ColorBubble = 29,
+    Flame = 30,
+    Flower = 31,
+    Bomb_Bomb = 32,
+    ColorBomb_ColorBomb = 33,
+    Flower1 = 36,
+    Flower6 = 41,
+}
