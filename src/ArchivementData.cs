@@ -1,7 +1,7 @@
-using System.Collections.Generic;
-
 // One achievement: its row of the Archivement table (id, tier targets, rewards, image, type, order,
 // block colour) and the player's progress (tier index, count reached, state).
+using System.Collections.Generic;
+
 public class ArchivementData
 {
     public ArchivementIDEnum id;

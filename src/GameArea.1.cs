@@ -359,10 +359,11 @@ public partial class GameArea
         return moved;
     }
 
-    // Fills the empty cell (x, y) with the nearest block above it in its column (or out of a portal), or a new block
-    // (newBlocks: how many the column has made in this pass, stacked above the birth cell).
+    // Fills the empty cell (x, y) with the nearest block above it in its column (or out of a portal); when none can
+    // come, a birth cell passed on the way makes a new one (newBlocks: how many the column has made in this pass).
     private bool FillFromAbove(int x, int y, ref int newBlocks)
     {
+        int birthY = -1;
         for (int cy = y; cy >= GameLogic.BlockYStart; cy--)
         {
             if (PlayingStageData.CheckFlag(x, cy, GridFlag.PortalEnd))
@@ -378,18 +379,15 @@ public partial class GameArea
                     }
                     return true;
                 }
-                return false;
+                return GenAtBirth(x, y, birthY, ref newBlocks);
             }
-            bool topOfColumn = cy == 0 || HasRopes(x, cy, TDirection.EDir_Up) || !PlayingStageData.CheckDropAble(x, cy - 1);
-            if (topOfColumn)
+            if (PlayingStageData.CheckBirth(x, cy, TSpecialBlock.Normal))
             {
-                if (PlayingStageData.CheckBirth(x, cy, TSpecialBlock.Normal))
-                {
-                    GenBlock(x, y, cy, cy - 1 - newBlocks);
-                    newBlocks++;
-                    return true;
-                }
-                return false;
+                birthY = cy;
+            }
+            if (cy == 0 || HasRopes(x, cy, TDirection.EDir_Up) || !PlayingStageData.CheckDropAble(x, cy - 1))
+            {
+                return GenAtBirth(x, y, birthY, ref newBlocks);
             }
             LogicBlock above = m_blocks[x, cy - 1];
             if (above != null)
@@ -399,10 +397,21 @@ public partial class GameArea
                     MoveBlock(new Position(x, cy - 1), new Position(x, y), new Position(x, cy - 1));
                     return true;
                 }
-                return false;
+                return GenAtBirth(x, y, birthY, ref newBlocks);
             }
         }
-        return false;
+        return GenAtBirth(x, y, birthY, ref newBlocks);
+    }
+
+    private bool GenAtBirth(int x, int y, int birthY, ref int newBlocks)
+    {
+        if (birthY < 0)
+        {
+            return false;
+        }
+        GenBlock(x, y, birthY, birthY - 1 - newBlocks);
+        newBlocks++;
+        return true;
     }
 
     // Slides a block that cannot fall straight down one cell down-left or down-right, where no column feeds that cell.

@@ -69,6 +69,7 @@ public partial class GameLogic
             }
         }
         bHaveFtue = CheckNeedFTUE();
+        timerMoveBlock.Stop();
         m_bReadyToStart = 0;
         m_failReason = TGameFailReason.None;
         m_gameArea.SetActive(true);

@@ -440,7 +440,7 @@ public partial class GameLogic
             }
         }
 
-        if (m_gameFlow == TGameFlow.EGameState_Playing && Timer.GetGameTimeSinceStartUp() - m_curStateStartTime > ShowNoPossibleExhangeTextTime)
+        if (m_gameFlow == TGameFlow.EGameState_ResortAnim && Timer.GetGameTimeSinceStartUp() - m_curStateStartTime > ShowNoPossibleExhangeTextTime)
         {
             PlayAutoResortEffect();
         }
