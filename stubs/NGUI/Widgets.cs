@@ -130,8 +130,9 @@ public class UIPanel : UIRect
 	}
 }
 
+// An atlas holds no art here; its material is a blank placeholder.
 public class UIAtlas : MonoBehaviour
 {
-	public Material spriteMaterial;
+	public Material spriteMaterial = new Material((Shader)null);
 	public UIAtlas replacement;
 }

@@ -17,7 +17,9 @@
 // - Any other token adds a component: its type name (simple, or full with namespace; looked up in all
 //   loaded assemblies) and then space-separated field=value pairs that set public fields or properties.
 //   Values: numbers, true/false, enum member names (A,B for flags), "quoted strings" (with \" \\ \n
-//   escapes), vectors and colours as comma lists (1,0.5,0 or r,g,b,a).
+//   escapes), vectors and colours as comma lists (1,0.5,0 or r,g,b,a), and @path for a reference to an
+//   object of the same layout (path from the root, e.g. @Atlas or @Board/Title; the component of the
+//   field's type on it, or the GameObject itself).
 // The result is a prefab asset: it is outside the scene and gets no messages; Instantiate it to use it.
 using System;
 using System.Collections.Generic;
@@ -49,6 +51,7 @@ namespace UnityEngine
         {
             GameObject root = null;
             var stack = new List<GameObject>();
+            var refs = new List<Action<GameObject>>();
             for (int n = 0; n < lines.Length; n++)
             {
                 string line = lines[n].TrimEnd();
@@ -76,7 +79,7 @@ namespace UnityEngine
                 {
                     try
                     {
-                        ApplyToken(go, tokens[i].Trim());
+                        ApplyToken(go, tokens[i].Trim(), refs);
                     }
                     catch (Exception ex)
                     {
@@ -86,6 +89,8 @@ namespace UnityEngine
             }
             if (root == null)
                 Debug.LogError(file + ": no objects");
+            else
+                foreach (var resolve in refs) resolve(root);
             return root;
         }
 
@@ -116,7 +121,7 @@ namespace UnityEngine
             return tokens;
         }
 
-        static void ApplyToken(GameObject go, string token)
+        static void ApplyToken(GameObject go, string token, List<Action<GameObject>> refs)
         {
             int eq = token.IndexOf('=');
             int space = token.IndexOf(' ');
@@ -140,7 +145,14 @@ namespace UnityEngine
             Component c = type == typeof(Transform) ? go.transform : go.GetComponent(type) ?? go.AddComponent(type);
             if (space < 0) return;
             foreach (var pair in ParsePairs(token.Substring(space + 1)))
-                SetMember(c, pair.Key, pair.Value);
+            {
+                if (pair.Value.StartsWith("@"))
+                {
+                    string name = pair.Key, path = pair.Value.Substring(1);
+                    refs.Add(root => SetReference(c, name, root, path));
+                }
+                else SetMember(c, pair.Key, pair.Value);
+            }
         }
 
         static List<KeyValuePair<string, string>> ParsePairs(string s)
@@ -195,6 +207,18 @@ namespace UnityEngine
                 return;
             }
             throw new FormatException(c.GetType().Name + " has no public field or property " + name);
+        }
+
+        static void SetReference(Component c, string name, GameObject root, string path)
+        {
+            Transform t = path == root.name ? root.transform : root.transform.Find(path);
+            FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
+            if (t == null || f == null)
+            {
+                Debug.LogError(root.name + ": no object " + path + " or field " + c.GetType().Name + "." + name);
+                return;
+            }
+            f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(f.FieldType));
         }
 
         // Quoted values arrive with a leading '"' (and escapes already resolved).

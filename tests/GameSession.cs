@@ -1,0 +1,118 @@
+// The booted game that the job tests share: the app can be made once per process, so the whole run
+// boots it once (as the host does) and the tests drive it with frames, clicks and taps.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class GameSession
+{
+	static bool s_booted;
+	static StubServer.GameServer s_server;
+	static readonly StringWriter s_errors = new StringWriter();
+
+	// The loopback port that the game's CloudInitializing.Url points at; nothing listens there until
+	// StartServer, so the game boots offline.
+	public static int ServerPort { get; private set; }
+
+	// Boots the game once, with a fresh PlayerPrefs folder, and steps until its loading has finished.
+	public static void Boot()
+	{
+		if (s_booted)
+			return;
+		s_booted = true;
+		Console.SetError(s_errors);
+		Player.DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Player.Reset();
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		ServerPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		GameScene.Boot(new[] { "CloudInitializing.Url=http://127.0.0.1:" + ServerPort });
+		Assert.True(StepUntil(() => Match3Application.Singleton != null && Match3Application.Singleton.LoadingFinished, 3000), "loading did not finish");
+	}
+
+	// Starts the server stand-in at ServerPort; the game's next requests reach it.
+	public static void StartServer()
+	{
+		if (s_server == null)
+			s_server = StubServer.GameServer.Start(ServerPort);
+	}
+
+	// Boots if need be and brings the game to the map with no window open over it: passes the comic of a
+	// new player and closes pop-ups.
+	public static void EnterMap()
+	{
+		Boot();
+		if (Window<UIComic>() != null)
+			Assert.True(Click<UIComic>("SkipBtn"));
+		Assert.True(StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && MapController.Instance != null && !GlobalVars.IsLoading, 500), "no map");
+		if (LoginState.Instance.GetPopUpWindow() != null)
+			LoginState.Instance.CloseAllPopUpWindow();
+		Step(60);
+	}
+
+	// What the game and the engine stand-in wrote to stderr (errors, and exceptions that scripts threw and
+	// the frame loop caught) since the last call.
+	public static string TakeErrors()
+	{
+		string text = s_errors.ToString();
+		s_errors.GetStringBuilder().Clear();
+		return text;
+	}
+
+	public static void Step(int frames = 1)
+	{
+		Player.Run(frames);
+	}
+
+	// Steps until the condition holds, at most maxFrames frames; false if it never did.
+	public static bool StepUntil(Func<bool> condition, int maxFrames = 500)
+	{
+		for (int i = 0; i < maxFrames; i++)
+		{
+			if (condition())
+				return true;
+			Player.Step();
+		}
+		return condition();
+	}
+
+	// The visible window of that type, or null.
+	public static T Window<T>() where T : UIWindow
+	{
+		return GameInput.VisibleWindows().OfType<T>().FirstOrDefault();
+	}
+
+	// Clicks the named button of the visible window of that type and runs a frame; false if there is no
+	// such window or button, or it can't be clicked.
+	public static bool Click<T>(string button) where T : UIWindow
+	{
+		T window = Window<T>();
+		Transform t = window == null ? null : window.mUIObject.GetComponentsInChildren<Transform>().FirstOrDefault(c => c.name == button);
+		bool clicked = t != null && UICamera.Click(t.gameObject);
+		Step();
+		return clicked;
+	}
+
+	// Taps the 3-D map object of that name (e.g. Stage1) where the map camera shows it, and runs the frames
+	// the touch takes.
+	public static bool TapMap(string name)
+	{
+		bool found = GameInput.TapMapObject(name);
+		Step(3);
+		return found;
+	}
+
+	public static string Label<T>(string name) where T : UIWindow
+	{
+		T window = Window<T>();
+		UILabel label = window == null ? null : window.GetChildComponent<UILabel>(name);
+		return label == null ? null : label.text;
+	}
+}
