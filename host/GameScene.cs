@@ -67,6 +67,10 @@ public static class GameScene
 		game.SetActive(true);
 		ui.SetActive(true);
 		main.SetActive(true);
+
+		// The scene's SdkManager, to which the device's Java SDK plug-in sends its class at start; the
+		// Java bridge stand-in answers nothing, so its pay and ads never report success.
+		new GameObject("SdkManager").AddComponent<SdkManager>().SendMessage("InitAD", "host.AndroidSdk");
 	}
 
 	static GameObject UIRootObject(string name, string cameraName, float depth)

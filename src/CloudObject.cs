@@ -18,6 +18,11 @@ public class CloudObject
     private string m_url;
     private CloudBucket m_bucket;
     private JObject m_data = new JObject();
+    /// <summary>
+    /// Saves asked for while the record is being created; they run as updates once it has its id.
+    /// </summary>
+    private Action m_afterCreate;
+    private bool m_creating;
 
     public CloudObject()
     {
@@ -107,7 +112,13 @@ public class CloudObject
 
     public void Save(Action<CloudObject, CloudRequestState> callback = null)
     {
-        string path = string.IsNullOrEmpty(Id) ? "objects" : "objects/" + Id;
+        if (m_creating)
+        {
+            m_afterCreate += () => Save(callback);
+            return;
+        }
+        m_creating = string.IsNullOrEmpty(Id);
+        string path = m_creating ? "objects" : "objects/" + Id;
         var request = new HTTPRequest(new Uri(GetUrl(path)), HTTPMethods.Post, (req, resp) =>
         {
             try
@@ -130,6 +141,13 @@ public class CloudObject
             {
                 CloudLog.LogError(e);
                 CloudRequestState.OnError(req);
+            }
+            m_creating = false;
+            Action waiting = m_afterCreate;
+            m_afterCreate = null;
+            if (waiting != null)
+            {
+                waiting();
             }
         });
         HeadLoader.Instance.SetUpdateObjectHead(request, HeadPars);

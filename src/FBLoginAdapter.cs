@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Facebook.MiniJSON;
+using Facebook.Unity;
 using UnityEngine;
 
 public class FBLoginAdapter : SocialLoginAdapter
@@ -12,10 +13,12 @@ public class FBLoginAdapter : SocialLoginAdapter
     public FBLoginAdapter()
     {
         Token = DB.GetString("FBToken");
+        FB.Init(OnInitComplete, OnHideUnity);
     }
 
 	public void SetToken(String token)
 	{
+		Token = token;
 	}
 
     void OnError()
@@ -28,6 +31,22 @@ public class FBLoginAdapter : SocialLoginAdapter
     {
         List<string> permissions = new List<string>();
         permissions.Add("email");
+        FB.LogInWithReadPermissions(permissions, result =>
+        {
+            if (result.Cancelled || !string.IsNullOrEmpty(result.Error))
+            {
+                OnError();
+                return;
+            }
+            SetToken(result.AccessToken.TokenString);
+            FB.API("/me?fields=id,name,picture", HttpMethod.GET, me =>
+            {
+                if (string.IsNullOrEmpty(me.Error))
+                    GetMyInfoCallback(me.RawResult);
+                else
+                    OnError();
+            });
+        });
     }
 
     public override void CancelAuthorize()
@@ -47,7 +66,7 @@ public class FBLoginAdapter : SocialLoginAdapter
 
     public override bool IsAuthorizedValid()
     {
-        return false;
+        return HasSocialToken() && !string.IsNullOrEmpty(GetSocialLoginID());
     }
 
     public override void RefreshHead()
@@ -77,6 +96,12 @@ public class FBLoginAdapter : SocialLoginAdapter
 
     void GetMyInfoCallback(string jsondata)
     {
+        Dictionary<string, object> me = (Dictionary<string, object>)Json.Deserialize(jsondata);
+        string id = me["id"].ToString();
+        string headUrl = ((Dictionary<string, object>)((Dictionary<string, object>)me["picture"])["data"])["url"].ToString();
+        DB.SetString("FBID", id);
+        SocialLoginManager.Instance.FillUserData(me["name"].ToString(), id, headUrl, null);
+        SocialLoginManager.Instance.ChangeSDKState(SocialLoginState.LoginingToKii);
     }
 
     // 是否有归属FaceBook的Token

@@ -406,6 +406,7 @@ public class HudManager : UIWindow
 
     protected virtual void RefreshHeart()
     {
+        HeartManager.RefreshHeart();
         UIToolkits.SetActive(m_addHeartBtn, true);
     }
 

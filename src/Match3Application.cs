@@ -808,6 +808,7 @@ public class Match3Application : BaseApplication
                 new CollectionManager();
                 new ChasingManager();
                 new WinningStreak();
+                new FtueManager();
 
                 SetLoadingProgress(60.0f);
                 yield return 0;

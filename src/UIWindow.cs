@@ -114,6 +114,7 @@ public class UIWindow
         m_hideFinishFunc = null;
         m_showFinishFunc = finishEffectFunc;
         mUIObject.SetActive(true);
+        EnableColliders(true);
         uiWindowState = UIWindowStateEnum.PlayingShowEffect;
         OnShow();
         if (uiWindowState != UIWindowStateEnum.PlayingShowEffect)

@@ -44,6 +44,14 @@ public static class GameSession
 			s_server = StubServer.GameServer.Start(ServerPort);
 	}
 
+	// Stops the server stand-in and drops its data; the game's next requests fail as offline ones do.
+	public static void StopServer()
+	{
+		if (s_server != null)
+			s_server.Stop();
+		s_server = null;
+	}
+
 	// Boots if need be and brings the game to the map with no window open over it: passes the comic of a
 	// new player and closes pop-ups.
 	public static void EnterMap()

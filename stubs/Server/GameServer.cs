@@ -133,19 +133,19 @@ namespace StubServer
                 output = Encoding.UTF8.GetBytes(reply.Json.ToString(Formatting.None));
             }
 
-            var response = context.Response;
-            response.StatusCode = reply.Code;
-            if (reply.Raw != null)
-            {
-                response.ContentType = reply.Raw.ContentType;
-                output = reply.Raw.Data;
-            }
-            else if (reply.Json != null)
-            {
-                response.ContentType = "application/json";
-            }
             try
             {
+                var response = context.Response;
+                response.StatusCode = reply.Code;
+                if (reply.Raw != null)
+                {
+                    response.ContentType = reply.Raw.ContentType;
+                    output = reply.Raw.Data;
+                }
+                else if (reply.Json != null)
+                {
+                    response.ContentType = "application/json";
+                }
                 response.ContentLength64 = output.Length;
                 response.OutputStream.Write(output, 0, output.Length);
                 response.Close();

@@ -1,0 +1,131 @@
+// J27: the profile (change name and head, view another player, praise) and the social login through
+// the Facebook stand-in, against the server stand-in.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ProfileTests
+{
+	static CloudGameUser ServerCopy(string userId)
+	{
+		var user = new CloudGameUser { UserId = userId };
+		Assert.NotNull(CloudTests.Wait<CloudUser>(done => user.Refresh((u, state) => done(u))));
+		return user;
+	}
+
+	[Fact]
+	public void NameAndHeadChangedOnTheProfileReachTheServer()
+	{
+		CloudTests.LogIn();
+		try
+		{
+			Assert.True(GameInput.Click("MyInfoBtn"));
+			GameSession.Step(5);
+			Assert.NotNull(GameSession.Window<UIUserInfo>());
+			Assert.True(GameSession.Click<UIUserInfo>("EditNameBtn"));
+			UIChangeName change = GameSession.Window<UIChangeName>();
+			Assert.NotNull(change);
+
+			change.GetChildComponent<UIInput>("NameTxt").value = "ab";
+			Assert.True(GameSession.Click<UIChangeName>("OKBtn") == false || GameSession.Window<UIChangeName>() != null);
+			change.GetChildComponent<UIInput>("NameTxt").value = "Tester";
+			Transform heads = change.GetChildComponent<Transform>("Heads");
+			Assert.Equal(6, heads.childCount);
+			Assert.True(UICamera.Click(heads.GetChild(2).gameObject));
+			Assert.True(GameSession.Click<UIChangeName>("OKBtn"));
+			Assert.Null(GameSession.Window<UIChangeName>());
+			Assert.Equal("Tester", GameSession.Label<UIUserInfo>("NameText"));
+			Assert.Equal("3", LocalUser.Current.LocalHead);
+
+			CloudTests.WaitUntil(() => !CloudLoginManager.Instance.IsUploadingUserData);
+			CloudGameUser saved = ServerCopy(CloudLoginManager.Instance.CurrentUser.UserId);
+			Assert.Equal("Tester", saved.DisplayName);
+			Assert.Equal("3", saved.HeadUrl);
+			Assert.Equal(KiiUserType.Registered, saved.UserType);
+			Assert.True(GameSession.Click<UIUserInfo>("CancelBtn"));
+		}
+		finally
+		{
+			CloudTests.LogOut();
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void AnotherPlayersProfileCanBePraisedOnce()
+	{
+		CloudTests.LogIn();
+		try
+		{
+			CloudGameUser other = CloudTests.OtherPlayer("praised-player");
+			other.AvailabeStage = 12;
+			other["ChallengeReputation"] = 30;
+			Assert.True(CloudTests.Wait<bool>(done => other.Save(() => done(true), () => done(false))));
+
+			UIUserInfo info = UIWindowManager.Singleton.GetUIWindow<UIUserInfo>();
+			info.ShowDetailsByUserId(other.UserId);
+			Assert.True(CloudTests.WaitUntil(() => GameSession.Label<UIUserInfo>("LevelTxt") == "12"));
+			Assert.Equal("30", GameSession.Label<UIUserInfo>("ReputationTxt"));
+			Assert.False(info.GetChildComponent<UIButton>("EditNameBtn").gameObject.activeSelf);
+
+			Assert.True(GameSession.Click<UIUserInfo>("SentimentBtn"));
+			var query = new CloudQuery(CloudClause.And(CloudClause.Equals("UserId", other.UserId), CloudClause.Equals("DataType", (int)UserDataType.SpeechData)));
+			Func<int> praise = () => CloudTests.Wait<System.Collections.Generic.List<CloudObject>>(done => new CloudBucket("UserShareData").Query(query, (list, state) => done(list))).Sum(p => p.Get<int>("Value1"));
+			Assert.True(CloudTests.WaitUntil(() => praise() == 1));
+			Assert.False(LocalUser.Current.CanSentiment(other.UserId));
+
+			// Shown again, the praise button stays away.
+			GameSession.Step(150);
+			Assert.True(GameSession.Click<UIUserInfo>("CancelBtn"));
+			info.ShowDetailsByUserId(other.UserId);
+			Assert.True(CloudTests.WaitUntil(() => GameSession.Label<UIUserInfo>("LevelTxt") == "12"));
+			Assert.False(info.GetChildComponent<UIButton>("SentimentBtn").gameObject.activeSelf);
+			Assert.True(GameSession.Click<UIUserInfo>("CancelBtn"));
+		}
+		finally
+		{
+			CloudTests.LogOut();
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void FacebookLoginMovesThePlayerToTheSocialAccount()
+	{
+		CloudTests.LogIn();
+		string deviceUser = CloudLoginManager.Instance.CurrentUser.UserId;
+		try
+		{
+			// No Facebook account on the device: the dialog is cancelled and the login fails.
+			Facebook.Unity.FB.Account = null;
+			UIWindowManager.Singleton.GetUIWindow<UIChangeName>().ShowChangeNameUI("", null);
+			Assert.True(GameSession.Click<UIChangeName>("SocialLoginBtn"));
+			Assert.True(CloudTests.WaitUntil(() => SocialLoginManager.Instance.CurrentLoginState == SocialLoginState.Failed));
+			Assert.False(SocialLoginManager.Instance.HasLogined());
+			Assert.Equal(deviceUser, CloudLoginManager.Instance.CurrentUser.UserId);
+			Assert.True(GameSession.Click<UISocialLoginConnect>("OKBtn"));
+
+			Facebook.Unity.FB.Account = new Facebook.Unity.FB.User { Id = "fb-1001", Name = "Fiona" };
+			UIWindowManager.Singleton.GetUIWindow<UIChangeName>().ShowChangeNameUI("", null);
+			Assert.True(GameSession.Click<UIChangeName>("SocialLoginBtn"));
+			Assert.True(CloudTests.WaitUntil(() => SocialLoginManager.Instance.CurrentLoginState == SocialLoginState.Success));
+			Assert.True(SocialLoginManager.Instance.HasLogined());
+			Assert.Equal("fb-1001", CloudLoginManager.Instance.Account);
+			Assert.NotEqual(deviceUser, CloudLoginManager.Instance.CurrentUser.UserId);
+			Assert.Equal(KiiLoginState.LoginSuccess, CloudLoginManager.Instance.CurrLoginState);
+			Assert.Equal("Fiona", LocalUser.Current.DisplayName);
+			Assert.Equal("fb-1001", DB.GetString("CloudAccount"));
+			Assert.Null(GameSession.Window<UIChangeName>());
+			CloudTests.WaitUntil(() => !CloudLoginManager.Instance.IsUploadingUserData);
+			Assert.Equal("Fiona", ServerCopy(CloudLoginManager.Instance.CurrentUser.UserId).DisplayName);
+		}
+		finally
+		{
+			Facebook.Unity.FB.Account = null;
+			CloudTests.LogOut();
+		}
+		Assert.False(SocialLoginManager.Instance.HasLogined());
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+}

@@ -1,0 +1,51 @@
+// J9 coins, store & purchase: the HUD store's tabs, items bought with coins, and coin packs whose
+// purchase the billing stand-in answers unpaid, so nothing is granted.
+using System.Linq;
+using Xunit;
+
+public class StoreTests
+{
+	static bool Click(string name)
+	{
+		bool clicked = GameInput.Click(name);
+		GameSession.Step(30);
+		return clicked;
+	}
+
+	[Fact]
+	public void StoreSellsItemsForCoinsAndCoinPacksEndUnpaid()
+	{
+		GameSession.EnterMap();
+		PaymentManager.GetInstance().AddCoins(1000, false);
+		int coins = LocalUser.Current.Coins;
+		float paid = PaymentManager.PurchaseInTotal;
+
+		Assert.True(Click("StoreBtn"));
+		Assert.NotNull(GameSession.Window<UIStore>());
+		int[] bags = LocalUser.Current.HasBuyGiftBags.ToArray();
+		foreach (string tab in new[] { "TabBtn3", "TabBtn1" })
+		{
+			Assert.True(Click(tab));
+			Assert.True(Click(tab == "TabBtn3" ? "CoinBtn1" : "Texture"));
+			Assert.Equal("因为某些原因导致购买失败，但请放心，您的金钱没有损失", GameSession.Label<UIMessageBox>("MessageLabel"));
+			Assert.True(Click("MidBtn"));
+			Assert.Equal(coins, LocalUser.Current.Coins);
+			Assert.Equal(paid, PaymentManager.PurchaseInTotal);
+			Assert.Equal(bags, LocalUser.Current.HasBuyGiftBags);
+		}
+
+		Assert.True(Click("TabBtn2"));
+		Assert.True(Click("ItemBtn"));
+		Assert.NotNull(GameSession.Window<UIGetItem>());
+		PurchasedItem item = GlobalVars.UsingItem;
+		int count = GameUserItemManager.Instance.GetItemCount(item);
+		int price = CapsConfig.GameItems[(int)item].Price;
+		Assert.True(Click("Buy1Btn"));
+		Assert.Equal(coins - price, LocalUser.Current.Coins);
+		Assert.Equal(count + 1, GameUserItemManager.Instance.GetItemCount(item));
+
+		LoginState.Instance.CloseAllPopUpWindow();
+		GameSession.Step(30);
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+}
