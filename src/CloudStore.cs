@@ -617,7 +617,8 @@ public class CloudStore
     /// <summary>
     /// The rooms, and the ranked results in the player's room on the player's challenge day:
     /// callback gets the number of players, the player's rank (0 when absent), the ranks and the
-    /// rooms.
+    /// rooms. The rank of a finished day is the profile's ChallengeRank, which the daily reward
+    /// is paid by.
     /// </summary>
     public void GetChallengeList(Action<int, int, List<CloudChallenge>, List<CloudRoom>> callback, Action onError)
     {
@@ -634,6 +635,8 @@ public class CloudStore
             {
                 var ranks = list.Select(p => new CloudChallenge(p)).ToList();
                 int rank = ranks.FindIndex(p => p.UserId == CurrentUser.UserId) + 1;
+                if (day != Today)
+                    CurrentUser.ChallengeRank = rank;
                 callback(ranks.Count, rank, ranks, rooms);
             }, onError);
         });

@@ -9,8 +9,8 @@ public partial class GameLogic
     public static float BLOCKWIDTH = 68;
     public static float BLOCKHEIGHT = 68;
 
-    public static float BLOCKWIDTHHALF = 68;
-    public static float BLOCKHEIGHTHALF = 68;
+    public static float BLOCKWIDTHHALF = 34;
+    public static float BLOCKHEIGHTHALF = 34;
 
     public static float gameAreaX = 16;
     public static float gameAreaY = 90;

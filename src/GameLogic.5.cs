@@ -815,6 +815,10 @@ public partial class GameLogic
         {
             SetGameFlow(TGameFlow.EGameState_FTUE);
         }
+        else
+        {
+            StopFTUE();
+        }
     }
 
     public float GameEndTweenUp(bool bForward)

@@ -251,7 +251,8 @@ public static class GlobalVars
 	}
 
 	/// <summary>
-	/// BackToMap behind the loading screen.
+	/// BackToMap behind the loading screen; once it is shown, the map tells the story of an area that
+	/// has just been reached (MapUI.ShowMapStory), as after the portal to the next area.
 	/// </summary>
 	public static void GotoMap()
 	{
@@ -260,7 +261,7 @@ public static class GlobalVars
 		UILoading.ShowLoading(() =>
 		{
 			BaseApplication.BaseSingleton.ChangeStateNextFrame((int)StateEnum.Map);
-			UILoading.HideLoading();
+			UILoading.HideLoading(MapUI.Instance.ShowMapStory);
 		});
 	}
 

@@ -106,7 +106,7 @@ public class HudManager : UIWindow
         AddChildComponentMouseClick("AddHeartBtn", () => PopUp(UIWindowManager.Singleton.GetUIWindow<UINoMoreHearts>()));
         AddChildComponentMouseClick("BlockerBtn", () => PopUp(UIWindowManager.Singleton.GetUIWindow<UIBlockerSelector>()));
         AddChildComponentMouseClick("MissionBtn", () => PopUp(UIWindowManager.Singleton.GetUIWindow<UIMission>()));
-        AddChildComponentMouseClick("SocialBtn", () => PopUp(UIWindowManager.Singleton.GetUIWindow<UISocial>()));
+        AddChildComponentMouseClick("SocialBtn", () => UIWindowManager.Singleton.GetUIWindow<UISocial>().ShowSocialUI());
         AddChildComponentMouseClick("StoreBtn", () => BaseApplication.BaseSingleton.mCurGameState.PopUpStoreUI(UIStore.StoreTab.COIN, false));
         AddChildComponentMouseClick("MyInfoBtn", OnClickMyInfo);
         AddChildComponentMouseClick("ChallengeBtn", OnChallengeBtnClick);
@@ -432,11 +432,11 @@ public class HudManager : UIWindow
 
     #region fly effects
 
-    /// <summary>Flies up to five coins or pet points from a UI object to their board; returns how long that takes.</summary>
+    /// <summary>Flies up to five coins or pet points from a UI object (none when there is no object) to their board; returns how long that takes.</summary>
     public float PlayFlyEffect(HudFlyEffect effect, Component from, int num = 1)
     {
         Transform board = m_itemBoards[effect == HudFlyEffect.Gold ? GoldIndex : PetPointIndex];
-        if (board == null)
+        if (board == null || from == null)
         {
             return 0f;
         }

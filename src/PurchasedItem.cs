@@ -1,5 +1,5 @@
 // Items (boosters, hearts, tickets...). The value indexes CapsConfig.GameItems and the saved
-// "FreeItems" counts; None, the last, is their count. UIGameBottom shows 5, 4, 14, 13 in the level.
+// "FreeItems" counts; None, the last, is their count. UIGameBottom shows 5, 14, 4, 13 in the level.
 public enum PurchasedItem
 {
     ItemPreGame_PlusStep,

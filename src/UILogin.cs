@@ -1,8 +1,8 @@
 /*
  * The login screen shown after loading: play at once (StartBtn) or sign in with the social
  * account first (FacebookBtn); a label tells how the sign-in goes. EnterGame leaves the login
- * screen for the map: it builds the HUD the first time, shows the map and its HUD, and opens the
- * opening comic for a new player.
+ * screen for the map: it builds the HUD the first time, shows the map and its HUD, opens the
+ * opening comic for a new player and queues the new-version notice for the map.
  */
 using System;
 using UnityEngine;
@@ -76,6 +76,7 @@ public class UILogin : UIWindow
         {
             LoginState.Instance.PopUpWindow(UIWindowManager.Singleton.GetUIWindow<UIComic>());
         }
+        MapPopManager.PopNewVersion();
         if (callback != null)
         {
             callback();

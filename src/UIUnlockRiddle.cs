@@ -51,9 +51,9 @@ public class UIUnlockRiddle : UIWindow
 	private void OnOk()
 	{
 		LoginState.Instance.ClosePopUpWindow(true, false);
-		// FindIndex returns the first matching riddle, or -1 when none matches, and that index is
-		// passed straight to OnRiddleStageClick.
+		// FindIndex returns the first matching riddle (0-based); OnRiddleStageClick takes its 1-based
+		// level.
 		int index = RiddleManager.m_datas.FindIndex((RiddleData p) => { return p.unlockStage == LocalUser.Current.FinishedStageCount; });
-		RiddleManager.Singleton.OnRiddleStageClick(index);
+		RiddleManager.Singleton.OnRiddleStageClick(index + 1);
 	}
 }

@@ -365,10 +365,7 @@ public class UIUserInfo : UIWindow
 			SetLoading(val: false);
 			ShowMyDetials();
 			m_nameLabel.text = LocalUser.Current.GetDisplayName();
-			if (SocialLoginManager.Instance.HasLogined())
-			{
-				m_changeNameBtn.gameObject.SetActive(false);
-			}
+			m_changeNameBtn.gameObject.SetActive(!SocialLoginManager.Instance.HasLogined());
 		}
 		else
 		{

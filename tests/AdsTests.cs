@@ -10,7 +10,8 @@ public class AdsTests
 	[Fact]
 	public void WithoutAnAdServiceNoVideoIsOfferedOrPaid()
 	{
-		GameSession.EnterMap();
+		StoreTests.EnterMapWithHud();
+		Assert.NotNull(GameInput.FindButton("StoreBtn"));
 		int coins = LocalUser.Current.Coins;
 		Assert.Null(GameInput.FindButton("VideoADBtn"));
 
@@ -24,6 +25,9 @@ public class AdsTests
 		Assert.False(GlobalVars.Ads.ShowInsertAD(true, GameEnviroment.Instance.GetAdsId(PlacementID.levelEnd)));
 		GlobalVars.Ads.ShowBanner(GameEnviroment.Instance.GetAdsId(PlacementID.banner));
 		GlobalVars.Ads.HideBanner();
+		Player.Pause(true);
+		GameSession.Step();
+		Player.Pause(false);
 		GameSession.Step(100);
 
 		Assert.False(paid);

@@ -1,151 +1,257 @@
-// J5: match-3 play (draft)
+// J5 match-3 play and the board rules (issue 9): a level entered from the map and played by dragging
+// blocks on the screen, through EasyTouch into GameLogic and GameArea. Stage 1's seed makes its board
+// known: purple 1 at (0,0),(0,1) and (0,3) under a red 5 at (0,2); green 2 at (4,0),(4,2),(4,3) beside
+// (3,1). Level holds the player's moves that the level tests share.
 using System;
-using System.Text;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class BoardTests
 {
-	static string Board()
+	[Fact]
+	public void SwapThatMatchesEatsTheLineAndRefillsItFromAbove()
 	{
-		var sb = new StringBuilder();
-		GameLogic g = GameLogic.Singleton;
-		for (int y = 0; y < GameLogic.BlockCountY; y++)
+		int hearts = Level.Enter(1);
+		int[,] before = Level.Colors();
+
+		Level.Drag(0, 2, 0, 3);
+		Level.Settle();
+		Assert.Equal(19, GameLogic.Singleton.PlayingStageData.StepLimit);
+		Assert.Equal(3, GameLogic.Singleton.PlayingStageData.CollectCount[0]);
+		Assert.True(GameLogic.Singleton.GetProgress() > 0);
+		int[,] after = Level.Colors();
+		Assert.Equal(5, after[0, 3]);
+		for (int y = 4; y < 9; y++)
+			Assert.Equal(before[0, y], after[0, y]);
+		for (int x = 1; x < 9; x++)
+			for (int y = 0; y < 9; y++)
+				Assert.Equal(before[x, y], after[x, y]);
+		Assert.All(Enumerable.Range(0, 3), y => Assert.NotEqual(0, after[0, y]));
+		Level.AssertShownAsPlayed();
+
+		Assert.Equal(TGameFailReason.QuitBySelf, Level.Quit());
+		Assert.Equal(hearts - 5, HeartManager.HeartCount);
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void SwapThatMatchesNothingSwapsBack()
+	{
+		Level.Enter(1);
+		int[,] before = Level.Colors();
+
+		Level.Drag(1, 0, 2, 0);
+		GameSession.Step(10);
+		Assert.NotEqual(before[1, 0], Level.Colors()[1, 0]);
+		Level.Settle();
+		Assert.Equal(before, Level.Colors());
+		Assert.Equal(20, GameLogic.Singleton.PlayingStageData.StepLimit);
+		Level.AssertShownAsPlayed();
+
+		Assert.Equal(TGameFailReason.None, Level.Quit());
+	}
+
+	[Fact]
+	public void FourInALineMakesALineBlockThatClearsItsRowWhenMatched()
+	{
+		Level.Enter(1);
+		Level.Drag(3, 1, 4, 1);
+		Level.Settle();
+		GameBlock line = GameLogic.Singleton.m_blocks[4, 3];
+		Assert.Equal(TSpecialBlock.EatLineDir1, line.special);
+		Assert.Equal(TBlockColor.Green, line.color);
+		Assert.Equal("Line2_1", line.m_blockSprite.spriteName);
+		Assert.Equal(1, Enumerable.Range(0, 81).Count(i => GameLogic.Singleton.m_blocks[i % 9, i / 9].special != TSpecialBlock.Normal));
+		int[,] before = Level.Colors();
+		int[] collected = (int[])GameLogic.Singleton.PlayingStageData.CollectCount.Clone();
+
+		// Matched in row 3 with the two greens at its left, it clears the whole row: purple (0,3) and (6,3) too.
+		Level.Drag(4, 3, 3, 3);
+		Level.Settle();
+		int[,] after = Level.Colors();
+		for (int x = 0; x < 9; x++)
+			for (int y = 4; y < 9; y++)
+				Assert.Equal(before[x, y], after[x, y]);
+		Assert.True(GameLogic.Singleton.PlayingStageData.CollectCount[0] >= collected[0] + 2);
+		Assert.True(GameLogic.Singleton.PlayingStageData.CollectCount[1] >= collected[1] + 4);
+		Assert.All(Enumerable.Range(0, 81), i => Assert.Equal(TSpecialBlock.Normal, GameLogic.Singleton.m_blocks[i % 9, i / 9].special));
+		Assert.Equal(18, GameLogic.Singleton.PlayingStageData.StepLimit);
+		Level.AssertShownAsPlayed();
+		Level.Quit();
+	}
+
+	// Stage 4 sets a rainbow block at (4,4) above a cyan one; the blocks of other colours fall in order.
+	[Fact]
+	public void RainbowSwappedWithABlockEatsEveryBlockOfThatColour()
+	{
+		Level.Enter(4);
+		Assert.Equal(TSpecialBlock.Rainbow, GameLogic.Singleton.m_blocks[4, 4].special);
+		Assert.Equal(TBlockColor.Cyan, GameLogic.Singleton.m_blocks[4, 5].color);
+		int[,] before = Level.Colors();
+
+		Level.Drag(4, 4, 4, 5);
+		Level.Settle();
+		int[,] after = Level.Colors();
+		for (int x = 0; x < 9; x++)
 		{
-			for (int x = 0; x < GameLogic.BlockCountX; x++)
-			{
-				var b = g.m_blocks[x, y];
-				sb.Append(b == null ? " ." : " " + (int)b.color + (b.special == TSpecialBlock.Normal ? "" : b.special.ToString().Substring(0, 1)));
-			}
-			sb.Append('\n');
+			if (x == 4)
+				continue;
+			int[] kept = Enumerable.Range(0, 9).Select(y => before[x, y]).Where(c => c != (int)TBlockColor.Cyan).ToArray();
+			Assert.Equal(kept, Enumerable.Range(9 - kept.Length, kept.Length).Select(y => after[x, y]));
 		}
-		return sb.ToString();
+		Assert.All(Enumerable.Range(0, 81), i => Assert.Equal(TSpecialBlock.Normal, GameLogic.Singleton.m_blocks[i % 9, i / 9].special));
+		Assert.Equal(29, GameLogic.Singleton.PlayingStageData.StepLimit);
+		Level.AssertShownAsPlayed();
+		Level.Quit();
 	}
+}
 
-	static string Visual()
+// The player's side of a level: entering it from the map, dragging and tapping blocks where they are
+// shown, waiting for the board to settle, choosing moves, and quitting back to the map.
+public static class Level
+{
+	// Enters the stage from its button on the map (made reachable if need be) and waits until moves are
+	// taken; returns the hearts there were before.
+	public static int Enter(int stage)
 	{
-		var sb = new StringBuilder();
-		GameLogic g = GameLogic.Singleton;
-		for (int y = 0; y < GameLogic.BlockCountY; y++)
-			for (int x = 0; x < GameLogic.BlockCountX; x++)
-			{
-				var b = g.m_blocks[x, y];
-				if (b == null) continue;
-				var p = b.m_blockTransform.localPosition;
-				if (Mathf.Abs(p.x - GameLogic.GetXPos(x)) > 1 || Mathf.Abs(p.y + GameLogic.GetYPos(x, y)) > 1 || !b.m_blockTransform.gameObject.activeInHierarchy)
-					sb.Append("pos " + x + "," + y + " " + p + " active " + b.m_blockTransform.gameObject.activeInHierarchy + "\n");
-				sb.Append(b.m_blockSprite.spriteName + (x == 8 ? "\n" : " "));
-			}
-		return sb.ToString();
+		GameSession.EnterMap();
+		if (LocalUser.Current.StageAvailableCount < stage)
+		{
+			LocalUser.Current.StageAvailableCount = stage;
+			MapController.Instance.RefreshMapStages();
+		}
+		GameSession.TakeErrors();
+		int hearts = HeartManager.HeartCount;
+		Assert.True(GameSession.TapMap("Stage" + stage));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
+		Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));
+		Assert.True(GameSession.StepUntil(() => GameLogic.Singleton != null && GameSession.Window<UIGameBottom>() != null && GameSession.Window<UIGameHead>() != null
+			&& GameSession.Window<UIGameHead>().uiWindowState == UIWindowStateEnum.Show && Ready(), 1000));
+		return hearts;
 	}
 
-	// A swap that makes a line of three, best first by the score that prefer gives the line's colour; false if none.
-	static bool FindMove(Func<TBlockColor, int, int> prefer, out int[] move)
-	{
-		GameLogic g = GameLogic.Singleton;
-		move = null;
-		int best = int.MinValue;
-		Func<int, int, TBlockColor> c = (x, y) => x < 0 || y < 0 || x >= 9 || y >= 9 || g.m_blocks[x, y] == null || g.m_blocks[x, y].special != TSpecialBlock.Normal ? TBlockColor.None : g.m_blocks[x, y].color;
-		for (int y = 0; y < 9; y++)
-			for (int x = 0; x < 9; x++)
-				for (int d = 0; d < 2; d++)
-				{
-					int x2 = x + 1 - d, y2 = y + d;
-					TBlockColor a = c(x, y), b = c(x2, y2);
-					if (a == TBlockColor.None || b == TBlockColor.None || a == b)
-						continue;
-					Func<int, int, TBlockColor> s = (px, py) => px == x && py == y ? b : px == x2 && py == y2 ? a : c(px, py);
-					foreach (var p in new[] { new[] { x, y }, new[] { x2, y2 } })
-					{
-						TBlockColor col = s(p[0], p[1]);
-						int h = 1, v = 1;
-						for (int i = p[0] - 1; s(i, p[1]) == col; i--) h++;
-						for (int i = p[0] + 1; s(i, p[1]) == col; i++) h++;
-						for (int j = p[1] - 1; s(p[0], j) == col; j--) v++;
-						for (int j = p[1] + 1; s(p[0], j) == col; j++) v++;
-						if ((h >= 3 || v >= 3) && prefer(col, Math.Max(y, y2)) > best)
-						{
-							best = prefer(col, Math.Max(y, y2));
-							move = new[] { x, y, x2, y2 };
-						}
-					}
-				}
-		return move != null;
-	}
-
-	static bool Ready()
+	public static bool Ready()
 	{
 		GameLogic g = GameLogic.Singleton;
 		return g.IsMoveAble() && g.IsNothingMoving() && g.m_blockArea.DropingBlockCount == 0 && g.m_blockArea.EatingBlockCount == 0;
 	}
 
-	static void Drag(int x0, int y0, int x1, int y1)
+	public static void Settle()
 	{
-		float h = Screen.height / (float)BaseApplication.BaseSingleton.Height;
-		GameInput.Swipe(GameLogic.GetXPos(x0) * h, Screen.height - GameLogic.GetYPos(x0, y0) * h, GameLogic.GetXPos(x1) * h, Screen.height - GameLogic.GetYPos(x1, y1) * h);
+		GameSession.Step(20);
+		Assert.True(GameSession.StepUntil(Ready, 500));
 	}
 
-
-	static void Enter(int stage)
+	static Vector2 Screen(int x, int y)
 	{
-		GameSession.EnterMap();
-		GameSession.TakeErrors();
-		LocalUser.Current.StageAvailableCount = Math.Max(stage, LocalUser.Current.StageAvailableCount);
-		MapController.Instance.RefreshMapStages();
-		Assert.True(GameSession.TapMap("Stage" + stage));
-		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
-		Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));
-		Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal && GameLogic.Singleton.GetGameFlow() == TGameFlow.EGameState_Playing && Ready(), 1000));
+		float scale = UnityEngine.Screen.height / (float)BaseApplication.BaseSingleton.Height;
+		return new Vector2(GameLogic.GetXPos(x) * scale, UnityEngine.Screen.height - GameLogic.GetYPos(x, y) * scale);
 	}
 
-	static void Play(Func<TBlockColor, int, int> prefer)
+	public static void Drag(int x0, int y0, int x1, int y1)
 	{
-		int moves = 0;
-		while (GameLogic.Singleton.PlayingStageData.StepLimit > 0 && moves < 40)
+		Vector2 from = Screen(x0, y0), to = Screen(x1, y1);
+		GameInput.Swipe(from.x, from.y, to.x, to.y);
+	}
+
+	public static void Tap(int x, int y)
+	{
+		Vector2 at = Screen(x, y);
+		GameInput.Touch(at.x, at.y);
+	}
+
+	// The colour of each cell's block, 0 where there is none.
+	public static int[,] Colors()
+	{
+		var colors = new int[GameLogic.BlockCountX, GameLogic.BlockCountY];
+		for (int x = 0; x < GameLogic.BlockCountX; x++)
+			for (int y = 0; y < GameLogic.BlockCountY; y++)
+				colors[x, y] = GameLogic.Singleton.m_blocks[x, y] == null ? 0 : (int)GameLogic.Singleton.m_blocks[x, y].color;
+		return colors;
+	}
+
+	// Every cell of the board has its block, shown in the cell with the sprite of its colour.
+	public static void AssertShownAsPlayed()
+	{
+		for (int x = 0; x < GameLogic.BlockCountX; x++)
+			for (int y = 0; y < GameLogic.BlockCountY; y++)
+			{
+				GameBlock block = GameLogic.Singleton.m_blocks[x, y];
+				Assert.Equal(GameLogic.Singleton.PlayingStageData.GridData[x, y] != 0, block != null);
+				if (block == null)
+					continue;
+				Assert.True(block.m_blockTransform.gameObject.activeInHierarchy);
+				Assert.Equal(new Vector3(GameLogic.GetXPos(x), -GameLogic.GetYPos(x, y)), block.m_blockTransform.localPosition);
+				if (block.special == TSpecialBlock.Normal)
+					Assert.Equal("Item" + (int)block.color, block.m_blockSprite.spriteName);
+			}
+	}
+
+	// Makes moves that match, the best first by prefer(colour, lowest row of the move), until the steps run
+	// out or the stage ends.
+	public static void Play(Func<TBlockColor, int, int> prefer)
+	{
+		while (GameLogic.Singleton.PlayingStageData.StepLimit > 0 && GameSession.StepUntil(Ready, 300))
 		{
+			int[] move = FindMove(prefer);
+			Assert.NotNull(move);
+			int steps = GameLogic.Singleton.PlayingStageData.StepLimit;
+			Drag(move[0], move[1], move[2], move[3]);
+			Assert.True(GameSession.StepUntil(() => GameLogic.Singleton.PlayingStageData.StepLimit < steps, 100));
 			GameSession.Step(20);
-			if (!GameSession.StepUntil(Ready, 500)) { Console.Out.WriteLine("not moveable " + GameLogic.Singleton.GetGameFlow()); break; }
-			int[] m;
-			bool target = false;
-			if (!FindMove(prefer, out m)) { Console.Out.WriteLine("no move"); break; }
-			int before = GameLogic.Singleton.PlayingStageData.StepLimit;
-			Drag(m[0], m[1], m[2], m[3]);
-			GameSession.StepUntil(() => GameLogic.Singleton.PlayingStageData.StepLimit != before, 100);
-			moves++;
-			Console.Out.WriteLine("move " + string.Join(",", m) + " steps " + GameLogic.Singleton.PlayingStageData.StepLimit + " t=" + Time.time);
 		}
 	}
 
-	static void Show(int n, int frames = 50)
+	static int[] FindMove(Func<TBlockColor, int, int> prefer)
 	{
-		for (int i = 0; i < n; i++)
+		int[,] colors = Colors();
+		Func<int, int, int> c = (x, y) => x < 0 || y < 0 || x >= 9 || y >= 9 || colors[x, y] == 0 || GameLogic.Singleton.m_blocks[x, y].special != TSpecialBlock.Normal ? 0 : colors[x, y];
+		int[] best = null;
+		int bestScore = int.MinValue;
+		for (int y = 0; y < 9; y++)
+			for (int x = 0; x < 9; x++)
+				for (int d = 0; d < 2; d++)
+				{
+					int x2 = x + 1 - d, y2 = y + d;
+					if (c(x, y) == 0 || c(x2, y2) == 0 || c(x, y) == c(x2, y2))
+						continue;
+					Func<int, int, int> s = (px, py) => px == x && py == y ? c(x2, y2) : px == x2 && py == y2 ? c(x, y) : c(px, py);
+					foreach (int[] p in new[] { new[] { x, y }, new[] { x2, y2 } })
+					{
+						int col = s(p[0], p[1]), h = 1, v = 1;
+						for (int i = p[0] - 1; s(i, p[1]) == col; i--) h++;
+						for (int i = p[0] + 1; s(i, p[1]) == col; i++) h++;
+						for (int j = p[1] - 1; s(p[0], j) == col; j--) v++;
+						for (int j = p[1] + 1; s(p[0], j) == col; j++) v++;
+						if ((h >= 3 || v >= 3) && prefer((TBlockColor)col, y2) > bestScore)
+						{
+							bestScore = prefer((TBlockColor)col, y2);
+							best = new[] { x, y, x2, y2 };
+						}
+					}
+				}
+		return best;
+	}
+
+	// Leaves the level through the menu's quit button and, when moves were made, its result board; returns
+	// the fail reason that board was shown for.
+	public static TGameFailReason Quit()
+	{
+		TGameFailReason reason = TGameFailReason.None;
+		Settle();
+		Assert.True(GameInput.Click("MainBtn"));
+		GameSession.Step(30);
+		Assert.True(GameInput.Click("OutBtn"));
+		GameSession.Step(30);
+		if (GameSession.Window<UIQuitGame>() != null)
 		{
-			GameSession.Step(frames);
-			Console.Out.WriteLine("t=" + Time.time + " flow " + GameLogic.Singleton.GetGameFlow() + " app " + GlobalVars.CurAppFlow + " fail " + GameLogic.Singleton.GetFailReason() + " hearts " + HeartManager.HeartCount + " avail " + LocalUser.Current.StageAvailableCount);
-			Console.Out.WriteLine(GameInput.Describe());
+			Assert.True(GameSession.Click<UIQuitGame>("QuitBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 500));
+			reason = GameLogic.Singleton.GetFailReason();
+			Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
 		}
-		Console.Out.WriteLine("ERRORS " + GameSession.TakeErrors());
-	}
-
-	[Fact]
-	public void ExploreWin()
-	{
-		Enter(1);
-		Play((c, y) => c == TBlockColor.Purple || c == TBlockColor.Green ? 1 : 0);
-		Show(3, 200);
-		Console.Out.WriteLine("next " + GameInput.Click("NextLevelBtn"));
-		Show(6);
-	}
-
-	[Fact]
-	public void ExploreLose()
-	{
-		Enter(2);
-		Play((c, y) => -y);
-		Show(2);
-		Console.Out.WriteLine("giveup " + GameInput.Click("GiveUpBtn"));
-		Show(4);
-		Console.Out.WriteLine("close " + GameInput.Click("CloseBtn"));
-		Show(4);
+		Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 500));
+		return reason;
 	}
 }

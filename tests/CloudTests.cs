@@ -10,10 +10,13 @@ using Xunit;
 
 public class CloudTests
 {
-	// Brings the game online through its own retry, with the server stand-in running.
+	// Brings the game online through its own retry, with the server stand-in running, on the map with its
+	// HUD.
 	public static void LogIn()
 	{
 		GameSession.EnterMap();
+		GameSession.TakeErrors();
+		HudManager.Instance.ShowMapItems();
 		GameSession.StartServer();
 		CloudLoginManager.Instance.RetryAutoLogin();
 		Assert.True(WaitUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess), "no login");
@@ -41,7 +44,8 @@ public class CloudTests
 		WaitUntil(() => watch.ElapsedMilliseconds > 300);
 		CloudLoginManager.Instance.LogOut();
 		GameSession.StopServer();
-		LoginState.Instance.CloseAllPopUpWindow();
+		while (LoginState.Instance.ClosePopUpWindow(true, false))
+			GameSession.Step();
 		GameSession.Step(30);
 	}
 
@@ -71,6 +75,7 @@ public class CloudTests
 	public void LoginStateFollowsTheServerAndTheSavedAccount()
 	{
 		GameSession.EnterMap();
+		GameSession.TakeErrors();
 		LogOut();
 		var states = new List<KiiLoginState>();
 		Action<KiiLoginState> record = states.Add;
@@ -131,6 +136,7 @@ public class CloudTests
 	public void LoginMergesEachSyncedFieldByItsMode()
 	{
 		GameSession.EnterMap();
+		GameSession.TakeErrors();
 		LogOut();
 		GameSession.StartServer();
 		CloudGameUser server = OtherPlayer("sync-player");
@@ -144,7 +150,8 @@ public class CloudTests
 		LocalUser.Current.Reputation = 3;
 		LocalUser.Current.StageScores[0] = 100;
 		LocalUser.Current.StageScores[1] = 0;
-		PaymentManager.GetInstance().AddCoins(777 - LocalUser.Current.Coins, false);
+		PaymentManager.GetInstance().AddCoins(100, false);
+		int coins = LocalUser.Current.Coins;
 		LocalUser.Current.TotalStar = 50;
 		DB.SetString("CloudAccount", "sync-player");
 		DB.SetString("CloudPassword", "secret");
@@ -161,14 +168,14 @@ public class CloudTests
 			Assert.Equal(9, LocalUser.Current.Reputation);
 			Assert.Equal(new[] { 100, 200 }, LocalUser.Current.StageScores.Take(2));
 			Assert.Equal("Server Name", LocalUser.Current.DisplayName);
-			Assert.Equal(777, LocalUser.Current.Coins);
+			Assert.Equal(coins, LocalUser.Current.Coins);
 			Assert.Equal(LocalUser.Current.StageStars.Sum(), LocalUser.Current.TotalStar);
 
 			// The upload after the login writes the merged values back.
 			Assert.NotNull(Wait<CloudUser>(done => server.Refresh((u, state) => done(u))));
 			Assert.Equal(9, server.Get<int>("ChallengeReputation"));
 			Assert.StartsWith("100,200,", server.Get<string>("Scores"));
-			Assert.Equal(777, server.Get<int>("Gold"));
+			Assert.Equal(coins, server.Get<int>("Gold"));
 			Assert.Equal(LocalUser.Current.TotalStar, server.TotalStar);
 			Assert.Equal("Server Name", server.DisplayName);
 		}

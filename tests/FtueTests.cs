@@ -1,43 +1,65 @@
-// J31: tutorial (explore)
-using System;
-using System.Linq;
-using UnityEngine;
+// J31: the tutorial (FtueManager with its Ftue config, UIFTUENew on the map).
 using Xunit;
 
 public class FtueTests
 {
-	static void Dump(string at)
-	{
-		var f = FtueManager.Instance;
-		Console.Out.WriteLine(at + ": inst=" + (f != null) + " loaded=" + FtueManager.IsLoadingFinished() + " cur=" + (f?.CurrentFtue == null ? "null" : f.CurrentFtue.triggerStage + "/" + f.CurrentFtue.ftueType + " fin=" + f.CurrentFtue.finished) + " has=" + f?.HasFtue() + " avail=" + LocalUser.Current.StageAvailableCount + " flow=" + (MapController.Instance == null ? "-" : MapController.Instance.HeadMoveFlow.ToString()) + " need=" + LocalUser.Current.NeedMoveHeadToNextStage + " arrived=" + (f?.CurrentFtue == null ? -1 : f.CurrentFtue.GetArrivedFtue().Count) + " cur#=" + GlobalVars.CurStageNum + " win: " + string.Join(",", GameInput.VisibleWindows().Select(w => w.prefabName)));
-	}
-
 	[Fact]
-	public void Explore()
+	public void AfterStageTwoTheMapTutorialPointsAtStageThreeAndOpensIt()
 	{
 		GameSession.EnterMap();
-		PetTests.SetProgress(1);
-		DB.DeleteKey("FtueType_0");
-		FtueManager.Instance.Reload();
-		MapController.Instance.RefreshMapStages();
-		GameSession.Step();
-		Dump("map");
-		GlobalVars.AutoJumpStage = true;
+		int saved = GameSession.SetStageProgress(1);
 		try
 		{
+			DB.DeleteKey("FtueType_0");
+			FtueManager.Instance.Reload();
+			GlobalVars.AutoJumpStage = true;
 			Assert.True(GameSession.TapMap("Stage2"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
 			Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 1500));
-			Dump("retry");
+			GlobalVars.AutoJumpStage = false;
 			Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
-			for (int i = 0; i < 12; i++) { GameSession.Step(25); Dump("t=" + Time.time); }
-			Console.Out.WriteLine(GameInput.Describe());
-			Assert.True(GameInput.Click("Mask"));
-			for (int i = 0; i < 6; i++) { GameSession.Step(25); Dump("t=" + Time.time); }
-			Console.Out.WriteLine(GameInput.Describe());
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIFTUENew>() != null, 500));
+			Assert.Equal("FtueMapNextStage", GameSession.Label<UIFTUENew>("Dialog"));
+			Assert.True(GameSession.Click<UIFTUENew>("Mask"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 200));
+			Assert.Null(GameSession.Window<UIFTUENew>());
+			Assert.Equal(3, GlobalVars.CurStageNum);
+			Assert.Equal(2, DB.GetInt("FtueType_0"));
+			Assert.False(FtueManager.Instance.HasFtue());
+			Assert.True(GameSession.Click<UIStageInfo>("CloseBtn"));
 		}
-		finally { GlobalVars.AutoJumpStage = false; }
-		Console.Out.WriteLine(GameSession.TakeErrors());
+		finally
+		{
+			GlobalVars.AutoJumpStage = false;
+			GameSession.SetStageProgress(saved);
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void ATutorialIsLeftOutOnceItsStageIsPassedOrItIsDone()
+	{
+		GameSession.EnterMap();
+		int saved = GameSession.SetStageProgress(1);
+		DB.SetInt("FtueType_0", 2);
+		FtueManager.Instance.Reload();
+		GameSession.Step();
+		FtueManager.Instance.LoadStageFtue(FtueType.Map);
+		Assert.Null(FtueManager.Instance.CurrentFtue);
+
+		DB.DeleteKey("FtueType_0");
+		FtueManager.Instance.LoadStageFtue(FtueType.Map);
+		Assert.True(FtueManager.Instance.HasFtue());
+		Assert.Empty(FtueManager.Instance.CurrentFtue.GetArrivedFtue());
+
+		GameSession.SetStageProgress(2);
+		GlobalVars.CurStageNum = 2;
+		FtueManager.Instance.Reload();
+		GameSession.Step();
+		FtueManager.Instance.LoadStageFtue(FtueType.Map);
+		Assert.True(FtueManager.Instance.CurrentFtue.finished);
+		Assert.False(FtueManager.Instance.HasFtue());
+		GameSession.SetStageProgress(saved);
 	}
 }

@@ -123,4 +123,37 @@ public static class GameSession
 		UILabel label = window == null ? null : window.GetChildComponent<UILabel>(name);
 		return label == null ? null : label.text;
 	}
+
+	// Sets the player's stage progress as the developer control does (stages 1..finished cleared with 3 stars,
+	// the next one open), shows that stage on the map and returns the finished count it replaced.
+	public static int SetStageProgress(int finished)
+	{
+		LocalUser u = LocalUser.Current;
+		int old = u.FinishedStageCount;
+		u.FinishedStageCount = finished;
+		u.StageAvailableCount = finished + 1;
+		for (int i = 0; i < CapsConfig.TotalStageCount; i++)
+		{
+			u.StageStars[i] = i < finished ? 3 : 0;
+			u.StageScores[i] = i < finished ? 99999 : 0;
+		}
+		u.TotalStar = u.StageStars.Sum() + u.RiddleStars.Sum();
+		u.StageFTUEFinished = finished;
+		u.NeedMoveHeadToNextStage = 0;
+		DB.SetIntArray("StageStars", u.StageStars);
+		DB.SetIntArray("StageScores", u.StageScores);
+		DB.SetInt("StageAvailableCount", u.StageAvailableCount);
+		DB.SetInt("FinishedStageCount", u.FinishedStageCount);
+		DB.SetInt("NeedMoveHeadToNextStage", 0);
+		GlobalVars.CurStageNum = u.StageAvailableCount;
+		MapController map = MapController.Instance;
+		if (map != null)
+		{
+			if (map.GetMapAreaIndex(u.StageAvailableCount) != map.CurrentMapIndex)
+				map.ChangeMapArea(map.GetMapAreaIndex(u.StageAvailableCount));
+			map.RefreshMapStages();
+			map.MoveToStage(u.StageAvailableCount);
+		}
+		return old;
+	}
 }

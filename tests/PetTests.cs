@@ -1,56 +1,94 @@
-// J12: pets (explore)
+// J12: pets — unlocked by clearing their stage, shown and levelled up from the profile, charged by block
+// colours in a level.
 using System;
-using System.Linq;
-using UnityEngine;
 using Xunit;
 
 public class PetTests
 {
-	public static void SetProgress(int finished)
-	{
-		LocalUser u = LocalUser.Current;
-		u.FinishedStageCount = finished;
-		u.StageAvailableCount = finished + 1;
-		for (int i = 0; i < CapsConfig.TotalStageCount; i++)
-		{
-			u.StageStars[i] = i < finished ? 3 : 0;
-			u.StageScores[i] = i < finished ? 99999 : 0;
-		}
-		u.StageFTUEFinished = finished;
-		DB.SetIntArray("StageStars", u.StageStars);
-		DB.SetInt("StageAvailableCount", u.StageAvailableCount);
-		DB.SetInt("FinishedStageCount", u.FinishedStageCount);
-	}
-
 	[Fact]
-	public void Explore()
+	public void ClearingStageFiveUnlocksTheGoatWhichLevelsUpWithPetPoints()
 	{
 		GameSession.EnterMap();
-		GameSession.TakeErrors();
-		SetProgress(4);
-		MapController.Instance.RefreshMapStages();
-		GlobalVars.AutoJumpStage = true;
+		int saved = GameSession.SetStageProgress(4);
 		try
 		{
+			DB.DeleteKey("Pets");
+			PetManager.Singleton.Reload();
+			Assert.Empty(PetManager.Singleton.MyPets);
+			GlobalVars.AutoJumpStage = true;
 			Assert.True(GameSession.TapMap("Stage5"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
 			Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));
-			for (int i = 0; i < 30; i++)
-			{
-				GameSession.Step(25);
-				Console.Out.WriteLine("t=" + Time.time + " flow " + (GameLogic.Singleton == null ? "null" : GameLogic.Singleton.GetGameFlow().ToString()) + " appflow " + GlobalVars.CurAppFlow + " win: " + string.Join(",", GameInput.VisibleWindows().Select(w => w.prefabName)));
-			}
-			Console.Out.WriteLine(GameInput.Describe());
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 1500));
+			GlobalVars.AutoJumpStage = false;
 			Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
-			for (int i = 0; i < 20; i++)
-			{
-				GameSession.Step(25);
-				Console.Out.WriteLine("t=" + Time.time + " appflow " + GlobalVars.CurAppFlow + " win: " + string.Join(",", GameInput.VisibleWindows().Select(w => w.prefabName)));
-			}
-			Console.Out.WriteLine(GameInput.Describe());
-			Console.Out.WriteLine(string.Join(",", PetManager.Singleton.MyPets.Keys));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIUnlockPet>() != null, 500));
+			Assert.Equal(new[] { PetEnum.Pet_Goat }, PetManager.Singleton.MyPets.Keys);
+			Assert.True(GameSession.Click<UIUnlockPet>("OKBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIUnlockPet>() == null, 100));
+
+			PetManager.Singleton.AddPetPoint(50 - LocalUser.Current.PetPoint);
+			int tickets = GameUserItemManager.Instance.GetItemCount(PurchasedItem.Item_Challenge);
+			Assert.True(GameInput.Click("MyInfoBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIUserInfo>() != null, 100));
+			Assert.True(GameSession.Click<UIUserInfo>("PetCard1"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIPetList>() != null, 100));
+			Assert.Equal("Lv 1", GameSession.Label<UIPetList>("PetLevel"));
+			Assert.Equal("奖励型技能", GameSession.Label<UIPetList>("PetType"));
+			Assert.True(GameSession.Click<UIPetList>("LevelUpBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Label<UIPetList>("PetLevel") == "Lv 2", 100));
+			Assert.Equal(2, PetManager.Singleton.GetPetObj(PetEnum.Pet_Goat).level);
+			Assert.Equal(30, LocalUser.Current.PetPoint);
+			Assert.Equal(tickets + 1, GameUserItemManager.Instance.GetItemCount(PurchasedItem.Item_Challenge));
+			Assert.Equal("1,2,", DB.GetString("Pets"));
+
+			Assert.True(GameSession.Click<UIPetList>("CancelBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIPetList>() == null, 100));
+			Assert.True(GameSession.Click<UIUserInfo>("CancelBtn"));
 		}
-		finally { GlobalVars.AutoJumpStage = false; }
-		Console.Out.WriteLine(GameSession.TakeErrors());
+		finally
+		{
+			GlobalVars.AutoJumpStage = false;
+			GameSession.SetStageProgress(saved);
+		}
+		{ string errs = GameSession.TakeErrors(); Console.Out.WriteLine("ERRS>>" + errs + "<<ERRS"); Assert.DoesNotContain("Exception", errs); }
+	}
+
+	[Fact]
+	public void LevelUpPaysTheShortfallInCoinsAndAChargingPetFillsFromItsColour()
+	{
+		GameSession.EnterMap();
+		int saved = GameSession.SetStageProgress(10);
+		DB.DeleteKey("Pets");
+		PetManager pets = PetManager.Singleton;
+		pets.Reload();
+		pets = PetManager.Singleton;
+		Assert.Equal(new[] { PetEnum.Pet_Goat, PetEnum.Pet_Bear }, pets.MyPets.Keys);
+
+		pets.AddPetPoint(15 - LocalUser.Current.PetPoint);
+		PaymentManager.GetInstance().AddCoins(100, false);
+		int coins = LocalUser.Current.Coins;
+		pets.GetLevelUpNeed(PetEnum.Pet_Bear, out int needGold, out int needPoint, out int basePoint);
+		Assert.Equal(new[] { 5, 5, 20 }, new[] { needGold, needPoint, basePoint });
+		pets.LevelUp(PetEnum.Pet_Bear);
+		Assert.Equal(2, pets.GetPetObj(PetEnum.Pet_Bear).level);
+		Assert.Equal(coins - 5, LocalUser.Current.Coins);
+		Assert.Equal(0, LocalUser.Current.PetPoint);
+
+		pets.UseInChallenge(PetEnum.Pet_Bear);
+		pets.UseInChallenge(PetEnum.Pet_Goat);
+		pets.LoadPetsForGame();
+		GameUserItemManager.Instance.ClearTemporaryPetItem();
+		Assert.False(pets.NeedCollectPower(TBlockColor.None));
+		Assert.False(pets.CollectPowerInGame(TBlockColor.Purple, 79));
+		Assert.True(pets.CollectPowerInGame(TBlockColor.Purple, 5));
+		Assert.Equal(80, pets.GetPetObj(PetEnum.Pet_Bear).collectPower);
+		Assert.False(pets.NeedCollectPower(TBlockColor.Purple));
+		Assert.Equal(1, GameUserItemManager.Instance.GetItemCountByItemType(PurchasedItem.ItemInGame_Hammer, GameUserItemManager.UserItemType.PetItem));
+		GameUserItemManager.Instance.ClearTemporaryPetItem();
+		pets.UnLoadPetsForGame();
+		pets.DischargeInChallenge(PetEnum.Pet_Bear);
+		pets.DischargeInChallenge(PetEnum.Pet_Goat);
+		GameSession.SetStageProgress(saved);
 	}
 }

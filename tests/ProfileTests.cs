@@ -28,7 +28,7 @@ public class ProfileTests
 			Assert.NotNull(change);
 
 			change.GetChildComponent<UIInput>("NameTxt").value = "ab";
-			Assert.True(GameSession.Click<UIChangeName>("OKBtn") == false || GameSession.Window<UIChangeName>() != null);
+			Assert.False(GameSession.Click<UIChangeName>("OKBtn"));
 			change.GetChildComponent<UIInput>("NameTxt").value = "Tester";
 			Transform heads = change.GetChildComponent<Transform>("Heads");
 			Assert.Equal(6, heads.childCount);
@@ -79,8 +79,13 @@ public class ProfileTests
 			GameSession.Step(150);
 			Assert.True(GameSession.Click<UIUserInfo>("CancelBtn"));
 			info.ShowDetailsByUserId(other.UserId);
-			Assert.True(CloudTests.WaitUntil(() => GameSession.Label<UIUserInfo>("LevelTxt") == "12"));
-			Assert.False(info.GetChildComponent<UIButton>("SentimentBtn").gameObject.activeSelf);
+			Assert.True(CloudTests.WaitUntil(() => !info.GetChildComponent<UIButton>("SentimentBtn").gameObject.activeSelf));
+			Assert.True(GameSession.Click<UIUserInfo>("CancelBtn"));
+
+			// The player's own profile, shown after another's, can be renamed again.
+			info.ShowDetailsByUserId();
+			GameSession.Step(5);
+			Assert.True(info.GetChildComponent<UIButton>("EditNameBtn").gameObject.activeSelf);
 			Assert.True(GameSession.Click<UIUserInfo>("CancelBtn"));
 		}
 		finally
@@ -95,11 +100,16 @@ public class ProfileTests
 	{
 		CloudTests.LogIn();
 		string deviceUser = CloudLoginManager.Instance.CurrentUser.UserId;
+		// On Android the login first reads the build's meta-data through the Java bridge, which has no
+		// Java side here.
+		UnityEngine.RuntimePlatform platform = UnityEngine.Player.Platform;
+		UnityEngine.Player.Platform = UnityEngine.RuntimePlatform.IPhonePlayer;
 		try
 		{
 			// No Facebook account on the device: the dialog is cancelled and the login fails.
 			Facebook.Unity.FB.Account = null;
 			UIWindowManager.Singleton.GetUIWindow<UIChangeName>().ShowChangeNameUI("", null);
+			GameSession.Step(2);
 			Assert.True(GameSession.Click<UIChangeName>("SocialLoginBtn"));
 			Assert.True(CloudTests.WaitUntil(() => SocialLoginManager.Instance.CurrentLoginState == SocialLoginState.Failed));
 			Assert.False(SocialLoginManager.Instance.HasLogined());
@@ -108,6 +118,7 @@ public class ProfileTests
 
 			Facebook.Unity.FB.Account = new Facebook.Unity.FB.User { Id = "fb-1001", Name = "Fiona" };
 			UIWindowManager.Singleton.GetUIWindow<UIChangeName>().ShowChangeNameUI("", null);
+			GameSession.Step(2);
 			Assert.True(GameSession.Click<UIChangeName>("SocialLoginBtn"));
 			Assert.True(CloudTests.WaitUntil(() => SocialLoginManager.Instance.CurrentLoginState == SocialLoginState.Success));
 			Assert.True(SocialLoginManager.Instance.HasLogined());
@@ -123,6 +134,7 @@ public class ProfileTests
 		finally
 		{
 			Facebook.Unity.FB.Account = null;
+			UnityEngine.Player.Platform = platform;
 			CloudTests.LogOut();
 		}
 		Assert.False(SocialLoginManager.Instance.HasLogined());

@@ -1,5 +1,5 @@
-// J33 settings, back key and quit.
-using System;
+// J33 settings, back key and quit: the HUD menu's music and sound switches; the back key closes the
+// top window, then asks to quit the app; in a level it leaves through the pause menu.
 using UnityEngine;
 using Xunit;
 
@@ -8,34 +8,86 @@ public class SettingsTests
 	static void Back()
 	{
 		Player.PressKey(KeyCode.Escape);
-		GameSession.Step(3);
+		GameSession.Step(20);
+	}
+
+	static bool Click(string name)
+	{
+		bool clicked = GameInput.Click(name);
+		GameSession.Step(20);
+		return clicked;
 	}
 
 	[Fact]
-	public void Explore()
+	public void TheMenuSwitchesMusicAndSoundAndTheDbKeepsTheChoice()
 	{
 		GameSession.EnterMap();
-		Assert.True(GameInput.Click("MainBtn"));
-		GameSession.Step(20);
-		Console.WriteLine(GameInput.Describe());
-		Assert.True(GameInput.Click("SettingBtn"));
-		GameSession.Step(20);
-		Console.WriteLine(GameInput.Describe());
-		Assert.True(GameInput.Click("MusicBtn"));
-		GameSession.Step(20);
-		Console.WriteLine(GlobalVars.UseMusic + " " + DB.GetInt("Music") + " " + SingletonMonoBehaviour<AudioController>.Instance.musicEnabled);
+		Assert.True(GlobalVars.UseMusic && GlobalVars.UseSFX);
+		Assert.True(Click("MainBtn"));
+		Assert.True(Click("SettingBtn"));
+
+		Assert.True(Click("MusicBtn"));
+		Assert.False(GlobalVars.UseMusic);
+		Assert.Equal(0, DB.GetInt("Music"));
+		Assert.False(SingletonMonoBehaviour<AudioController>.Instance.musicEnabled);
+		Assert.Equal("OptionMusic_Close", HudManager.Instance.GetChildComponent<UIButton>("MusicBtn").normalSprite);
+		Assert.True(Click("SoundBtn"));
+		Assert.False(GlobalVars.UseSFX);
+		Assert.Equal(0, DB.GetInt("SFX"));
+
+		Assert.True(Click("MusicBtn"));
+		Assert.True(Click("SoundBtn"));
+		Assert.True(GlobalVars.UseMusic && GlobalVars.UseSFX);
+		Assert.Equal(1, DB.GetInt("Music"));
+		Assert.True(SingletonMonoBehaviour<AudioController>.Instance.musicEnabled);
+
 		Back();
-		GameSession.Step(20);
-		Console.WriteLine(GameInput.Describe());
+		Assert.False(HudManager.Instance.IsMainMuneShowingExtend);
+		Assert.Null(LoginState.Instance.GetPopUpWindow());
+	}
+
+	[Fact]
+	public void OnTheMapTheBackKeyClosesTheTopWindowAndThenAsksToQuit()
+	{
+		GameSession.EnterMap();
+		Assert.True(Click("AddHeartBtn"));
+		Assert.NotNull(GameSession.Window<UINoMoreHearts>());
+		Assert.True(Click("Heart1Btn"));
+		Assert.NotNull(GameSession.Window<UIGetItem>());
+
 		Back();
-		GameSession.Step(20);
-		Console.WriteLine(GameInput.Describe());
+		Assert.Null(GameSession.Window<UIGetItem>());
+		Assert.NotNull(GameSession.Window<UINoMoreHearts>());
 		Back();
-		GameSession.Step(20);
-		Console.WriteLine(GameInput.Describe());
-		Assert.True(GameInput.Click("ConfirmBtn"));
-		GameSession.Step(20);
-		Console.WriteLine(GameInput.Describe());
-		Console.WriteLine(GameSession.TakeErrors());
+		Assert.Null(LoginState.Instance.GetPopUpWindow());
+		Back();
+		Assert.NotNull(GameSession.Window<UIQuitConfirm>());
+		Assert.True(Click("CancelBtn"));
+		Assert.Null(GameSession.Window<UIQuitConfirm>());
+
+		Back();
+		Assert.True(Click("ConfirmBtn"));
+		Back();
+		Assert.Null(GameSession.Window<UIQuitConfirm>());
+		Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void InALevelTheBackKeyLeavesThroughThePauseMenu()
+	{
+		GameSession.EnterMap();
+		Assert.True(GameSession.TapMap("Stage1"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
+		Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameBottom>() != null && GameLogic.Singleton.GetGameFlow() == TGameFlow.EGameState_Playing, 1000));
+
+		Back();
+		Assert.Equal(TAppFlow.GameMode_Normal, GlobalVars.CurAppFlow);
+		Assert.True(Click("MainBtn"));
+		Assert.True(HudManager.Instance.IsMainMuneShowingExtend);
+		Back();
+		Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && GameObject.Find("Map3D").activeInHierarchy, 500));
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 }

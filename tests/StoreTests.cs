@@ -1,10 +1,19 @@
 // J9 coins, store & purchase: the HUD store's tabs, items bought with coins, and coin packs whose
-// purchase the billing stand-in answers unpaid, so nothing is granted.
+// purchase the billing stand-in answers unpaid, so nothing is granted; a pack grants its coins once
+// when the device's pay SDK reports it paid (answered here by the test alone).
 using System.Linq;
 using Xunit;
 
 public class StoreTests
 {
+	// The map with its HUD as a closed pop-up leaves it (EnterMap closes pop-ups without the HUD's refresh).
+	internal static void EnterMapWithHud()
+	{
+		GameSession.EnterMap();
+		HudManager.Instance.ShowMapItems();
+		GameSession.Step();
+	}
+
 	static bool Click(string name)
 	{
 		bool clicked = GameInput.Click(name);
@@ -15,7 +24,7 @@ public class StoreTests
 	[Fact]
 	public void StoreSellsItemsForCoinsAndCoinPacksEndUnpaid()
 	{
-		GameSession.EnterMap();
+		EnterMapWithHud();
 		PaymentManager.GetInstance().AddCoins(1000, false);
 		int coins = LocalUser.Current.Coins;
 		float paid = PaymentManager.PurchaseInTotal;
@@ -44,8 +53,36 @@ public class StoreTests
 		Assert.Equal(coins - price, LocalUser.Current.Coins);
 		Assert.Equal(count + 1, GameUserItemManager.Instance.GetItemCount(item));
 
-		LoginState.Instance.CloseAllPopUpWindow();
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() == null, 100));
+		Assert.True(GameSession.Click<UIStore>("CloseBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStore>() == null, 100));
+		Assert.NotNull(GameInput.FindButton("StoreBtn"));
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void ACoinPackGrantsItsCoinsOnceWhenThePaySdkReportsItPaid()
+	{
+		GameSession.EnterMap();
+		int coins = LocalUser.Current.Coins;
+		PaymentManager.GetInstance().BuyCoins(1);
 		GameSession.Step(30);
+		Assert.True(GameSession.Click<UIMessageBox>("MidBtn"));
+		Assert.Equal(1, DB.GetInt("PayId"));
+		SdkManager.Instance.OnPayFailed();
+		Assert.Equal(-1, DB.GetInt("PayId"));
+		Assert.Equal(coins, LocalUser.Current.Coins);
+
+		PaymentManager.GetInstance().BuyCoins(1);
+		GameSession.Step(30);
+		Assert.True(GameSession.Click<UIMessageBox>("MidBtn"));
+		// The Java side of the pay SDK answers paid: only a test does this.
+		SdkManager.Instance.OnPaySuccess();
+		SdkManager.Instance.OnPaySuccess();
+		GameSession.Step(30);
+		Assert.Equal(coins + 100, LocalUser.Current.Coins);
+		Assert.Equal("100 金币已经添加到你的游戏账户", GameSession.Label<UIMessageBox>("MessageLabel"));
+		Assert.True(GameSession.Click<UIMessageBox>("MidBtn"));
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 }

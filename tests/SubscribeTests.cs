@@ -15,7 +15,7 @@ public class SubscribeTests
 	[Fact]
 	public void SubscribingFromTheHudEndsUnpaid()
 	{
-		GameSession.EnterMap();
+		StoreTests.EnterMapWithHud();
 		GameEnviroment.Instance.OpenSubscribe = true;
 		// The HUD shows the subscribe button when the build opens the subscription at start.
 		GameObject board = HudManager.Instance.GetChildComponent<Transform>("SubscribeBoard").gameObject;

@@ -1,0 +1,142 @@
+// J16: the daily challenge: start with a chance from the challenge list, quit, the result on the server;
+// rooms, ranks, the daily rank reward and the weekly rank list; against the server stand-in.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+public class ChallengeTests
+{
+	static List<CloudObject> Find(string bucket, CloudClause clause)
+	{
+		return CloudTests.Wait<List<CloudObject>>(done => new CloudBucket(bucket).Query(new CloudQuery(clause), (list, state) => done(list)));
+	}
+
+	[Fact]
+	public void AChallengeStartsWithAChanceAndItsResultReachesTheServer()
+	{
+		CloudTests.LogIn();
+		try
+		{
+			ChallengeManager.RefreshChallengeChance();
+			int chances = GameUserItemManager.Instance.GetItemCount(PurchasedItem.Item_Challenge);
+			Assert.True(chances > 0);
+			Assert.True(GameInput.Click("ChallengeBtn"));
+			GameSession.Step(30);
+			Assert.NotNull(GameSession.Window<UIChallengeList>());
+			Assert.Equal(chances.ToString(), GameSession.Label<UIChallengeList>("ChanceTxt"));
+			Assert.True(GameSession.Click<UIChallengeList>("ChallengeBtn"));
+			Assert.True(GameSession.StepUntil(() => BaseApplication.BaseSingleton.CurStateEnum == StateEnum.Game && GameLogic.Singleton != null, 600));
+			Assert.Equal(TAppFlow.GameMode_Challenge, GlobalVars.CurAppFlow);
+			Assert.Contains(GlobalVars.CurStageNum, CapsConfig.Instance.ChallengeLeve[0]);
+			GameSession.Step(200);
+
+			Assert.True(GameInput.Click("MainBtn"));
+			GameSession.Step(30);
+			Assert.True(GameInput.Click("OutBtn"));
+			GameSession.Step(30);
+			Assert.True(GameSession.Click<UIMessageBox>("RightBtn"));
+			string me = CloudLoginManager.Instance.CurrentUser.UserId;
+			Assert.True(CloudTests.WaitUntil(() => Find("Challenge", CloudClause.Equals("UserId", me)).Count == 1));
+			Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 600));
+			Assert.Equal(GlobalVars.ServerTime.ToChallengeDay(), CloudLoginManager.Instance.CurrentUser.ChallengeDay);
+			Assert.Equal(1, CloudLoginManager.Instance.CurrentUser.ChallengeCount);
+			Assert.True(ChallengeManager.HasChallengeToday());
+		}
+		finally
+		{
+			CloudTests.LogOut();
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	// Another player's result of a day in a room, as their game uploads it.
+	static void Result(string userId, int room, DateTime day, int progress, int score)
+	{
+		CloudObject obj = new CloudBucket("Challenge").CreateNewObj();
+		obj["UserId"] = userId;
+		obj["ChallengeName"] = userId;
+		obj["RoomId"] = room;
+		obj["ChallengeDay"] = day.ToChallengeDay();
+		obj["ChallengeLevel"] = progress;
+		obj["ChallengeScore"] = progress * 10000000 + score;
+		Assert.True(CloudTests.Wait<CloudRequestState>(done => obj.Save((o, state) => done(state))).ResponseSuccess);
+	}
+
+	static CloudObject Room(int roomId)
+	{
+		return Find("ChallengeRoom", CloudClause.Equals("RoomId", roomId)).Single();
+	}
+
+	[Fact]
+	public void RoomsRankResultsAndPayTheFinishedDaysRank()
+	{
+		CloudTests.LogIn();
+		CloudGameUser user = CloudLoginManager.Instance.CurrentUser;
+		try
+		{
+			// With no room yet the player opens the first one and takes a place in it.
+			Assert.True(CloudTests.Wait<bool>(done => CloudStore.Instance.AutoJoinRoom(() => done(true), () => done(false))));
+			Assert.Equal(1, user.ChallengeRoomId);
+			Assert.True(CloudTests.WaitUntil(() => Room(1).Get<int>("EmptyPosition") == 99));
+
+			// Results rank by stages passed, then by score; a worse result later keeps the better one.
+			DateTime yesterday = GlobalVars.ServerTime.AddDays(-1);
+			Result("ann", 1, yesterday, 3, 100);
+			Result("ben", 1, yesterday, 2, 900);
+			Result("cid", 2, yesterday, 5, 100);
+			CloudStore.Instance.UploadChallengeData(1000, 2, yesterday, false);
+			Assert.True(CloudTests.WaitUntil(() => Find("Challenge", CloudClause.Equals("UserId", user.UserId)).Count == 1));
+			CloudStore.Instance.UploadChallengeData(5, 1, yesterday, false);
+			CloudTests.WaitUntil(() => false);
+			Assert.Equal(20001000, Find("Challenge", CloudClause.Equals("UserId", user.UserId)).Single().Get<int>("ChallengeScore"));
+
+			// The finished day's rank in the room is paid once through the reward window.
+			Assert.True(ChallengeManager.CanGetChallengeReward());
+			int coins = LocalUser.Current.Coins, reputation = LocalUser.Current.Reputation;
+			int gold, points, nextRank, nextGold, nextPoints;
+			ChallengeManager.GetChallengeReward(3, 2, out gold, out points, out nextRank, out nextGold, out nextPoints);
+			Assert.True(GameInput.Click("ChallengeBtn"));
+			Assert.True(CloudTests.WaitUntil(() => GameSession.Label<UIChallengeReward>("PlayerCount") == "3"));
+			Assert.Equal(new[] { "ann", "User" + user.NumberId, "ben" }, RankManager.Singleton.GetRankList().Select(p => p.ChallengeName));
+			Assert.Equal(2, RankManager.Singleton.MyRank);
+			Assert.True(GameSession.Click<UIChallengeReward>("ConfirmBtn"));
+			Assert.True(CloudTests.WaitUntil(() => LocalUser.Current.Coins == coins + gold));
+			Assert.Equal(reputation + points, LocalUser.Current.Reputation);
+			Assert.Equal(2, user.ChallengeRank);
+			Assert.Equal(-1, user.ChallengeLevel);
+			Assert.False(ChallengeManager.CanGetChallengeReward());
+
+			// The reputation goes into this week's rank list.
+			Assert.True(CloudTests.WaitUntil(() => Find("ChallengeWeek", CloudClause.Equals("UserId", user.Account)).Count == 1));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIChallengeReward>() == null, 300));
+			Assert.True(GameInput.Click("ChallengeBtn"));
+			GameSession.Step(30);
+			Assert.True(GameSession.Click<UIChallengeList>("WeekRankBtn"));
+			Assert.True(CloudTests.WaitUntil(() => CloudStore.Instance.ChallengeWeekRank == 1));
+			Assert.Equal(LocalUser.Current.Reputation, CloudStore.Instance.ChallengeWeekList[0].Reputation);
+			Assert.True(GameSession.Click<UIWeekRankList>("CancelBtn"));
+			Assert.True(GameSession.Click<UIChallengeList>("CancelBtn"));
+			Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 600));
+
+			// A closed room sends the player to the open room with the most places.
+			CloudObject closed = Room(1);
+			closed["State"] = 0;
+			Assert.True(CloudTests.Wait<CloudRequestState>(done => closed.Save((o, state) => done(state))).ResponseSuccess);
+			CloudObject open = new CloudBucket("ChallengeRoom").CreateNewObj();
+			open["RoomId"] = 2;
+			open["State"] = 1;
+			open["EmptyPosition"] = 50;
+			Assert.True(CloudTests.Wait<CloudRequestState>(done => open.Save((o, state) => done(state))).ResponseSuccess);
+			Assert.True(CloudTests.Wait<bool>(done => RankManager.Singleton.InitChallengeData(() => done(true))));
+			Assert.Equal(2, user.ChallengeRoomId);
+			Assert.Equal(49, Room(2).Get<int>("EmptyPosition"));
+			Assert.Equal(0, RankManager.Singleton.CurrChallengeUserCount);
+		}
+		finally
+		{
+			CloudTests.LogOut();
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+}

@@ -1,0 +1,178 @@
+// J10 gift bags / offers / starter pack: the server's offer reaches the HUD after login and its purchase
+// ends unpaid; the rules of when an offer may pop (GiftBagManager); the newbie gift guide's box opens
+// under the stage info after every four stages.
+using System;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class GiftTests
+{
+	static CloudGiftBag Offer(int id)
+	{
+		return new CloudGiftBag { Id = id, GiftName = "Offer" + id, Active = true, Order = id, PayIndex = 7, Price = 0.99f, OriginalPrice = 2.99f, Sale = 0.33f,
+			Duration = 24, PopPosition = (int)GiftBagManager.PopPos.Login, Rewards = CapsConfig.TranslateStrToRewards("Gold:150") };
+	}
+
+	static void Forget(params CloudGiftBag[] bags)
+	{
+		foreach (CloudGiftBag bag in bags)
+			foreach (string key in new[] { "ActiveTime", "AdsTime", "PopCount", "PopTime", "Watch" })
+				DB.DeleteKey("GiftBag" + bag.Id + "_" + key);
+		GiftBagManager.Instance.GiftBags.Clear();
+	}
+
+	[Fact]
+	public void TheServersOfferShowsOnTheHudAndEndsUnpaid()
+	{
+		StoreTests.EnterMapWithHud();
+		GameSession.StartServer();
+		CloudLoginManager.Instance.RetryAutoLogin();
+		Assert.True(GameSession.StepUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess, 3000), "no login");
+		CloudGiftBag offer = Offer(1);
+		try
+		{
+			CloudObject row = new CloudBucket("GiftBag").CreateNewObj();
+			foreach (var field in JObject.FromObject(offer))
+				row[field.Key] = field.Value;
+			bool saved = false;
+			row.Save((o, state) => saved = state.ResponseSuccess);
+			Assert.True(GameSession.StepUntil(() => saved, 3000));
+			// What the next login's sync does: load the offers.
+			GiftBagManager.Instance.Init();
+			Assert.True(GameSession.StepUntil(() => GiftBagManager.Instance.CheckCanPop(GiftBagManager.PopPos.Login), 3000));
+			// The HUD shows the offer when the map's HUD is next refreshed, e.g. after a window closes.
+			Assert.True(GameInput.Click("StoreBtn"));
+			GameSession.Step(30);
+			Assert.True(GameSession.Click<UIStore>("CloseBtn"));
+			GameSession.Step(60);
+			int coins = LocalUser.Current.Coins;
+
+			Assert.True(GameInput.Click("GiftBagBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGift>() != null, 100));
+			Assert.Equal("Offer1", GameSession.Label<UIGift>("TitleTxt"));
+			GameSession.Step(100);
+			Assert.NotEmpty(HudManager.Instance.GetChildComponent<UILabel>("GiftBagCountDown").text);
+			Assert.True(GameSession.Click<UIGift>("ConfirmBtn"));
+			GameSession.Step(30);
+			Assert.Equal("因为某些原因导致购买失败，但请放心，您的金钱没有损失", GameSession.Label<UIMessageBox>("MessageLabel"));
+			Assert.True(GameSession.Click<UIMessageBox>("MidBtn"));
+			Assert.Equal(coins, LocalUser.Current.Coins);
+			Assert.True(GiftBagManager.Instance.CheckCanPop(GiftBagManager.PopPos.Login));
+			Assert.True(GameSession.Click<UIGift>("CancelBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGift>() == null, 100));
+		}
+		finally
+		{
+			Forget(offer);
+			CloudLoginManager.Instance.LogOut();
+			GameSession.StopServer();
+			LoginState.Instance.CloseAllPopUpWindow();
+			GameSession.Step(30);
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void AnOfferPopsOnlyWhenAimedAtThePlayerAndWithinItsLimits()
+	{
+		GameSession.EnterMap();
+		GiftBagManager gifts = GiftBagManager.Instance;
+		CloudGiftBag first = Offer(1), second = Offer(2);
+		Forget(first, second);
+		try
+		{
+			gifts.GiftBags.Add(first);
+			Func<bool> canPop = () => gifts.CheckCanPop(GiftBagManager.PopPos.Login);
+			Assert.True(canPop());
+			Assert.False(gifts.CheckCanPop(GiftBagManager.PopPos.None));
+
+			var unaimed = new Action<CloudGiftBag>[]
+			{
+				b => b.Active = false,
+				b => b.StageFrom = LocalUser.Current.StageAvailableCount + 1,
+				b => b.GoldFrom = LocalUser.Current.Coins + 1,
+				b => b.PayFrom = PaymentManager.PurchaseInTotal + 1,
+				b => b.FailCount = DB.GetInt("ContinuousFailCount", 0) + 1,
+				b => b.Week = (int)DateTime.Now.AddDays(1).DayOfWeek == 0 ? 7 : (int)DateTime.Now.AddDays(1).DayOfWeek,
+				b => b.SpecialDate = DateTime.Now.AddDays(1),
+				b => b.EditorTest = true,
+				b => b.PayIndex = 999,
+			};
+			foreach (var aim in unaimed)
+			{
+				CloudGiftBag bag = Offer(1);
+				aim(bag);
+				gifts.GiftBags[0] = bag;
+				Assert.False(canPop());
+			}
+			gifts.GiftBags[0] = first;
+			first.Week = (int)DateTime.Now.DayOfWeek == 0 ? 7 : (int)DateTime.Now.DayOfWeek;
+			first.SpecialDate = DateTime.Now;
+			Assert.True(canPop());
+
+			// Pops made by the game keep to the offer's count and spacing; the player's own tap does not.
+			first.PopMaxcount = 2;
+			first.UIPopSpace = 3600;
+			int pops = 0;
+			gifts.PopGift(GiftBagManager.PopPos.Login, () => pops++, false);
+			gifts.PopGift(GiftBagManager.PopPos.Login, () => pops++, false);
+			Assert.Equal(1, pops);
+			DB.SetLong("GiftBag1_PopTime", DateTime.Now.AddHours(-2).Ticks);
+			gifts.PopGift(GiftBagManager.PopPos.Login, () => pops++, false);
+			DB.SetLong("GiftBag1_PopTime", DateTime.Now.AddHours(-2).Ticks);
+			gifts.PopGift(GiftBagManager.PopPos.Login, () => pops++, false);
+			gifts.PopGift(GiftBagManager.PopPos.Login, () => pops++, true);
+			Assert.Equal(3, pops);
+
+			// Its first pop opens its window of Duration hours; an open offer goes before a waiting one.
+			second.Order = 0;
+			gifts.GiftBags.Insert(0, second);
+			Assert.Same(first, gifts.GetCurrent(GiftBagManager.PopPos.Login));
+			Assert.InRange(gifts.GetLeftActiveTime(GiftBagManager.PopPos.Login).TotalHours, 23.9, 24);
+			first.activeTime = DateTime.Now.AddHours(-24);
+			Assert.Same(second, gifts.GetCurrent(GiftBagManager.PopPos.Login));
+			second.Duration = 0;
+			gifts.PopGift(GiftBagManager.PopPos.Login, null, true);
+			Assert.Equal(TimeSpan.Zero, gifts.GetLeftActiveTime(GiftBagManager.PopPos.Login));
+			Assert.True(canPop());
+		}
+		finally
+		{
+			Forget(first, second);
+		}
+	}
+
+	[Fact]
+	public void TheGiftGuideBoxOpensAfterFourStages()
+	{
+		GameSession.EnterMap();
+		GameEnviroment.Instance.OpenGiftGuide = true;
+		int finished = GameSession.SetStageProgress(4);
+		try
+		{
+			// What the result window records when the fourth stage of the guide is won.
+			DB.SetInt("GetGiftGuidReward", 1);
+			int coins = LocalUser.Current.Coins;
+			Assert.True(GameSession.TapMap("Stage5"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGiftGuide>() != null && GameInput.FindButton("BackroundBox") != null, 200));
+			Assert.True(GameSession.Click<UIGiftGuide>("BackroundBox"));
+			GameSession.Step(30);
+			Assert.Equal("25", GameSession.Label<UIGiftGuide>("Num1"));
+			Assert.True(GameSession.Click<UIGiftGuide>("BtOK"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGiftGuide>() == null, 200));
+			Assert.Equal(coins + 25, LocalUser.Current.Coins);
+			Assert.Equal(8, DB.GetInt("GiftGuidStage"));
+			Assert.False(UIWindowManager.Singleton.GetUIWindow<UIGiftGuide>().NeedGetReward());
+			Assert.True(GameSession.Click<UIStageInfo>("CloseBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() == null, 100));
+		}
+		finally
+		{
+			GameEnviroment.Instance.OpenGiftGuide = false;
+			foreach (string key in new[] { "GiftGuidStage", "GetGiftGuidReward", "GiftGuidProgress" })
+				DB.DeleteKey(key);
+			GameSession.SetStageProgress(finished);
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+}

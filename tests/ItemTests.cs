@@ -1,0 +1,112 @@
+// J6 in-game items: the four buttons under the board (hammer, resort, rainbow, exchange), each bought with
+// coins when there is none and then used on stage 1's board without taking a move.
+using System.Linq;
+using Xunit;
+
+public class ItemTests
+{
+	// Clicks the item's button; with none left, buys one in UIGetItem and clicks the button again.
+	static void TakeItem(int button, PurchasedItem item)
+	{
+		int coins = LocalUser.Current.Coins;
+		Assert.True(GameInput.Click("UseItem" + button + "Btn"));
+		GameSession.Step(30);
+		Assert.NotNull(GameSession.Window<UIGetItem>());
+		Assert.True(GameSession.Click<UIGetItem>("Buy1Btn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() == null && Level.Ready(), 200));
+		Assert.Equal(coins - CapsConfig.GameItems[(int)item].Price, LocalUser.Current.Coins);
+		Assert.Equal(1, GameUserItemManager.Instance.GetItemCount(item));
+		Assert.True(GameInput.Click("UseItem" + button + "Btn"));
+		GameSession.Step(30);
+	}
+
+	static void EnterWithCoinsAndNoItems()
+	{
+		Level.Enter(1);
+		foreach (PurchasedItem item in new[] { PurchasedItem.ItemInGame_Hammer, PurchasedItem.ItemInGame_Resort, PurchasedItem.ItemInGame_Rainbow, PurchasedItem.ItemInGame_Exchange })
+			GameUserItemManager.Instance.UseItem(item, GameUserItemManager.Instance.GetItemCount(item));
+		PaymentManager.GetInstance().AddCoins(1000, true);
+	}
+
+	[Fact]
+	public void HammerBoughtWithCoinsEatsTheTappedBlock()
+	{
+		EnterWithCoinsAndNoItems();
+		TakeItem(1, PurchasedItem.ItemInGame_Hammer);
+		Assert.Equal(PurchasedItem.ItemInGame_Hammer, GlobalVars.UsingItem);
+		int[,] before = Level.Colors();
+
+		Level.Tap(4, 8);
+		Level.Settle();
+		int[,] after = Level.Colors();
+		for (int y = 0; y < 8; y++)
+			Assert.Equal(before[4, y], after[4, y + 1]);
+		Assert.Equal(0, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemInGame_Hammer));
+		Assert.Equal(PurchasedItem.None, GlobalVars.UsingItem);
+		Assert.Equal(20, GameLogic.Singleton.PlayingStageData.StepLimit);
+		Level.AssertShownAsPlayed();
+		Level.Quit();
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void ResortRainbowAndExchangeDoWhatTheirButtonsSay()
+	{
+		EnterWithCoinsAndNoItems();
+
+		// The resort needs no target: it shuffles the board as soon as it is taken.
+		int[,] before = Level.Colors();
+		TakeItem(2, PurchasedItem.ItemInGame_Resort);
+		Level.Settle();
+		int[,] after = Level.Colors();
+		Assert.Equal(0, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemInGame_Resort));
+		Assert.NotEqual(before, after);
+		Assert.Equal(before.Cast<int>().OrderBy(c => c), after.Cast<int>().OrderBy(c => c));
+
+		// The rainbow eats every block of the tapped block's colour.
+		TakeItem(3, PurchasedItem.ItemInGame_Rainbow);
+		Assert.Equal(PurchasedItem.ItemInGame_Rainbow, GlobalVars.UsingItem);
+		int purple = Level.Colors().Cast<int>().Count(c => c == (int)TBlockColor.Purple);
+		int collected = GameLogic.Singleton.PlayingStageData.CollectCount[0];
+		int x = Enumerable.Range(0, 81).First(i => Level.Colors()[i % 9, i / 9] == (int)TBlockColor.Purple);
+		Level.Tap(x % 9, x / 9);
+		Level.Settle();
+		Assert.True(GameLogic.Singleton.PlayingStageData.CollectCount[0] >= collected + purple);
+		Assert.Equal(0, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemInGame_Rainbow));
+
+		// The exchange swaps any two blocks, here the corners of the bottom row.
+		TakeItem(4, PurchasedItem.ItemInGame_Exchange);
+		before = Level.Colors();
+		Level.Tap(0, 8);
+		GameSession.Step(20);
+		Level.Tap(8, 8);
+		Level.Settle();
+		after = Level.Colors();
+		Assert.Equal(before[0, 8], after[8, 8]);
+		Assert.Equal(before[8, 8], after[0, 8]);
+		Assert.Equal(0, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemInGame_Exchange));
+		Assert.Equal(20, GameLogic.Singleton.PlayingStageData.StepLimit);
+		Level.AssertShownAsPlayed();
+		Level.Quit();
+	}
+
+	[Fact]
+	public void BuyingWithoutEnoughCoinsOpensTheCoinStore()
+	{
+		EnterWithCoinsAndNoItems();
+		PaymentManager.GetInstance().ConsumeCoins(LocalUser.Current.Coins);
+		Assert.True(GameInput.Click("UseItem1Btn"));
+		GameSession.Step(30);
+		Assert.True(GameSession.Click<UIGetItem>("Buy1Btn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStore>() != null, 100));
+		Assert.Equal(0, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemInGame_Hammer));
+		Assert.Equal(0, LocalUser.Current.Coins);
+
+		Assert.True(GameSession.Click<UIStore>("CloseBtn"));
+		GameSession.Step(30);
+		Assert.True(GameSession.Click<UIGetItem>("CloseBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() == null && Level.Ready(), 200));
+		Assert.Equal(PurchasedItem.None, GlobalVars.UsingItem);
+		Level.Quit();
+	}
+}

@@ -1,0 +1,75 @@
+// J7 level end: a won stage records its stars and score and opens the next one (after the area story on
+// the map, the next stage's information); a stage out of moves offers five more for coins, then fails
+// with its reason and costs the heart that entering it took.
+using Xunit;
+
+public class LevelEndTests
+{
+	[Fact]
+	public void WinningStageOneRecordsItAndLeadsToStageTwo()
+	{
+		GameSession.EnterMap();
+		LocalUser.Current.StageAvailableCount = 1;
+		LocalUser.Current.FinishedStageCount = 0;
+		LocalUser.Current.StageStars[0] = 0;
+		LocalUser.Current.StageScores[0] = 0;
+		MapController.Instance.RefreshMapStages();
+		int hearts = Level.Enter(1);
+
+		Level.Play((color, y) => color == TBlockColor.Purple || color == TBlockColor.Green ? 1 : 0);
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 2000));
+		Assert.Equal(TGameFailReason.None, GameLogic.Singleton.GetFailReason());
+		Assert.True(GameLogic.Singleton.PlayingStageData.CollectCount[0] >= 12 && GameLogic.Singleton.PlayingStageData.CollectCount[1] >= 12);
+		int score = GameLogic.Singleton.GetProgress();
+		Assert.True(score >= GlobalVars.CurStageData.StarScore[0]);
+		Assert.Equal(score.ToString(), GameSession.Label<UIRetry>("CurrentScoreValue"));
+		Assert.Equal(score, LocalUser.Current.StageScores[0]);
+		Assert.InRange(LocalUser.Current.StageStars[0], 1, 3);
+		Assert.Equal(1, LocalUser.Current.FinishedStageCount);
+		Assert.Equal(2, LocalUser.Current.StageAvailableCount);
+		Assert.Equal(hearts, HeartManager.HeartCount);
+
+		Assert.True(GameSession.Click<UIRetry>("NextLevelBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStory>() != null, 500));
+		for (int i = 0; i < 10 && GameSession.Window<UIStory>() != null; i++)
+		{
+			GameSession.Click<UIStory>("StoryBoard");
+			GameSession.Step(30);
+		}
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 1000));
+		Assert.Equal(2, GlobalVars.CurStageNum);
+		Assert.Equal("第 二 关", GameSession.Label<UIStageInfo>("StageLabel"));
+		Assert.True(GameSession.Click<UIStageInfo>("CloseBtn"));
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	// Stage 2's jelly lies in rows 3 to 6: moves in the top rows leave it, so the moves run out.
+	[Fact]
+	public void OutOfMovesOffersFiveMoreThenFailsAndCostsTheHeart()
+	{
+		int hearts = Level.Enter(2);
+		int stages = LocalUser.Current.StageAvailableCount;
+		PaymentManager.GetInstance().AddCoins(100, true);
+		int coins = LocalUser.Current.Coins;
+
+		Level.Play((color, y) => -y);
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameEnd>() != null, 1000));
+		Assert.Equal(TGameFailReason.StepLimit, GameLogic.Singleton.GetFailReason());
+		Assert.True(GameSession.Click<UIGameEnd>("PlayOnWithPayBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameEnd>() == null && Level.Ready(), 500));
+		Assert.Equal(5, GameLogic.Singleton.PlayingStageData.StepLimit);
+		Assert.Equal(coins - 90, LocalUser.Current.Coins);
+
+		Level.Play((color, y) => -y);
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameEnd>() != null, 1000));
+		Assert.True(GameSession.Click<UIGameEnd>("GiveUpBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 500));
+		Assert.Equal(TGameFailReason.StepLimit, GameLogic.Singleton.GetFailReason());
+		Assert.Equal("闯关失败", GameSession.Label<UIRetry>("LevelBoardText"));
+		Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
+		Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 500));
+		Assert.Equal(hearts - 5, HeartManager.HeartCount);
+		Assert.Equal(stages, LocalUser.Current.StageAvailableCount);
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+}
