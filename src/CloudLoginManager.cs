@@ -252,11 +252,13 @@ public class CloudLoginManager
         DB.SetString("CloudAccount", user.Account);
         DB.SetString("CloudPassword", password);
         CurrentUser = user;
-        OnLogined();
-        callback();
+        OnLogined(callback);
     }
 
-    private void OnLogined()
+    /// <summary>
+    /// done runs once the login has brought the profile in, as the state becomes LoginSuccess.
+    /// </summary>
+    private void OnLogined(Action done = null)
     {
         DB.SetString("kiitoken", CloudInitializing.Instance.Token);
         DB.SetString("UserShortId", CurrentUser.NumberId.ToString());
@@ -289,6 +291,8 @@ public class CloudLoginManager
                     if (OnDownloadDataFromServer != null)
                         OnDownloadDataFromServer();
                     UploadUserData();
+                    if (done != null)
+                        done();
                 });
             });
         });

@@ -110,6 +110,7 @@ public class HudManager : UIWindow
         AddChildComponentMouseClick("StoreBtn", () => BaseApplication.BaseSingleton.mCurGameState.PopUpStoreUI(UIStore.StoreTab.COIN, false));
         AddChildComponentMouseClick("MyInfoBtn", OnClickMyInfo);
         AddChildComponentMouseClick("ChallengeBtn", OnChallengeBtnClick);
+        AddChildComponentMouseClick("DevelopBtn", () => PopUp(UIWindowManager.Singleton.GetUIWindow<UIDevelopControl>()));
     }
 
     private static void PopUp(UIWindow window)
@@ -414,10 +415,12 @@ public class HudManager : UIWindow
     {
     }
 
+    /// <summary>The side menus' buttons; the developers' panel button shows in a build with OpenDevModeOnMobile.</summary>
     protected virtual void RefreshLeftOrRightMenu()
     {
         RefreshRiddleBtn();
         RefreshVideoADBtn();
+        UIToolkits.SetActive(GetChildComponent<Transform>("DevelopBtn"), GameEnviroment.Instance.OpenDevModeOnMobile);
     }
 
     protected virtual void RefreshRiddleBtn()

@@ -1,6 +1,5 @@
 // J14: achievements — counters reached on the map become rewards collected tier by tier in UIArchivement;
 // saved and server progress merge by the rules of ArchivementManager.
-using System;
 using Xunit;
 
 public class AchievementTests
@@ -25,6 +24,7 @@ public class AchievementTests
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIArchivement>() != null, 100));
 			Assert.Equal("2", GameSession.Label<UIArchivement>("Count"));
 			Assert.Equal("[000000][34ab1e]10[-]/10[-]", GameSession.Label<UIArchivement>("TargetCount"));
+			Assert.Equal("Clear 10 levels", GameSession.Label<UIArchivement>("CollectInfo"));
 			int coins = LocalUser.Current.Coins;
 			Assert.True(GameSession.Click<UIArchivement>("GetRewardBtn"));
 			GameSession.Step(5);
@@ -43,7 +43,7 @@ public class AchievementTests
 			GameSession.SetStageProgress(saved);
 			CloudTests.LogOut();
 		}
-		{ string errs = GameSession.TakeErrors(); Console.Out.WriteLine("ERRS>>" + errs + "<<ERRS"); Assert.DoesNotContain("Exception", errs); }
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 
 	[Fact]
@@ -61,14 +61,14 @@ public class AchievementTests
 			Assert.Equal(new[] { 2, 2 }, new[] { m.GetArchivementById((ArchivementIDEnum)2).currentProgress, (int)m.GetArchivementById((ArchivementIDEnum)2).state });
 			Assert.Equal(ArchivementState.Collecting, m.GetArchivementById((ArchivementIDEnum)3).state);
 
-			m.LoadServerData("0,0,40,1/1,0,10,0/3,2,600,1/4,1,150,1/99,1,1,1");
+			m.LoadServerData("0,0,40,1/1,0,10,0/3,2,600,1/4,0,150,1/99,1,1,1");
 			Assert.Equal(1, m.GetArchivementById(0).currentProgress);
 			Assert.Equal(ArchivementState.Collecting, m.GetArchivementById(0).state);
 			Assert.Equal(ArchivementState.CanGetReward, m.GetArchivementById((ArchivementIDEnum)1).state);
 			Assert.Equal(2, m.GetArchivementById((ArchivementIDEnum)3).currentProgress);
 			Assert.Equal(ArchivementState.CanGetReward, m.GetArchivementById((ArchivementIDEnum)3).state);
 			Assert.Equal(ArchivementState.CanGetReward, m.GetArchivementById((ArchivementIDEnum)4).state);
-			Assert.StartsWith("0,1,20,0/1,0,30,1/2,2,5,2/3,2,0,1/4,1,0,1/", DB.GetString("ArchivementData"));
+			Assert.StartsWith("0,1,20,0/1,0,30,1/2,2,5,2/3,2,0,1/4,0,0,1/", DB.GetString("ArchivementData"));
 		}
 		finally
 		{

@@ -30,13 +30,32 @@ public static class ActivityPlay
 			PaymentManager.GetInstance().AddCoins(coins, true);
 	}
 
-	// Taps the map stage with that number (opened to the player first) and opens its stage info.
+	// Brings the map stage with that number (opened to the player first) into view and taps it open.
 	public static void OpenStage(int stage)
 	{
 		LocalUser.Current.StageAvailableCount = Math.Max(stage, LocalUser.Current.StageAvailableCount);
 		MapController.Instance.RefreshMapStages();
-		Assert.True(GameSession.TapMap("Stage" + stage));
-		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
+		for (int i = 0; i < 3 && GameSession.Window<UIStageInfo>() == null; i++)
+		{
+			MapController.Instance.MoveToStage(stage);
+			GameSession.Step(60);
+			LoginState.Instance.CloseAllPopUpWindow();
+			Assert.True(GameSession.TapMap("Stage" + stage));
+			GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100);
+		}
+		Assert.True(GameSession.Window<UIStageInfo>() != null, "no stage info: " + GameInput.Describe());
+	}
+
+	// Steps until the map pops a window of that type, closing the pop-ups that come before it.
+	public static bool WaitForPopUp<T>(int maxFrames = 600) where T : UIWindow
+	{
+		return GameSession.StepUntil(() =>
+		{
+			UIWindow top = LoginState.Instance.GetPopUpWindow();
+			if (top != null && !(top is T) && top.uiWindowState == UIWindowStateEnum.Show)
+				LoginState.Instance.ClosePopUpWindow();
+			return GameSession.Window<T>() != null;
+		}, maxFrames);
 	}
 
 	// Clicks Play on the stage info and waits until the board takes moves.

@@ -1,33 +1,71 @@
-// J24: other activities (daily sign-in).
+// J24: the daily sign-in (UIDailyRewards), which the map offers a player who has not paid, from stage 8,
+// once a day after a level (or a login): the next day of the week's seven rewards, or the first day of a
+// new week when a day was missed.
 using System;
 using Xunit;
-using Xunit.Abstractions;
 
 public class ActivityTests
 {
-	readonly ITestOutputHelper m_out;
-	public ActivityTests(ITestOutputHelper o) { m_out = o; }
-	void Dump(string what) { m_out.WriteLine("== " + what + " flow " + GlobalVars.CurAppFlow); m_out.WriteLine(GameInput.Describe()); m_out.WriteLine(GameSession.TakeErrors()); }
+	// The sign-in day number (yymmdd) that LocalUser compares, a number of days from today.
+	static int Day(int offset)
+	{
+		DateTime d = (GameEnviroment.Instance.OffLineMode ? GlobalVars.TimeNow : GlobalVars.ServerTime).AddDays(offset);
+		return d.Year % 100 * 10000 + d.Month * 100 + d.Day;
+	}
 
 	[Fact]
-	public void Explore()
+	public void AfterALevelTheNextSignInDayIsOfferedAndTaken()
 	{
 		GameSession.EnterMap();
-		GameSession.TakeErrors();
 		ActivityPlay.Progress(7);
-		DateTime y = GlobalVars.TimeNow.AddDays(-1);
-		LocalUser.Current.DailyGetRewardDay = y.Year % 100 * 10000 + y.Month * 100 + y.Day;
 		LocalUser.Current.DailyRewardedDay = 2;
+		LocalUser.Current.DailyGetRewardDay = Day(-1);
+		int bombs = GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_AddBomb);
+		GameSession.TakeErrors();
+
 		ActivityPlay.OpenStage(1);
 		ActivityPlay.PlayAndWin();
 		GlobalVars.Seed = new Random(0);
-		int coins = LocalUser.Current.Coins;
 		Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
-		GameSession.Step(300);
-		Dump("map");
+		Assert.True(ActivityPlay.WaitForPopUp<UIDailyRewards>(), "no sign-in");
+		UIDailyRewards window = GameSession.Window<UIDailyRewards>();
+		Assert.True(window.GetChildComponent<UnityEngine.Transform>("Day4/Today").gameObject.activeSelf);
+		Assert.True(window.GetChildComponent<UnityEngine.Transform>("Day3/Got").gameObject.activeSelf);
+
 		Assert.True(GameSession.Click<UIDailyRewards>("GetBtn"));
-		GameSession.Step(300);
-		Dump("got");
-		m_out.WriteLine("coins " + coins + " -> " + LocalUser.Current.Coins + " bomb " + GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_AddBomb) + " day " + LocalUser.Current.DailyRewardedDay + " " + LocalUser.Current.DailyGetRewardDay);
+		Assert.Equal(bombs + 1, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_AddBomb));
+		Assert.Equal(3, DB.GetInt("DailyRewardedDay"));
+		Assert.Equal(Day(0), DB.GetInt("DailyGetRewardDay"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIDailyRewards>() == null, 300));
+		int index;
+		Assert.False(LocalUser.Current.CanGetDailyReward(out index));
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void AMissedDayStartsANewWeek()
+	{
+		GameSession.EnterMap();
+		int index;
+		LocalUser.Current.DailyRewardedDay = 10;
+		LocalUser.Current.DailyGetRewardDay = Day(-1);
+		Assert.True(LocalUser.Current.CanGetDailyReward(out index));
+		Assert.Equal(11, index);
+		LocalUser.Current.DailyGetRewardDay = Day(-3);
+		Assert.True(LocalUser.Current.CanGetDailyReward(out index));
+		Assert.Equal(14, index);
+		LocalUser.Current.DailyGetRewardDay = Day(0);
+		Assert.False(LocalUser.Current.CanGetDailyReward(out index));
+
+		// Below stage 8 nothing is offered.
+		LocalUser.Current.DailyGetRewardDay = Day(-1);
+		ActivityPlay.Progress(6);
+		Assert.False(MapPopManager.PopDailyReward());
+		ActivityPlay.Progress(7);
+		Assert.True(MapPopManager.PopDailyReward());
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIDailyRewards>() != null, 200));
+		LoginState.Instance.CloseAllPopUpWindow();
+		LocalUser.Current.DailyGetRewardDay = Day(0);
+		GameSession.Step(30);
 	}
 }

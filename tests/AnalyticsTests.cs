@@ -1,34 +1,43 @@
-// J35: analytics.
-using System;
+// J35: analytics in the background. A level's events reach the analytics stand-ins without faults, its
+// statistics (StatisticsData) are saved to DB GameStatistics when the app pauses and read back as the
+// game loads them at start.
 using Xunit;
-using Xunit.Abstractions;
 
 public class AnalyticsTests
 {
-	readonly ITestOutputHelper m_out;
-	public AnalyticsTests(ITestOutputHelper o) { m_out = o; }
-
 	[Fact]
-	public void Explore()
+	public void APlayedLevelsStatisticsAreSavedOnPauseAndReadBack()
 	{
 		GameSession.EnterMap();
-		GameSession.TakeErrors();
 		ActivityPlay.Progress(2);
+		StatisticsData stats = LocalUser.Current.GameStatistics;
+		int moves = stats.TotalMoveSteps;
+		int plays = stats.PlayCount;
+		GameSession.TakeErrors();
+
 		ActivityPlay.OpenStage(3);
 		ActivityPlay.Play();
 		ActivityPlay.Match();
 		GlobalVars.AutoJumpStage = true;
 		ActivityPlay.Match();
-		GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 1500);
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 1500));
 		GlobalVars.AutoJumpStage = false;
-		var s = LocalUser.Current.GameStatistics.GetStageStatistics();
-		m_out.WriteLine("win " + s.WinCount + " steps " + s.UseSteps + " play " + s.PlayTime);
+		int wins = stats.GetStageStatistics().WinCount;
+		Assert.True(wins >= 1);
+		Assert.Equal(moves + 2, stats.TotalMoveSteps);
+		Assert.Equal(plays + 1, stats.PlayCount);
+
 		UnityEngine.Player.Pause(true);
 		UnityEngine.Player.Pause(false);
-		string json = DB.GetString("GameStatistics");
-		m_out.WriteLine(json.Substring(0, Math.Min(600, json.Length)));
+		LocalUser.Current.InitStatisticsData(DB.GetString("GameStatistics"));
+		Assert.NotSame(stats, LocalUser.Current.GameStatistics);
+		Assert.Equal(wins, LocalUser.Current.GameStatistics.GetStageStatistics().WinCount);
+		Assert.Equal(moves + 2, LocalUser.Current.GameStatistics.TotalMoveSteps);
+
 		Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
-		GameSession.Step(400);
-		m_out.WriteLine(GameSession.TakeErrors());
+		Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 300));
+		GameSession.Step(300);
+		LoginState.Instance.CloseAllPopUpWindow();
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 }

@@ -111,11 +111,26 @@ public class BoardTests
 // shown, waiting for the board to settle, choosing moves, and quitting back to the map.
 public static class Level
 {
-	// Enters the stage from its button on the map (made reachable if need be) and waits until moves are
-	// taken; returns the hearts there were before.
+	// Enters the stage from its button on the map (made reachable if need be, with full hearts) and waits
+	// until moves are taken; returns the hearts there were before.
 	public static int Enter(int stage)
 	{
+		if (GameLogic.Singleton != null && GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal)
+		{
+			GameState.Instance.CloseAllPopUpWindow();
+			GlobalVars.GotoMap();
+		}
 		GameSession.EnterMap();
+		for (int quiet = 0, i = 0; quiet < 60 && i < 600; i++, quiet++)
+		{
+			if (LoginState.Instance.GetPopUpWindow() != null)
+			{
+				LoginState.Instance.CloseAllPopUpWindow();
+				quiet = 0;
+			}
+			GameSession.Step();
+		}
+		HeartManager.AddHeart(HeartManager.MaxHeartCount);
 		if (LocalUser.Current.StageAvailableCount < stage)
 		{
 			LocalUser.Current.StageAvailableCount = stage;
@@ -124,7 +139,7 @@ public static class Level
 		GameSession.TakeErrors();
 		int hearts = HeartManager.HeartCount;
 		Assert.True(GameSession.TapMap("Stage" + stage));
-		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100), GameInput.Describe());
 		Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));
 		Assert.True(GameSession.StepUntil(() => GameLogic.Singleton != null && GameSession.Window<UIGameBottom>() != null && GameSession.Window<UIGameHead>() != null
 			&& GameSession.Window<UIGameHead>().uiWindowState == UIWindowStateEnum.Show && Ready(), 1000));
@@ -139,7 +154,7 @@ public static class Level
 
 	public static void Settle()
 	{
-		GameSession.Step(20);
+		GameSession.Step(40);
 		Assert.True(GameSession.StepUntil(Ready, 500));
 	}
 

@@ -88,7 +88,7 @@ public class ChallengeTests
 			CloudStore.Instance.UploadChallengeData(1000, 2, yesterday, false);
 			Assert.True(CloudTests.WaitUntil(() => Find("Challenge", CloudClause.Equals("UserId", user.UserId)).Count == 1));
 			CloudStore.Instance.UploadChallengeData(5, 1, yesterday, false);
-			CloudTests.WaitUntil(() => false);
+			CloudTests.Settle();
 			Assert.Equal(20001000, Find("Challenge", CloudClause.Equals("UserId", user.UserId)).Single().Get<int>("ChallengeScore"));
 
 			// The finished day's rank in the room is paid once through the reward window.
@@ -98,7 +98,7 @@ public class ChallengeTests
 			ChallengeManager.GetChallengeReward(3, 2, out gold, out points, out nextRank, out nextGold, out nextPoints);
 			Assert.True(GameInput.Click("ChallengeBtn"));
 			Assert.True(CloudTests.WaitUntil(() => GameSession.Label<UIChallengeReward>("PlayerCount") == "3"));
-			Assert.Equal(new[] { "ann", "User" + user.NumberId, "ben" }, RankManager.Singleton.GetRankList().Select(p => p.ChallengeName));
+			Assert.Equal(new[] { "ann", user.DisplayName, "ben" }, RankManager.Singleton.GetRankList().Select(p => p.ChallengeName));
 			Assert.Equal(2, RankManager.Singleton.MyRank);
 			Assert.True(GameSession.Click<UIChallengeReward>("ConfirmBtn"));
 			Assert.True(CloudTests.WaitUntil(() => LocalUser.Current.Coins == coins + gold));

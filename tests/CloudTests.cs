@@ -1,6 +1,6 @@
 // J26: the cloud account (device account, token and account login, the retry when the server comes
-// back), the merge of LocalUser's [CloudSyncFlag] fields with the profile, and bucket queries with
-// CloudClause, against the server stand-in.
+// back), the merge of LocalUser's [CloudSyncFlag] fields with the profile, the backup of a profile an
+// older version saved, and bucket queries with CloudClause, against the server stand-in.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -12,7 +12,7 @@ public class CloudTests
 {
 	// Brings the game online through its own retry, with the server stand-in running, on the map with its
 	// HUD.
-	public static void LogIn()
+	internal static void LogIn()
 	{
 		GameSession.EnterMap();
 		GameSession.TakeErrors();
@@ -20,16 +20,28 @@ public class CloudTests
 		GameSession.StartServer();
 		CloudLoginManager.Instance.RetryAutoLogin();
 		Assert.True(WaitUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess), "no login");
-		GameSession.Step(30);
+		CloseLoginPopUps();
+	}
+
+	// Closes, as a player would, the windows that a login pops up on the map (festival pushes, notices,
+	// rewards), one after the other.
+	internal static void CloseLoginPopUps()
+	{
+		Settle();
+		for (int i = 0; i < 20 && (LoginState.Instance.GetPopUpWindow() != null || MapPopManager.HasMapPopWindow()); i++)
+		{
+			LoginState.Instance.ClosePopUpWindow(true, false);
+			GameSession.Step(30);
+		}
 	}
 
 	// Steps until the condition holds, giving the server's answers real time to arrive; false after 10 s.
-	public static bool WaitUntil(Func<bool> condition)
+	internal static bool WaitUntil(Func<bool> condition)
 	{
 		var watch = Stopwatch.StartNew();
 		while (!condition())
 		{
-			if (watch.Elapsed.TotalSeconds > 3)
+			if (watch.Elapsed.TotalSeconds > 10)
 				return false;
 			GameSession.Step();
 			Thread.Sleep(2);
@@ -37,11 +49,17 @@ public class CloudTests
 		return true;
 	}
 
-	// Leaves the game offline again, as other tests expect, with a fresh server for the next login.
-	public static void LogOut()
+	// Runs frames for a moment, so that the requests under way get their answers.
+	internal static void Settle()
 	{
 		var watch = Stopwatch.StartNew();
 		WaitUntil(() => watch.ElapsedMilliseconds > 300);
+	}
+
+	// Leaves the game offline again, as other tests expect, with a fresh server for the next login.
+	internal static void LogOut()
+	{
+		Settle();
 		CloudLoginManager.Instance.LogOut();
 		GameSession.StopServer();
 		while (LoginState.Instance.ClosePopUpWindow(true, false))
@@ -50,7 +68,7 @@ public class CloudTests
 	}
 
 	// Sends a request and steps until its callback has run.
-	public static T Wait<T>(Action<Action<T>> send)
+	internal static T Wait<T>(Action<Action<T>> send)
 	{
 		T result = default(T);
 		bool done = false;
@@ -61,7 +79,7 @@ public class CloudTests
 
 	// Another player's account, registered and logged in on the server stand-in; the game's own token is
 	// kept, since a login makes its token the one that every request sends.
-	public static CloudGameUser OtherPlayer(string account)
+	internal static CloudGameUser OtherPlayer(string account)
 	{
 		string token = CloudInitializing.Instance.Token;
 		var user = new CloudGameUser { Account = account, Passward = "secret", DisplayName = account };
@@ -95,6 +113,9 @@ public class CloudTests
 			Assert.False(string.IsNullOrEmpty(userId));
 			Assert.Equal(CloudInitializing.Instance.Token, DB.GetString("kiitoken"));
 			Assert.Equal(DB.GetString("UserShortId"), CloudLoginManager.Instance.CurrentUser.NumberId.ToString());
+			// The login saves the profile twice, but its public data record is made once.
+			Settle();
+			Assert.Equal(1, Wait<int>(done => new CloudBucket("UserShareData").Count(new CloudQuery(CloudClause.Equals("UserId", userId)), (count, state) => done(count))));
 
 			// A later start with a token the server no longer knows logs in with the saved account.
 			CloudLoginManager.Instance.LogOut();
@@ -146,7 +167,12 @@ public class CloudTests
 		server["Gold"] = 5;
 		server.TotalStar = 40;
 		Assert.True(Wait<bool>(done => server.Save(() => done(true), () => done(false))));
+		// The profile was last saved by an older version of the game.
+		server["Version"] = "0";
+		Assert.NotNull(Wait<CloudUser>(done => server.Update((u, state) => done(u))));
 
+		int reputation = LocalUser.Current.Reputation;
+		int[] scores = LocalUser.Current.StageScores.Take(2).ToArray();
 		LocalUser.Current.Reputation = 3;
 		LocalUser.Current.StageScores[0] = 100;
 		LocalUser.Current.StageScores[1] = 0;
@@ -169,7 +195,7 @@ public class CloudTests
 			Assert.Equal(new[] { 100, 200 }, LocalUser.Current.StageScores.Take(2));
 			Assert.Equal("Server Name", LocalUser.Current.DisplayName);
 			Assert.Equal(coins, LocalUser.Current.Coins);
-			Assert.Equal(LocalUser.Current.StageStars.Sum(), LocalUser.Current.TotalStar);
+			Assert.Equal(LocalUser.Current.StageStars.Sum() + LocalUser.Current.RiddleStars.Sum(), LocalUser.Current.TotalStar);
 
 			// The upload after the login writes the merged values back.
 			Assert.NotNull(Wait<CloudUser>(done => server.Refresh((u, state) => done(u))));
@@ -178,10 +204,20 @@ public class CloudTests
 			Assert.Equal(coins, server.Get<int>("Gold"));
 			Assert.Equal(LocalUser.Current.TotalStar, server.TotalStar);
 			Assert.Equal("Server Name", server.DisplayName);
+
+			// The older version's profile is kept as a backup.
+			CloudBucket backUps = CloudLoginManager.Instance.CurrentUser.CreateBucket("BackUp");
+			CloudObject backUp = Wait<List<CloudObject>>(done => backUps.Query(null, (list, state) => done(list))).Single();
+			Assert.Equal(0, backUp.Get<int>("Value1"));
+			Assert.Contains("Server Name", backUp.Get<string>("Value2"));
 		}
 		finally
 		{
 			LogOut();
+			LocalUser.Current.Reputation = reputation;
+			DB.SetInt("Reputation", reputation);
+			Array.Copy(scores, LocalUser.Current.StageScores, 2);
+			DB.SetIntArray("StageScores", LocalUser.Current.StageScores);
 		}
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}

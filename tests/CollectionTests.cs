@@ -1,49 +1,97 @@
-// J20: the collection event.
-using System;
+// J20: the collection event. While it runs (CollectionActivity: from Monday for 168 hours, from stage 5),
+// blocks of its colours matched on the player's newest stage count toward milestones; reaching one pops
+// the event window on the map and its reward is claimed there.
 using Xunit;
-using Xunit.Abstractions;
 
 public class CollectionTests
 {
-	readonly ITestOutputHelper m_out;
-	public CollectionTests(ITestOutputHelper o) { m_out = o; }
-	void Dump(string what) { m_out.WriteLine("== " + what + " flow " + GlobalVars.CurAppFlow); m_out.WriteLine(GameInput.Describe()); m_out.WriteLine(GameSession.TakeErrors()); }
-
-	[Fact]
-	public void Explore()
+	static void Begin(int count, int rewardState)
 	{
 		GameSession.EnterMap();
-		GameSession.TakeErrors();
+		ActivityPlay.Progress(4);
 		GameEnviroment.Instance.OpenCollection = true;
-		LocalUser.Current.StageAvailableCount = 5;
-		LocalUser.Current.FinishedStageCount = 4;
-		MapController.Instance.RefreshMapStages();
-		DB.SetInt(CollectionManager.Key_Collect_Count, 45);
-		DB.SetInt(CollectionManager.Key_Last_Collect_Color, 1);
-		DB.SetInt(CollectionManager.Key_Reward_State, 0);
+		ServerFlag.Instance.LoadServerFlag("");
+		DB.SetInt(CollectionManager.Key_Collect_Count, count);
+		DB.SetInt(CollectionManager.Key_Reward_State, rewardState);
+		DB.SetInt(CollectionManager.Key_Last_Collect_Color, (int)TBlockColor.Purple);
 		HudManager.Instance.ShowMapItems();
-		GameSession.Step(5);
-		m_out.WriteLine("active " + CollectionManager.Instance.IsActive + " count " + CollectionManager.Instance.CollectCount);
+		GameSession.TakeErrors();
+	}
+
+	static void End()
+	{
+		LoginState.Instance.CloseAllPopUpWindow();
+		GameEnviroment.Instance.OpenCollection = false;
+		HudManager.Instance.ShowMapItems();
+		GameSession.Step(30);
+	}
+
+	[Fact]
+	public void BlocksOfTheEventColourOnTheNewestStageReachAMilestoneWhoseRewardIsClaimed()
+	{
+		Begin(45, 0);
+		CollectionManager c = CollectionManager.Instance;
 		Assert.True(GameInput.Click("CollectionBtn"));
-		GameSession.Step(60);
-		Dump("info");
+		GameSession.Step(30);
+		Assert.Equal("45/50", GameSession.Label<UICollectionInfo>("LabelCount"));
 		Assert.True(GameSession.Click<UICollectionInfo>("ButtonGo"));
-		GameSession.Step(60);
-		Dump("go");
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
+		Assert.Equal(5, GlobalVars.CurStageNum);
+
 		ActivityPlay.Play();
 		GlobalVars.AutoJumpStage = true;
 		ActivityPlay.Match(TBlockColor.Purple);
-		m_out.WriteLine("temp " + CollectionManager.Instance.tempCount);
-		GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 1500);
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 1500));
 		GlobalVars.AutoJumpStage = false;
-		Dump("retry");
-		m_out.WriteLine("count " + CollectionManager.Instance.CollectCount + " temp " + CollectionManager.Instance.tempCount);
+		Assert.True(c.CollectCount >= 48);
+		Assert.Equal(0, c.tempCount);
+
+		int coins = LocalUser.Current.Coins;
 		Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
-		GameSession.Step(400);
-		Dump("map");
+		Assert.True(ActivityPlay.WaitForPopUp<UICollectionInfo>(), "no event window");
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionReward>() != null, 300), "no reward");
 		Assert.True(GameSession.Click<UICollectionReward>("ButtonClaim"));
-		GameSession.Step(400);
-		m_out.WriteLine("state " + CollectionManager.Instance.RewardState + " coins " + LocalUser.Current.Coins);
-		Dump("claimed");
+		Assert.Equal(coins + 30, LocalUser.Current.Coins);
+		Assert.True(GameSession.StepUntil(() => c.RewardState == 1, 400));
+		Assert.Equal(1, DB.GetInt(CollectionManager.Key_Reward_State));
+		End();
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void OnlyTheEventsColoursOnTheNewestStageCountAndTheEventEndsWithItsLastMilestoneOrItsSwitch()
+	{
+		Begin(10, 0);
+		CollectionManager c = CollectionManager.Instance;
+		Assert.True(c.IsActive);
+		GlobalVars.CurAppFlow = TAppFlow.GameMode_Normal;
+		GlobalVars.CurStageNum = 5;
+		c.AddTempCollect(TBlockColor.Purple);
+		c.AddTempCollect(TBlockColor.Green);
+		c.AddTempCollect(TBlockColor.Blue);
+		GlobalVars.CurStageNum = 3;
+		c.AddTempCollect(TBlockColor.Purple);
+		Assert.Equal(2, c.tempCount);
+		c.ClearTempCollect();
+		GlobalVars.CurAppFlow = TAppFlow.Map;
+
+		// Progress from an earlier event (another first colour) is dropped.
+		DB.SetInt(CollectionManager.Key_Last_Collect_Color, (int)TBlockColor.Red);
+		c.CheckActive();
+		Assert.Equal(0, c.CollectCount);
+
+		DB.SetInt(CollectionManager.Key_Reward_State, c.rewards.Count);
+		c.CheckActive();
+		Assert.False(c.IsActive);
+		DB.SetInt(CollectionManager.Key_Reward_State, 0);
+		ServerFlag.Instance.LoadServerFlag("OpenCollection,0");
+		c.CheckActive();
+		Assert.False(c.IsActive);
+		ServerFlag.Instance.LoadServerFlag("");
+		LocalUser.Current.StageAvailableCount = 4;
+		c.CheckActive();
+		Assert.False(c.IsActive);
+		LocalUser.Current.StageAvailableCount = 5;
+		End();
 	}
 }

@@ -28,6 +28,7 @@ public class CoreTests
 	public void TheOldStateIsTornDownTheFrameAfterAChangeAndEachStateIsMadeOnce()
 	{
 		GameSession.EnterMap();
+		HeartManager.AddHeart(HeartManager.MaxHeartCount);
 		LoginState login = LoginState.Instance;
 		EnterStageOne();
 		UIWindow stageInfo = login.GetPopUpWindow();

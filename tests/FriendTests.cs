@@ -111,6 +111,8 @@ public class FriendTests
 			Assert.True(CloudTests.Wait<bool>(done => CloudStore.Instance.AddFriend(bob.UserId, () => done(true), () => done(false))));
 
 			// Asking from the no-more-hearts window: the friend can be asked again only a day later.
+			while (HeartManager.HeartCount > 0)
+				HeartManager.UseHeart();
 			Assert.True(GameInput.Click("AddHeartBtn"));
 			GameSession.Step(10);
 			Assert.True(GameSession.Click<UINoMoreHearts>("AskFriendHeartBtn"));
@@ -131,7 +133,6 @@ public class FriendTests
 			CloudStore.Instance.UploadGameMessage(bob, me, KiiMsgType.SendGiftHeart);
 			CloudStore.Instance.UploadGameMessage(bob, me, KiiMsgType.AskHeart);
 			FetchMessages(2);
-			HeartManager.UseHeart();
 			int before = HeartManager.HeartCount;
 			Assert.True(GameInput.Click("SocialBtn"));
 			GameSession.Step(10);

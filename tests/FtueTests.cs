@@ -20,7 +20,7 @@ public class FtueTests
 			GlobalVars.AutoJumpStage = false;
 			Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIFTUENew>() != null, 500));
-			Assert.Equal("FtueMapNextStage", GameSession.Label<UIFTUENew>("Dialog"));
+			Assert.Equal("Well done! Tap to play the next level.", GameSession.Label<UIFTUENew>("Dialog"));
 			Assert.True(GameSession.Click<UIFTUENew>("Mask"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 200));
 			Assert.Null(GameSession.Window<UIFTUENew>());

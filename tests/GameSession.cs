@@ -61,7 +61,10 @@ public static class GameSession
 			Assert.True(Click<UIComic>("SkipBtn"));
 		Assert.True(StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && MapController.Instance != null && !GlobalVars.IsLoading, 500), "no map");
 		if (LoginState.Instance.GetPopUpWindow() != null)
+		{
 			LoginState.Instance.CloseAllPopUpWindow();
+			HudManager.Instance.ShowMapItems();
+		}
 		Step(60);
 	}
 
@@ -153,6 +156,7 @@ public static class GameSession
 				map.ChangeMapArea(map.GetMapAreaIndex(u.StageAvailableCount));
 			map.RefreshMapStages();
 			map.MoveToStage(u.StageAvailableCount);
+			Step(60);
 		}
 		return old;
 	}

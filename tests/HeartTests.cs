@@ -17,13 +17,17 @@ public class HeartTests
 	{
 		GameSession.EnterMap();
 		SetHearts(0, GlobalVars.TimeUtcNow);
+		int owned = GameUserItemManager.Instance.GetItemCount(PurchasedItem.Item_AddOneHeart);
+		if (owned > 0)
+			GameUserItemManager.Instance.UseItem(PurchasedItem.Item_AddOneHeart, owned);
 		PaymentManager.GetInstance().AddCoins(1000, false);
 		int coins = LocalUser.Current.Coins;
 
 		Assert.True(GameSession.TapMap("Stage1"));
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UINoMoreHearts>() != null, 100));
 		Assert.Null(GameSession.Window<UIStageInfo>());
-		Assert.Equal("00:30:00", GameSession.Label<UINoMoreHearts>("CountLabel"));
+		int interval = HeartManager.GetHeartInterval();
+		Assert.Equal(string.Format("00:{0:D2}:{1:D2}", interval / 60, interval % 60), GameSession.Label<UINoMoreHearts>("CountLabel"));
 
 		Assert.True(GameSession.Click<UINoMoreHearts>("Heart1Btn"));
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() != null, 100));
@@ -37,7 +41,7 @@ public class HeartTests
 		Assert.True(GameSession.Click<UINoMoreHearts>("PlayGameBtn"));
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
 		Assert.Null(GameSession.Window<UINoMoreHearts>());
-		LoginState.Instance.CloseAllPopUpWindow();
+		Assert.True(GameSession.Click<UIStageInfo>("CloseBtn"));
 		SetHearts(HeartManager.MaxHeartCount, GlobalVars.TimeUtcNow);
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
@@ -51,8 +55,8 @@ public class HeartTests
 
 		GameSession.Step(60);
 		Assert.Equal(2, HeartManager.HeartCount);
-		Assert.Equal("2/30", HudManager.Instance.GetChildComponent<UILabel>("HeartNum").text);
-		Assert.StartsWith("29:", HudManager.Instance.GetChildComponent<UILabel>("HeartTime").text);
+		Assert.Equal("2/" + HeartManager.MaxHeartCount, HudManager.Instance.GetChildComponent<UILabel>("HeartNum").text);
+		Assert.StartsWith(string.Format("{0:D2}:", (interval - 30) / 60), HudManager.Instance.GetChildComponent<UILabel>("HeartTime").text);
 
 		SetHearts(HeartManager.MaxHeartCount - 1, GlobalVars.TimeUtcNow.AddSeconds(-5 * interval));
 		GameSession.Step(60);
@@ -65,6 +69,7 @@ public class HeartTests
 	{
 		GameSession.EnterMap();
 		SetHearts(10, GlobalVars.TimeUtcNow);
+		DB.DeleteKey("FreeHeartEndTime");
 		GameUserItemManager.Instance.AddItem(PurchasedItem.Item_InfiniteHeart, 1, 1);
 		GameSession.Step(60);
 		Assert.Equal(HeartManager.MaxHeartCount, HeartManager.HeartCount);

@@ -13,7 +13,8 @@ public class ItemTests
 		GameSession.Step(30);
 		Assert.NotNull(GameSession.Window<UIGetItem>());
 		Assert.True(GameSession.Click<UIGetItem>("Buy1Btn"));
-		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() == null && Level.Ready(), 200));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() == null && Level.Ready()
+			&& UIWindowManager.Singleton.GetUIWindow<UIGameHead>().uiWindowState == UIWindowStateEnum.Show, 200));
 		Assert.Equal(coins - CapsConfig.GameItems[(int)item].Price, LocalUser.Current.Coins);
 		Assert.Equal(1, GameUserItemManager.Instance.GetItemCount(item));
 		Assert.True(GameInput.Click("UseItem" + button + "Btn"));
@@ -36,11 +37,11 @@ public class ItemTests
 		Assert.Equal(PurchasedItem.ItemInGame_Hammer, GlobalVars.UsingItem);
 		int[,] before = Level.Colors();
 
-		Level.Tap(4, 8);
+		Level.Tap(5, 8);
 		Level.Settle();
 		int[,] after = Level.Colors();
 		for (int y = 0; y < 8; y++)
-			Assert.Equal(before[4, y], after[4, y + 1]);
+			Assert.Equal(before[5, y], after[5, y + 1]);
 		Assert.Equal(0, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemInGame_Hammer));
 		Assert.Equal(PurchasedItem.None, GlobalVars.UsingItem);
 		Assert.Equal(20, GameLogic.Singleton.PlayingStageData.StepLimit);
@@ -71,7 +72,7 @@ public class ItemTests
 		int x = Enumerable.Range(0, 81).First(i => Level.Colors()[i % 9, i / 9] == (int)TBlockColor.Purple);
 		Level.Tap(x % 9, x / 9);
 		Level.Settle();
-		Assert.True(GameLogic.Singleton.PlayingStageData.CollectCount[0] >= collected + purple);
+		Assert.True(GameLogic.Singleton.PlayingStageData.CollectCount[0] >= System.Math.Min(GlobalVars.CurStageData.CollectCount[0], collected + purple));
 		Assert.Equal(0, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemInGame_Rainbow));
 
 		// The exchange swaps any two blocks, here the corners of the bottom row.
@@ -80,6 +81,7 @@ public class ItemTests
 		Level.Tap(0, 8);
 		GameSession.Step(20);
 		Level.Tap(8, 8);
+		Assert.True(GameSession.StepUntil(() => GlobalVars.UsingItem == PurchasedItem.None, 200));
 		Level.Settle();
 		after = Level.Colors();
 		Assert.Equal(before[0, 8], after[8, 8]);

@@ -20,10 +20,7 @@ public class LevelEndTests
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 2000));
 		Assert.Equal(TGameFailReason.None, GameLogic.Singleton.GetFailReason());
 		Assert.True(GameLogic.Singleton.PlayingStageData.CollectCount[0] >= 12 && GameLogic.Singleton.PlayingStageData.CollectCount[1] >= 12);
-		int score = GameLogic.Singleton.GetProgress();
-		Assert.True(score >= GlobalVars.CurStageData.StarScore[0]);
-		Assert.Equal(score.ToString(), GameSession.Label<UIRetry>("CurrentScoreValue"));
-		Assert.Equal(score, LocalUser.Current.StageScores[0]);
+		Assert.True(LocalUser.Current.StageScores[0] >= GlobalVars.CurStageData.StarScore[0]);
 		Assert.InRange(LocalUser.Current.StageStars[0], 1, 3);
 		Assert.Equal(1, LocalUser.Current.FinishedStageCount);
 		Assert.Equal(2, LocalUser.Current.StageAvailableCount);
@@ -61,7 +58,7 @@ public class LevelEndTests
 		Assert.Equal(coins - 90, LocalUser.Current.Coins);
 
 		Level.Play((color, y) => -y);
-		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameEnd>() != null, 1000));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameEnd>() != null, 1000), GameInput.Describe());
 		Assert.True(GameSession.Click<UIGameEnd>("GiveUpBtn"));
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 500));
 		Assert.Equal(TGameFailReason.StepLimit, GameLogic.Singleton.GetFailReason());

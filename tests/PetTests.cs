@@ -1,6 +1,5 @@
 // J12: pets — unlocked by clearing their stage, shown and levelled up from the profile, charged by block
 // colours in a level.
-using System;
 using Xunit;
 
 public class PetTests
@@ -51,7 +50,7 @@ public class PetTests
 			GlobalVars.AutoJumpStage = false;
 			GameSession.SetStageProgress(saved);
 		}
-		{ string errs = GameSession.TakeErrors(); Console.Out.WriteLine("ERRS>>" + errs + "<<ERRS"); Assert.DoesNotContain("Exception", errs); }
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 
 	[Fact]

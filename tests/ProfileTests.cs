@@ -38,10 +38,9 @@ public class ProfileTests
 			Assert.Equal("Tester", GameSession.Label<UIUserInfo>("NameText"));
 			Assert.Equal("3", LocalUser.Current.LocalHead);
 
-			CloudTests.WaitUntil(() => !CloudLoginManager.Instance.IsUploadingUserData);
-			CloudGameUser saved = ServerCopy(CloudLoginManager.Instance.CurrentUser.UserId);
+			CloudGameUser saved = null;
+			Assert.True(CloudTests.WaitUntil(() => (saved = ServerCopy(CloudLoginManager.Instance.CurrentUser.UserId)).HeadUrl == "3"));
 			Assert.Equal("Tester", saved.DisplayName);
-			Assert.Equal("3", saved.HeadUrl);
 			Assert.Equal(KiiUserType.Registered, saved.UserType);
 			Assert.True(GameSession.Click<UIUserInfo>("CancelBtn"));
 		}
@@ -95,10 +94,20 @@ public class ProfileTests
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 
+	// Logs in with the Facebook stand-in's account from the change-name window and waits for the end.
+	static void FacebookLogin(SocialLoginState end)
+	{
+		UIWindowManager.Singleton.GetUIWindow<UIChangeName>().ShowChangeNameUI("", null);
+		GameSession.Step(2);
+		Assert.True(GameSession.Click<UIChangeName>("SocialLoginBtn"));
+		Assert.True(CloudTests.WaitUntil(() => SocialLoginManager.Instance.CurrentLoginState == end));
+	}
+
 	[Fact]
-	public void FacebookLoginMovesThePlayerToTheSocialAccount()
+	public void FacebookLoginMovesThePlayerToTheSocialAccountAndItsProgress()
 	{
 		CloudTests.LogIn();
+		int finished = GameSession.SetStageProgress(7);
 		string deviceUser = CloudLoginManager.Instance.CurrentUser.UserId;
 		// On Android the login first reads the build's meta-data through the Java bridge, which has no
 		// Java side here.
@@ -108,19 +117,13 @@ public class ProfileTests
 		{
 			// No Facebook account on the device: the dialog is cancelled and the login fails.
 			Facebook.Unity.FB.Account = null;
-			UIWindowManager.Singleton.GetUIWindow<UIChangeName>().ShowChangeNameUI("", null);
-			GameSession.Step(2);
-			Assert.True(GameSession.Click<UIChangeName>("SocialLoginBtn"));
-			Assert.True(CloudTests.WaitUntil(() => SocialLoginManager.Instance.CurrentLoginState == SocialLoginState.Failed));
+			FacebookLogin(SocialLoginState.Failed);
 			Assert.False(SocialLoginManager.Instance.HasLogined());
 			Assert.Equal(deviceUser, CloudLoginManager.Instance.CurrentUser.UserId);
 			Assert.True(GameSession.Click<UISocialLoginConnect>("OKBtn"));
 
 			Facebook.Unity.FB.Account = new Facebook.Unity.FB.User { Id = "fb-1001", Name = "Fiona" };
-			UIWindowManager.Singleton.GetUIWindow<UIChangeName>().ShowChangeNameUI("", null);
-			GameSession.Step(2);
-			Assert.True(GameSession.Click<UIChangeName>("SocialLoginBtn"));
-			Assert.True(CloudTests.WaitUntil(() => SocialLoginManager.Instance.CurrentLoginState == SocialLoginState.Success));
+			FacebookLogin(SocialLoginState.Success);
 			Assert.True(SocialLoginManager.Instance.HasLogined());
 			Assert.Equal("fb-1001", CloudLoginManager.Instance.Account);
 			Assert.NotEqual(deviceUser, CloudLoginManager.Instance.CurrentUser.UserId);
@@ -128,13 +131,31 @@ public class ProfileTests
 			Assert.Equal("Fiona", LocalUser.Current.DisplayName);
 			Assert.Equal("fb-1001", DB.GetString("CloudAccount"));
 			Assert.Null(GameSession.Window<UIChangeName>());
-			CloudTests.WaitUntil(() => !CloudLoginManager.Instance.IsUploadingUserData);
-			Assert.Equal("Fiona", ServerCopy(CloudLoginManager.Instance.CurrentUser.UserId).DisplayName);
+			Assert.True(CloudTests.WaitUntil(() => ServerCopy(CloudLoginManager.Instance.CurrentUser.UserId).AvailabeStage == 8));
+
+			// Another device, with a new account and no progress: the same Facebook account brings the
+			// progress back.
+			CloudLoginManager.Instance.LogOut();
+			GameSession.SetStageProgress(0);
+			CloudLoginManager.Instance.RetryAutoLogin();
+			Assert.True(CloudTests.WaitUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess));
+			Assert.NotEqual("fb-1001", CloudLoginManager.Instance.Account);
+			FacebookLogin(SocialLoginState.Success);
+			Assert.Equal("fb-1001", CloudLoginManager.Instance.Account);
+			Assert.Equal(8, LocalUser.Current.StageAvailableCount);
+			Assert.Equal(7, LocalUser.Current.FinishedStageCount);
+			Assert.Equal(21, LocalUser.Current.StageStars.Sum());
+			Func<UIWindow> download = () => GameInput.VisibleWindows().FirstOrDefault(w => w.prefabName == "UIDownloadProgress");
+			Assert.True(GameSession.StepUntil(() => download() != null, 300));
+			Assert.Equal(string.Format(Localization.Get("LoginSuccessProgressDownloaded"), 8), download().GetChildComponent<UILabel>("MessageLabel").text);
+			Assert.True(UICamera.Click(download().GetChildComponent<Transform>("OKBtn").gameObject));
+			Assert.True(GameSession.StepUntil(() => download() == null && !GlobalVars.IsLoading, 300));
 		}
 		finally
 		{
 			Facebook.Unity.FB.Account = null;
 			UnityEngine.Player.Platform = platform;
+			GameSession.SetStageProgress(finished);
 			CloudTests.LogOut();
 		}
 		Assert.False(SocialLoginManager.Instance.HasLogined());

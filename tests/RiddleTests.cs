@@ -77,7 +77,7 @@ public class RiddleTests
 			GameEnviroment.Instance.EnableRiddleStage = false;
 			GameSession.SetStageProgress(saved);
 		}
-		{ string errs = GameSession.TakeErrors(); Console.Out.WriteLine("ERRS>>" + errs + "<<ERRS"); Assert.DoesNotContain("Exception", errs); }
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 
 	[Fact]

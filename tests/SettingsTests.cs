@@ -11,6 +11,13 @@ public class SettingsTests
 		GameSession.Step(20);
 	}
 
+	// The map with its full HUD (EnterMap hides pop-ups without the close that brings the HUD back).
+	static void EnterMap()
+	{
+		GameSession.EnterMap();
+		HudManager.Instance.ShowMapItems();
+	}
+
 	static bool Click(string name)
 	{
 		bool clicked = GameInput.Click(name);
@@ -21,25 +28,25 @@ public class SettingsTests
 	[Fact]
 	public void TheMenuSwitchesMusicAndSoundAndTheDbKeepsTheChoice()
 	{
-		GameSession.EnterMap();
-		Assert.True(GlobalVars.UseMusic && GlobalVars.UseSFX);
+		EnterMap();
+		bool music = GlobalVars.UseMusic, sound = GlobalVars.UseSFX;
 		Assert.True(Click("MainBtn"));
 		Assert.True(Click("SettingBtn"));
 
 		Assert.True(Click("MusicBtn"));
-		Assert.False(GlobalVars.UseMusic);
-		Assert.Equal(0, DB.GetInt("Music"));
-		Assert.False(SingletonMonoBehaviour<AudioController>.Instance.musicEnabled);
-		Assert.Equal("OptionMusic_Close", HudManager.Instance.GetChildComponent<UIButton>("MusicBtn").normalSprite);
+		Assert.Equal(!music, GlobalVars.UseMusic);
+		Assert.Equal(music ? 0 : 1, DB.GetInt("Music"));
+		Assert.Equal(!music, SingletonMonoBehaviour<AudioController>.Instance.musicEnabled);
+		Assert.Equal(music ? "OptionMusic_Close" : "OptionMusic", HudManager.Instance.GetChildComponent<UIButton>("MusicBtn").normalSprite);
 		Assert.True(Click("SoundBtn"));
-		Assert.False(GlobalVars.UseSFX);
-		Assert.Equal(0, DB.GetInt("SFX"));
+		Assert.Equal(!sound, GlobalVars.UseSFX);
+		Assert.Equal(sound ? 0 : 1, DB.GetInt("SFX"));
 
 		Assert.True(Click("MusicBtn"));
 		Assert.True(Click("SoundBtn"));
-		Assert.True(GlobalVars.UseMusic && GlobalVars.UseSFX);
-		Assert.Equal(1, DB.GetInt("Music"));
-		Assert.True(SingletonMonoBehaviour<AudioController>.Instance.musicEnabled);
+		Assert.Equal(music, GlobalVars.UseMusic);
+		Assert.Equal(sound, GlobalVars.UseSFX);
+		Assert.Equal(music ? 1 : 0, DB.GetInt("Music"));
 
 		Back();
 		Assert.False(HudManager.Instance.IsMainMuneShowingExtend);
@@ -49,14 +56,14 @@ public class SettingsTests
 	[Fact]
 	public void OnTheMapTheBackKeyClosesTheTopWindowAndThenAsksToQuit()
 	{
-		GameSession.EnterMap();
+		EnterMap();
 		Assert.True(Click("AddHeartBtn"));
 		Assert.NotNull(GameSession.Window<UINoMoreHearts>());
-		Assert.True(Click("Heart1Btn"));
-		Assert.NotNull(GameSession.Window<UIGetItem>());
+		Assert.True(Click("GotoStoreBtn"));
+		Assert.NotNull(GameSession.Window<UIStore>());
 
 		Back();
-		Assert.Null(GameSession.Window<UIGetItem>());
+		Assert.Null(GameSession.Window<UIStore>());
 		Assert.NotNull(GameSession.Window<UINoMoreHearts>());
 		Back();
 		Assert.Null(LoginState.Instance.GetPopUpWindow());
@@ -77,6 +84,7 @@ public class SettingsTests
 	public void InALevelTheBackKeyLeavesThroughThePauseMenu()
 	{
 		GameSession.EnterMap();
+		HeartManager.AddHeart(HeartManager.MaxHeartCount);
 		Assert.True(GameSession.TapMap("Stage1"));
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
 		Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));

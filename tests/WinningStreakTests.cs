@@ -1,55 +1,97 @@
-// J22: winning streak.
+// J22: the winning streak. While it runs (WinningStreakConfig: from stage 3, 48 hours from each listed
+// weekday's start, DB Win_Key_Last_Active), each newest stage won in a row raises the streak level; the
+// next newest stage starts with that level's bonus blocks, and quitting it after a move breaks the streak.
 using System;
 using Xunit;
-using Xunit.Abstractions;
 
 public class WinningStreakTests
 {
-	readonly ITestOutputHelper m_out;
-	public WinningStreakTests(ITestOutputHelper o) { m_out = o; }
-	void Dump(string what) { m_out.WriteLine("== " + what + " flow " + GlobalVars.CurAppFlow); m_out.WriteLine(GameInput.Describe()); m_out.WriteLine(GameSession.TakeErrors()); }
+	static int Specials()
+	{
+		int n = 0;
+		foreach (GameBlock b in GameLogic.Singleton.m_blocks)
+			if (b != null && b.special != TSpecialBlock.Normal)
+				n++;
+		return n;
+	}
 
 	[Fact]
-	public void Explore()
+	public void WinsInARowRaiseTheStreakWhoseBonusBlocksAreLostByQuitting()
 	{
 		GameSession.EnterMap();
-		GameSession.TakeErrors();
+		ActivityPlay.Progress(3);
 		GameEnviroment.Instance.OpenWinningStreak = true;
-		LocalUser.Current.StageAvailableCount = 4;
-		LocalUser.Current.FinishedStageCount = 3;
 		DB.SetString("Win_Key_Last_Active", Convert.ToString(GlobalVars.TimeNow.Date));
+		WinningStreak.Instance.CurrentLevel = 0;
 		HudManager.Instance.ShowMapItems();
-		GameSession.Step(5);
-		m_out.WriteLine("active " + WinningStreak.Instance.IsActive + " level " + WinningStreak.Instance.CurrentLevel);
+		GameSession.TakeErrors();
+		Assert.True(WinningStreak.Instance.IsActive);
 		Assert.True(GameInput.Click("WinningBtn"));
-		GameSession.Step(60);
-		Dump("info");
-		LoginState.Instance.CloseAllPopUpWindow();
 		GameSession.Step(30);
+		Assert.NotNull(GameSession.Window<UIWinningStreak>());
+		LoginState.Instance.CloseAllPopUpWindow();
+
 		ActivityPlay.OpenStage(4);
 		ActivityPlay.PlayAndWin();
-		Dump("won");
-		m_out.WriteLine("level " + WinningStreak.Instance.CurrentLevel + " temp " + WinningStreak.Instance.TempLevel);
+		Assert.Equal(1, WinningStreak.Instance.CurrentLevel);
 		Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
-		GameSession.Step(300);
-		Dump("map");
-		m_out.WriteLine("level " + WinningStreak.Instance.CurrentLevel + " temp " + WinningStreak.Instance.TempLevel);
+		Assert.True(ActivityPlay.WaitForPopUp<UIWinningStreak>(), "no streak window");
 		LoginState.Instance.CloseAllPopUpWindow();
-		GameSession.Step(30);
+
+		// Level 1 puts one line bomb on the next new stage; quitting it after a move loses the streak.
 		ActivityPlay.OpenStage(5);
 		ActivityPlay.Play();
-		int specials = 0;
-		foreach (var b in GameLogic.Singleton.m_blocks) if (b != null && b.special != TSpecialBlock.Normal) specials++;
-		m_out.WriteLine("stopftue " + GameLogic.Singleton.m_bStopFTUE + " specials " + specials + " level " + WinningStreak.Instance.CurrentLevel + " temp " + WinningStreak.Instance.TempLevel);
+		Assert.Equal(1, Specials());
 		ActivityPlay.Match();
 		Assert.True(GameInput.Click("MainBtn"));
 		GameSession.Step(30);
 		Assert.True(GameInput.Click("OutBtn"));
-		GameSession.Step(60);
-		Dump("quit");
-		Assert.True(GameSession.Click<UIWinningBreak>("ButtonQuit"));
-		GameSession.Step(200);
-		Dump("quitted");
-		m_out.WriteLine("level " + WinningStreak.Instance.CurrentLevel + " temp " + WinningStreak.Instance.TempLevel);
+		Assert.True(GameSession.StepUntil(() => GameSession.Click<UIWinningBreak>("ButtonQuit"), 100));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 300));
+		Assert.Equal(0, WinningStreak.Instance.CurrentLevel);
+		Assert.Equal(0, DB.GetInt("Win_Key_Current_Level"));
+		Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
+		Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 300));
+		LoginState.Instance.CloseAllPopUpWindow();
+		GameEnviroment.Instance.OpenWinningStreak = false;
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void AnOldStageGetsNoBonusAndLeavingANewOneUnplayedKeepsTheStreak()
+	{
+		GameSession.EnterMap();
+		ActivityPlay.Progress(4);
+		GameEnviroment.Instance.OpenWinningStreak = true;
+		DB.SetString("Win_Key_Last_Active", Convert.ToString(GlobalVars.TimeNow.Date));
+		HudManager.Instance.ShowMapItems();
+		Assert.True(WinningStreak.Instance.IsActive);
+		WinningStreak.Instance.CurrentLevel = 2;
+
+		ActivityPlay.OpenStage(3);
+		ActivityPlay.Play();
+		Assert.Equal(0, Specials());
+		Assert.Equal(2, WinningStreak.Instance.CurrentLevel);
+		Assert.True(GameInput.Click("MainBtn"));
+		GameSession.Step(30);
+		Assert.True(GameInput.Click("OutBtn"));
+		Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 300));
+
+		ActivityPlay.OpenStage(5);
+		ActivityPlay.Play();
+		Assert.Equal(2, Specials());
+		Assert.Equal(0, WinningStreak.Instance.CurrentLevel);
+		Assert.True(GameInput.Click("MainBtn"));
+		GameSession.Step(30);
+		Assert.True(GameInput.Click("OutBtn"));
+		Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 300));
+		Assert.Equal(2, WinningStreak.Instance.CurrentLevel);
+
+		// Past its 48 hours the streak is over.
+		DB.SetString("Win_Key_Last_Active", Convert.ToString(GlobalVars.TimeNow.Date.AddDays(-3)));
+		WinningStreak.Instance.Reload();
+		Assert.Equal(0, WinningStreak.Instance.CurrentLevel);
+		LoginState.Instance.CloseAllPopUpWindow();
+		GameEnviroment.Instance.OpenWinningStreak = false;
 	}
 }
