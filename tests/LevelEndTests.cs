@@ -8,12 +8,11 @@ public class LevelEndTests
 	[Fact]
 	public void WinningStageOneRecordsItAndLeadsToStageTwo()
 	{
-		GameSession.EnterMap();
-		LocalUser.Current.StageAvailableCount = 1;
-		LocalUser.Current.FinishedStageCount = 0;
+		Level.ToQuietMap();
+		int available = LocalUser.Current.StageAvailableCount, finished = LocalUser.Current.FinishedStageCount;
 		LocalUser.Current.StageStars[0] = 0;
 		LocalUser.Current.StageScores[0] = 0;
-		MapController.Instance.RefreshMapStages();
+		Level.SetProgress(1, 0);
 		int hearts = Level.Enter(1);
 
 		Level.Play((color, y) => color == TBlockColor.Purple || color == TBlockColor.Green ? 1 : 0);
@@ -37,6 +36,8 @@ public class LevelEndTests
 		Assert.Equal(2, GlobalVars.CurStageNum);
 		Assert.Equal("第 二 关", GameSession.Label<UIStageInfo>("StageLabel"));
 		Assert.True(GameSession.Click<UIStageInfo>("CloseBtn"));
+		Level.ToQuietMap();
+		Level.SetProgress(available, finished);
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 
@@ -63,10 +64,18 @@ public class LevelEndTests
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 500));
 		Assert.Equal(TGameFailReason.StepLimit, GameLogic.Singleton.GetFailReason());
 		Assert.Equal("闯关失败", GameSession.Label<UIRetry>("LevelBoardText"));
-		Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
-		Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 500));
 		Assert.Equal(hearts - 5, HeartManager.HeartCount);
 		Assert.Equal(stages, LocalUser.Current.StageAvailableCount);
+
+		// Retry shows the stage's information again, and Play starts it afresh.
+		Assert.True(GameSession.Click<UIRetry>("RetryBtn1"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 200));
+		Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameBottom>() != null && Level.Ready(), 1000));
+		Assert.Equal(GlobalVars.CurStageData.StepLimit, GameLogic.Singleton.PlayingStageData.StepLimit);
+		Assert.Equal(TGameFailReason.None, GameLogic.Singleton.GetFailReason());
+		Level.AssertShownAsPlayed();
+		Level.Quit();
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 }
