@@ -472,7 +472,7 @@ public class CookyHudManager : HudManager
                             Timer.AddDelayFunc(0.4f, () =>
                             {
                                 m_flyBag.gameObject.SetActive(false);
-                                m_achivementBtn.isEnabled = false;
+                                m_achivementBtn.isEnabled = true;
                                 m_bagBtn.isEnabled = true;
                                 m_settingBtn.isEnabled = true;
                                 m_mainBtn.isEnabled = true;

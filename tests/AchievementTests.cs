@@ -18,6 +18,10 @@ public class AchievementTests
 			ArchivementManager.Instance.RefreshArchivement();
 			Assert.Equal(2, ArchivementManager.Instance.CanGetRewardAchivementCount);
 
+			// An item that has flown into the bag leaves the menu's buttons working.
+			bool flown = false;
+			HudManager.Instance.PlayFlyItem(PurchasedItem.ItemInGame_Hammer, HudManager.Instance.GetHudTransform("StoreBtn"), 1, () => flown = true);
+			Assert.True(GameSession.StepUntil(() => flown, 600));
 			Assert.True(GameInput.Click("MainBtn"));
 			GameSession.Step(20);
 			Assert.True(GameInput.Click("AchivementBtn"));

@@ -10,7 +10,7 @@ public class AdsTests
 	[Fact]
 	public void WithoutAnAdServiceNoVideoIsOfferedOrPaid()
 	{
-		StoreTests.EnterMapWithHud();
+		GameSession.EnterMap();
 		Assert.NotNull(GameInput.FindButton("StoreBtn"));
 		int coins = LocalUser.Current.Coins;
 		Assert.Null(GameInput.FindButton("VideoADBtn"));

@@ -52,19 +52,23 @@ public static class GameSession
 		s_server = null;
 	}
 
-	// Boots if need be and brings the game to the map with no window open over it: passes the comic of a
-	// new player and closes pop-ups.
+	// Boots if need be and brings the game to the map with its HUD and no window or menu open over it:
+	// passes the comic of a new player, leaves a level that a failed test stopped in and closes pop-ups.
 	public static void EnterMap()
 	{
 		Boot();
 		if (Window<UIComic>() != null)
 			Assert.True(Click<UIComic>("SkipBtn"));
-		Assert.True(StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && MapController.Instance != null && !GlobalVars.IsLoading, 500), "no map");
-		if (LoginState.Instance.GetPopUpWindow() != null)
+		if (GameLogic.Singleton != null && GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal)
 		{
-			LoginState.Instance.CloseAllPopUpWindow();
-			HudManager.Instance.ShowMapItems();
+			GameState.Instance.CloseAllPopUpWindow();
+			GlobalVars.GotoMap();
 		}
+		Assert.True(StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && MapController.Instance != null && !GlobalVars.IsLoading, 500), "no map");
+		LoginState.Instance.CloseAllPopUpWindow();
+		if (HudManager.Instance.IsMainMuneShowingExtend)
+			HudManager.Instance.HideAllExtendBtn();
+		HudManager.Instance.ShowMapItems();
 		Step(60);
 	}
 
@@ -100,10 +104,12 @@ public static class GameSession
 		return GameInput.VisibleWindows().OfType<T>().FirstOrDefault();
 	}
 
-	// Clicks the named button of the visible window of that type and runs a frame; false if there is no
-	// such window or button, or it can't be clicked.
+	// Clicks the named button of the visible window of that type, once the window's show effect is over as
+	// a player's tap would, and runs a frame; false if there is no such window or button, or it can't be
+	// clicked.
 	public static bool Click<T>(string button) where T : UIWindow
 	{
+		StepUntil(() => Window<T>() == null || Window<T>().uiWindowState != UIWindowStateEnum.PlayingShowEffect, 100);
 		T window = Window<T>();
 		Transform t = window == null ? null : window.mUIObject.GetComponentsInChildren<Transform>().FirstOrDefault(c => c.name == button);
 		bool clicked = t != null && UICamera.Click(t.gameObject);
@@ -111,10 +117,11 @@ public static class GameSession
 		return clicked;
 	}
 
-	// Taps the 3-D map object of that name (e.g. Stage1) where the map camera shows it, and runs the frames
-	// the touch takes.
+	// Taps the 3-D map object of that name (e.g. Stage1) where the map camera shows it, once the map takes
+	// taps (no move under way, no window blurring it), and runs the frames the touch takes.
 	public static bool TapMap(string name)
 	{
+		StepUntil(() => MapController.Instance == null || MapController.Instance.HeadMoveFlow == MapController.MoveFlow.None && !CameraEffectManager.Singleton.Blured, 300);
 		bool found = GameInput.TapMapObject(name);
 		Step(3);
 		return found;
@@ -128,7 +135,8 @@ public static class GameSession
 	}
 
 	// Sets the player's stage progress as the developer control does (stages 1..finished cleared with 3 stars,
-	// the next one open), shows that stage on the map and returns the finished count it replaced.
+	// the next one open), shows that stage on the map and returns the finished count it replaced. Lowered
+	// progress rebuilds the map area, whose stages only ever open in the game.
 	public static int SetStageProgress(int finished)
 	{
 		LocalUser u = LocalUser.Current;
@@ -152,8 +160,8 @@ public static class GameSession
 		MapController map = MapController.Instance;
 		if (map != null)
 		{
-			if (map.GetMapAreaIndex(u.StageAvailableCount) != map.CurrentMapIndex)
-				map.ChangeMapArea(map.GetMapAreaIndex(u.StageAvailableCount));
+			if (map.GetMapAreaIndex(u.StageAvailableCount) != map.CurrentMapIndex || finished < old)
+				map.ChangeMapArea(map.GetMapAreaIndex(u.StageAvailableCount), true);
 			map.RefreshMapStages();
 			map.MoveToStage(u.StageAvailableCount);
 			Step(60);

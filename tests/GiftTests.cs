@@ -24,10 +24,7 @@ public class GiftTests
 	[Fact]
 	public void TheServersOfferShowsOnTheHudAndEndsUnpaid()
 	{
-		StoreTests.EnterMapWithHud();
-		GameSession.StartServer();
-		CloudLoginManager.Instance.RetryAutoLogin();
-		Assert.True(GameSession.StepUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess, 3000), "no login");
+		CloudTests.LogIn();
 		CloudGiftBag offer = Offer(1);
 		try
 		{
@@ -64,10 +61,7 @@ public class GiftTests
 		finally
 		{
 			Forget(offer);
-			CloudLoginManager.Instance.LogOut();
-			GameSession.StopServer();
-			LoginState.Instance.CloseAllPopUpWindow();
-			GameSession.Step(30);
+			CloudTests.LogOut();
 		}
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
@@ -152,6 +146,7 @@ public class GiftTests
 		{
 			// What the result window records when the fourth stage of the guide is won.
 			DB.SetInt("GetGiftGuidReward", 1);
+			DB.DeleteKey("JumpGiftGuide");
 			int coins = LocalUser.Current.Coins;
 			Assert.True(GameSession.TapMap("Stage5"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGiftGuide>() != null && GameInput.FindButton("BackroundBox") != null, 200));

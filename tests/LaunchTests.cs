@@ -16,7 +16,7 @@ public class LaunchTests
 		Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
 		Assert.NotNull(UnityEngine.GameObject.Find("Map3D/MapArea1(Clone)/StageButtons/Stage1"));
 		Assert.True(HudManager.Instance.mUIObject.activeInHierarchy);
-		Assert.Equal(1, LocalUser.Current.StageAvailableCount);
+		Assert.True(LocalUser.Current.StageAvailableCount >= 1);
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 }

@@ -39,14 +39,9 @@ public static class Level
 		MapController.Instance.RefreshMapStages();
 	}
 
-	// The map with no window over it, also after a test that failed in a level; closes what pops up there.
+	// The map with no window over it; closes what pops up there.
 	public static void ToQuietMap()
 	{
-		if (GameLogic.Singleton != null && GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal)
-		{
-			GameState.Instance.CloseAllPopUpWindow();
-			GlobalVars.GotoMap();
-		}
 		GameSession.EnterMap();
 		for (int quiet = 0, i = 0; quiet < 60 && i < 600; i++, quiet++)
 		{

@@ -23,15 +23,18 @@ public class MapTests
 	public void TapOnALockedStageOpensNothing()
 	{
 		GameSession.EnterMap();
+		int saved = GameSession.SetStageProgress(0);
 		Assert.True(GameSession.TapMap("Stage5"));
 		GameSession.Step(50);
 		Assert.Null(GameSession.Window<UIStageInfo>());
+		GameSession.SetStageProgress(saved);
 	}
 
 	[Fact]
 	public void SwipeScrollsTheMap()
 	{
 		GameSession.EnterMap();
+		int saved = GameSession.SetStageProgress(0);
 		UnityEngine.Transform target = UnityEngine.GameObject.Find("Map3D/StageObjs/CameraTarget").transform;
 		float z = target.localPosition.z;
 
@@ -42,5 +45,6 @@ public class MapTests
 		GameInput.Swipe(320, 300, 320, 800);
 		GameSession.Step(120);
 		Assert.True(target.localPosition.z < z + 1);
+		GameSession.SetStageProgress(saved);
 	}
 }

@@ -59,6 +59,7 @@ public class NoticeTests
 	public void ATapOnAStageRewardShowsItsToastForAMoment()
 	{
 		GameSession.EnterMap();
+		int saved = GameSession.SetStageProgress(0);
 		Assert.True(GameSession.TapMap("StageRewardBoard"));
 		GameSession.Step(5);
 		Assert.NotNull(GameSession.Window<UIInGameNotice>());
@@ -68,5 +69,6 @@ public class NoticeTests
 		Assert.NotNull(GameSession.Window<UIInGameNotice>());
 		GameSession.Step(30);
 		Assert.Null(GameSession.Window<UIInGameNotice>());
+		GameSession.SetStageProgress(saved);
 	}
 }

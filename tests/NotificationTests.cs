@@ -39,16 +39,18 @@ public class NotificationTests
 		DB.SetString("SaveNotification", JsonConvert.SerializeObject(saved));
 		NotificationManager.Singleton.LoadPushNotification();
 		int coins = LocalUser.Current.Coins;
-		CloudTests.LogIn();
+		GameSession.StartServer();
+		CloudLoginManager.Instance.RetryAutoLogin();
 		try
 		{
-			Assert.True(GameSession.StepUntil(() =>
+			// The login's sync pops the gift among its other pop-ups, which the player closes.
+			Assert.True(CloudTests.WaitUntil(() =>
 			{
 				UIWindow top = LoginState.Instance.GetPopUpWindow();
 				if (top != null && !(top is UINoticeAlert))
 					LoginState.Instance.ClosePopUpWindow();
 				return top is UINoticeAlert;
-			}, 500));
+			}));
 			Assert.Equal("Your hearts are back, and a gift with them!", GameSession.Label<UINoticeAlert>("MessageLabel"));
 			Assert.Equal("20", GameSession.Label<UINoticeAlert>("Num"));
 			Assert.False(DB.HasKey("SaveNotification"));
@@ -58,7 +60,7 @@ public class NotificationTests
 
 			NotificationManager.Singleton.PopNotification();
 			GameSession.Step(60);
-			Assert.Null(LoginState.Instance.GetPopUpWindow());
+			Assert.Null(GameSession.Window<UINoticeAlert>());
 			Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 		}
 		finally

@@ -21,7 +21,7 @@ public class PetTests
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 1500));
 			GlobalVars.AutoJumpStage = false;
 			Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
-			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIUnlockPet>() != null, 500));
+			Assert.True(ActivityPlay.WaitForPopUp<UIUnlockPet>(500));
 			Assert.Equal(new[] { PetEnum.Pet_Goat }, PetManager.Singleton.MyPets.Keys);
 			Assert.True(GameSession.Click<UIUnlockPet>("OKBtn"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIUnlockPet>() == null, 100));

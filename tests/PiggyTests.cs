@@ -25,7 +25,7 @@ public class PiggyTests
 	[Fact]
 	public void TheFreeBankOpensFromTheHudAndAPaidTierEndsUnpaid()
 	{
-		StoreTests.EnterMapWithHud();
+		GameSession.EnterMap();
 		LocalUser user = LocalUser.Current;
 		int finished = user.FinishedStageCount;
 		GameEnviroment.Instance.OpenPiggy = true;

@@ -11,13 +11,6 @@ public class SettingsTests
 		GameSession.Step(20);
 	}
 
-	// The map with its full HUD (EnterMap hides pop-ups without the close that brings the HUD back).
-	static void EnterMap()
-	{
-		GameSession.EnterMap();
-		HudManager.Instance.ShowMapItems();
-	}
-
 	static bool Click(string name)
 	{
 		bool clicked = GameInput.Click(name);
@@ -28,7 +21,7 @@ public class SettingsTests
 	[Fact]
 	public void TheMenuSwitchesMusicAndSoundAndTheDbKeepsTheChoice()
 	{
-		EnterMap();
+		GameSession.EnterMap();
 		bool music = GlobalVars.UseMusic, sound = GlobalVars.UseSFX;
 		Assert.True(Click("MainBtn"));
 		Assert.True(Click("SettingBtn"));
@@ -56,7 +49,7 @@ public class SettingsTests
 	[Fact]
 	public void OnTheMapTheBackKeyClosesTheTopWindowAndThenAsksToQuit()
 	{
-		EnterMap();
+		GameSession.EnterMap();
 		Assert.True(Click("AddHeartBtn"));
 		Assert.NotNull(GameSession.Window<UINoMoreHearts>());
 		Assert.True(Click("GotoStoreBtn"));

@@ -6,14 +6,6 @@ using Xunit;
 
 public class StoreTests
 {
-	// The map with its HUD as a closed pop-up leaves it (EnterMap closes pop-ups without the HUD's refresh).
-	internal static void EnterMapWithHud()
-	{
-		GameSession.EnterMap();
-		HudManager.Instance.ShowMapItems();
-		GameSession.Step();
-	}
-
 	static bool Click(string name)
 	{
 		bool clicked = GameInput.Click(name);
@@ -24,7 +16,7 @@ public class StoreTests
 	[Fact]
 	public void StoreSellsItemsForCoinsAndCoinPacksEndUnpaid()
 	{
-		EnterMapWithHud();
+		GameSession.EnterMap();
 		PaymentManager.GetInstance().AddCoins(1000, false);
 		int coins = LocalUser.Current.Coins;
 		float paid = PaymentManager.PurchaseInTotal;

@@ -15,7 +15,7 @@ public class SubscribeTests
 	[Fact]
 	public void SubscribingFromTheHudEndsUnpaid()
 	{
-		StoreTests.EnterMapWithHud();
+		GameSession.EnterMap();
 		GameEnviroment.Instance.OpenSubscribe = true;
 		// The HUD shows the subscribe button when the build opens the subscription at start.
 		GameObject board = HudManager.Instance.GetChildComponent<Transform>("SubscribeBoard").gameObject;

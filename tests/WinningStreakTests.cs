@@ -22,6 +22,7 @@ public class WinningStreakTests
 		ActivityPlay.Progress(3);
 		GameEnviroment.Instance.OpenWinningStreak = true;
 		DB.SetString("Win_Key_Last_Active", Convert.ToString(GlobalVars.TimeNow.Date));
+		WinningStreak.Instance.Reload();
 		WinningStreak.Instance.CurrentLevel = 0;
 		HudManager.Instance.ShowMapItems();
 		GameSession.TakeErrors();
@@ -64,6 +65,7 @@ public class WinningStreakTests
 		ActivityPlay.Progress(4);
 		GameEnviroment.Instance.OpenWinningStreak = true;
 		DB.SetString("Win_Key_Last_Active", Convert.ToString(GlobalVars.TimeNow.Date));
+		WinningStreak.Instance.Reload();
 		HudManager.Instance.ShowMapItems();
 		Assert.True(WinningStreak.Instance.IsActive);
 		WinningStreak.Instance.CurrentLevel = 2;
