@@ -16,7 +16,6 @@ public class CloudTests
 	{
 		GameSession.EnterMap();
 		GameSession.TakeErrors();
-		HudManager.Instance.ShowMapItems();
 		GameSession.StartServer();
 		CloudLoginManager.Instance.RetryAutoLogin();
 		Assert.True(WaitUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess), "no login");
