@@ -2,11 +2,12 @@
 // Arguments of the form Component.field=value override lines of Resources/Settings/Scene.txt.
 using System;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
 {
-	const string Help = "commands: step [n] | wait <seconds> | windows | click <name> | touch <x> <y> | swipe <x1> <y1> <x2> <y2> | quit";
+	const string Help = "commands: step [n] | wait <seconds> | windows | board | click <name> [n] | type <field> [text] | touch <x> <y> | swipe <x1> <y1> <x2> <y2> | back | pause | resume | quit";
 
 	public static int Main(string[] args)
 	{
@@ -56,9 +57,26 @@ public static class Program
 			case "windows":
 				Console.Write(GameInput.Describe());
 				break;
+			case "board":
+				Console.Write(GameInput.Board());
+				break;
 			case "click":
-				if (!GameInput.Click(w[1]))
+				if (!GameInput.Click(w[1], w.Length > 2 ? int.Parse(w[2]) : 1))
 					Console.WriteLine("no button or map object named " + w[1]);
+				Player.Run(3);
+				break;
+			case "type":
+				if (!GameInput.Type(w[1], string.Join(" ", w.Skip(2))))
+					Console.WriteLine("no input named " + w[1]);
+				Player.Run(3);
+				break;
+			case "back":
+				Player.PressKey(KeyCode.Escape);
+				Player.Run(3);
+				break;
+			case "pause":
+			case "resume":
+				Player.Pause(w[0] == "pause");
 				Player.Run(3);
 				break;
 			case "touch":

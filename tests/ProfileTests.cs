@@ -27,9 +27,9 @@ public class ProfileTests
 			UIChangeName change = GameSession.Window<UIChangeName>();
 			Assert.NotNull(change);
 
-			change.GetChildComponent<UIInput>("NameTxt").value = "ab";
+			Assert.True(GameInput.Type("NameTxt", ""));
 			Assert.False(GameSession.Click<UIChangeName>("OKBtn"));
-			change.GetChildComponent<UIInput>("NameTxt").value = "Tester";
+			Assert.True(GameInput.Type("NameTxt", "Tester"));
 			Transform heads = change.GetChildComponent<Transform>("Heads");
 			Assert.Equal(6, heads.childCount);
 			Assert.True(UICamera.Click(heads.GetChild(2).gameObject));
