@@ -267,9 +267,16 @@ public class HudManager : UIWindow
         UIWindowManager.Singleton.GetUIWindow<UIUserInfo>().ShowDetailsByUserId();
     }
 
+    /// <summary>Opens the challenge; the list joins a room if need be and loads that room's ranking.</summary>
     public void OnChallengeBtnClick()
     {
         LoginState.Instance.PopChallengeListUI();
+        UIChallengeList list = UIWindowManager.Singleton.GetUIWindow<UIChallengeList>();
+        if (list.Visible)
+        {
+            list.InitCloudData();
+            list.ShowWindowRefresh();
+        }
     }
 
     #endregion
