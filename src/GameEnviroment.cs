@@ -50,6 +50,7 @@ public class GameEnviroment : MonoBehaviour
     public string ProjectPath = string.Empty;
     public string ProjectId = string.Empty;
     public bool OpenDevModeOnMobile;
+    public bool DeveloperMode;
     public string GA_GameKey;
     public string GA_SecretKey;
     public bool EnableGA;
@@ -314,6 +315,7 @@ public class GameEnviroment : MonoBehaviour
 
     void Awake() {
         Instance = this;
+        GlobalVars.DeveloperMode = DeveloperMode;
         InitUnityAnalytics();
     }
 
