@@ -1,5 +1,6 @@
 // J16: the daily challenge: start with a chance from the challenge list, quit, the result on the server;
-// rooms, ranks, the daily rank reward and the weekly rank list; against the server stand-in.
+// rooms (the list joins one), ranks, the daily rank reward and the weekly rank list; against the server
+// stand-in. J34: the stage editor of a challenge level in developer mode.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +11,23 @@ public class ChallengeTests
 	static List<CloudObject> Find(string bucket, CloudClause clause)
 	{
 		return CloudTests.Wait<List<CloudObject>>(done => new CloudBucket(bucket).Query(new CloudQuery(clause), (list, state) => done(list)));
+	}
+
+	// Starts the challenge from the open challenge list and waits for its level.
+	static void Start()
+	{
+		Assert.True(GameSession.Click<UIChallengeList>("ChallengeBtn"));
+		Assert.True(GameSession.StepUntil(() => BaseApplication.BaseSingleton.CurStateEnum == StateEnum.Game && GameLogic.Singleton != null, 600));
+	}
+
+	// Leaves the challenge level through the menu, confirming the loss of the progress.
+	static void Quit()
+	{
+		Assert.True(GameInput.Click("MainBtn"));
+		GameSession.Step(30);
+		Assert.True(GameInput.Click("OutBtn"));
+		GameSession.Step(30);
+		Assert.True(GameSession.Click<UIMessageBox>("RightBtn"));
 	}
 
 	[Fact]
@@ -25,17 +43,12 @@ public class ChallengeTests
 			GameSession.Step(30);
 			Assert.NotNull(GameSession.Window<UIChallengeList>());
 			Assert.Equal(chances.ToString(), GameSession.Label<UIChallengeList>("ChanceTxt"));
-			Assert.True(GameSession.Click<UIChallengeList>("ChallengeBtn"));
-			Assert.True(GameSession.StepUntil(() => BaseApplication.BaseSingleton.CurStateEnum == StateEnum.Game && GameLogic.Singleton != null, 600));
+			Start();
 			Assert.Equal(TAppFlow.GameMode_Challenge, GlobalVars.CurAppFlow);
 			Assert.Contains(GlobalVars.CurStageNum, CapsConfig.Instance.ChallengeLeve[0]);
 			GameSession.Step(200);
 
-			Assert.True(GameInput.Click("MainBtn"));
-			GameSession.Step(30);
-			Assert.True(GameInput.Click("OutBtn"));
-			GameSession.Step(30);
-			Assert.True(GameSession.Click<UIMessageBox>("RightBtn"));
+			Quit();
 			string me = CloudLoginManager.Instance.CurrentUser.UserId;
 			Assert.True(CloudTests.WaitUntil(() => Find("Challenge", CloudClause.Equals("UserId", me)).Count == 1));
 			Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 600));
@@ -66,6 +79,16 @@ public class ChallengeTests
 	static CloudObject Room(int roomId)
 	{
 		return Find("ChallengeRoom", CloudClause.Equals("RoomId", roomId)).Single();
+	}
+
+	// An open room on the server with that many free places.
+	static void OpenRoom(int roomId, int empty)
+	{
+		CloudObject room = new CloudBucket("ChallengeRoom").CreateNewObj();
+		room["RoomId"] = roomId;
+		room["State"] = 1;
+		room["EmptyPosition"] = empty;
+		Assert.True(CloudTests.Wait<CloudRequestState>(done => room.Save((o, state) => done(state))).ResponseSuccess);
 	}
 
 	[Fact]
@@ -123,11 +146,7 @@ public class ChallengeTests
 			CloudObject closed = Room(1);
 			closed["State"] = 0;
 			Assert.True(CloudTests.Wait<CloudRequestState>(done => closed.Save((o, state) => done(state))).ResponseSuccess);
-			CloudObject open = new CloudBucket("ChallengeRoom").CreateNewObj();
-			open["RoomId"] = 2;
-			open["State"] = 1;
-			open["EmptyPosition"] = 50;
-			Assert.True(CloudTests.Wait<CloudRequestState>(done => open.Save((o, state) => done(state))).ResponseSuccess);
+			OpenRoom(2, 50);
 			Assert.True(CloudTests.Wait<bool>(done => RankManager.Singleton.InitChallengeData(() => done(true))));
 			Assert.Equal(2, user.ChallengeRoomId);
 			Assert.Equal(49, Room(2).Get<int>("EmptyPosition"));
@@ -136,6 +155,80 @@ public class ChallengeTests
 		finally
 		{
 			CloudTests.LogOut();
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void OpeningTheChallengeJoinsARoomWhoseResultsPayTheNextDay()
+	{
+		CloudTests.LogIn();
+		CloudGameUser user = CloudLoginManager.Instance.CurrentUser;
+		try
+		{
+			// The list joins the open room with the most free places; the result goes up with its id.
+			OpenRoom(7, 60);
+			OpenRoom(8, 80);
+			Assert.True(GameInput.Click("ChallengeBtn"));
+			Assert.True(CloudTests.WaitUntil(() => user.ChallengeRoomId == 8 && RankManager.Singleton.CurLoadingState == RankManager.LoadingState.Succeed));
+			Assert.Equal(79, Room(8).Get<int>("EmptyPosition"));
+			// A finished day other than the one of the test above, whose ranks the reward window keeps.
+			DateTime day = GlobalVars.ServerTime.AddDays(-2);
+			CloudStore.Instance.UploadChallengeData(500, 1, day, false);
+			Assert.True(CloudTests.WaitUntil(() => Find("Challenge", CloudClause.Equals("UserId", user.UserId)).Count == 1));
+			Assert.Equal(8, Find("Challenge", CloudClause.Equals("UserId", user.UserId)).Single().Get<int>("RoomId"));
+			Assert.True(GameSession.Click<UIChallengeList>("CancelBtn"));
+			Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 600));
+
+			// On a later day the rank reward counts that room's results only.
+			Result("ann", 8, day, 3, 100);
+			Result("cid", 7, day, 5, 100);
+			Assert.True(GameInput.Click("ChallengeBtn"));
+			Assert.True(CloudTests.WaitUntil(() => GameSession.Label<UIChallengeReward>("PlayerCount") == "2"));
+			Assert.Equal(2, RankManager.Singleton.MyRank);
+		}
+		finally
+		{
+			CloudTests.LogOut();
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void InDeveloperModeTheEditorOfAChallengeLevelChangesTheTappedCell()
+	{
+		Level.ToQuietMap();
+		GlobalVars.DeveloperMode = true;
+		try
+		{
+			ChallengeManager.RefreshChallengeChance();
+			Assert.True(GameInput.Click("ChallengeBtn"));
+			GameSession.Step(30);
+			Start();
+			Level.Settle();
+			Assert.True(GameInput.Click("EditorBtn"));
+			GameSession.Step(10);
+			Assert.True(GameInput.Click("ChangeColor"));
+			Assert.True(GameInput.Click("Red"));
+			int x = Enumerable.Range(0, 9).First(i => Level.Colors()[i, 4] != 0 && Level.Colors()[i, 4] != (int)TBlockColor.Red);
+			Level.Tap(x, 4);
+			GameSession.Step(3);
+			Assert.Equal(TBlockColor.Red, GameLogic.Singleton.m_blocks[x, 4].color);
+
+			Assert.True(GameInput.Click("EditStageGrid"));
+			Assert.True(GameInput.Click("GenerateCap"));
+			Assert.True(GameInput.Click("Jelly"));
+			Level.Tap(x, 4);
+			GameSession.Step(3);
+			Assert.Equal((long)(GridFlag.GenerateCap | GridFlag.Jelly), GameLogic.Singleton.PlayingStageData.GridData[x, 4]);
+			Assert.True(GameSession.Click<UIStageEditor>("CloseBtn"));
+			Assert.Equal(TEditState.Normal, GlobalVars.EditState);
+			Quit();
+			Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 600));
+		}
+		finally
+		{
+			GlobalVars.DeveloperMode = false;
 		}
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
