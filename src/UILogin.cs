@@ -1,8 +1,9 @@
 /*
  * The login screen shown after loading: play at once (StartBtn) or sign in with the social
  * account first (FacebookBtn); a label tells how the sign-in goes. EnterGame leaves the login
- * screen for the map: it builds the HUD the first time, shows the map and its HUD, opens the
- * opening comic for a new player and queues the new-version notice for the map.
+ * screen for the map: it builds the HUD the first time, shows the map and its HUD, tells the story
+ * of an area just reached as GlobalVars.GotoMap does, opens the opening comic for a new player and
+ * queues the new-version notice for the map.
  */
 using System;
 using UnityEngine;
@@ -68,6 +69,7 @@ public class UILogin : UIWindow
         Initor.CheckMapInit();
         MapController.Instance.Show();
         HudManager.Instance.ShowMapItems();
+        MapUI.Instance.ShowMapStory();
         if (GlobalVars.UseMusic)
         {
             AudioController.PlayMusic("MapMusic");
