@@ -6,9 +6,12 @@
  * A state also keeps its pop-up windows: m_popUpWindow is the one on top and m_popUpWindowStack
  * holds the windows it covers. PopUpWindow replaces every pop-up with the new one; PopUpSubWindow
  * opens the new one over the current one, which stays open beneath it. ClosePopUpWindow hides the
- * top window and makes the one beneath current again. While any pop-up is open the scene behind
- * is blurred under the colour mask. Leaving a state hides its pop-ups.
+ * top window and makes the one beneath current again; the frame after the top one is hidden, the
+ * one beneath is shown again (its OnShow refreshes it) unless the close went on to other pop-ups or
+ * another state. While any pop-up is open the scene behind is blurred under the colour mask.
+ * Leaving a state hides its pop-ups.
  */
+using System;
 using System.Collections.Generic;
 
 public abstract class State
@@ -113,9 +116,10 @@ public abstract class State
 	}
 
 	/// <summary>
-	/// Hides the top pop-up and makes the one beneath it current. With bClose the window is closed
-	/// too (OnCloseWindow): after its hide effect with bCloseAfterHide, else at once. Returns false
-	/// when no pop-up is open.
+	/// Hides the top pop-up and makes the one beneath it current, shown again the frame after the top
+	/// one is hidden if it is still the current one. With bClose the window is closed too
+	/// (OnCloseWindow): after its hide effect with bCloseAfterHide, else at once. Returns false when no
+	/// pop-up is open.
 	/// </summary>
 	public virtual bool ClosePopUpWindow(bool bClose = true, bool bCloseAfterHide = true)
 	{
@@ -124,13 +128,25 @@ public abstract class State
 			return false;
 		}
 		UIWindow window = PopTopWindow();
+		UIWindow beneath = m_popUpWindow;
+		Action showBeneath = () => Timer.AddDelayFunc(0f, () =>
+		{
+			if (beneath != null && m_popUpWindow == beneath && beneath.Visible && BaseApplication.BaseSingleton.mCurGameState == this)
+			{
+				beneath.ShowWindow();
+			}
+		});
 		if (bClose && bCloseAfterHide)
 		{
-			window.HideWindow(window.OnCloseWindow);
+			window.HideWindow(() =>
+			{
+				window.OnCloseWindow();
+				showBeneath();
+			});
 		}
 		else
 		{
-			window.HideWindow();
+			window.HideWindow(showBeneath);
 			if (bClose)
 			{
 				window.OnCloseWindow();

@@ -15,6 +15,7 @@ public class UIChallengeStage : UIWindow
     private UIButton m_finishBtn;
     private UIButton m_quitBtn;
     private bool m_won;
+    private bool m_shown;
 
     public override void OnCreate()
     {
@@ -34,6 +35,7 @@ public class UIChallengeStage : UIWindow
         m_map = UIWindowManager.Singleton.GetUIWindow<UIChallengeMap>();
         m_map.Refresh();
         m_map.RefreshRank();
+        m_shown = false;
     }
 
     public override void OnShow()
@@ -43,6 +45,12 @@ public class UIChallengeStage : UIWindow
         {
             Refresh();
         }
+        if (m_shown)
+        {
+            // Shown again as a pop-up over it closed: the stage's result is in already.
+            return;
+        }
+        m_shown = true;
         m_map.ShowChallengeStage();
         m_nextBtn.gameObject.SetActive(false);
         m_finishBtn.gameObject.SetActive(!m_won);
@@ -76,6 +84,17 @@ public class UIChallengeStage : UIWindow
         }
     }
 
+    /// <summary>The challenge map goes with this window, however the window is left.</summary>
+    public override void OnHide()
+    {
+        base.OnHide();
+        if (m_map != null)
+        {
+            m_map.HideWindow(true);
+            m_map = null;
+        }
+    }
+
     /// <summary>The road to the next stage is drawn: the next stage can be started.</summary>
     public void RoadAnimEnd()
     {
@@ -88,8 +107,6 @@ public class UIChallengeStage : UIWindow
     private void OnNext()
     {
         HudManager.Instance.HideAllItem(false);
-        m_map.HideWindow(true);
-        m_map = null;
         GameState.Instance.ClosePopUpWindow(true, false);
         GameLogic.Singleton.ClearGame();
         GlobalVars.CurStageNum = ChallengeManager.GetChallengStage();
@@ -111,11 +128,6 @@ public class UIChallengeStage : UIWindow
 
     private void EndChallenge()
     {
-        if (m_map != null)
-        {
-            m_map.HideWindow(true);
-            m_map = null;
-        }
         RankManager.Singleton.QuitChallenge(true);
         GameState.Instance.ClosePopUpWindow(true, false);
         GameState.Instance.PopUpQuitGameUI(false);

@@ -1,4 +1,5 @@
-// J16: the daily challenge: start with a chance from the challenge list, quit, the result on the server;
+// J16: the daily challenge: start with a chance from the challenge list, quit (also after a won stage,
+// back to a clean map), the result on the server;
 // rooms, ranks, the daily rank reward and the weekly rank list; against the server stand-in.
 using System;
 using System.Collections.Generic;
@@ -45,6 +46,41 @@ public class ChallengeTests
 		}
 		finally
 		{
+			CloudTests.LogOut();
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void LeavingAfterAWonStageByItsBackButtonReturnsToACleanMap()
+	{
+		CloudTests.LogIn();
+		try
+		{
+			ChallengeManager.RefreshChallengeChance();
+			Assert.True(GameInput.Click("ChallengeBtn"));
+			GameSession.Step(30);
+			GlobalVars.AutoJumpStage = true;
+			Assert.True(GameSession.Click<UIChallengeList>("ChallengeBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIChallengeStage>() != null, 2000));
+			GlobalVars.AutoJumpStage = false;
+			Assert.True(GameSession.StepUntil(() => GameInput.FindButton("NextBtn") != null, 300));
+			Assert.True(GameSession.Click<UIChallengeStage>("QuitBtn"));
+			// Going back on the quit confirm leaves the stage's result as it was.
+			Assert.True(GameSession.Click<UIMessageBox>("LeftBtn"));
+			GameSession.Step(30);
+			Assert.Equal(1, ChallengeManager.CurrChallengeProgress);
+			Assert.NotNull(GameInput.FindButton("NextBtn"));
+			Assert.True(GameSession.Click<UIChallengeStage>("QuitBtn"));
+			Assert.True(GameSession.Click<UIMessageBox>("RightBtn"));
+			Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 600));
+			GameSession.Step(30);
+			Assert.Null(GameSession.Window<UIChallengeMap>());
+			Assert.Null(GameSession.Window<UIGameBackground>());
+		}
+		finally
+		{
+			GlobalVars.AutoJumpStage = false;
 			CloudTests.LogOut();
 		}
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());

@@ -1,6 +1,6 @@
 // J20: the collection event. While it runs (CollectionActivity: from Monday for 168 hours, from stage 5),
 // blocks of its colours matched on the player's newest stage count toward milestones; reaching one pops
-// the event window on the map and its reward is claimed there.
+// the event window on the map and its reward is claimed there, back to a working event window.
 using Xunit;
 
 public class CollectionTests
@@ -54,6 +54,22 @@ public class CollectionTests
 		Assert.Equal(coins + 30, LocalUser.Current.Coins);
 		Assert.True(GameSession.StepUntil(() => c.RewardState == 1, 400));
 		Assert.Equal(1, DB.GetInt(CollectionManager.Key_Reward_State));
+		End();
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void AClaimReturnsToTheEventWindowWithItsButtonsWorking()
+	{
+		Begin(50, 0);
+		Assert.True(GameInput.Click("CollectionBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionReward>() != null, 300), "no reward");
+		Assert.False(GameSession.Window<UICollectionInfo>().GetChildComponent<UIButton>("ButtonClose").isEnabled);
+		Assert.True(GameSession.Click<UICollectionReward>("ButtonClaim"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionReward>() == null, 400));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionInfo>() != null && GameSession.Window<UICollectionInfo>().GetChildComponent<UIButton>("ButtonClose").isEnabled, 100));
+		Assert.True(GameSession.Click<UICollectionInfo>("ButtonClose"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionInfo>() == null, 100));
 		End();
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
