@@ -26,6 +26,8 @@ public class CloudLoginManager
     private KiiLoginState m_loginState = KiiLoginState.LoginFailed;
     private int m_localStage;
     private CloudBackUpData m_rollBack;
+    private List<CloudObject> m_backUps;
+    private int m_savedVersion;
     private CloudObject m_nomination;
     private CloudConfig m_config = new CloudConfig();
     private Dictionary<string, Texture2D> m_heads = new Dictionary<string, Texture2D>();
@@ -281,12 +283,7 @@ public class CloudLoginManager
                 CloudSyncManager.Instance.SyncDataToClient(() =>
                 {
                     if (m_rollBack != null)
-                    {
-                        m_rollBack = null;
-                        CloudSyncManager.Instance.CoverWithServerData();
-                        if (OnRollbackDataFromServer != null)
-                            OnRollbackDataFromServer();
-                    }
+                        CoverWithRollBack();
                     CurrLoginState = KiiLoginState.LoginSuccess;
                     if (OnDownloadDataFromServer != null)
                         OnDownloadDataFromServer();
@@ -318,10 +315,8 @@ public class CloudLoginManager
     }
 
     /// <summary>
-    /// When the profile was last saved by another client version, backs it up under that version.
-    /// When an open rollback of the server game info starts from that version, the profile is
-    /// replaced by its backup from the rollback's target version, and the local save follows it
-    /// once the login completes.
+    /// When the profile was last saved by another client version, backs it up under that version
+    /// and keeps its backups for ApplyRollBack.
     /// </summary>
     private void CheckRollBack(Action callback)
     {
@@ -345,27 +340,57 @@ public class CloudLoginManager
             backUp.Data = CurrentUser.ToJson();
             backUp.Save();
 
-            GameInfo info = CloudStore.Instance.ServerInfo;
-            CloudRollBack rollBack = info == null || info.RollBacks == null ? null : info.RollBacks.FirstOrDefault(p => p.IsOpen
-                && p.FromVersion == savedVersion
-                && (string.IsNullOrEmpty(p.DebugAccounts) || p.DebugAccounts.Split(',').Contains(Account)));
-            if (rollBack != null)
-            {
-                m_rollBack = list.Select(p =>
-                {
-                    var data = new CloudBackUpData();
-                    data.LoadFromCloudObject(p, false);
-                    return data;
-                }).FirstOrDefault(p => p.DataVersion == rollBack.ToVersion);
-            }
-            if (m_rollBack != null)
-            {
-                CurrentUser.LoadFrom(JObject.Parse(m_rollBack.Data));
-                m_rollBack.FinishedRollBack = rollBack.FromVersion + "_" + rollBack.ToVersion;
-                m_rollBack.Save();
-            }
+            m_savedVersion = savedVersion;
+            m_backUps = list;
+            ApplyRollBack();
             callback();
         });
+    }
+
+    /// <summary>
+    /// Runs once both the backups of a login's profile and the server game info's rollback list
+    /// (which CloudStore loads on its own and which calls this when it arrives) are there. When an
+    /// open rollback starts from the version that saved the profile, the profile is replaced by its
+    /// backup from the rollback's target version, to be uploaded with the next save, and the local
+    /// save follows it once the login completes.
+    /// </summary>
+    public void ApplyRollBack()
+    {
+        GameInfo info = CloudStore.Instance.ServerInfo;
+        if (m_backUps == null || info == null || !info.HasGetDataFromServer)
+            return;
+        List<CloudObject> list = m_backUps;
+        m_backUps = null;
+        CloudRollBack rollBack = info.RollBacks == null ? null : info.RollBacks.FirstOrDefault(p => p.IsOpen
+            && p.FromVersion == m_savedVersion
+            && (string.IsNullOrEmpty(p.DebugAccounts) || p.DebugAccounts.Split(',').Contains(Account)));
+        if (rollBack == null)
+            return;
+        m_rollBack = list.Select(p =>
+        {
+            var data = new CloudBackUpData();
+            data.LoadFromCloudObject(p, false);
+            return data;
+        }).FirstOrDefault(p => p.DataVersion == rollBack.ToVersion);
+        if (m_rollBack == null)
+            return;
+        foreach (var item in JObject.Parse(m_rollBack.Data))
+            CurrentUser[item.Key] = item.Value;
+        m_rollBack.FinishedRollBack = rollBack.FromVersion + "_" + rollBack.ToVersion;
+        m_rollBack.Save();
+        if (CurrLoginState == KiiLoginState.LoginSuccess)
+        {
+            CoverWithRollBack();
+            UploadUserData();
+        }
+    }
+
+    private void CoverWithRollBack()
+    {
+        m_rollBack = null;
+        CloudSyncManager.Instance.CoverWithServerData();
+        if (OnRollbackDataFromServer != null)
+            OnRollbackDataFromServer();
     }
 
     public void LogOut()

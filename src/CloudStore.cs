@@ -161,6 +161,7 @@ public class CloudStore
                 CheckVersion(info.Version);
                 info.DownLoadBody(() =>
                 {
+                    CloudLoginManager.Instance.ApplyRollBack();
                     DateTime now = GlobalVars.ServerTime;
                     int version = GameEnviroment.Instance.clientVersionNumber;
                     LocalNotice = info.Notices.Where(p => p.StartDate <= now && now <= p.EndDate

@@ -1,6 +1,7 @@
 // J26: the cloud account (device account, token and account login, the retry when the server comes
 // back), the merge of LocalUser's [CloudSyncFlag] fields with the profile, the backup of a profile an
-// older version saved, and bucket queries with CloudClause, against the server stand-in.
+// older version saved and the rollback to a backup, and bucket queries with CloudClause, against the
+// server stand-in.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -217,6 +218,67 @@ public class CloudTests
 			DB.SetInt("Reputation", reputation);
 			Array.Copy(scores, LocalUser.Current.StageScores, 2);
 			DB.SetIntArray("StageScores", LocalUser.Current.StageScores);
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
+	public void ARollbackInTheServersGameInfoRestoresTheBackupForGood()
+	{
+		GameSession.EnterMap();
+		GameSession.TakeErrors();
+		LogOut();
+		GameSession.StartServer();
+		// The profile had reputation 5 when version 0 saved it, and a broken version 2 made it 40.
+		CloudGameUser server = OtherPlayer("rollback-player");
+		server["ChallengeReputation"] = 5;
+		Assert.True(Wait<bool>(done => server.Save(() => done(true), () => done(false))));
+		var backUp = new CloudBackUpData();
+		CloudInitializing.Instance.Token = server.HeadPars.Token;
+		backUp.LoadFromCloudObject(server.CreateBucket("BackUp").CreateNewObj(), true);
+		backUp.DataVersion = 0;
+		backUp.Data = server.ToJson();
+		Assert.True(Wait<CloudRequestState>(done => backUp.Save((o, state) => done(state))).ResponseSuccess);
+		server["ChallengeReputation"] = 40;
+		server["Version"] = "2";
+		Assert.NotNull(Wait<CloudUser>(done => server.Update((u, state) => done(u))));
+		int reputation = LocalUser.Current.Reputation;
+		LocalUser.Current.Reputation = 3;
+		CloudStore store = CloudStore.Instance;
+		DB.SetString("CloudAccount", "rollback-player");
+		DB.SetString("CloudPassword", "secret");
+		CloudInitializing.Instance.Token = null;
+		try
+		{
+			CloudLoginManager.Instance.RetryAutoLogin();
+			Assert.True(WaitUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess));
+			Assert.Equal(40, LocalUser.Current.Reputation);
+
+			// The server's game info, with its rollback from version 2 to 0, arrives after the login.
+			CloudObject info = new CloudBucket("GameInfo").CreateNewObj();
+			Assert.True(Wait<CloudRequestState>(done => info.Save((o, state) => done(state))).ResponseSuccess);
+			string body = ZipHelper.GZipCompressString("{\"RollBacks\":[{\"FromVersion\":2,\"ToVersion\":0,\"IsOpen\":true}],\"Notices\":[]}");
+			Assert.True(Wait<CloudRequestState>(done => info.Body.UploadImage(System.Text.Encoding.UTF8.GetBytes(body), (o, state) => done(state))).ResponseSuccess);
+			new CloudStore();
+			Assert.True(WaitUntil(() => LocalUser.Current.Reputation == 5));
+			Settle();
+			Assert.NotNull(Wait<CloudUser>(done => server.Refresh((u, state) => done(u))));
+			Assert.Equal(5, server.Get<int>("ChallengeReputation"));
+
+			// The next login keeps what the rollback restored.
+			CloudLoginManager.Instance.LogOut();
+			DB.SetString("CloudAccount", "rollback-player");
+			DB.SetString("CloudPassword", "secret");
+			CloudLoginManager.Instance.RetryAutoLogin();
+			Assert.True(WaitUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess));
+			Assert.Equal(5, LocalUser.Current.Reputation);
+		}
+		finally
+		{
+			CloudStore.Instance = store;
+			LogOut();
+			LocalUser.Current.Reputation = reputation;
+			DB.SetInt("Reputation", reputation);
 		}
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
