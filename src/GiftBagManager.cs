@@ -6,7 +6,8 @@
  * made by the game (not by the player's tap) are limited by PopMaxcount and spaced UIPopSpace
  * seconds apart. A paid offer (PayIndex >= 0) is bought through PaymentManager and grants its
  * rewards only when the purchase succeeds; an ad offer (PayIndex -1) grants them after Sale gift-ad
- * views, one view per CD seconds. Per-offer state is kept in DB.
+ * views, one view per CD seconds. Per-offer state is kept in DB. The map's HUD shows the offers as
+ * they arrive.
  */
 using System;
 using System.Collections.Generic;
@@ -77,6 +78,10 @@ public class GiftBagManager
             GiftBags = list.OrderBy(p => p.Order).ToList();
             m_current = null;
             StartCacheImg();
+            if (GlobalVars.CurAppFlow == TAppFlow.Map && LoginState.Instance.GetPopUpWindow() == null && !FestivalManager.Instance.isFestivalMode)
+            {
+                HudManager.Instance.ShowMapItems();
+            }
         });
     }
 

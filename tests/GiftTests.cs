@@ -34,14 +34,10 @@ public class GiftTests
 			bool saved = false;
 			row.Save((o, state) => saved = state.ResponseSuccess);
 			Assert.True(GameSession.StepUntil(() => saved, 3000));
-			// What the next login's sync does: load the offers.
+			// What the next login's sync does: load the offers, which the map's HUD shows as they arrive.
+			Assert.Null(GameInput.FindButton("GiftBagBtn"));
 			GiftBagManager.Instance.Init();
-			Assert.True(GameSession.StepUntil(() => GiftBagManager.Instance.CheckCanPop(GiftBagManager.PopPos.Login), 3000));
-			// The HUD shows the offer when the map's HUD is next refreshed, e.g. after a window closes.
-			Assert.True(GameInput.Click("StoreBtn"));
-			GameSession.Step(30);
-			Assert.True(GameSession.Click<UIStore>("CloseBtn"));
-			GameSession.Step(60);
+			Assert.True(GameSession.StepUntil(() => GameInput.FindButton("GiftBagBtn") != null, 3000));
 			int coins = LocalUser.Current.Coins;
 
 			Assert.True(GameInput.Click("GiftBagBtn"));
@@ -55,7 +51,8 @@ public class GiftTests
 			Assert.True(GameSession.Click<UIMessageBox>("MidBtn"));
 			Assert.Equal(coins, LocalUser.Current.Coins);
 			Assert.True(GiftBagManager.Instance.CheckCanPop(GiftBagManager.PopPos.Login));
-			Assert.True(GameSession.Click<UIGift>("CancelBtn"));
+			// The offer window is shown again under the closed message and opens its box anew.
+			Assert.True(GameSession.StepUntil(() => GameSession.Click<UIGift>("CancelBtn"), 300));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGift>() == null, 100));
 		}
 		finally
