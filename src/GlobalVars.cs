@@ -251,18 +251,15 @@ public static class GlobalVars
 	}
 
 	/// <summary>
-	/// BackToMap behind the loading screen; once it is shown, the map tells the story of an area that
-	/// has just been reached (MapUI.ShowMapStory), as after the portal to the next area.
+	/// BackToMap under the loading screen; once it is shown, the map tells the story of an area that
+	/// has just been reached (MapUI.ShowMapStory), as after the portal to the next area. The map is
+	/// entered even when a loading asked for next (FestivalManager.ShowFestivalMap) takes this one's
+	/// place.
 	/// </summary>
 	public static void GotoMap()
 	{
-		LastFlow = CurAppFlow;
-		CurAppFlow = TAppFlow.Map;
-		UILoading.ShowLoading(() =>
-		{
-			BaseApplication.BaseSingleton.ChangeStateNextFrame((int)StateEnum.Map);
-			UILoading.HideLoading(MapUI.Instance.ShowMapStory);
-		});
+		BackToMap();
+		UILoading.ShowLoading(() => UILoading.HideLoading(MapUI.Instance.ShowMapStory));
 	}
 
 	/// <summary>

@@ -77,6 +77,26 @@ public class FestivalTests
 	}
 
 	[Fact]
+	public void TheNextStageAfterAWinIsOfferedOnTheFestivalMapWhichClosesToACleanMap()
+	{
+		Begin("Halloween");
+		Halloween.FinishedStageId = 1;
+		Halloween.energy.EnergyCount = 5;
+		OpenFestivalMap("HalloweenBtn");
+		ActivityPlay.PlayAndWin();
+		Assert.True(GameSession.Click<UIRetry>("NextLevelBtnActivity"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null && !GlobalVars.IsLoading, 300));
+		Assert.Equal("第 3 关", GameSession.Label<UIStageInfo>("StageLabel"));
+		Assert.Null(GameSession.Window<UIGameBackground>());
+		Assert.True(GameSession.Click<UIStageInfo>("CloseBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() == null, 100));
+		End("ButtonClose");
+		Assert.Equal(StateEnum.Map, BaseApplication.BaseSingleton.CurStateEnum);
+		Assert.Null(GameSession.Window<UIGameBackground>());
+		Assert.Null(GameSession.Window<UIStageInfo>());
+	}
+
+	[Fact]
 	public void AQuitFestivalStageCostsEnergyWhichComesBackWithTimeOrCoins()
 	{
 		Begin("Halloween");
