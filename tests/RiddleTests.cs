@@ -104,6 +104,29 @@ public class RiddleTests
 		}
 	}
 
+	// The map's riddle entries: the area's n-th riddle of BoxStage, tapped on the map.
+	[Fact]
+	public void TheMapsRiddleEntryOpensItsRiddle()
+	{
+		GameSession.EnterMap();
+		GameEnviroment.Instance.EnableRiddleStage = true;
+		int saved = GameSession.SetStageProgress(25);
+		try
+		{
+			MapController.Instance.ChangeMapArea(0, true);
+			Assert.True(GameSession.TapMap("Riddle2"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRiddle>() != null, 100));
+			Assert.Equal(2, RiddleManager.Singleton.CurStageNum);
+			Assert.True(GameSession.Click<UIRiddle>("CloseBtn"));
+			Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && GameSession.Window<UIRiddle>() == null, 100));
+		}
+		finally
+		{
+			GameEnviroment.Instance.EnableRiddleStage = false;
+			GameSession.SetStageProgress(saved);
+		}
+	}
+
 	[Fact]
 	public void AChestGoesFromLockedToOpenedByStarsAndTime()
 	{
