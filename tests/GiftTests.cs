@@ -2,6 +2,7 @@
 // ends unpaid; the rules of when an offer may pop (GiftBagManager); the newbie gift guide's box opens
 // under the stage info after every four stages.
 using System;
+using UnityEngine;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -64,6 +65,42 @@ public class GiftTests
 			CloudTests.LogOut();
 		}
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	// An ad pack (PayIndex -1) shows its Ads board: the rewards laid out for their count, and a close button.
+	[Fact]
+	public void AnAdPackShowsItsRewardsAndCloses()
+	{
+		GameSession.EnterMap();
+		CloudGiftBag pack = Offer(3);
+		pack.PayIndex = -1;
+		pack.Sale = 3;
+		pack.Rewards = CapsConfig.TranslateStrToRewards("Gold:150,ItemInGame_Hammer:2");
+		Forget(pack);
+		try
+		{
+			GiftBagManager.Instance.GiftBags.Add(pack);
+			GameSession.TakeErrors();
+			GiftBagManager.Instance.PopGift(GiftBagManager.PopPos.Login, () =>
+			{
+				UIGift.popPos = GiftBagManager.PopPos.Login;
+				LoginState.Instance.PopUpWindow(UIWindowManager.Singleton.GetUIWindow<UIGift>());
+			}, true);
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGift>() != null, 100));
+			string shown = GameInput.Describe();
+			Assert.Contains("TitleTxt=\"Offer3\"", shown);
+			Assert.Contains("WatchMsg=\"Watch 3 times to get\"", shown);
+			Assert.Contains("Num=\"x150\", Num=\"x2\", ProgressTxt=\"0/3\"", shown);
+			Transform item2 = UIWindowManager.Singleton.GetUIWindow<UIGift>().GetChildComponent<Transform>("Ads/Rewards/Item2");
+			Assert.Equal(new Vector3(55, 60, 0), item2.localPosition);
+			Assert.DoesNotContain("UIGroupTransform", GameSession.TakeErrors());
+			Assert.True(GameInput.Click("CancelBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGift>() == null, 100));
+		}
+		finally
+		{
+			Forget(pack);
+		}
 	}
 
 	[Fact]

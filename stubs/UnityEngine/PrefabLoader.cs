@@ -19,7 +19,9 @@
 //   Values: numbers, true/false, enum member names (A,B for flags), "quoted strings" (with \" \\ \n
 //   escapes), vectors and colours as comma lists (1,0.5,0 or r,g,b,a), and @path for a reference to an
 //   object of the same layout (path from the root, e.g. @Atlas or @Board/Title; the component of the
-//   field's type on it, or the GameObject itself).
+//   field's type on it, or the GameObject itself). A list or array field takes its elements separated by
+//   ';' (e.g. linkTrans=@A;@B or pos=0,1,0;2,1,0). A field name may be a path through fields and list
+//   indexes (e.g. groupDatas.1.pos=...; missing elements are made).
 // The result is a prefab asset: it is outside the scene and gets no messages; Instantiate it to use it.
 using System;
 using System.Collections.Generic;
@@ -191,9 +193,15 @@ namespace UnityEngine
             return pairs;
         }
 
-        static void SetMember(Component c, string name, string value)
+        static void SetMember(object c, string name, string value)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy;
+            int dot = name.IndexOf('.');
+            if (dot > 0)
+            {
+                SetMember(Member(c, name.Substring(0, dot)), name.Substring(dot + 1), value);
+                return;
+            }
             FieldInfo f = c.GetType().GetField(name, flags);
             if (f != null)
             {
@@ -211,14 +219,60 @@ namespace UnityEngine
 
         static void SetReference(Component c, string name, GameObject root, string path)
         {
-            Transform t = path == root.name ? root.transform : root.transform.Find(path);
             FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
-            if (t == null || f == null)
+            Type type = f == null ? null : ElementType(f.FieldType) ?? f.FieldType;
+            var found = new List<object>();
+            foreach (string one in path.Split(';'))
             {
-                Debug.LogError(root.name + ": no object " + path + " or field " + c.GetType().Name + "." + name);
-                return;
+                string p = one.TrimStart('@');
+                Transform t = p == root.name ? root.transform : root.transform.Find(p);
+                if (t == null || f == null)
+                {
+                    Debug.LogError(root.name + ": no object " + p + " or field " + c.GetType().Name + "." + name);
+                    return;
+                }
+                found.Add(type == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(type));
             }
-            f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(f.FieldType));
+            f.SetValue(c, ElementType(f.FieldType) == null ? found[0] : MakeList(f.FieldType, found));
+        }
+
+        // The element type of a list or array type, else null.
+        static Type ElementType(Type type)
+        {
+            if (type.IsArray) return type.GetElementType();
+            return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+        }
+
+        static object MakeList(Type type, List<object> items)
+        {
+            Type element = ElementType(type);
+            if (type.IsArray)
+            {
+                Array array = Array.CreateInstance(element, items.Count);
+                for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+                return array;
+            }
+            var list = (System.Collections.IList)Activator.CreateInstance(type);
+            foreach (object item in items) list.Add(item);
+            return list;
+        }
+
+        // The value of a public field, or the element at an index of a list (made if missing).
+        static object Member(object obj, string name)
+        {
+            if (obj is System.Collections.IList list)
+            {
+                int index = int.Parse(name);
+                while (list.Count <= index) list.Add(null);
+                if (list[index] == null && !ElementType(list.GetType()).IsValueType) list[index] = Activator.CreateInstance(ElementType(list.GetType()));
+                return list[index];
+            }
+            FieldInfo f = obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
+            if (f == null) throw new FormatException(obj.GetType().Name + " has no public field " + name);
+            object value = f.GetValue(obj);
+            if (value == null)
+                f.SetValue(obj, value = Activator.CreateInstance(f.FieldType));
+            return value;
         }
 
         // Quoted values arrive with a leading '"' (and escapes already resolved).
@@ -232,6 +286,8 @@ namespace UnityEngine
             if (type == typeof(bool)) return bool.Parse(value);
             if (type.IsPrimitive || type == typeof(decimal))
                 return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            if (ElementType(type) != null)
+                return MakeList(type, new List<object>(Array.ConvertAll(value.Split(';'), x => Convert(x, ElementType(type)))));
             float[] v = Array.ConvertAll(value.Split(','), x => float.Parse(x.Trim(), CultureInfo.InvariantCulture));
             float Get(int i) { return i < v.Length ? v[i] : 0f; }
             if (type == typeof(Vector3)) return new Vector3(Get(0), Get(1), Get(2));
