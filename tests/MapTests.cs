@@ -1,4 +1,4 @@
-// J2/J4: on the map, a tap on stage 1 opens its stage info window.
+// J2/J4: on the map, a tap on stage 1 opens its stage info window; every stage the map shows has its level.
 using Xunit;
 
 public class MapTests
@@ -46,5 +46,43 @@ public class MapTests
 		GameSession.Step(120);
 		Assert.True(target.localPosition.z < z + 1);
 		GameSession.SetStageProgress(saved);
+	}
+
+	// Each stage of the map loads its level file: moves, colours within the palette, and targets that the
+	// board can give (colours it drops, no more jelly or stone layers than it holds).
+	[Fact]
+	public void EveryStageOfTheMapHasALevelWithReachableTargets()
+	{
+		GameSession.Boot();
+		GameSession.TakeErrors();
+		for (int stage = 1; stage <= CapsConfig.TotalStageCount; stage++)
+		{
+			StageData data = StageData.CreateStageData();
+			data.LoadStageData(stage, false);
+			string at = "Stage" + stage;
+			Assert.True(data.StepLimit > 0 && data.ColorCount >= 3 && data.ColorCount <= 6, at);
+			int stones = 0, births = 0;
+			for (int x = 0; x < GameLogic.BlockCountX; x++)
+				for (int y = 0; y < GameLogic.BlockCountY; y++)
+				{
+					stones += data.CheckFlag(x, y, GridFlag.Stone) ? 1 : data.CheckFlag(x, y, GridFlag.Stone2) ? 2 : 0;
+					births += data.CheckFlag(x, y, GridFlag.Birth) ? 1 : 0;
+				}
+			Assert.True(births > 0, at);
+			Assert.Contains(data.CollectCount, n => n > 0);
+			for (int i = 0; i < 4; i++)
+			{
+				TBlockColor color = data.CollectColors[i];
+				if (data.CollectCount[i] == 0)
+					continue;
+				if (color == TBlockColor.Jelly)
+					Assert.True(data.CollectCount[i] <= data.GetJellyCount(), at);
+				else if (color == TBlockColor.Stone)
+					Assert.True(data.CollectCount[i] <= stones, at);
+				else
+					Assert.InRange((int)color, 1, data.ColorCount);
+			}
+		}
+		Assert.DoesNotContain("Stage file not found", GameSession.TakeErrors());
 	}
 }
