@@ -578,6 +578,7 @@ public partial class GameArea
 				if (CurTime > logicBlock.m_eatStartTime && !logicBlock.HasBeenCollected)
 				{
 					logicBlock.HasBeenCollected = true;
+					Collect(GetBlockColor(new Position(i, j)), new Position(i, j));
 					if (IsGameType())
 					{
 						GameLogic.Singleton.PlayEatEffect(logicBlock as GameBlock, i, j);

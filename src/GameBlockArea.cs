@@ -12,6 +12,15 @@ public class GameBlockArea : GameArea
         return new GameBlock(this);
     }
 
+    // Counts each eaten block of a colour once for the achievements, missions and statistics.
+    public override void Collect(TBlockColor color, Position collectPos)
+    {
+        if (color >= TBlockColor.Purple && color <= TBlockColor.NotInUse)
+        {
+            ArchivementManager.Instance.AddEatBlock(color);
+        }
+    }
+
     public override LogicBlock GetFreeCapBlock()
     {
         if (m_capBlockFreeList.Count == 0)

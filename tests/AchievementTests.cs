@@ -1,5 +1,6 @@
 // J14: achievements — counters reached on the map become rewards collected tier by tier in UIArchivement;
-// saved and server progress merge by the rules of ArchivementManager.
+// pieces matched on the board count for their colour; saved and server progress merge by the rules of
+// ArchivementManager.
 using Xunit;
 
 public class AchievementTests
@@ -15,6 +16,9 @@ public class AchievementTests
 			ArchivementManager.isInitFinished = false;
 			ArchivementManager.Instance.Reload();
 			Assert.True(GameSession.StepUntil(() => ArchivementManager.isInitFinished, 100));
+			// No colour matched yet.
+			for (int i = 0; i < LocalUser.Current.GameStatistics.TotalEatSomeBlocks.Count; i++)
+				LocalUser.Current.GameStatistics.TotalEatSomeBlocks[i] = 0;
 			ArchivementManager.Instance.RefreshArchivement();
 			Assert.Equal(2, ArchivementManager.Instance.CanGetRewardAchivementCount);
 
@@ -47,6 +51,30 @@ public class AchievementTests
 			GameSession.SetStageProgress(saved);
 			CloudTests.LogOut();
 		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	// Each purple piece matched on the board counts once, as it does for stage 1's purple goal: in the
+	// statistics behind "Match 100 purple pieces" and for the purple mission.
+	[Fact]
+	public void MatchedPurplePiecesCountOnceForTheirAchievementAndMission()
+	{
+		int savedMission = LocalUser.Current.CurMission;
+		Level.Enter(1);
+		DB.SetInt("CurMission", 1);
+		DB.SetInt("CurMissionProgress", 0);
+		MissionManager.Instance.Reload();
+		int eaten = LocalUser.Current.GameStatistics.TotalEatSomeBlocks[0];
+
+		Level.Move((color, y) => color == TBlockColor.Purple ? 1 : 0);
+		Level.Settle();
+		int collected = GameLogic.Singleton.PlayingStageData.CollectCount[0];
+		Assert.InRange(collected, 3, 11);
+		Assert.Equal(eaten + collected, LocalUser.Current.GameStatistics.TotalEatSomeBlocks[0]);
+		Assert.Equal(collected, MissionManager.Instance.GetCurMissionProgress());
+		Level.Quit();
+		DB.SetInt("CurMission", savedMission);
+		MissionManager.Instance.Reload();
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 

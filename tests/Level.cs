@@ -12,7 +12,7 @@ public static class Level
 
 	// Enters the stage from its button on the map (opened if need be, with full hearts) and waits until
 	// moves are taken; returns the hearts there were before.
-	public static int Enter(int stage)
+	public static int Enter(int stage, bool skipTutorial = true)
 	{
 		ToQuietMap();
 		HeartManager.AddHeart(HeartManager.MaxHeartCount);
@@ -28,6 +28,9 @@ public static class Level
 		Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));
 		Assert.True(GameSession.StepUntil(() => GameLogic.Singleton != null && GameSession.Window<UIGameBottom>() != null && GameSession.Window<UIGameHead>() != null
 			&& GameSession.Window<UIGameHead>().uiWindowState == UIWindowStateEnum.Show && Ready(), 1000));
+		// The tutorial of a first stage is skipped (FtueTests follows it).
+		if (skipTutorial && GameSession.Window<UIFTUE>() != null)
+			Assert.True(GameSession.Click<UIFTUE>("SkipBtn"));
 		return hearts;
 	}
 
@@ -112,18 +115,22 @@ public static class Level
 	}
 
 	// Makes moves that match, the best first by prefer(colour, lowest row of the move), until the steps run
-	// out or the stage ends.
+	// out or the stage's goals are met (the stage then ends by itself).
 	public static void Play(Func<TBlockColor, int, int> prefer)
 	{
-		while (GameLogic.Singleton.PlayingStageData.StepLimit > 0 && GameSession.StepUntil(Ready, 300))
-		{
-			int[] move = FindMove(prefer);
-			Assert.NotNull(move);
-			int steps = GameLogic.Singleton.PlayingStageData.StepLimit;
-			Drag(move[0], move[1], move[2], move[3]);
-			Assert.True(GameSession.StepUntil(() => GameLogic.Singleton.PlayingStageData.StepLimit < steps, 100));
-			GameSession.Step(20);
-		}
+		while (GameLogic.Singleton.PlayingStageData.StepLimit > 0 && !GameLogic.Singleton.IsStageFinish() && GameSession.StepUntil(Ready, 300))
+			Move(prefer);
+	}
+
+	// Makes the best matching move by prefer(colour, lowest row of the move).
+	public static void Move(Func<TBlockColor, int, int> prefer)
+	{
+		int[] move = FindMove(prefer);
+		Assert.NotNull(move);
+		int steps = GameLogic.Singleton.PlayingStageData.StepLimit;
+		Drag(move[0], move[1], move[2], move[3]);
+		Assert.True(GameSession.StepUntil(() => GameLogic.Singleton.PlayingStageData.StepLimit < steps, 100));
+		GameSession.Step(20);
 	}
 
 	static int[] FindMove(Func<TBlockColor, int, int> prefer)
