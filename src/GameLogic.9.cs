@@ -367,6 +367,8 @@ public partial class GameLogic
 		//播放下移阶段动画，直到方块完全停止下来，为了便于FirstStepLeftClear的判定将IsNothingMoving和CheckStageFinish合并作为一个条件
 		if (this.IsNothingMoving (true)) {
 			this.CheckStageFinish ();
+		} else {
+			m_blockArea.m_needCheckStageFinished = true;
 		}
 
 		this.m_curSpecialEffect = TSpecialEffect.ENone;

@@ -1,4 +1,5 @@
-// J7 level end: a won stage records its stars and score and opens the next one (after the area story on
+// J7 level end: a stage ends as soon as its goals are met; a won stage records its stars and score and
+// opens the next one (after the area story on
 // the map, the next stage's information); a stage out of moves offers five more for coins, then fails
 // with its reason and costs the heart that entering it took.
 using Xunit;
@@ -15,7 +16,10 @@ public class LevelEndTests
 		Level.SetProgress(1, 0);
 		int hearts = Level.Enter(1);
 
-		Level.Play((color, y) => color == TBlockColor.Purple || color == TBlockColor.Green ? 1 : 0);
+		// The goals are met with moves left while the last pieces still fly to them: the result board comes
+		// with no further move.
+		Level.Play((color, y) => (color == TBlockColor.Purple || color == TBlockColor.Green ? 10 : 0) + y);
+		Assert.True(GameLogic.Singleton.PlayingStageData.StepLimit > 0);
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 2000));
 		Assert.Equal(TGameFailReason.None, GameLogic.Singleton.GetFailReason());
 		Assert.True(GameLogic.Singleton.PlayingStageData.CollectCount[0] >= 12 && GameLogic.Singleton.PlayingStageData.CollectCount[1] >= 12);
