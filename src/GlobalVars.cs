@@ -29,9 +29,9 @@ public static class GlobalVars
 
 	public static PurchasedItem UsingItem;
 
-	public static PurchasedItem FreeStartStageItem;
+	public static PurchasedItem FreeStartStageItem = PurchasedItem.None;
 
-	public static PurchasedItem[] StartStageItem = new PurchasedItem[3];
+	public static PurchasedItem[] StartStageItem = { PurchasedItem.None, PurchasedItem.None, PurchasedItem.None };
 
 	/// <summary>
 	/// Where the items granted next come from, for the item analytics.

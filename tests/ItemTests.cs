@@ -1,5 +1,6 @@
 // J6 in-game items: the four buttons under the board (hammer, resort, rainbow, exchange), each bought with
-// coins when there is none and then used on stage 1's board without taking a move.
+// coins when there is none and then used on stage 1's board without taking a move; the start items of the
+// stage information.
 using System.Linq;
 using Xunit;
 
@@ -90,6 +91,42 @@ public class ItemTests
 		Assert.Equal(20, GameLogic.Singleton.PlayingStageData.StepLimit);
 		Level.AssertShownAsPlayed();
 		Level.Quit();
+	}
+
+	// Short of moves on a stage that collects colours, the tip rings the button of the rainbow it suggests.
+	[Fact]
+	public void TheTipForAColourStageRingsTheRainbowsButton()
+	{
+		Level.ToQuietMap();
+		int saved = GameSession.SetStageProgress(CapsConfig.GameItems[(int)PurchasedItem.ItemInGame_Rainbow].UnLockStage);
+		Level.Enter(1);
+		UIWindowManager.Singleton.GetUIWindow<UIGameBottom>().ShowTip();
+		UIButton rainbow = GameSession.Window<UIGameBottom>().mUIObject.GetComponentsInChildren<UIButton>().First(b => b.normalSprite == "ItemInGame_Rainbow");
+		Assert.True(rainbow.GetComponentInChildren<UnityEngine.ParticleSystem>(true).gameObject.activeSelf);
+		Level.Quit();
+		GameSession.SetStageProgress(saved);
+	}
+
+	// The stage information's +moves slot is neither free nor chosen at first: with none in the bag, a click
+	// chooses it and offers it for coins; closing the information drops the choice.
+	[Fact]
+	public void TheStageInformationOffersThePlusMovesItem()
+	{
+		Level.ToQuietMap();
+		GameUserItemManager.Instance.UseItem(PurchasedItem.ItemPreGame_PlusStep, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_PlusStep));
+		Assert.True(GameSession.TapMap("Stage1"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
+		Assert.Contains("Item1Cost=\"+\"", GameInput.Describe());
+		Assert.True(GameSession.Click<UIStageInfo>("Item1Btn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() != null, 100));
+		Assert.Equal(PurchasedItem.ItemPreGame_PlusStep, GlobalVars.StartStageItem[0]);
+		Assert.Equal("+3 Moves", GameSession.Label<UIGetItem>("ItemName"));
+		Assert.True(GameSession.Click<UIGetItem>("CloseBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() == null, 100));
+		Assert.True(GameSession.Click<UIStageInfo>("CloseBtn"));
+		Assert.Equal(PurchasedItem.None, GlobalVars.StartStageItem[0]);
+		Level.ToQuietMap();
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 
 	[Fact]
