@@ -68,7 +68,7 @@ public partial class GameLogic
                 }
             }
         }
-        bHaveFtue = CheckNeedFTUE();
+        bHaveFtue = CheckNeedFTUE() && FtueManager.Instance != null && FtueManager.Instance.StageHasFtueData(GlobalVars.CurStageNum, FtueType.Game);
         timerMoveBlock.Stop();
         m_bReadyToStart = 0;
         m_failReason = TGameFailReason.None;

@@ -1,10 +1,12 @@
 /*
  * The first tutorial overlay. LoadFtueDataFile reads a tutorial (a JSON list of FTUEData steps)
- * from Resources/Config/<name>; ShowFTUE shows the next step (or, in a level, the step of that
- * many moves): its dialog text, head and picture, and a finger on the object it points at. A step
- * that waits for a window keeps its board hidden until that window is open. ContinueBtn ends the step, SkipBtn the
- * whole tutorial; when the last step ends the overlay closes and a level waiting in its tutorial
- * state plays on.
+ * from Resources/Config/<name>; ShowFTUE shows the next step (or, in a level, the first of the steps
+ * that the level's tutorial, FtueManager's FtueType.Game one, has for that many moves): its dialog
+ * text, head and picture, and a finger on the object it points at; the board's mask takes the
+ * touches meant for what lies under it. A step that waits for a window keeps its board hidden until
+ * that window is open. ContinueBtn ends the step, SkipBtn the whole tutorial; when the last step ends
+ * the overlay closes and a level waiting in its tutorial state plays on. A level's tutorial counts
+ * as done after its last step or a skip.
  */
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -15,6 +17,8 @@ public class UIFTUE : UIWindow
     private List<FTUEData> m_steps = new List<FTUEData>();
     private int m_curStep;
     private bool m_waiting;
+    private bool m_levelSteps;
+    private bool m_endsTutorial;
 
     private UILabel m_dialog;
     private UISprite m_head;
@@ -36,6 +40,7 @@ public class UIFTUE : UIWindow
         AddChildComponentMouseClick("SkipBtn", () =>
         {
             m_curStep = m_steps.Count;
+            m_endsTutorial = m_levelSteps;
             Finish();
         });
     }
@@ -45,7 +50,20 @@ public class UIFTUE : UIWindow
         TextAsset data = Resources.Load("Config/" + name) as TextAsset;
         m_steps = data != null ? JsonConvert.DeserializeObject<List<FTUEData>>(data.text) : new List<FTUEData>();
         m_curStep = 0;
+        m_levelSteps = false;
+        m_endsTutorial = false;
         return m_steps.Count > 0;
+    }
+
+    private void LoadLevelSteps(int step)
+    {
+        FtueManager ftue = FtueManager.Instance;
+        List<FtueItem> items = ftue != null && ftue.HasFtue() && ftue.CurrentIs(FtueType.Game) && ftue.CurrentFtue.triggerStage == GlobalVars.CurStageNum
+            ? ftue.CurrentFtue.GetGameFtue(step) : new List<FtueItem>();
+        m_steps = items.ConvertAll(i => new FTUEData { headImage = i.headImage, dialog = i.dialog, pic = i.pic, pointToGameObject = i.pointToGameObject });
+        m_curStep = 0;
+        m_levelSteps = true;
+        m_endsTutorial = items.Count > 0 && ftue.CurrentFtue.IsEndFtue(items[items.Count - 1]);
     }
 
     public bool HasFtue()
@@ -55,14 +73,16 @@ public class UIFTUE : UIWindow
 
     public bool ShowFTUE(int step = -1)
     {
-        int index = step < 0 ? m_curStep : step;
-        if (index >= m_steps.Count)
+        if (step >= 0)
+        {
+            LoadLevelSteps(step);
+        }
+        if (m_curStep >= m_steps.Count)
         {
             return false;
         }
-        m_curStep = index;
         m_skipBtn.gameObject.SetActive(true);
-        FTUEData data = m_steps[index];
+        FTUEData data = m_steps[m_curStep];
         m_waiting = !string.IsNullOrEmpty(data.waitForWindow) && !UIWindowManager.Singleton.IsVisible(data.waitForWindow);
         if (!Visible)
         {
@@ -109,7 +129,7 @@ public class UIFTUE : UIWindow
     public void EndFTUEStep()
     {
         m_curStep++;
-        if (GlobalVars.CurAppFlow == TAppFlow.Map && HasFtue())
+        if (HasFtue())
         {
             ShowFTUE();
             return;
@@ -135,6 +155,11 @@ public class UIFTUE : UIWindow
             HideWindow(true);
         }
         GlobalVars.InMapFTUE = false;
+        if (m_endsTutorial)
+        {
+            m_endsTutorial = false;
+            FtueManager.Instance.FinishedFtue();
+        }
         if (GameLogic.Singleton != null && GameLogic.Singleton.GetGameFlow() == TGameFlow.EGameState_FTUE)
         {
             GameLogic.Singleton.SetGameFlow(TGameFlow.EGameState_Playing);
