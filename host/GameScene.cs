@@ -1,9 +1,11 @@
 // The Unity player's part: the game's two scenes (Loading, then Start) and the Inspector settings of the
-// Start scene's components, read from Resources/Settings/Scene.txt (`Component.field=value` lines).
+// Start scene's components, read from Resources/Settings/Scene.txt (`Component.field=value` lines; a list or an
+// object as JSON), and the phone's Facebook account (`FB.Account`).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -17,6 +19,7 @@ public static class GameScene
 	{
 		s_settings = ReadSettings(overrides);
 		Apply(typeof(Player), null, "Player");
+		Apply(typeof(Facebook.Unity.FB), null, "FB");
 		Player.RegisterScene("Loading", BuildLoading);
 		Player.RegisterScene("Start", BuildStart);
 		SceneManager.LoadScene("Loading");
@@ -68,8 +71,7 @@ public static class GameScene
 		ui.SetActive(true);
 		main.SetActive(true);
 
-		// The scene's SdkManager, to which the device's Java SDK plug-in sends its class at start; the
-		// Java bridge stand-in answers nothing, so its pay and ads never report success.
+		// The scene's SdkManager, to which the device's Java SDK plug-in sends its class at start.
 		new GameObject("SdkManager").AddComponent<SdkManager>().SendMessage("InitAD", "host.AndroidSdk");
 	}
 
@@ -116,7 +118,8 @@ public static class GameScene
 			if (valueType == null)
 				throw new ArgumentException("Unknown setting " + pair.Key);
 			object value = valueType.IsEnum ? Enum.Parse(valueType, pair.Value)
-				: Convert.ChangeType(pair.Value, valueType, System.Globalization.CultureInfo.InvariantCulture);
+				: valueType == typeof(string) || valueType.IsPrimitive ? Convert.ChangeType(pair.Value, valueType, System.Globalization.CultureInfo.InvariantCulture)
+				: JsonConvert.DeserializeObject(pair.Value, valueType);
 			if (field != null)
 				field.SetValue(target, value);
 			else

@@ -1,6 +1,5 @@
-// J11 rewarded video, interstitial and banner ads: with no ad service behind the adapters no video is
-// offered and none pays; an ad unit's display rule (AdsRule over its platform's SDKRule): opening stage,
-// pop interval and daily pop count.
+// J11 rewarded video, interstitial and banner ads: the map's video pays its coins; an ad unit's display
+// rule (AdsRule over its platform's SDKRule): opening stage, pop interval and daily pop count.
 using System;
 using UnityEngine;
 using Xunit;
@@ -8,31 +7,15 @@ using Xunit;
 public class AdsTests
 {
 	[Fact]
-	public void WithoutAnAdServiceNoVideoIsOfferedOrPaid()
+	public void AVideoWatchedFromTheMapPaysItsCoins()
 	{
 		GameSession.EnterMap();
-		Assert.NotNull(GameInput.FindButton("StoreBtn"));
 		int coins = LocalUser.Current.Coins;
-		Assert.Null(GameInput.FindButton("VideoADBtn"));
-
-		bool paid = false;
-		string freeCoins = GameEnviroment.Instance.GetAdsId(PlacementID.freeCoins);
-		GlobalVars.Ads.ShowVideo(() => paid = true, freeCoins);
-		GlobalVars.Ads.ShowGiftAd(() => paid = true, GameEnviroment.Instance.GetAdsId(PlacementID.giftBox));
-		SdkManager.Instance.PlayVideoAd(done => paid |= done);
-		SdkManager.Instance.PlayInteractionAd();
-		GlobalVars.Ads.LastTime = 0;
-		Assert.False(GlobalVars.Ads.ShowInsertAD(true, GameEnviroment.Instance.GetAdsId(PlacementID.levelEnd)));
-		GlobalVars.Ads.ShowBanner(GameEnviroment.Instance.GetAdsId(PlacementID.banner));
-		GlobalVars.Ads.HideBanner();
-		Player.Pause(true);
-		GameSession.Step();
-		Player.Pause(false);
-		GameSession.Step(100);
-
-		Assert.False(paid);
-		Assert.Equal(coins, LocalUser.Current.Coins);
-		Assert.Null(GameInput.FindButton("VideoADBtn"));
+		Assert.True(GameSession.StepUntil(() => GameInput.FindButton("VideoADBtn") != null, 100));
+		Assert.True(GameInput.Click("VideoADBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UINewItem>() != null, 100));
+		Assert.True(GameSession.Click<UINewItem>("OKBtn"));
+		Assert.True(GameSession.StepUntil(() => LocalUser.Current.Coins == coins + GameEnviroment.Instance.AdsCoins, 300));
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 

@@ -1,5 +1,5 @@
 // J3 map gates: the blocker at the end of a map area opens with enough stars, or with coins when stars
-// are short (the video way needs an ad service); the next stage then opens.
+// are short (a video counts one of the views that open it too); the next stage then opens.
 using System.Linq;
 using Xunit;
 
@@ -43,7 +43,10 @@ public class BlockerTests
 			Assert.True(GameSession.TapMap("Blocker1"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIBlocker>() != null, 100));
 			Assert.Equal("20/40", GameSession.Label<UIBlocker>("StarCountLabel"));
-			Assert.False(GameSession.Window<UIBlocker>().GetChildComponent<UIButton>("AskBtn").isEnabled);
+			// A watched video counts a view of the three that open it.
+			Assert.True(GameSession.Click<UIBlocker>("AskBtn"));
+			Assert.True(GameSession.StepUntil(() => DB.GetInt("BlockerStage_20") == 1, 100));
+			Assert.Equal(string.Format(Localization.Get("WatchUnlock"), 2), GameSession.Label<UIBlocker>("WatchTip"));
 			Assert.True(GameSession.Click<UIBlocker>("BuyBtn"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIBlocker>() == null, 100));
 			Assert.Equal(coins - price, LocalUser.Current.Coins);
@@ -52,6 +55,7 @@ public class BlockerTests
 		}
 		finally
 		{
+			DB.DeleteKey("BlockerStage_20");
 			GameSession.SetStageProgress(finished);
 			MapController.Instance.ChangeMapArea(MapController.Instance.GetMapAreaIndex(finished + 1), true);
 			GameSession.Step(60);

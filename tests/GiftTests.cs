@@ -154,6 +154,9 @@ public class GiftTests
 			GameSession.Step(30);
 			Assert.Equal("25", GameSession.Label<UIGiftGuide>("Num1"));
 			Assert.True(GameSession.Click<UIGiftGuide>("BtOK"));
+			// Then it offers a video, which the player closes.
+			Assert.True(GameSession.StepUntil(() => GameInput.FindButton("BtVideo") != null, 200));
+			Assert.True(GameSession.Click<UIGiftGuide>("BtClose"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGiftGuide>() == null, 200));
 			Assert.Equal(coins + 25, LocalUser.Current.Coins);
 			Assert.Equal(8, DB.GetInt("GiftGuidStage"));

@@ -1,6 +1,7 @@
 // J7 level end: a won stage records its stars and score and opens the next one (after the area story on
 // the map, the next stage's information); a stage out of moves offers five more for coins, then fails
-// with its reason and costs the heart that entering it took.
+// with its reason and costs the heart that entering it took; a video there spins a wheel for five moves.
+using UnityEngine;
 using Xunit;
 
 public class LevelEndTests
@@ -75,6 +76,24 @@ public class LevelEndTests
 		Assert.Equal(GlobalVars.CurStageData.StepLimit, GameLogic.Singleton.PlayingStageData.StepLimit);
 		Assert.Equal(TGameFailReason.None, GameLogic.Singleton.GetFailReason());
 		Level.AssertShownAsPlayed();
+		Level.Quit();
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	// Out of moves, a video spins the wheel; the seed stops it at an item, and any item gives five moves.
+	[Fact]
+	public void OutOfMovesAVideoSpinsTheWheelForFiveMoves()
+	{
+		Level.Enter(2);
+		Level.Play((color, y) => -y);
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameEnd>() != null, 1000));
+		Transform reward = GameSession.Window<UIGameEnd>().GetChildComponent<Transform>("RewardTrans");
+		Random.seed = 2;
+		Assert.True(GameSession.Click<UIGameEnd>("PlayVideoBtn"));
+		Assert.True(GameSession.StepUntil(() => reward.gameObject.activeInHierarchy, 1000));
+		Assert.True(GameSession.Click<UIGameEnd>("GetBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameEnd>() == null && Level.Ready(), 500));
+		Assert.Equal(5, GameLogic.Singleton.PlayingStageData.StepLimit);
 		Level.Quit();
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}

@@ -109,10 +109,6 @@ public class ProfileTests
 		CloudTests.LogIn();
 		int finished = GameSession.SetStageProgress(7);
 		string deviceUser = CloudLoginManager.Instance.CurrentUser.UserId;
-		// On Android the login first reads the build's meta-data through the Java bridge, which has no
-		// Java side here.
-		UnityEngine.RuntimePlatform platform = UnityEngine.Player.Platform;
-		UnityEngine.Player.Platform = UnityEngine.RuntimePlatform.IPhonePlayer;
 		try
 		{
 			// No Facebook account on the device: the dialog is cancelled and the login fails.
@@ -154,7 +150,6 @@ public class ProfileTests
 		finally
 		{
 			Facebook.Unity.FB.Account = null;
-			UnityEngine.Player.Platform = platform;
 			GameSession.SetStageProgress(finished);
 			CloudTests.LogOut();
 		}

@@ -1,5 +1,5 @@
 // J33 settings, back key and quit: the HUD menu's music and sound switches; the back key closes the
-// top window, then asks to quit the app; in a level it leaves through the pause menu.
+// top window, then asks to quit the app and quits it; in a level it leaves through the pause menu.
 using UnityEngine;
 using Xunit;
 
@@ -65,8 +65,10 @@ public class SettingsTests
 		Assert.True(Click("CancelBtn"));
 		Assert.Null(GameSession.Window<UIQuitConfirm>());
 
+		// Confirmed, the phone's SDK plug-in quits the app.
 		Back();
 		Assert.True(Click("ConfirmBtn"));
+		Assert.True(Player.QuitRequested);
 		Back();
 		Assert.Null(GameSession.Window<UIQuitConfirm>());
 		Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);

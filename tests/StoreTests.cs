@@ -1,6 +1,6 @@
 // J9 coins, store & purchase: the HUD store's tabs, items bought with coins, and coin packs whose
 // purchase the billing stand-in answers unpaid, so nothing is granted; a pack grants its coins once
-// when the device's pay SDK reports it paid (answered here by the test alone).
+// when the device's pay SDK reports it paid (it answers unpaid; paid is answered by the test alone).
 using System.Linq;
 using Xunit;
 
@@ -58,17 +58,15 @@ public class StoreTests
 		GameSession.EnterMap();
 		int coins = LocalUser.Current.Coins;
 		PaymentManager.GetInstance().BuyCoins(1);
+		Assert.Equal(1, DB.GetInt("PayId"));
 		GameSession.Step(30);
 		Assert.True(GameSession.Click<UIMessageBox>("MidBtn"));
-		Assert.Equal(1, DB.GetInt("PayId"));
-		SdkManager.Instance.OnPayFailed();
+		// The device's pay SDK answered unpaid.
 		Assert.Equal(-1, DB.GetInt("PayId"));
 		Assert.Equal(coins, LocalUser.Current.Coins);
 
 		PaymentManager.GetInstance().BuyCoins(1);
-		GameSession.Step(30);
-		Assert.True(GameSession.Click<UIMessageBox>("MidBtn"));
-		// The Java side of the pay SDK answers paid: only a test does this.
+		// The Java side of the pay SDK answers paid, before its stand-in answers: only a test does this.
 		SdkManager.Instance.OnPaySuccess();
 		SdkManager.Instance.OnPaySuccess();
 		GameSession.Step(30);

@@ -123,6 +123,7 @@ namespace UnityEngine
             Invokes.Clear();
             s_pendingScene = null;
             s_pendingSceneOp = null;
+            AndroidJavaObject.ClearMessages();
         }
 
         // A copy built as an asset joins the scene and wakes up.
@@ -326,6 +327,7 @@ namespace UnityEngine
         {
             Input.NextFrame();
             Time.Advance(Player.TimeStep);
+            AndroidJavaObject.DeliverMessages();
 
             MonoBehaviour[] all = s_behaviours.ToArray();
             foreach (var mb in all)
