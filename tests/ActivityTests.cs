@@ -62,6 +62,9 @@ public class ActivityTests
 		ActivityPlay.Progress(6);
 		Assert.False(MapPopManager.PopDailyReward());
 		ActivityPlay.Progress(7);
+		// No other map pop-up (such as the lucky draw's free video) queued before it.
+		MapPopManager.ClearMapPopWindow();
+		LoginState.Instance.CloseAllPopUpWindow();
 		Assert.True(MapPopManager.PopDailyReward());
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIDailyRewards>() != null, 200));
 		LoginState.Instance.CloseAllPopUpWindow();
