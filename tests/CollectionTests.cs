@@ -66,7 +66,11 @@ public class CollectionTests
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionReward>() != null, 300), "no reward");
 		Assert.False(GameSession.Window<UICollectionInfo>().GetChildComponent<UIButton>("ButtonClose").isEnabled);
 		Assert.True(GameSession.Click<UICollectionReward>("ButtonClaim"));
-		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionReward>() == null, 400));
+		// With a video ready the reward offers to double it: the player closes that offer.
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionReward>() == null || GameInput.FindButton("ButtonClaimDouble") != null, 400));
+		if (GameSession.Window<UICollectionReward>() != null)
+			Assert.True(GameSession.Click<UICollectionReward>("ButtonClose"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionReward>() == null, 100));
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionInfo>() != null && GameSession.Window<UICollectionInfo>().GetChildComponent<UIButton>("ButtonClose").isEnabled, 100));
 		Assert.True(GameSession.Click<UICollectionInfo>("ButtonClose"));
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionInfo>() == null, 100));
