@@ -2,6 +2,7 @@
 // old state down one frame later and each state is made once; the pop-up stack; delayed functions;
 // windows made once with their show and hide states and callbacks; children found by path; strings by
 // key.
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -16,8 +17,13 @@ public class CoreTests
 
 	static void LeaveLevel()
 	{
-		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameBottom>() != null && GameLogic.Singleton.GetGameFlow() == TGameFlow.EGameState_Playing
-			&& GameInput.FindButton("MainBtn") != null && !UIWindowManager.Singleton.IsVisible<UIStageTarget>(), 1000));
+		Func<bool> playing = () => GameSession.Window<UIGameBottom>() != null && GameLogic.Singleton.GetGameFlow() == TGameFlow.EGameState_Playing
+			&& GameInput.FindButton("MainBtn") != null && !UIWindowManager.Singleton.IsVisible<UIStageTarget>();
+		// A new player's first stage opens with its tutorial, which holds the board until it is skipped.
+		Assert.True(GameSession.StepUntil(() => playing() || GameSession.Window<UIFTUE>() != null, 1000));
+		if (GameSession.Window<UIFTUE>() != null)
+			Assert.True(GameSession.Click<UIFTUE>("SkipBtn"));
+		Assert.True(GameSession.StepUntil(playing, 1000));
 		Assert.True(GameInput.Click("MainBtn"));
 		GameSession.Step(10);
 		Player.PressKey(KeyCode.Escape);

@@ -1,14 +1,33 @@
 // The booted game that the job tests share: the app can be made once per process, so the whole run
 // boots it once (as the host does) and the tests drive it with frames, clicks and taps.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("TestsByName", "Game.Tests")]
+[assembly: TestCaseOrderer("TestsByName", "Game.Tests")]
+
+// The tests share one booted game, so each run takes them in one order: classes, then their tests, by name.
+public class TestsByName : ITestCollectionOrderer, ITestCaseOrderer
+{
+	public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+	{
+		return collections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+	}
+
+	public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> cases) where T : ITestCase
+	{
+		return cases.OrderBy(c => c.TestMethod.Method.Name, StringComparer.Ordinal);
+	}
+}
 
 public static class GameSession
 {
