@@ -23,6 +23,16 @@ public class CloudTests
 		CloseLoginPopUps();
 	}
 
+	// Logs in with that saved account of the server stand-in (password "secret") at the game's retry.
+	static void LogInAs(string account)
+	{
+		DB.SetString("CloudAccount", account);
+		DB.SetString("CloudPassword", "secret");
+		CloudInitializing.Instance.Token = null;
+		CloudLoginManager.Instance.RetryAutoLogin();
+		Assert.True(WaitUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess));
+	}
+
 	// Closes, as a player would, the windows that a login pops up on the map (festival pushes, notices,
 	// rewards), one after the other.
 	internal static void CloseLoginPopUps()
@@ -179,13 +189,9 @@ public class CloudTests
 		PaymentManager.GetInstance().AddCoins(100, false);
 		int coins = LocalUser.Current.Coins;
 		LocalUser.Current.TotalStar = 50;
-		DB.SetString("CloudAccount", "sync-player");
-		DB.SetString("CloudPassword", "secret");
-		CloudInitializing.Instance.Token = null;
 		try
 		{
-			CloudLoginManager.Instance.RetryAutoLogin();
-			Assert.True(WaitUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess));
+			LogInAs("sync-player");
 			Assert.Equal(server.UserId, CloudLoginManager.Instance.CurrentUser.UserId);
 			GameSession.Step(30);
 
@@ -245,13 +251,9 @@ public class CloudTests
 		int reputation = LocalUser.Current.Reputation;
 		LocalUser.Current.Reputation = 3;
 		CloudStore store = CloudStore.Instance;
-		DB.SetString("CloudAccount", "rollback-player");
-		DB.SetString("CloudPassword", "secret");
-		CloudInitializing.Instance.Token = null;
 		try
 		{
-			CloudLoginManager.Instance.RetryAutoLogin();
-			Assert.True(WaitUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess));
+			LogInAs("rollback-player");
 			Assert.Equal(40, LocalUser.Current.Reputation);
 
 			// The server's game info, with its rollback from version 2 to 0, arrives after the login.
@@ -267,10 +269,7 @@ public class CloudTests
 
 			// The next login keeps what the rollback restored.
 			CloudLoginManager.Instance.LogOut();
-			DB.SetString("CloudAccount", "rollback-player");
-			DB.SetString("CloudPassword", "secret");
-			CloudLoginManager.Instance.RetryAutoLogin();
-			Assert.True(WaitUntil(() => CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess));
+			LogInAs("rollback-player");
 			Assert.Equal(5, LocalUser.Current.Reputation);
 		}
 		finally

@@ -117,15 +117,10 @@ namespace UnityEngine
         }
     }
 
-    // com.unity3d.player.UnityPlayer: the game's activity and the message channel back to the game.
+    // com.unity3d.player.UnityPlayer: the game's activity.
     internal class UnityPlayer : JavaObject
     {
         readonly Activity currentActivity = new Activity();
-
-        void UnitySendMessage(string objectName, string methodName, string message)
-        {
-            AndroidJavaObject.UnitySendMessage(objectName, methodName, message);
-        }
     }
 
     // The game's activity with its package manager and application info.
