@@ -6,8 +6,8 @@
  * made by the game (not by the player's tap) are limited by PopMaxcount and spaced UIPopSpace
  * seconds apart. A paid offer (PayIndex >= 0) is bought through PaymentManager and grants its
  * rewards only when the purchase succeeds; an ad offer (PayIndex -1) grants them after Sale gift-ad
- * views, one view per CD seconds. Per-offer state is kept in DB. The map's HUD shows the offers as
- * they arrive.
+ * views, one view per CD seconds, its window shown again with each view's count. Per-offer state is
+ * kept in DB. The map's HUD shows the offers as they arrive.
  */
 using System;
 using System.Collections.Generic;
@@ -189,6 +189,8 @@ public class GiftBagManager
             DB.SetLong(Key(bag, "AdsTime"), bag.watchAdsTime.Ticks);
             int watched = DB.GetInt(Key(bag, "Watch"), 0) + 1;
             DB.SetInt(Key(bag, "Watch"), watched);
+            if (BaseApplication.BaseSingleton.mCurGameState.GetPopUpWindow() is UIGift)
+                BaseApplication.BaseSingleton.mCurGameState.GetPopUpWindow().ShowWindow();
             if (watched >= (int)bag.Sale)
                 GrantRewards(bag);
         }, GiftAdId());

@@ -394,10 +394,7 @@ public class UIGift : UIWindow
             {
                 m_progress.fillAmount = m_progressTarget;
                 m_refreshProgress = false;
-                if(m_progressTarget == 1)
-                {
-                    GiftBagManager.Instance.BuyGiftBag();
-                }
+                GiftBagManager.Instance.BuyGiftBag();
             }
         }
     }

@@ -64,38 +64,61 @@ public class GiftTests
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 
-	// An ad pack (PayIndex -1) shows its Ads board: the rewards laid out for their count, and a close button.
+	// An ad pack (PayIndex -1) shows its Ads board: the rewards laid out for their count and the views made. Each view
+	// shows an ad and the new count with the close button back; the next waits out the CD, the last pays once.
 	[Fact]
-	public void AnAdPackShowsItsRewardsAndCloses()
+	public void AnAdPackShowsItsRewardsAndPaysAtItsLastView()
 	{
 		GameSession.EnterMap();
 		CloudGiftBag pack = Offer(3);
 		pack.PayIndex = -1;
-		pack.Sale = 3;
+		pack.Sale = 2;
+		pack.CD = 60;
 		pack.Rewards = CapsConfig.TranslateStrToRewards("Gold:150,ItemInGame_Hammer:2");
 		Forget(pack);
+		Action pop = () => GiftBagManager.Instance.PopGift(GiftBagManager.PopPos.Login, () =>
+		{
+			UIGift.popPos = GiftBagManager.PopPos.Login;
+			LoginState.Instance.PopUpWindow(UIWindowManager.Singleton.GetUIWindow<UIGift>());
+		}, true);
 		try
 		{
 			GiftBagManager.Instance.GiftBags.Add(pack);
 			GameSession.TakeErrors();
-			GiftBagManager.Instance.PopGift(GiftBagManager.PopPos.Login, () =>
-			{
-				UIGift.popPos = GiftBagManager.PopPos.Login;
-				LoginState.Instance.PopUpWindow(UIWindowManager.Singleton.GetUIWindow<UIGift>());
-			}, true);
+			pop();
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGift>() != null, 100));
 			string shown = GameInput.Describe();
 			Assert.Contains("TitleTxt=\"Offer3\"", shown);
-			Assert.Contains("WatchMsg=\"Watch 3 times to get\"", shown);
-			Assert.Contains("Num=\"x150\", Num=\"x2\", ProgressTxt=\"0/3\"", shown);
+			Assert.Contains("WatchMsg=\"Watch 2 times to get\"", shown);
+			Assert.Contains("Num=\"x150\", Num=\"x2\", ProgressTxt=\"0/2\"", shown);
 			Transform item2 = UIWindowManager.Singleton.GetUIWindow<UIGift>().GetChildComponent<Transform>("Ads/Rewards/Item2");
 			Assert.Equal(new Vector3(55, 60, 0), item2.localPosition);
 			Assert.DoesNotContain("UIGroupTransform", GameSession.TakeErrors());
+			int coins = LocalUser.Current.Coins;
+			Assert.True(GameSession.Click<UIGift>("WatchVideoBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Label<UIGift>("ProgressTxt") == "1/2", 200));
+			Assert.Null(GameInput.FindButton("WatchVideoBtn"));
 			Assert.True(GameInput.Click("CancelBtn"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGift>() == null, 100));
+			Assert.Equal(coins, LocalUser.Current.Coins);
+
+			pack.watchAdsTime = DateTime.Now.AddSeconds(-pack.CD);
+			Assert.True(GameSession.StepUntil(() => GiftBagManager.Instance.IsGiftPackAdsReady(), 100));
+			pop();
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGift>() != null, 100));
+			Assert.True(GameSession.Click<UIGift>("WatchVideoBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UINewItem>() != null, 200));
+			Assert.Null(GameSession.Window<UIGift>());
+			Assert.Equal("2/2", UIWindowManager.Singleton.GetUIWindow<UIGift>().GetChildComponent<UILabel>("ProgressTxt").text);
+			Assert.False(GiftBagManager.Instance.CheckCanPop(GiftBagManager.PopPos.Login));
+			Assert.True(GameSession.Click<UINewItem>("OKBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UINewItem>() == null, 200));
+			Assert.True(GameSession.StepUntil(() => LocalUser.Current.Coins == coins + 150, 300));
 		}
 		finally
 		{
+			LocalUser.Current.HasBuyNewGiftBags[pack.Id] = 0;
+			DB.SetIntArray("HasBuyNewGiftBags", LocalUser.Current.HasBuyNewGiftBags);
 			Forget(pack);
 		}
 	}
