@@ -1,9 +1,10 @@
 /*
  * The login screen shown after loading: play at once (StartBtn) or sign in with the social
- * account first (FacebookBtn); a label tells how the sign-in goes. EnterGame leaves the login
- * screen for the map: it builds the HUD the first time, shows the map and its HUD, tells the story
- * of an area just reached as GlobalVars.GotoMap does, opens the opening comic for a new player and
- * queues the new-version notice for the map.
+ * account first (FacebookBtn); a label tells how the sign-in goes. Once it shows, loading counts
+ * as finished (GlobalVars.InitFinished), so a sign-in's data sync goes on. EnterGame leaves the
+ * login screen for the map: it builds the HUD the first time, shows the map and its HUD, tells the
+ * story of an area just reached as GlobalVars.GotoMap does, opens the opening comic for a new
+ * player and queues the new-version notice for the map.
  */
 using System;
 using UnityEngine;
@@ -27,6 +28,7 @@ public class UILogin : UIWindow
     public override void OnShow()
     {
         base.OnShow();
+        GlobalVars.InitFinished = true;
         RefreshLoginUI(SocialLoginManager.Instance.CurrentLoginState);
     }
 
@@ -64,7 +66,6 @@ public class UILogin : UIWindow
         {
             Match3Application.Singleton.EnterLoading();
         }
-        GlobalVars.InitFinished = true;
         GlobalVars.CurAppFlow = TAppFlow.Map;
         Initor.CheckMapInit();
         MapController.Instance.Show();

@@ -103,6 +103,33 @@ public class ProfileTests
 		Assert.True(CloudTests.WaitUntil(() => SocialLoginManager.Instance.CurrentLoginState == end));
 	}
 
+	// A start past stage 1 shows the login screen, whose Facebook button signs in and then opens the map.
+	[Fact]
+	public void FacebookLoginFromTheLoginScreenTakesTheProgressToTheAccountAndOpensTheMap()
+	{
+		CloudTests.LogIn();
+		int finished = GameSession.SetStageProgress(1);
+		try
+		{
+			// As a start leaves it when its loading ends on the login screen.
+			GlobalVars.InitFinished = false;
+			GlobalVars.CurAppFlow = TAppFlow.LoginScreen;
+			UIWindowManager.Singleton.GetUIWindow<UILogin>().ShowWindow();
+			Facebook.Unity.FB.Account = new Facebook.Unity.FB.User { Id = "fb-1001", Name = "Fiona" };
+			Assert.True(GameSession.Click<UILogin>("FacebookBtn"));
+			Assert.True(CloudTests.WaitUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && GameSession.Window<UILogin>() == null));
+			Assert.Equal("fb-1001", CloudLoginManager.Instance.Account);
+			Assert.True(CloudTests.WaitUntil(() => ServerCopy(CloudLoginManager.Instance.CurrentUser.UserId).AvailabeStage == 2));
+		}
+		finally
+		{
+			Facebook.Unity.FB.Account = null;
+			GameSession.SetStageProgress(finished);
+			CloudTests.LogOut();
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
 	[Fact]
 	public void FacebookLoginMovesThePlayerToTheSocialAccountAndItsProgress()
 	{
