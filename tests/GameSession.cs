@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -98,6 +99,24 @@ public static class GameSession
 		string text = s_errors.ToString();
 		s_errors.GetStringBuilder().Clear();
 		return text;
+	}
+
+	// The addresses that Application.OpenURL was given (its stand-in prints them) while the action ran;
+	// an empty address is left out.
+	public static string[] OpenedUrls(Action action)
+	{
+		TextWriter console = Console.Out;
+		var output = new StringWriter();
+		Console.SetOut(output);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return Regex.Matches(output.ToString(), @"\[Application\] OpenURL (\S+)").Select(m => m.Groups[1].Value).ToArray();
 	}
 
 	public static void Step(int frames = 1)

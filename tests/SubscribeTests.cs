@@ -24,6 +24,13 @@ public class SubscribeTests
 		{
 			Assert.True(GameInput.Click("SubscribeBtn"));
 			GameSession.Step(30);
+			// The terms and privacy links open their pages.
+			string[] opened = GameSession.OpenedUrls(() =>
+			{
+				Assert.True(GameSession.Click<UISubscribe>("TermsofUseBtn"));
+				Assert.True(GameSession.Click<UISubscribe>("PrivacyPolicyBtn"));
+			});
+			Assert.Equal(new[] { GameEnviroment.Instance.Url_TermsofUse, GameEnviroment.Instance.Url_PrivacyPolicy }, opened);
 			Assert.True(GameSession.Click<UISubscribe>("SubscribeBtn"));
 			GameSession.Step(30);
 			Assert.Equal("因为某些原因导致购买失败，但请放心，您的金钱没有损失", GameSession.Label<UIMessageBox>("MessageLabel"));
