@@ -1056,6 +1056,7 @@ public class MapController {
         if (m_mapUI.CheckRatePop(nCurStage))
         {
             m_moveToType = MoveFlow.None;
+            m_mapUI.PopRate();
         }
         
         TimeStageManager.Instance.Finished(nCurStage);

@@ -1,6 +1,6 @@
 // J32 version, notices, rating: the new-version notice that the server's version info (kept in the
 // DB) brings up when the player enters the map from the login screen, once a day unless the update is
-// forced; the toast notice on the map.
+// forced; the rating that the head asks for on reaching stage 23; the toast notice on the map.
 using UnityEngine;
 using Xunit;
 
@@ -53,6 +53,35 @@ public class NoticeTests
 			DB.DeleteKey("ForceUpdate");
 			GlobalVars.HasNewVersion = false;
 		}
+	}
+
+	// With the server's gold rating on, the head reaching stage 23 asks for a rating; agreeing opens the
+	// store page and pays 100 coins.
+	[Fact]
+	public void RatingAtStage23OpensTheStorePageAndPays100Coins()
+	{
+		GameSession.EnterMap();
+		ServerFlag.Instance.LoadServerFlag("OpenGoldRate,1");
+		int saved = GameSession.SetStageProgress(22);
+		try
+		{
+			LocalUser.Current.NeedMoveHeadToNextStage = 1;
+			MapController.Instance.HeadMoveToStage(23);
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIMessageBox>() != null, 300));
+			int coins = LocalUser.Current.Coins;
+			string[] opened = GameSession.OpenedUrls(() => Assert.True(GameSession.Click<UIMessageBox>("RightBtn")));
+			Assert.Equal(new[] { GameEnviroment.Instance.RateUrl }, opened);
+			Assert.Equal(coins + 100, LocalUser.Current.Coins);
+			Assert.Equal(1, GlobalVars.HasComment);
+		}
+		finally
+		{
+			GlobalVars.HasComment = 0;
+			DB.DeleteKey("HasComment");
+			ServerFlag.Instance.LoadServerFlag("");
+			GameSession.SetStageProgress(saved);
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 
 	[Fact]
