@@ -1,8 +1,10 @@
 // Items (boosters, hearts, tickets...). The value indexes CapsConfig.GameItems and the saved
 // "FreeItems" counts; None, the last, is their count. UIGameBottom shows 5, 14, 4, 13 in the level.
+// The stage information's +3 moves goes by two names; 12 is unused.
 public enum PurchasedItem
 {
     ItemPreGame_PlusStep,
+    ItemPreGame_AddItemStep = ItemPreGame_PlusStep,
     ItemPreGame_AddEatColor,
     ItemPreGame_AddBomb,
     ItemPreGame_ExtraScore,
@@ -14,8 +16,7 @@ public enum PurchasedItem
     ItemAfterGame_PlusStep,
     ItemAfterGame_PlusBombTime,
     ItemAfterGame_PlusBombTimeAndStep,
-    ItemPreGame_AddItemStep,
-    ItemInGame_Exchange,
+    ItemInGame_Exchange = 13,
     ItemInGame_Resort,
     ItemPreGame_UnlockLevel,
     Item_Challenge,

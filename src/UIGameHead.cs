@@ -124,6 +124,11 @@ public class UIGameHead : UIWindow
     {
         base.OnShowEffectPlayOver();
         m_movePos = m_moveStep.transform.position;
+        // The +3 moves of the stage information flies to the moves now in place.
+        if (GameLogic.Singleton.m_extraStepAdded > 0)
+        {
+            GameLogic.Singleton.PlayAddStepAnim();
+        }
         for (int i = 0; i < 4; i++)
         {
             if (GlobalVars.CurStageData.CollectCount[i] <= 0)

@@ -129,6 +129,26 @@ public class ItemTests
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 
+	// Bought there, the +3 moves is spent at the level's start and flies to the moves (stage 20 has 30).
+	[Fact]
+	public void ThePlusMovesBoughtOnTheStageInformationAddsThreeMoves()
+	{
+		Level.ToQuietMap();
+		GameUserItemManager.Instance.UseItem(PurchasedItem.ItemPreGame_PlusStep, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_PlusStep));
+		PaymentManager.GetInstance().AddCoins(1000, true);
+		Level.Enter(20, true, () =>
+		{
+			Assert.True(GameSession.Click<UIStageInfo>("Item1Btn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() != null, 100));
+			Assert.True(GameSession.Click<UIGetItem>("Buy1Btn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() == null, 100));
+			Assert.Equal(1, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_PlusStep));
+		});
+		Assert.True(GameSession.StepUntil(() => GameInput.Board().StartsWith("moves 33,"), 200), GameInput.Board());
+		Assert.Equal(0, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_PlusStep));
+		Level.Quit();
+	}
+
 	[Fact]
 	public void BuyingWithoutEnoughCoinsOpensTheCoinStore()
 	{

@@ -11,8 +11,8 @@ public static class Level
 	static int s_openedFrom;
 
 	// Enters the stage from its button on the map (opened if need be, with full hearts) and waits until
-	// moves are taken; returns the hearts there were before.
-	public static int Enter(int stage, bool skipTutorial = true)
+	// moves are taken (atInfo runs first on the stage information); returns the hearts there were before.
+	public static int Enter(int stage, bool skipTutorial = true, Action atInfo = null)
 	{
 		ToQuietMap();
 		HeartManager.AddHeart(HeartManager.MaxHeartCount);
@@ -25,6 +25,7 @@ public static class Level
 		int hearts = HeartManager.HeartCount;
 		Assert.True(GameSession.TapMap("Stage" + stage));
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100), GameInput.Describe());
+		atInfo?.Invoke();
 		Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));
 		Assert.True(GameSession.StepUntil(() => GameLogic.Singleton != null && GameSession.Window<UIGameBottom>() != null && GameSession.Window<UIGameHead>() != null
 			&& GameSession.Window<UIGameHead>().uiWindowState == UIWindowStateEnum.Show && Ready(), 1000));
