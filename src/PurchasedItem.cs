@@ -1,6 +1,6 @@
 // Items (boosters, hearts, tickets...). The value indexes CapsConfig.GameItems and the saved
-// "FreeItems" counts; None, the last, is their count. UIGameBottom shows 5, 14, 4, 13 in the level.
-// The stage information's +3 moves goes by two names; 12 is unused.
+// "FreeItems" counts; None, the last, is their count. UIGameBottom shows 5, 4, 14, 13 in the level
+// (hammer, resort, rainbow, exchange). The stage information's +3 moves goes by two names; 12 is unused.
 public enum PurchasedItem
 {
     ItemPreGame_PlusStep,
@@ -8,7 +8,7 @@ public enum PurchasedItem
     ItemPreGame_AddEatColor,
     ItemPreGame_AddBomb,
     ItemPreGame_ExtraScore,
-    ItemInGame_Rainbow,
+    ItemInGame_Resort,
     ItemInGame_Hammer,
     ItemInGame_BuyStep,
     ItemInGame_ChocoStoper,
@@ -17,7 +17,7 @@ public enum PurchasedItem
     ItemAfterGame_PlusBombTime,
     ItemAfterGame_PlusBombTimeAndStep,
     ItemInGame_Exchange = 13,
-    ItemInGame_Resort,
+    ItemInGame_Rainbow,
     ItemPreGame_UnlockLevel,
     Item_Challenge,
     ItemDrawChance,

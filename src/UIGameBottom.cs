@@ -147,7 +147,7 @@ public class UIGameBottom : UIWindow
 		m_tipBoard = GetChildComponent<Transform>("TipBoard");
 		m_tipTxt = GetChildComponent<UILabel>("ItemTip");
 
-		m_showitems = new int[] { 5, 14, 4, 13 };
+		m_showitems = new int[] { 5, 4, 14, 13 };
 
 		int itemCount = 0;
 		for (int i = 0; i < m_showitems.Length; i++) {

@@ -67,6 +67,8 @@ public class ItemTests
 
 		// The rainbow eats every block of the tapped block's colour.
 		TakeItem(3, PurchasedItem.ItemInGame_Rainbow);
+		// Saved by the ids of the first commit's item bar, { 5, 4, 14, 13 }: the rainbow's count is the 14th.
+		Assert.Equal(1, DB.GetIntArray("FreeItems", 0, PurchasedItem.None.ToInt())[14]);
 		Assert.Equal(PurchasedItem.ItemInGame_Rainbow, GlobalVars.UsingItem);
 		int purple = Level.Colors().Cast<int>().Count(c => c == (int)TBlockColor.Purple);
 		int collected = GameLogic.Singleton.PlayingStageData.CollectCount[0];
