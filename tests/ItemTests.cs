@@ -67,6 +67,8 @@ public class ItemTests
 
 		// The rainbow eats every block of the tapped block's colour.
 		TakeItem(3, PurchasedItem.ItemInGame_Rainbow);
+		// Saved by the ids of the first commit's item bar, { 5, 4, 14, 13 }: the rainbow's count is the 14th.
+		Assert.Equal(1, DB.GetIntArray("FreeItems", 0, PurchasedItem.None.ToInt())[14]);
 		Assert.Equal(PurchasedItem.ItemInGame_Rainbow, GlobalVars.UsingItem);
 		int purple = Level.Colors().Cast<int>().Count(c => c == (int)TBlockColor.Purple);
 		int collected = GameLogic.Singleton.PlayingStageData.CollectCount[0];
@@ -127,6 +129,26 @@ public class ItemTests
 		Assert.Equal(PurchasedItem.None, GlobalVars.StartStageItem[0]);
 		Level.ToQuietMap();
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	// Bought there, the +3 moves is spent at the level's start and flies to the moves (stage 20 has 30).
+	[Fact]
+	public void ThePlusMovesBoughtOnTheStageInformationAddsThreeMoves()
+	{
+		Level.ToQuietMap();
+		GameUserItemManager.Instance.UseItem(PurchasedItem.ItemPreGame_PlusStep, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_PlusStep));
+		PaymentManager.GetInstance().AddCoins(1000, true);
+		Level.Enter(20, true, () =>
+		{
+			Assert.True(GameSession.Click<UIStageInfo>("Item1Btn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() != null, 100));
+			Assert.True(GameSession.Click<UIGetItem>("Buy1Btn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGetItem>() == null, 100));
+			Assert.Equal(1, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_PlusStep));
+		});
+		Assert.True(GameSession.StepUntil(() => GameInput.Board().StartsWith("moves 33,"), 200), GameInput.Board());
+		Assert.Equal(0, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_PlusStep));
+		Level.Quit();
 	}
 
 	[Fact]
