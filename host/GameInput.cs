@@ -84,21 +84,21 @@ public static class GameInput
 		return true;
 	}
 
-	// The level being played as it is shown: the head's moves, score and targets left, then the cells row by
-	// row from the top, each its block's colour (and special) and the grid's elements, with the screen point
-	// of each column and row that touch and swipe take: where their blocks stand in the board, whose origin
-	// is the screen's top left for the game's touches.
+	// The level being played (a challenge round too) as it is shown: the head's moves, score and the targets
+	// whose counts it shows, then the cells row by row from the top, each its block's colour (and special) and
+	// the grid's elements, with the screen point of each column and row that touch and swipe take: where
+	// their blocks stand in the board, whose origin is the screen's top left for the game's touches.
 	public static string Board()
 	{
 		GameLogic game = GameLogic.Singleton;
-		UIGameHead head = VisibleWindows().OfType<UIGameHead>().FirstOrDefault();
+		UIWindow head = VisibleWindows().FirstOrDefault(w => w is UIGameHead || w is UIGameChallengeHead);
 		if (game == null || head == null)
 			return "no level is shown\n";
 		var sb = new StringBuilder();
 		sb.Append("moves ").Append(Shown(head.GetChildComponent<NumberDrawer>("MoveStep")))
 			.Append(", score ").Append(Shown(head.GetChildComponent<NumberDrawer>("ScoreNumber"))).Append(", targets:");
 		for (int i = 0; i < 4; i++)
-			if (head.GetChildComponent<UISprite>("Collect" + i).gameObject.activeInHierarchy)
+			if (head.GetChildComponent<NumberDrawer>("Collect" + i + "Num").gameObject.activeInHierarchy)
 				sb.Append(' ').Append(GlobalVars.CurStageData.CollectColors[i]).Append(' ')
 					.Append(head.GetChildComponent<UISprite>("Collect" + i + "State").gameObject.activeInHierarchy ? "done" : Shown(head.GetChildComponent<NumberDrawer>("Collect" + i + "Num")));
 		float scale = Screen.height / (float)BaseApplication.BaseSingleton.Height;

@@ -1,8 +1,8 @@
 /*
  * Draws a whole number with the child UISprites of its object, one digit per child from the left,
  * spaced NumberXInterval apart; digit d shows the sprite SurName + d and unused children are
- * hidden. SetNumberRapid shows the number at once, SetNumber counts up or down to it over a
- * duration, SetEnable shows or hides the digits.
+ * hidden. SetNumberRapid shows the number at once (its digits again if hidden), SetNumber counts
+ * up or down to it over a duration, SetEnable shows or hides the digits.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,6 +25,7 @@ public class NumberDrawer : MonoBehaviour
     public void SetNumberRapid(int number)
     {
         m_rolling = false;
+        m_enabled = true;
         m_target = number;
         Draw(number);
     }

@@ -1,10 +1,11 @@
 // J16: the daily challenge: start with a chance from the challenge list, quit (also after a won stage,
 // back to a clean map), the result on the server; rooms (the list joins one), ranks, the daily rank
-// reward and the weekly rank list; against the server stand-in. J34: the stage editor of a challenge
-// level in developer mode.
+// reward and the weekly rank list; against the server stand-in; the host's board of its rounds. J34: the
+// stage editor of a challenge level in developer mode.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class ChallengeTests
@@ -228,6 +229,32 @@ public class ChallengeTests
 			CloudTests.LogOut();
 		}
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	// The host's board of a challenge round: moves, score and each target with the count left, in the
+	// first round and in the next one after the first's targets were met.
+	[Fact]
+	public void TheBoardShowsEachRoundWithItsTargetsLeft()
+	{
+		Level.ToQuietMap();
+		Assert.True(GameInput.Click("ChallengeBtn"));
+		GameSession.Step(30);
+		Start();
+		Level.Settle();
+		// The targets' counts come in once the head's show effect is over.
+		Func<bool> shown = () => Regex.IsMatch(GameInput.Board(), @"^moves \d+, score \d+, targets:( \w+ \d+)+\n");
+		Assert.True(GameSession.StepUntil(shown, 100), GameInput.Board());
+		// A first stage's tutorial is skipped; the moves go first to the round's targets.
+		if (GameSession.Window<UIFTUE>() != null)
+			Assert.True(GameSession.Click<UIFTUE>("SkipBtn"));
+		Level.Play((color, row) => Array.IndexOf(GlobalVars.CurStageData.CollectColors, color) >= 0 ? 10 + row : row);
+		Assert.True(GameSession.StepUntil(() => GameInput.FindButton("NextBtn") != null, 2000));
+		Assert.True(GameSession.Click<UIChallengeStage>("NextBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameChallengeHead>() != null, 600));
+		Assert.True(GameSession.StepUntil(shown, 100), GameInput.Board());
+		Quit();
+		Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 600));
+		Assert.DoesNotContain("Error", GameSession.TakeErrors());
 	}
 
 	[Fact]

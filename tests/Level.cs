@@ -129,7 +129,8 @@ public static class Level
 		Assert.NotNull(move);
 		int steps = GameLogic.Singleton.PlayingStageData.StepLimit;
 		Drag(move[0], move[1], move[2], move[3]);
-		Assert.True(GameSession.StepUntil(() => GameLogic.Singleton.PlayingStageData.StepLimit < steps, 100));
+		// A move made as the last collected blocks reach their goals is not taken: the stage is over.
+		Assert.True(GameSession.StepUntil(() => GameLogic.Singleton.PlayingStageData.StepLimit < steps || GameLogic.Singleton.IsStageFinish(), 100));
 		GameSession.Step(20);
 	}
 
