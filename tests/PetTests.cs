@@ -5,17 +5,17 @@ using Xunit;
 public class PetTests
 {
 	[Fact]
-	public void ClearingStageFiveUnlocksTheGoatWhichLevelsUpWithPetPoints()
+	public void ClearingStageFourUnlocksTheGoatWhichLevelsUpWithPetPoints()
 	{
 		GameSession.EnterMap();
-		int saved = GameSession.SetStageProgress(4);
+		int saved = GameSession.SetStageProgress(3);
 		try
 		{
 			DB.DeleteKey("Pets");
 			PetManager.Singleton.Reload();
 			Assert.Empty(PetManager.Singleton.MyPets);
 			GlobalVars.AutoJumpStage = true;
-			Assert.True(GameSession.TapMap("Stage5"));
+			Assert.True(GameSession.TapMap("Stage4"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 100));
 			Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));
 			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIRetry>() != null, 1500));
@@ -57,7 +57,7 @@ public class PetTests
 	public void LevelUpPaysTheShortfallInCoinsAndAChargingPetFillsFromItsColour()
 	{
 		GameSession.EnterMap();
-		int saved = GameSession.SetStageProgress(10);
+		int saved = GameSession.SetStageProgress(11);
 		DB.DeleteKey("Pets");
 		PetManager pets = PetManager.Singleton;
 		pets.Reload();
@@ -89,5 +89,27 @@ public class PetTests
 		pets.DischargeInChallenge(PetEnum.Pet_Bear);
 		pets.DischargeInChallenge(PetEnum.Pet_Goat);
 		GameSession.SetStageProgress(saved);
+	}
+
+	// Arriving at some stages the map shows a guide and drops the pop-ups queued before it (the riddle
+	// guide at the stage after riddle 1 opens), so the bear's pop-up comes on the stage after its own.
+	[Fact]
+	public void TheBearPopsUpOnTheMapAfterItsStageIsWon()
+	{
+		GameSession.EnterMap();
+		int saved = LocalUser.Current.FinishedStageCount;
+		int stage = PetManager.Singleton.PetsList.Find(p => p.id == PetEnum.Pet_Bear).openStage;
+		ActivityPlay.Progress(stage - 1);
+		DB.DeleteKey("Pets");
+		PetManager.Singleton.Reload();
+		Assert.Equal(new[] { PetEnum.Pet_Goat }, PetManager.Singleton.MyPets.Keys);
+		ActivityPlay.OpenStage(stage);
+		ActivityPlay.PlayAndWin();
+		Assert.True(GameSession.Click<UIRetry>("CloseBtn"));
+		Assert.True(ActivityPlay.WaitForPopUp<UIUnlockPet>(), "no pet pop-up");
+		Assert.Equal(new[] { PetEnum.Pet_Goat, PetEnum.Pet_Bear }, PetManager.Singleton.MyPets.Keys);
+		Assert.True(GameSession.Click<UIUnlockPet>("OKBtn"));
+		GameSession.SetStageProgress(saved);
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 }
