@@ -1,6 +1,7 @@
 // J20: the collection event. While it runs (CollectionActivity: from Monday for 168 hours, from stage 5),
 // blocks of its colours matched on the player's newest stage count toward milestones; reaching one pops
-// the event window on the map and its reward is claimed there, back to a working event window.
+// the event window on the map and its reward is claimed there, back to a working event window. The first
+// milestone's colour booster comes with minutes (CollectionReward), so it is free at every level start then.
 using Xunit;
 
 public class CollectionTests
@@ -20,6 +21,8 @@ public class CollectionTests
 
 	static void End()
 	{
+		DB.DeleteKey(ItemTimeLimitManager.Key_Limit_Start_Time + PurchasedItem.ItemPreGame_AddEatColor);
+		DB.DeleteKey(ItemTimeLimitManager.Key_Item_Limit_Time + PurchasedItem.ItemPreGame_AddEatColor);
 		LoginState.Instance.CloseAllPopUpWindow();
 		GameEnviroment.Instance.OpenCollection = false;
 		HudManager.Instance.ShowMapItems();
@@ -52,6 +55,7 @@ public class CollectionTests
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UICollectionReward>() != null, 300), "no reward");
 		Assert.True(GameSession.Click<UICollectionReward>("ButtonClaim"));
 		Assert.Equal(coins + 30, LocalUser.Current.Coins);
+		Assert.True(ItemTimeLimitManager.Instance.IsItemLimitActive(PurchasedItem.ItemPreGame_AddEatColor));
 		Assert.True(GameSession.StepUntil(() => c.RewardState == 1, 400));
 		Assert.Equal(1, DB.GetInt(CollectionManager.Key_Reward_State));
 		End();
