@@ -234,7 +234,6 @@ public class UIGameHead : UIWindow
         {
             if (GlobalVars.CurStageData.CollectCount[i] > 0 && m_collectCountToShow[i] < GlobalVars.CurStageData.CollectCount[i])
             {
-                m_collectNum[i].SetEnable(true);
                 m_collectNum[i].SetNumberRapid(GlobalVars.CurStageData.CollectCount[i] - m_collectCountToShow[i]);
                 m_collectStateSprite[i].gameObject.SetActive(false);
             }

@@ -17,8 +17,12 @@ public class GiftTests
 	static void Forget(params CloudGiftBag[] bags)
 	{
 		foreach (CloudGiftBag bag in bags)
+		{
 			foreach (string key in new[] { "ActiveTime", "AdsTime", "PopCount", "PopTime", "Watch" })
 				DB.DeleteKey("GiftBag" + bag.Id + "_" + key);
+			LocalUser.Current.HasBuyNewGiftBags[bag.Id] = 0;
+		}
+		DB.SetIntArray("HasBuyNewGiftBags", LocalUser.Current.HasBuyNewGiftBags);
 		GiftBagManager.Instance.GiftBags.Clear();
 	}
 
@@ -117,8 +121,6 @@ public class GiftTests
 		}
 		finally
 		{
-			LocalUser.Current.HasBuyNewGiftBags[pack.Id] = 0;
-			DB.SetIntArray("HasBuyNewGiftBags", LocalUser.Current.HasBuyNewGiftBags);
 			Forget(pack);
 		}
 	}
