@@ -490,7 +490,7 @@ public class CloudLoginManager
         {
             if (list == null)
                 return;
-            m_nomination = list.Count > 0 ? list[0] : bucket.CreateNewObj();
+            m_nomination = m_nomination ?? (list.Count > 0 ? list[0] : bucket.CreateNewObj());
             SaveNomination();
         });
     }

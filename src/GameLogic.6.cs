@@ -293,6 +293,8 @@ public partial class GameLogic
     {
         UIFTUE ui = UIWindowManager.Singleton.GetUIWindow<UIFTUE>();
         ui.ResetFTUEStep();
+        // The moves added in this play leave the stage, whose next start copies its own count.
+        GlobalVars.CurStageData.StepLimit -= RuntimeStatistics.addStep;
         ReleaseAll();
         ClearLogic();
         m_failReason = TGameFailReason.None;

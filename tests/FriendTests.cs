@@ -7,7 +7,7 @@ using Xunit;
 
 public class FriendTests
 {
-	static List<CloudObject> Find(string bucket, CloudClause clause)
+	internal static List<CloudObject> Find(string bucket, CloudClause clause)
 	{
 		return CloudTests.Wait<List<CloudObject>>(done => new CloudBucket(bucket).Query(new CloudQuery(clause), (list, state) => done(list)));
 	}

@@ -131,7 +131,8 @@ public class ItemTests
 		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
 	}
 
-	// Bought there, the +3 moves is spent at the level's start and flies to the moves (stage 20 has 30).
+	// Bought there, the +3 moves is spent at the level's start and flies to the moves (stage 20 has 30), for
+	// that play alone.
 	[Fact]
 	public void ThePlusMovesBoughtOnTheStageInformationAddsThreeMoves()
 	{
@@ -148,6 +149,10 @@ public class ItemTests
 		});
 		Assert.True(GameSession.StepUntil(() => GameInput.Board().StartsWith("moves 33,"), 200), GameInput.Board());
 		Assert.Equal(0, GameUserItemManager.Instance.GetItemCount(PurchasedItem.ItemPreGame_PlusStep));
+		Level.Quit();
+		// The stage's next start, with no item, has its own 30 again.
+		Level.Enter(20);
+		Assert.True(GameSession.StepUntil(() => GameInput.Board().StartsWith("moves 30,"), 200), GameInput.Board());
 		Level.Quit();
 	}
 

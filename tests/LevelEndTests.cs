@@ -72,12 +72,12 @@ public class LevelEndTests
 		Assert.Equal(hearts - 5, HeartManager.HeartCount);
 		Assert.Equal(stages, LocalUser.Current.StageAvailableCount);
 
-		// Retry shows the stage's information again, and Play starts it afresh.
+		// Retry shows the stage's information again, and Play starts it afresh, without the five moves.
 		Assert.True(GameSession.Click<UIRetry>("RetryBtn1"));
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() != null, 200));
 		Assert.True(GameSession.Click<UIStageInfo>("PlayBtn"));
 		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIGameBottom>() != null && Level.Ready(), 1000));
-		Assert.Equal(GlobalVars.CurStageData.StepLimit, GameLogic.Singleton.PlayingStageData.StepLimit);
+		Assert.Equal(25, GameLogic.Singleton.PlayingStageData.StepLimit);
 		Assert.Equal(TGameFailReason.None, GameLogic.Singleton.GetFailReason());
 		Level.AssertShownAsPlayed();
 		Level.Quit();

@@ -115,11 +115,16 @@ public class ProfileTests
 			GlobalVars.InitFinished = false;
 			GlobalVars.CurAppFlow = TAppFlow.LoginScreen;
 			UIWindowManager.Singleton.GetUIWindow<UILogin>().ShowWindow();
+			// As a start leaves it after a level won and closed before the map: the head moves on to stage 2.
+			LocalUser.Current.NeedMoveHeadToNextStage = 1;
 			Facebook.Unity.FB.Account = new Facebook.Unity.FB.User { Id = "fb-1001", Name = "Fiona" };
 			Assert.True(GameSession.Click<UILogin>("FacebookBtn"));
 			Assert.True(CloudTests.WaitUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && GameSession.Window<UILogin>() == null));
 			Assert.Equal("fb-1001", CloudLoginManager.Instance.Account);
 			Assert.True(CloudTests.WaitUntil(() => ServerCopy(CloudLoginManager.Instance.CurrentUser.UserId).AvailabeStage == 2));
+			// The sync and the head's move each ask for the player's record among the recommended friends: one is made.
+			CloudTests.Settle();
+			Assert.Equal(2, Assert.Single(FriendTests.Find("FriendNomination", CloudClause.Equals("UserId", CloudLoginManager.Instance.CurrentUser.UserId))).Get<int>("AvailabeStage"));
 		}
 		finally
 		{
