@@ -189,8 +189,9 @@ public class GiftBagManager
             DB.SetLong(Key(bag, "AdsTime"), bag.watchAdsTime.Ticks);
             int watched = DB.GetInt(Key(bag, "Watch"), 0) + 1;
             DB.SetInt(Key(bag, "Watch"), watched);
-            if (BaseApplication.BaseSingleton.mCurGameState.GetPopUpWindow() is UIGift)
-                BaseApplication.BaseSingleton.mCurGameState.GetPopUpWindow().ShowWindow();
+            UIWindow popUp = BaseApplication.BaseSingleton.mCurGameState.GetPopUpWindow();
+            if (popUp is UIGift)
+                popUp.ShowWindow();
             if (watched >= (int)bag.Sale)
                 GrantRewards(bag);
         }, GiftAdId());
