@@ -413,8 +413,8 @@ namespace Adsforce
             int idx = 0;
             foreach (KeyValuePair<string, string> kv in dic)
             {
-                result += "{\"k\":\"" + kv.Key + "\",";
-                result += "\"v\":\"" + kv.Value + "\"}";
+                result += "{\"k\":\"" + escapeJson(kv.Key) + "\",";
+                result += "\"v\":\"" + escapeJson(kv.Value) + "\"}";
 
                 // The closing brackets are added only after the last element, which is why empty
                 // input has to return before the loop.
@@ -446,7 +446,7 @@ namespace Adsforce
             int idx = 0;
             foreach (string v in list)
             {
-                result += "\"" + v + "\"";
+                result += "\"" + escapeJson(v) + "\"";
                 if (idx < count - 1)
                 {
                     result += ",";
@@ -462,6 +462,15 @@ namespace Adsforce
             Debug.Log("listToString:" + result);
 
             return result;
+        }
+
+        private static string escapeJson(string s)
+        {
+            if (null == s)
+            {
+                return s;
+            }
+            return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
 
         /// <summary>
