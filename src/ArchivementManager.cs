@@ -81,6 +81,7 @@ public class ArchivementManager : BaseManager
     public override void Reload()
     {
         Instance = null;
+        isInitFinished = false;
         new ArchivementManager();
     }
 
