@@ -165,9 +165,11 @@ public class BaseApplication
 		TodayLoginCount = DB.GetInt(TODAY_LOGIN_COUNT);
 		ContinuousLoginCount = DB.GetInt(CONTINUOUS_LOGIN_COUNT);
 		int dayOfYear = GlobalVars.TimeNow.DayOfYear;
-		// Days since the last login, wrapped into 0–364. Example: last login on day 365 and today
-		// is day 1 gives (1-365+365)%365 = 1, which continues the streak.
-		int num = (dayOfYear - LastLoginDay + 365) % 365;
+		// Days since the last login, wrapped by the length of the previous year. Example: last
+		// login on day 365 of a 365-day year and today is day 1 gives (1-365+365)%365 = 1, which
+		// continues the streak.
+		int daysInLastYear = DateTime.IsLeapYear(GlobalVars.TimeNow.Year - 1) ? 366 : 365;
+		int num = (dayOfYear - LastLoginDay + daysInLastYear) % daysInLastYear;
 		TodayLoginCount++;
 		if (num == 1)
 		{
@@ -346,7 +348,10 @@ public class BaseApplication
 			threadBind.callback = threadEndCb;
 			threadBind.thread = new System.Threading.Thread(threadBind.Proc);
 			threadBind.thread.IsBackground = true;
-			m_threadBinds.Add(threadBind);
+			lock (m_threadBinds)
+			{
+				m_threadBinds.Add(threadBind);
+			}
 			threadBind.thread.Start();
 		}
 		else
@@ -373,7 +378,10 @@ public class BaseApplication
 			ThreadBind threadBind = default(ThreadBind);
 			threadBind.callback = threadEndCb;
 			threadBind.isEnd = true;
-			m_threadBinds.Add(threadBind);
+			lock (m_threadBinds)
+			{
+				m_threadBinds.Add(threadBind);
+			}
 		}
 		else if (threadEndCb != null)
 		{
@@ -422,11 +430,12 @@ public class BaseApplication
 	/// </summary>
 	public void ChangeState(int changeToState)
 	{
-		if (mCurGameState != null)
+		State newState = CreateState(changeToState);
+		if (mCurGameState != null && mCurGameState != newState)
 		{
 			mOldGameState = mCurGameState;
 		}
-		mCurGameState = CreateState(changeToState);
+		mCurGameState = newState;
 		mCurGameState.InitState();
 	}
 
@@ -547,6 +556,8 @@ public class BaseApplication
 				}
 				backKeyPress = false;
 			}
+			lock (m_threadBinds)
+			{
 			if (m_threadBinds.Count <= 0)
 			{
 				return;
@@ -557,12 +568,14 @@ public class BaseApplication
 			{
 				if (m_threadBinds[num].isEnd || !m_threadBinds[num].thread.IsAlive)
 				{
-					if (m_threadBinds[num].callback != null)
-					{
-						m_threadBinds[num].callback();
-					}
+					Action callback = m_threadBinds[num].callback;
 					m_threadBinds.RemoveAt(num);
+					if (callback != null)
+					{
+						callback();
+					}
 				}
+			}
 			}
 		}
 		catch (Exception message)
