@@ -67,11 +67,16 @@ public class ChallengeManager
     public static string GetChallengeStageStr(DateTime day)
     {
         string result = string.Empty;
+        int savedProgress = CurrChallengeProgress;
+        List<int> savedCache = new List<int>(m_challengeStageCache);
         for (int i = 0; i < 5; ++i)
         {
             if (result.Length > 0) result += "_";
+            CurrChallengeProgress = i;
             result += GetChallengStage(day, i == 0);
         }
+        CurrChallengeProgress = savedProgress;
+        m_challengeStageCache = savedCache;
         return result;
     }
 
