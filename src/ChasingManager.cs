@@ -669,6 +669,11 @@ public class ChasingManager : BaseManager
             if (System.Convert.ToInt32(tmp[0]) > System.Convert.ToInt32(tmp2[0]))
             {
                 config.closeDate = new System.DateTime(GlobalVars.TimeNow.Year + 1, System.Convert.ToInt32(tmp2[0]), System.Convert.ToInt32(tmp2[1]));
+                if (GlobalVars.TimeNow.CompareTo(config.openDate) < 0)
+                {
+                    config.openDate = config.openDate.AddYears(-1);
+                    config.closeDate = config.closeDate.AddYears(-1);
+                }
             }
             else
             {

@@ -263,6 +263,11 @@ public class FestivalManager : BaseManager
             if (Convert.ToInt32(beginDate[0]) > Convert.ToInt32(endDate[0]))
             {
                 activity.endDate = new DateTime(GlobalVars.TimeNow.Year + 1, Convert.ToInt32(endDate[0]), Convert.ToInt32(endDate[1]));
+                if (GlobalVars.TimeNow.CompareTo(activity.startDate) < 0)
+                {
+                    activity.startDate = activity.startDate.AddYears(-1);
+                    activity.endDate = activity.endDate.AddYears(-1);
+                }
             }
             else
             {
