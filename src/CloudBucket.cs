@@ -135,6 +135,8 @@ public class CloudBucket
             catch (Exception ex)
             {
                 CloudLog.LogError(ex);
+                if (callback != null)
+                    callback(null, null, new CloudRequestState(req, resp));
                 CloudRequestState.OnError(req);
             }
         });
@@ -191,6 +193,8 @@ public class CloudBucket
             catch (Exception ex)
             {
                 CloudLog.LogError(ex);
+                if (callback != null)
+                    callback(null, new CloudRequestState(req, resp));
                 CloudRequestState.OnError(req);
             }
         });
