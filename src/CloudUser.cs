@@ -350,6 +350,7 @@ public class CloudUser
             throw new Exception("User not login!");
         }
         var url = string.Format("{0}/api/apps/{1}/users/{2}", HeadPars.Url, HeadPars.AppId, UserId);
+        var sentData = (JObject)m_userData.DeepClone();
         HTTPRequest request = new HTTPRequest(new Uri(url), HTTPMethods.Post, (req, resp) =>
         {
             try
@@ -357,12 +358,12 @@ public class CloudUser
                 var result = new CloudRequestState(req, resp);
                 if (result.ResponseSuccess)
                 {
-                    // After a confirmed save, the local values become the new server baseline, so
+                    // After a confirmed save, the values as sent become the new server baseline, so
                     // the next Update diffs against them. The baseline changes only here, so two
                     // Updates sent before a reply both send the same diff.
                     if (HeadPars.ServerType == CloudServerType.LandeTro)
                     {
-                        foreach (var item in m_userData)
+                        foreach (var item in sentData)
                         {
                             m_serverData[item.Key] = item.Value;
                         }

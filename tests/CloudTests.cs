@@ -283,6 +283,33 @@ public class CloudTests
 	}
 
 	[Fact]
+	public void AProfileChangeMadeWhileASaveIsUnderWayGoesWithTheNextSave()
+	{
+		GameSession.EnterMap();
+		GameSession.TakeErrors();
+		LogOut();
+		GameSession.StartServer();
+		try
+		{
+			CloudGameUser user = OtherPlayer("busy-player");
+			bool saved = false;
+			user["ChallengeReputation"] = 1;
+			user.Update((u, state) => saved = true);
+			// The reputation changes again before the server has answered that save.
+			user["ChallengeReputation"] = 2;
+			Assert.True(WaitUntil(() => saved));
+			Assert.NotNull(Wait<CloudUser>(done => user.Update((u, state) => done(u))));
+			Assert.NotNull(Wait<CloudUser>(done => user.Refresh((u, state) => done(u))));
+			Assert.Equal(2, user.Get<int>("ChallengeReputation"));
+		}
+		finally
+		{
+			LogOut();
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
+	[Fact]
 	public void QueryClausesSelectSortAndLimit()
 	{
 		LogIn();
