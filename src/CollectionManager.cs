@@ -141,7 +141,7 @@ public class CollectionManager : BaseManager
         // Players below OpenLevel never get the event, and players past CloseLevel only get it
         // while they still have stored progress.
         if (LocalUser.Current.StageAvailableCount < OpenLevel ||
-            (LocalUser.Current.StageAvailableCount > CloseLevel && CollectCount <= 0))
+            (LocalUser.Current.StageAvailableCount > CloseLevel && DB.GetInt(Key_Collect_Count, 0) <= 0))
         {
             IsActive = false;
             return;
@@ -177,14 +177,6 @@ public class CollectionManager : BaseManager
                 CollectCount = DB.GetInt(Key_Collect_Count, 0);
                 RewardState = DB.GetInt(Key_Reward_State, 0);
 
-                // Once every milestone is claimed, the event closes for the rest of the window and
-                // progress is not cleared.
-                if (RewardState >= rewards.Count)
-                {
-                    IsActive = false;
-                    return;
-                }
-
                 // Picks the row and reloads rewards again, in case the holiday state has changed
                 // since Init.
                 if (FestivalManager.Instance.christmasActivity.IsActive)
@@ -205,6 +197,14 @@ public class CollectionManager : BaseManager
                     CollectCount = 0;
                     RewardState = 0;
                     LastCollectColor = TypeExtend.ToInt(CollectColor[0]);
+                }
+
+                // Once every milestone is claimed, the event closes for the rest of the window and
+                // progress is not cleared.
+                if (RewardState >= rewards.Count)
+                {
+                    IsActive = false;
+                    return;
                 }
 
                 IsActive = true;

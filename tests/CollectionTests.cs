@@ -118,4 +118,17 @@ public class CollectionTests
 		LocalUser.Current.StageAvailableCount = 5;
 		End();
 	}
+
+	[Fact]
+	public void APlayerPastTheCloseLevelWithStoredProgressStillHasTheEventAfterARestart()
+	{
+		Begin(10, 0);
+		LocalUser.Current.StageAvailableCount = CollectionManager.Instance.CloseLevel + 1;
+		CollectionManager.Instance.Reload();
+		Assert.True(CollectionManager.Instance.IsActive);
+		Assert.Equal(10, CollectionManager.Instance.CollectCount);
+		LocalUser.Current.StageAvailableCount = 5;
+		CollectionManager.Instance.Reload();
+		End();
+	}
 }
