@@ -167,7 +167,7 @@ public class CustomConfig
             CapsConfig.MapAreaEndPoszArray = new float[arr.Length];
             for (int i = 0; i < CapsConfig.MapAreaEndPoszArray.Length; i++)
             {
-                CapsConfig.MapAreaEndPoszArray[i] = Convert.ToSingle(arr[i]);
+                CapsConfig.MapAreaEndPoszArray[i] = Convert.ToSingle(arr[i], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
     }
