@@ -48,7 +48,7 @@ public class DB
     {
         foreach (var i in m_coreResourceKeys)
         {
-            DeleteKey(i);
+            DeleteKey(i + "_Change");
         }
     }
 
@@ -141,7 +141,7 @@ public class DB
     {
         if (CheckEncryptionKey(key)) { return ObscuredPrefs.GetLong(key); }
 
-        return Convert.ToInt64(PlayerPrefs.GetString(key));
+        return Convert.ToInt64(PlayerPrefs.GetString(key, "0"));
     }
 
     public static bool SetVector3(string key, Vector3 vector)
@@ -325,9 +325,9 @@ public class DB
         StringBuilder builder = new StringBuilder();
         for (int i = 0; i < floatArray.Length - 1; i++)
         {
-            builder.Append(floatArray[i]).Append("|");
+            builder.Append(floatArray[i].ToString(CultureInfo.InvariantCulture)).Append("|");
         }
-        builder.Append(floatArray[floatArray.Length - 1]);
+        builder.Append(floatArray[floatArray.Length - 1].ToString(CultureInfo.InvariantCulture));
 
         try
         {
