@@ -168,6 +168,7 @@ public abstract class FestivalActivity
                 FinishedStageId = 0;
                 currentStageId = FinishedStageId + 1;
                 StageStars = new int[stages.Count];
+                DB.SetIntArray(Key_Stage_Stars + festivalName, StageStars);
                 for (int i = 0; i < rewards.Count; i++)
                 {
                     rewards[i].ResetData();
