@@ -114,8 +114,7 @@ public class FilterWord
     {
         var q = source.Substring(index, length);
 
-        if (q[0] <= 255)
-            q = q.ToLower();
+        q = ToDBC(q);
 
         if (m_wordSet.Contains(q))
             return false;
