@@ -675,10 +675,11 @@ public class FlyEffectManager
 
 	public void AddFreeFlySprite(int num, Transform parent)
 	{
+		List<GameObject> created = new List<GameObject>();
 		for (int i = 0; i < num; i++)
 		{
 			FlyEffectData flyEffectData = new FlyEffectData();
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_flyImgOnGameCamera);
+			GameObject gameObject = GameObjectPool.Instance.Instantiate(this.m_flyImgOnGameCamera, GameObjectPool.CacheLevel.Cache5min);
 			gameObject.transform.parent = this.m_flyImgOnGameCamera.transform.parent;
 			gameObject.transform.localScale = Vector3.one;
 			gameObject.transform.localPosition = Vector3.zero;
@@ -690,6 +691,11 @@ public class FlyEffectManager
 			flyEffectData.alphaTweener = flyEffectData.sprite.GetComponent<TweenAlpha>();
 			flyEffectData.rotationTweener = flyEffectData.sprite.GetComponent<TweenRotation>();
 			flyEffectData.effectSprite = EffectSprite.GameElemSprite;
+			created.Add(gameObject);
+		}
+		foreach (GameObject gameObject in created)
+		{
+			GameObjectPool.Instance.FreeToPool(gameObject);
 		}
 	}
 	private FlyEffectData GetFreeFlyEffect(EffectSprite flyCase, string name, Transform parent)
