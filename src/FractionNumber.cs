@@ -52,6 +52,7 @@ public class FractionNumber : MonoBehaviour
         float posX = 0f;
         int index = 0;
         this.UpdateNum(numerator, this.NumeratorSurName, ref index, ref posX);
+        if (index >= this.m_numbers.Length) return;
         this.m_numbers[index].gameObject.SetActive(true);
         this.m_numbers[index].spriteName = this.PartSurName + "Part";
         this.m_numbers[index].LocalPositionX(posX);
