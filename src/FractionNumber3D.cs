@@ -46,7 +46,10 @@ public class FractionNumber3D : MonoBehaviour
     {
         for (int i = 0; i < m_numbers.Length; i++)
         {
-            this.m_numbers[i].gameObject.SetActive(false);
+            if (this.m_numbers[i] != null)
+            {
+                this.m_numbers[i].gameObject.SetActive(false);
+            }
         }
         float posX = 0f;
         int index = 0;
