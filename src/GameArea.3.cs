@@ -461,7 +461,7 @@ public partial class GameArea
 		{
 			// 获得关卡中的收集花的种类
 			List<TBlockColor> flowerColorList = new List<TBlockColor>();
-			for(int i = TBlockColor.Flower1.ToInt(); i < TBlockColor.Flower6.ToInt(); i++)
+			for(int i = TBlockColor.Flower1.ToInt(); i <= TBlockColor.Flower6.ToInt(); i++)
 			{
 				if(PlayingStageData.CollectColors.Contains((TBlockColor)i))
 					flowerColorList.Add((TBlockColor)(i - 35));
@@ -545,7 +545,7 @@ public partial class GameArea
 		{
 			// 乱序去除:
 			List<TBlockColor> hasNotEatCollect = new List<TBlockColor>();
-			for(int i = TBlockColor.Flower1.ToInt(); i < TBlockColor.Flower6.ToInt(); i++)
+			for(int i = TBlockColor.Flower1.ToInt(); i <= TBlockColor.Flower6.ToInt(); i++)
 			{
 				// 比对游戏的收集目标与 已经吃掉的数量
 				int index = Array.IndexOf(PlayingStageData.CollectColors, (TBlockColor)i);
@@ -887,7 +887,7 @@ public partial class GameArea
 				{
 					Timer.AddDelayFunc(dely, () =>
 						{
-							if(m_blocks[pos.x,pos.y] != null)
+							if(m_blocks[pos.x,pos.y] == curBlock)
 							{
 								((GameBlock)curBlock).Wink();
 							}
