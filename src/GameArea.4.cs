@@ -94,7 +94,7 @@ public partial class GameArea
             for (int i = 0; i < PlayingStageData.RandBoxConfig.Length / 2; i++)
             {
                 ranNum -= PlayingStageData.RandBoxConfig[i * 2 + 1];
-                if (ranNum <= 0)
+                if (ranNum < 0)
                 {
                     boxType = PlayingStageData.RandBoxConfig[i * 2];
                     break;
