@@ -383,6 +383,7 @@ public partial class GameArea
         m_autoMoveList.Clear();
         foreach (var block in area.m_autoMoveList)
             m_autoMoveList.Add(block);
+        m_delayProcessGridSet.Clear();
         foreach (var grid in area.m_delayProcessGridSet)
             m_delayProcessGridSet.Add(grid);
         m_idleStateCheckList.Clear();
@@ -475,7 +476,7 @@ public partial class GameArea
     private void CreateLine(bool isColumn, int x, int y, int posStart, int posEnd, AreaGenConfig data,
         Position centerPos)
     {
-        var posVal = Position.ToInt(x, y);
+        var posVal = centerPos.ToInt();
         var dealIndex = 0;
         for (var i = x; i <= posEnd; i++)
         {
