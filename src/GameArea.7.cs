@@ -114,10 +114,14 @@ public partial class GameArea
                             pos = Position.CreatePosition(normalBlocksPos[m_gameSeed.Next(0, normalBlocksPos.Count)]);
                             normalBlocksPos.Remove(pos.ToInt());
                         }
-                        else
+                        else if (specialBlocksPos.Count > 0)
                         {
                             pos = Position.CreatePosition(specialBlocksPos[m_gameSeed.Next(0, specialBlocksPos.Count)]);
                             specialBlocksPos.Remove(pos.ToInt());
+                        }
+                        else
+                        {
+                            continue;
                         }
                         m_virusInfects.Add(pos.ToInt(), Position.ToInt(x, y));
                         m_superVirusInfectToList.Add(pos.ToInt());
@@ -305,6 +309,7 @@ public partial class GameArea
                     break;
                 }
             }
+        }
             foreach (Position key in m_jetMap.Keys)
             {
                 if (m_jetMap[key].Count > 0)
@@ -321,7 +326,6 @@ public partial class GameArea
                     m_gridDatas[key.x, key.y].hp = 3;
                 }
             }
-        }
         return jetBlock;
     }
     #endregion
