@@ -726,8 +726,8 @@ public class GameInfo
 
         try
         {
-            UserQualityFriendCount = ServerFlag.Instance.GetIntFlag("FriendPassStage");
-            UserQualityStageCount = ServerFlag.Instance.GetIntFlag("FriendCount");
+            UserQualityFriendCount = ServerFlag.Instance.GetIntFlag("FriendCount");
+            UserQualityStageCount = ServerFlag.Instance.GetIntFlag("FriendPassStage");
             ADLevel = ServerFlag.Instance.GetIntFlag("ADLevel");
 
             if (ServerFlag.Instance.ContainsKey("PurchaseRemoveAds"))
