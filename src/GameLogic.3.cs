@@ -77,7 +77,7 @@ public partial class GameLogic
         }
 
         if (seed == 0) {
-            m_blockArea.SetSeed ((int)Time.timeSinceLevelLoad * 1000);
+            m_blockArea.SetSeed ((int)(Time.timeSinceLevelLoad * 1000));
         } else {
             m_blockArea.SetSeed (PlayingStageData.Seed);
         }
@@ -851,6 +851,7 @@ public partial class GameLogic
         else
         {
             effect = m_freeNumberList.FirstOrDefault ();
+            m_freeNumberList.Remove (effect);
         }
 
         effect.SetNumber (number, x, y, color);

@@ -79,6 +79,27 @@ public class BoardTests
 		Level.Quit();
 	}
 
+	// The score numbers shown at once after a move each have their own label, also once earlier ones are free again.
+	[Fact]
+	public void ScoreNumbersShownTogetherEachHaveTheirOwnLabel()
+	{
+		Level.Enter(1);
+		Level.Drag(0, 2, 0, 3);
+		Level.Settle();
+		GameSession.Step(60);
+		UnityEngine.Transform numbers = UnityEngine.GameObject.Find("NumPanel").transform;
+
+		Level.Drag(3, 1, 4, 1);
+		int most = 0;
+		for (int i = 0; i < 60; i++)
+		{
+			GameSession.Step();
+			most = System.Math.Max(most, Enumerable.Range(0, numbers.childCount).Count(c => numbers.GetChild(c).gameObject.activeSelf));
+		}
+		Assert.True(most >= 3);
+		Level.Quit();
+	}
+
 	// Stage 4 sets a rainbow block at (4,4) above a cyan one; the blocks of other colours fall in order.
 	[Fact]
 	public void RainbowSwappedWithABlockEatsEveryBlockOfThatColour()
