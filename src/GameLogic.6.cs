@@ -282,7 +282,7 @@ public partial class GameLogic
         
         for (int i = 0; i < BlockCountX; i++)
         {
-            m_swapLock[0] = 0;
+            m_swapLock[i] = 0;
         }
 
         m_blockArea.ClearLogic();
