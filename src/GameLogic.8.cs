@@ -257,7 +257,7 @@ public partial class GameLogic
 			}
 		}
 
-		if (bSuccess && maxScore > 100)
+		if (maxScore > 100)
 		{
 			UnityEngine.Debug.Log("AI works!!!!");
 			m_blockArea.SetSeed(bestSeed);
@@ -658,7 +658,7 @@ public partial class GameLogic
 				else if (Array.Exists(PlayingStageData.CollectColors, color => color == TBlockColor.Bee))
 				{
 					AddCollect(pos.x, pos.y, collectIndex, "milkBlock_Icon", pos);
-					ArchivementManager.Instance.AddEatBlock(TBlockColor.Syrup, 1);
+					ArchivementManager.Instance.AddEatBlock(TBlockColor.Bee, 1);
 				}
 				else
 				{
@@ -681,7 +681,7 @@ public partial class GameLogic
 				else if (Array.Exists(PlayingStageData.CollectColors, color => color == TBlockColor.Bee))
 				{
 					AddCollect(pos.x, pos.y, collectIndex, "milkBlock_Icon", pos);
-					ArchivementManager.Instance.AddEatBlock(TBlockColor.Syrup, 1);
+					ArchivementManager.Instance.AddEatBlock(TBlockColor.Bee, 1);
 				}
 				else
 				{
