@@ -240,9 +240,9 @@ public partial class GameLogic
 				LocalUser.Current.ChangeHardScore (HardScores.SlowAct2);
 			else if (RuntimeStatistics.thinkTime / (GlobalVars.CurStageData.StepLimit - PlayingStageData.StepLimit) > 2.3f)
 				LocalUser.Current.ChangeHardScore (HardScores.SlowAct1);
-			else if (RuntimeStatistics.thinkTime / (GlobalVars.CurStageData.StepLimit - PlayingStageData.StepLimit) < 1.3f)
-				LocalUser.Current.ChangeHardScore (HardScores.FastAct2);
 			else if (RuntimeStatistics.thinkTime / (GlobalVars.CurStageData.StepLimit - PlayingStageData.StepLimit) < 0.8f)
+				LocalUser.Current.ChangeHardScore (HardScores.FastAct2);
+			else if (RuntimeStatistics.thinkTime / (GlobalVars.CurStageData.StepLimit - PlayingStageData.StepLimit) < 1.3f)
 				LocalUser.Current.ChangeHardScore (HardScores.FastAct1);
 
 			if (GameEnviroment.Instance.OpenAddOneStep) {
