@@ -126,6 +126,15 @@ public class GameObjectPool
     public void PreLoadResource(string resourcepath, Transform parent, int cacheCount, CacheLevel cacheLevel = CacheLevel.Cache30min)
     {
         var newInst = InstantiateResource(resourcepath, cacheLevel);
+        if (newInst == null)
+        {
+            return;
+        }
+        if (!m_cacheResources.ContainsKey(resourcepath))
+        {
+            GameObject.Destroy(newInst);
+            return;
+        }
         FreeToPool(newInst);
         List<GameObject> tempInsts = new List<GameObject>();
         for (int i = 0; i < cacheCount; i++)
