@@ -18,6 +18,8 @@ public class GameScreenshot : MonoBehaviour
         yield return new WaitForEndOfFrame();
         screenShot.ReadPixels(rect, 0, 0);//读取屏幕像素信息并存储为纹理数据，
         screenShot.Apply();
-        callback(screenShot.EncodeToJPG());
+        byte[] bytes = screenShot.EncodeToJPG();
+        Destroy(screenShot);
+        callback(bytes);
     }
 }
