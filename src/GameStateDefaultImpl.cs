@@ -669,6 +669,7 @@ public class GameStateDefaultImpl : GameState
                     if (HudManager.Instance.IsMainMuneShowingExtend)
                     {
                         PopUpQuitGameUI();
+                        return;
                     }
 
                     ClosePopUpWindow(true, true);
