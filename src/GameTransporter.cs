@@ -111,8 +111,8 @@ public class GameTransporter
 						gridSprites.portalFrom.transform.parent = this.m_gridInstance.transform.parent;
 						gridSprites.portalFrom.transform.localPosition = new Vector3((float)GameLogic.GetXPos(portalEntry.Value.from.x), (float)(-(float)GameLogic.GetYPos(portalEntry.Value.from.x, portalEntry.Value.from.y) - 50), 0f);
 						gridSprites.portalFrom.transform.localScale = new Vector3(1f, 1f, 1f);
+						this.m_gridBackImage[portalEntry.Value.from.x, portalEntry.Value.from.y].portalFrom = gridSprites.portalFrom;
 					}
-					this.m_gridBackImage[portalEntry.Value.from.x, portalEntry.Value.from.y].portalFrom = gridSprites.portalFrom;
 					gridSprites = this.m_gridBackImage[portalEntry.Value.to.x, portalEntry.Value.to.y];
 					if (gridSprites != null)
 					{
@@ -120,8 +120,8 @@ public class GameTransporter
 						gridSprites.portalTo.transform.parent = this.m_gridInstance.transform.parent;
 						gridSprites.portalTo.transform.localPosition = new Vector3((float)GameLogic.GetXPos(portalEntry.Value.to.x), (float)(-(float)GameLogic.GetYPos(portalEntry.Value.to.x, portalEntry.Value.to.y) + 70), 0f);
 						gridSprites.portalTo.transform.localScale = new Vector3(1f, 1f, 1f);
+						this.m_gridBackImage[portalEntry.Value.to.x, portalEntry.Value.to.y].portalTo = gridSprites.portalTo;
 					}
-					this.m_gridBackImage[portalEntry.Value.to.x, portalEntry.Value.to.y].portalTo = gridSprites.portalTo;
 				}
 			}
 			List<Position> groupPositions = new List<Position>();
@@ -547,7 +547,7 @@ public class GameTransporter
 			}
 			if (this.m_gridBackImage[p.x, p.y].transporter != null)
 			{
-				UnityEngine.Object.DestroyObject(this.m_gridBackImage[p.x, p.y].transporter);
+				UnityEngine.Object.DestroyObject(this.m_gridBackImage[p.x, p.y].transporter.gameObject);
 				this.m_gridBackImage[p.x, p.y].transporter = null;
 			}
 		}
