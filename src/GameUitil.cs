@@ -32,6 +32,8 @@ public class GameUitil
 				return TBlockColor.LineBomb;
 			case TSpecialBlock.Bomb:
 				return TBlockColor.Bomb;
+			case TSpecialBlock.XBomb:
+				return TBlockColor.XBomb;
 			case TSpecialBlock.FlyBomb:
 				return TBlockColor.FlyBomb;
 			case TSpecialBlock.ColorBubble:
