@@ -302,7 +302,7 @@ public class HeartManager
     public static string GetFreeHeartRestTimeStr()
     {
         TimeSpan span = freeHeartEndTime - GlobalVars.TimeUtcNow;
-        return string.Format("{0:D2}:{1:D2}:{2:D2}", span.Hours, span.Minutes, span.Seconds);
+        return string.Format("{0:D2}:{1:D2}:{2:D2}", (int)span.TotalHours, span.Minutes, span.Seconds);
     }
 
     /// <summary>
