@@ -45,6 +45,7 @@ public class LevelCommentManager : BaseManager
 
     public void OnCreate()
     {
+        m_levelCommentScores = new int[CapsConfig.TotalStageCount];
     }
 
     static System.Action apk;
