@@ -241,7 +241,7 @@ public class LogicBlock
         IndirectionEat = block.IndirectionEat;
         nutIndex = block.nutIndex;
 
-        specialHitCount = block.specialHitCount;
+        saveSpecialHitCount = block.saveSpecialHitCount;
         IsRealEat = block.IsRealEat;
         CollectIndex = block.CollectIndex;
         IsJetBlock = block.IsJetBlock;
