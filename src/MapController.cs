@@ -693,6 +693,10 @@ public class MapController {
 
         GameObject rewardObj = null;
 		if (TimeStageManager.Instance.IsTimeStage(stageNum)) {
+			if (m_levelRewardsObjMap.TryGetValue (stageNum, out rewardObj)) {
+				UnityEngine.Object.DestroyImmediate (rewardObj);
+				m_levelRewardsObjMap.Remove (stageNum);
+			}
 			rewardObj = UIToolkits.Instantiate(m_levelRewardsObjInstance);
 			rewardObj.gameObject.SetActive(true);
 			rewardObj.transform.parent = m_curMapAreaObj.transform;
@@ -1049,7 +1053,7 @@ public class MapController {
 			fNeededDelayTime = 0.5f;
 			m_hasplayStageEffect = false;
 		} 
-		if( m_moveToType != MoveFlow.MoveToBlocker ) {
+		else if( m_moveToType != MoveFlow.MoveToBlocker ) {
 			fNeededDelayTime = 1f;
 		}
 
@@ -1897,7 +1901,7 @@ public class MapController {
             if (i < _max)
             {
                 var frindData = frinedList[i];
-                socialHeads.LocalPositionX(socialHeads.localPosition.x + i * 0.3f);
+                socialHeads.LocalPositionX(UIToolkits.FindComponent<Transform>(m_socialHeadItem, "SocialHead" + i).localPosition.x + i * 0.3f);
                 TransformDataManager.Instance.SetTransData(socialHeads, frindData);
 
                 socialHeads.gameObject.SetActive(true);
