@@ -201,7 +201,7 @@ public class Match3Application : BaseApplication
                 HudManager.Instance.Update();
             }
 
-            if (GiftBagManager.Instance.Active)
+            if (GiftBagManager.Instance != null && GiftBagManager.Instance.Active)
             {
                 if (GiftBagManager.Instance != null)
                 {
@@ -223,7 +223,8 @@ public class Match3Application : BaseApplication
                 GameUserItemManager.Instance.SubmitDataToAnalytics();
                 PaymentManager.GetInstance().SubmitDataToAnalytics();
                 HeartManager.SubmitDataToAnalytics();
-                PetManager.Singleton.SubmitDataToAnalytics();
+                if (PetManager.Singleton != null)
+                    PetManager.Singleton.SubmitDataToAnalytics();
             }
         }
     }
@@ -909,6 +910,7 @@ public class Match3Application : BaseApplication
                 {
                     progress += 2;
                 }
+                SetLoadingProgress(progress);
                 lastCheckProgressTime = Time.realtimeSinceStartup;
             }
             yield return new WaitForEndOfFrame();
@@ -1158,7 +1160,8 @@ public class Match3Application : BaseApplication
     {
         string base_path = "file://" + UnityEngine.Application.streamingAssetsPath;
 
-        base_path = "jar:file://" + Application.dataPath + "!/assets";
+        if (Application.platform == RuntimePlatform.Android)
+            base_path = "jar:file://" + Application.dataPath + "!/assets";
 
         Debug.Log("**************base_path=" + base_path);
         return base_path;
@@ -1183,6 +1186,8 @@ public class Match3Application : BaseApplication
     protected void LoadServerLocalization()
     {
         string loadStr;
+        if (CloudLoginManager.Instance == null)
+            return;
         bool isLoclizationExsist = CloudLoginManager.Instance.GetConfigString(Localization.language, out loadStr);
         if (isLoclizationExsist)
         {
