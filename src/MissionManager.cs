@@ -43,6 +43,8 @@ public class MissionManager:BaseManager
 
 		while (SkipOfflineMission()) {}
 
+		m_curMissionFinished = m_curMission != null && GetCurMissionProgress () >= GetCurMissionTargetProgress ();
+
 		DB.SetInt("CurMission", LocalUser.Current.CurMission);
 	}
 	
@@ -169,6 +171,8 @@ public class MissionManager:BaseManager
 	    DB.SetInt("CurMissionProgress", m_curMissionProgress);
 		if (m_missionMap.TryGetValue(LocalUser.Current.CurMission,out m_curMission)){
 			while (SkipOfflineMission()) {}
+			if (m_curMission == null)
+				return false;
 	        TDGAMission.OnBegin (string.Format ("Mission{0:D3}", LocalUser.Current.CurMission));
 			if (GetCurMissionProgress()<GetCurMissionTargetProgress()){
 				m_curMissionFinished = false;
