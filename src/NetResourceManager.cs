@@ -119,6 +119,7 @@ public class NetResourceManager
 		yield return www;
 
         t.mainTexture = www.texture;
+        www.Dispose();
         if (finishCb != null)
         {
             finishCb();
@@ -292,6 +293,7 @@ public class NetResourceManager
 		yield return www;
 
 		downloadingBytes = www.bytes;
+		www.Dispose();
 		isDownloadingFile = false;
 
 		yield return 0;

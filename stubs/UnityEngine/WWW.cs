@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
@@ -50,5 +50,7 @@ namespace UnityEngine
                 return tex;
             }
         }
+
+        public void Dispose() { }
     }
 }
