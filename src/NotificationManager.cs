@@ -99,7 +99,7 @@ public class NotificationManager
     /// </summary>
     private DateTime GetPushTime(int day, int second = 0)//根据时间判断推送时间
     {
-        if (DateTime.Now.Hour > 12)
+        if (DateTime.Now.Hour >= 12)
         {
             if (second == 0)
             {
