@@ -857,8 +857,8 @@ public class PetManager : BaseManager
 		switch (petData.id)
 		{
 		case PetEnum.Pet_Goat:
-			skillcurrent = string.Format(petUnlockInfo, 2 + num);
-			skillnext = string.Format(petUnlockInfo, 2 + num2);
+			skillcurrent = string.Format(petUnlockInfo, 1 + num);
+			skillnext = string.Format(petUnlockInfo, 1 + num2);
 			break;
 		case PetEnum.Pet_Bear:
 		case PetEnum.Pet_Octopus:
