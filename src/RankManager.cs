@@ -168,6 +168,7 @@ public class RankManager
             }
         }, () =>
 		{
+            m_isLoadingRank = false;
             OnError();
         });
     }
