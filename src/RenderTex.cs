@@ -67,6 +67,15 @@ public class RenderTex : MonoBehaviour
     {
     }
 
+    void OnDestroy()
+    {
+        if (Screen != null)
+        {
+            RenderTexture.ReleaseTemporary(Screen);
+            Screen = null;
+        }
+    }
+
     public void OnPostRender()
     {
         if (m_isClip)
