@@ -69,11 +69,11 @@ public class ReplayTweener : MonoBehaviour
 
         for (int i = 0; i < m_delys.Length; i++)
         {
-            if (m_delys[i] > 0 && Time.realtimeSinceStartup - starTime > m_delys[i])
+            if (m_delys[i] >= 0 && Time.realtimeSinceStartup - starTime >= m_delys[i])
             {
-                // Zero marks a step as fired. anims must be at least as long as durations, and
+                // A negative value marks a step as fired. anims must be at least as long as durations, and
                 // each entry needs a ReplayTweener.
-                m_delys[i] = 0;
+                m_delys[i] = -1;
                 anims[i].SetActive(true);
                 anims[i].GetComponent<ReplayTweener>().enabled = true;
             }
