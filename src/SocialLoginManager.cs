@@ -428,11 +428,17 @@ public class SocialLoginManager
             return; //已经登录过；
 		if(HasLogined())
 		{
+            m_loginSucFunc = sucFunc;
+            m_loginFailedFunc = failedFunc;
             //fb和kii都登录了，登录成功
             if (CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess)
             {
                 m_state = SocialLoginState.Success;
                 Debug.Log("[socialLogin] login success!");
+                if (m_loginSucFunc != null)
+                {
+                    m_loginSucFunc();
+                }
                 return;
             }
 
