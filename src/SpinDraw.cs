@@ -39,7 +39,7 @@ public class SpinDraw
 			}
 			transform2.localRotation = Quaternion.Euler(new Vector3(0f, 0f, (float)(180 + 30 * i)));
 			UISprite uisprite = UI_Extensions.FindChild<UISprite>(transform2, "BG");
-			if (this.rewards[i].isGoldBoard)
+			if (i < this.rewards.Count && this.rewards[i].isGoldBoard)
 			{
 				uisprite.spriteName = "ActivityFan3";
 			}
@@ -74,7 +74,10 @@ public class SpinDraw
 	{
 		UISprite icon = UI_Extensions.FindChild<UISprite>(trans, "Icon");
 		UILabel name = UI_Extensions.FindChild<UILabel>(trans, "ItemName");
-		this.RefreshIcon(icon, name, reward);
+		if (reward.rewards != null && reward.rewards.Items.Count > 0)
+		{
+			this.RefreshIcon(icon, name, reward);
+		}
 		UILabel uilabel = UI_Extensions.FindChild<UILabel>(trans, "Count");
 		Transform transform = trans.Find("LimitTimeImg");
 		if (reward.rewards != null && reward.rewards.Items.Count > 0)
@@ -204,7 +207,7 @@ public class SpinDraw
 
 	public void RefreshDrawCoin()
 	{
-		for (int i = 0; i < 12; i++)
+		for (int i = 0; i < 12 && i < this.rewards.Count; i++)
 		{
 			if (this.rewards[i].rewards.Items[0].TimeLimit > 0)
 			{
