@@ -355,7 +355,7 @@ public class StatisticsData
             // Grows the stage list first when more stages have become available since Init ran.
             if (m_stagedatas.Count < LocalUser.Current.StageAvailableCount)
             {
-                for (int i = 0; i <= LocalUser.Current.StageAvailableCount - m_stagedatas.Count; i++)
+                while (m_stagedatas.Count < LocalUser.Current.StageAvailableCount)
                 {
                     ret = new StageStatistics();
                     m_stagedatas.Add(ret);
@@ -371,7 +371,7 @@ public class StatisticsData
         {
             if (m_riddleStageDatas.Count < RiddleManager.Singleton.GetRiddleTotoalCount())
             {
-                for (int i = 0; i <= RiddleManager.Singleton.GetRiddleTotoalCount() - m_riddleStageDatas.Count; i++)
+                while (m_riddleStageDatas.Count < RiddleManager.Singleton.GetRiddleTotoalCount())
                 {
                     ret = new StageStatistics();
                     m_riddleStageDatas.Add(ret);
