@@ -26,9 +26,9 @@ public class StringHelper
 
     public static string GetTimeCountDownStringCn(TimeSpan span)
     {
-        // Days are shown only when hours are also above zero. Under a minute with seconds left,
+        // Days are shown whenever at least one whole day remains. Under a minute with seconds left,
         // the literal 1Min is returned, and a zero span returns an empty string.
-        if (span.Days > 0 && span.Hours > 0)
+        if (span.Days > 0)
         {
             return span.Days + Localization.Get("TxtDays") + span.Hours + Localization.Get("TxtHours") + span.Minutes + Localization.Get("TxtMin");
         }
@@ -199,9 +199,9 @@ public class StringHelper
         long hour = totalMili / 3600;
         long mili = totalMili / 60 % 60;
         long sec = totalMili - hour * 60 * 60 - 60 * mili;
-        // A negative remaining-seconds field, as with a total of -65, returns zeros and leaves
+        // A negative total, as with -65 or -60, returns zeros and leaves
         // leftSecond at 0.
-        if (sec < 0)
+        if (totalMili < 0)
         {
             leftSecond = 0;
             return "00:00:00";
@@ -232,7 +232,7 @@ public class StringHelper
         long hour = totalMili / 3600;
         long mili = totalMili / 60 % 60;
         long sec = totalMili - hour * 60 * 60 - 60 * mili;
-        if (sec < 0)
+        if (totalMili < 0)
         {
             leftSecond = 0;
             return "00:00:00";
@@ -256,7 +256,7 @@ public class StringHelper
         long hour = totalMili / 3600;
         long mili = totalMili / 60 % 60;
         long sec = totalMili - hour * 60 * 60 - 60 * mili;
-        if (sec < 0)
+        if (totalMili < 0)
         {
             if (showHour)
             {
