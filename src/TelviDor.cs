@@ -492,7 +492,7 @@ public class TelviDor : MBSingleton<TelviDor>
 		 }
 		if (this.m_plugin == null)
 		{
-            List<AdPlatform> backup = this.m_sdklist;
+            List<AdPlatform> backup = new List<AdPlatform>(this.m_sdklist);
             m_loaclPriority = DB.GetString("LandeTro_AdsPriority");
 			if (ServerFlag.Instance.ContainsKey("AdsPriority"))
 			{
@@ -712,6 +712,7 @@ public class TelviDor : MBSingleton<TelviDor>
 			Debug.Log("show " + priority + " Banner");
 			if (priority != AdPlatform.none)
 			{
+					m_adParameters[priority][AdType.Banner].requestBannerId = string.IsNullOrEmpty(bannerId) ? m_adParameters[priority][AdType.Banner].Ids.FirstOrDefault().id : bannerId;
 					this.m_plugin.CallStatic("ShowBanner", new object[]
 					{
 						priority.ToString(), bannerId
@@ -819,6 +820,7 @@ public class TelviDor : MBSingleton<TelviDor>
 			Debug.Log("show " + priority + " Native");
 			if (priority != AdPlatform.none)
 			{
+				m_adParameters[priority][AdType.Native].requestNativeId = m_adParameters[priority][AdType.Native].Ids.FirstOrDefault().id;
 				this.m_plugin.CallStatic("ShowNative", new object[]
 				{
 					priority.ToString()
