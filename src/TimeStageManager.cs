@@ -70,9 +70,9 @@ public class TimeStageManager : BaseManager
     /// </summary>
     public bool Active
     {
-        // Both the global switch and the per-event flag must hold, so turning OpenTimeStage off
-        // hides an event that has already started.
-        get { return GameEnviroment.Instance.OpenTimeStage && m_active; }
+        // The global switch, the per-event flag and the end time must all hold, so turning
+        // OpenTimeStage off or reaching EndTime hides an event that has already started.
+        get { return GameEnviroment.Instance.OpenTimeStage && m_active && m_endTime > GlobalVars.TimeNow; }
     }
 
     /// <summary>
