@@ -285,7 +285,7 @@ public class UIActivityDraw : UIWindow
         m_cancleBtn.isEnabled = false;
         m_draw1.isEnabled = false;
         m_draw3.isEnabled = false;
-        m_watchVideoBtn.isEnabled = true;
+        m_watchVideoBtn.isEnabled = false;
     }
 
     private void OnWatchVideo()

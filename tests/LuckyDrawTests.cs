@@ -78,4 +78,17 @@ public class LuckyDrawTests
 		Assert.Equal(69, LocalUser.Current.Coins);
 		Close();
 	}
+
+	[Fact]
+	public void TheVideoDrawWaitsUntilTheWheelHasStopped()
+	{
+		Open(100, 0);
+		Assert.True(GameSession.Click<UIActivityDraw>("DrawBtn"));
+		GameSession.Step(5);
+		Assert.Null(GameInput.FindButton("WatchBtn"));
+		Assert.True(GameSession.StepUntil(() => GameInput.FindButton("GetBtn") != null, 600), "the wheel did not stop");
+		Assert.True(GameSession.Click<UIActivityDraw>("SellBtn"));
+		Assert.True(GameSession.StepUntil(() => GameInput.FindButton("WatchBtn") != null, 300));
+		Close();
+	}
 }
