@@ -180,7 +180,7 @@ public class UIAddFriend : UIWindow
 
     public void ShowFriendUI(int tabindex = 0)
     {
-        SelectTab(0);
+        SelectTab(tabindex);
         LoginState.Instance.PopUpWindow(this);
     }
 
@@ -331,7 +331,7 @@ class UIAddFriendRecommend : UIAddFriend
 
         for (int i = 0; i < m_list.Count; i++)
         {
-            if (m_list[i].gameObject.activeSelf)
+            if (m_list[i].gameObject.activeSelf && UIToolkits.FindComponent<UIButton>(m_list[i], "HeartBtn").gameObject.activeSelf)
             {
                 OnAddFriend(i);
             }
