@@ -244,7 +244,7 @@ public class UIBaggage : UIWindow
         }
         else
         {
-            if (span.Days > 0 && span.Hours > 0)
+            if (span.Days > 0)
             {
                 return span.Days + "天 " + span.Hours + "小时 " + span.Minutes + "分钟";
             }
