@@ -259,7 +259,7 @@ public class UIBlockerSelector : UIWindow
 		for (int i = 0; i < RiddleManager.Singleton.GetRiddleTotoalCount(); ++i)
 		{
 			int stage = RiddleManager.Singleton.GetOpenStage(i + 1);
-			if (stage > startIndex && stage <= endIndex)
+			if (stage >= startIndex && stage <= endIndex)
 			{
 				completeStageList.Add(i + 1);
 				if (stage <= LocalUser.Current.FinishedStageCount)
