@@ -458,7 +458,7 @@ public class UIChallengeList : UIWindow
             }
             else
             {
-                m_startByVideoBtn.enabled = true;
+                m_startByVideoBtn.isEnabled = true;
                 m_startByVideoBtn.SetState(UIButtonColor.State.Normal, true);
                 m_watchVideoCountDown.gameObject.SetActive(false);
             }
@@ -466,7 +466,7 @@ public class UIChallengeList : UIWindow
         else
         {
             m_watchVideoCountDown.gameObject.SetActive(false);
-            m_startByVideoBtn.enabled = false;
+            m_startByVideoBtn.isEnabled = false;
             m_startByVideoBtn.SetState(UIButtonColor.State.Disabled, true);
         }
     }
@@ -728,6 +728,11 @@ public class UIChallengeList : UIWindow
     {
         if (m_popTrans != null)
         {
+            if (m_popTrans == m_startPanelScale.transform)
+            {
+                HideStartPanel();
+                return;
+            }
             m_popTrans = null;
             HideSelectPetPanel();
             return;
