@@ -44,6 +44,7 @@ public class UIChallengeRuleAndReward : UIWindow
 	{
 		base.OnShow();
 		this.m_bShowRewards = true;
+		this.GetChildComponent<UILabel>("ChangeBtnLabel").text = "\u6311\u6218\u8d5b\u73a9\u6cd5";
 		this.ShowReward();
 	}
 
@@ -119,6 +120,10 @@ public class UIChallengeRuleAndReward : UIWindow
 				{
 					flag = true;
 					UIToolkits.FindComponent<UISprite>(transform, "select").gameObject.SetActive(true);
+				}
+				else
+				{
+					UIToolkits.FindComponent<UISprite>(transform, "select").gameObject.SetActive(false);
 				}
 			}
 			else
