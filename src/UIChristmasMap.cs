@@ -264,8 +264,12 @@ public class UIChristmasMap : UIWindow {
             //如果倒计时结束，则获取体力
             if (timeSpan.CompareTo(TimeSpan.Zero) <= 0)
             {
+                int energyBefore = FestivalManager.Instance.GetActivityEnergy();
                 activity.energy.RefreshEnergy();
-                RefreshView();
+                if (FestivalManager.Instance.GetActivityEnergy() != energyBefore)
+                {
+                    RefreshView();
+                }
             }
 
             labelEneryTime.text = StringHelper.GetTimeCountDownString(timeSpan);

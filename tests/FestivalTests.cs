@@ -182,6 +182,23 @@ public class FestivalTests
 	}
 
 	[Fact]
+	public void AChristmasGiftBoxShowsItsBoardWhileTheEnergyIsNotFull()
+	{
+		Begin("Christmas");
+		Christmas.FinishedStageId = 0;
+		Christmas.EnergyCount = 1;
+		OpenFestivalMap("ChristmasBtn");
+		Assert.True(GameSession.Click<UIStageInfo>("CloseBtn"));
+		Assert.True(GameSession.StepUntil(() => GameSession.Window<UIStageInfo>() == null, 100));
+		// With one candy left the board of a tapped gift box stays open until it is closed.
+		Assert.True(GameSession.Click<UIChristmasMap>("Reward1"));
+		GameSession.Step(30);
+		Assert.NotNull(GameInput.FindButton("ButtonCloseGift"));
+		Assert.True(GameSession.Click<UIChristmasMap>("ButtonCloseGift"));
+		End("ButtonClose");
+	}
+
+	[Fact]
 	public void FestivalsOpenOnlyWithTheirSwitchesLevelAndDaysAndChristmasRestartsAfterThreeFailures()
 	{
 		Begin("Christmas");
