@@ -53,7 +53,7 @@ public class UIDevelopControl : UIWindow
 					}
 				}
 				LocalUser.Current.StageFTUEFinished = LocalUser.Current.FinishedStageCount;
-				DB.SetIntArray("StageStars", LocalUser.Current.StageStars);
+				DB.SetIntArray("StageScores", LocalUser.Current.StageScores);
 				DB.SetIntArray("StageStars", LocalUser.Current.StageStars);
 				DB.SetInt("StageAvailableCount", LocalUser.Current.StageAvailableCount);
 				DB.SetInt("FinishedStageCount", LocalUser.Current.FinishedStageCount);
@@ -112,7 +112,6 @@ public class UIDevelopControl : UIWindow
 			{
 				LocalUser.Current.HardScore = child.value.ToInt();
 				DB.SetFloat("HardScore", LocalUser.Current.HardScore);
-				PetManager.Singleton.AddPetPoint(child.value.ToInt());
 				child.value = string.Empty;
 			}
 		});
@@ -122,7 +121,6 @@ public class UIDevelopControl : UIWindow
 			if (!string.IsNullOrEmpty(child.value))
 			{
 				GlobalVars.ShowFullScreenADInterval = child.value.ToInt();
-				PetManager.Singleton.AddPetPoint(child.value.ToInt());
 				child.value = string.Empty;
 			}
 		});
