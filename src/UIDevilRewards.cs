@@ -68,6 +68,7 @@ public class UIDevilRewards : UIWindow
 			base.GetChildComponent<UnityEngine.Transform>("RewardTrans").LocalPositionX(0f);
 		}
 		this.m_hasVideo = GlobalVars.Ads.IsGiftAdAvailable(this.videoId);
+		this.m_hasWatchVideo = false;
 		this.m_nextLevelBtn.transform.LocalPositionX(0f);
 		this.m_nextLevelBtn.gameObject.SetActive(true);
 		if (this.m_doubleBtn != null)
@@ -100,6 +101,8 @@ public class UIDevilRewards : UIWindow
 	private void GetRewards(GameRewards reward)
 	{
 		GlobalVars.ResourceSource = "HardLevel";
+		this.m_goldWhenGetReward = 0;
+		this.m_CPWhenGetReward = 0;
 		foreach (GameRewards.RewardValue rewardValue in reward.Items)
 		{
 			GameRewards.RewardValue m_v = rewardValue;
