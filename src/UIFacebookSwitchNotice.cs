@@ -33,9 +33,10 @@ public class UIFacebookSwitchNotice : UIWindow
             if (UIFacebookSwitchNotice.m_finishedFunc != null)
             {
                 // The callback runs after the popup is closed, so it can open another window. It
-                // is then set to null so a second click cannot run it again.
-                UIFacebookSwitchNotice.m_finishedFunc();
+                // is set to null before it runs so a second click cannot run it again.
+                Action finished = UIFacebookSwitchNotice.m_finishedFunc;
                 UIFacebookSwitchNotice.m_finishedFunc = null;
+                finished();
             }
         }));
         this.AddChildComponentMouseClick("CancelBtn", new EventDelegate.Callback(delegate
