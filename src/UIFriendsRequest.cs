@@ -213,7 +213,7 @@ public class UIFriendsRequest : UIWindow
         else if (this.m_type == 1)
         {
             this.m_listFriendData = (from p in CloudLoginManager.Instance.CurrentUser.Friends
-                                     where (p.RequestHelpTime - GlobalVars.ServerTime).TotalSeconds <= 0.0
+                                     where (p.SendHelpTime - GlobalVars.ServerTime).TotalSeconds <= 0.0
                                      select p).ToList<CloudFriendData>();
         }
         else
