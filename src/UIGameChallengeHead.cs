@@ -723,8 +723,8 @@ public class UIGameChallengeHead : UIWindow
         base.OnUpdate();
 
         int tmp = m_currentScore;
-        m_currentScore = (int)Mathf.Lerp(m_currentScore, m_targetScore, Time.deltaTime * 5.0f);
-        if (tmp != m_currentScore && m_currentScore - m_lastChangeScore >= 50)
+        m_currentScore = (int)Mathf.MoveTowards(m_currentScore, m_targetScore, Mathf.Max(1f, Mathf.Abs(m_targetScore - m_currentScore) * Time.deltaTime * 5.0f));
+        if (tmp != m_currentScore && (m_currentScore - m_lastChangeScore >= 50 || m_currentScore == m_targetScore))
         {
             m_scoreDrawer.SetNumberRapid(m_currentScore);
             m_lastChangeScore = m_currentScore;

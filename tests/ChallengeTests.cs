@@ -257,6 +257,26 @@ public class ChallengeTests
 		Assert.DoesNotContain("Error", GameSession.TakeErrors());
 	}
 
+	// After a move the head counts its score up to the round's whole score.
+	[Fact]
+	public void TheHeadShowsTheRoundsScoreOnceItHasCountedUp()
+	{
+		Level.ToQuietMap();
+		Assert.True(GameInput.Click("ChallengeBtn"));
+		GameSession.Step(30);
+		Start();
+		Level.Settle();
+		if (GameSession.Window<UIFTUE>() != null)
+			Assert.True(GameSession.Click<UIFTUE>("SkipBtn"));
+		Level.Move((color, row) => row);
+		Level.Settle();
+		GameSession.Step(100);
+		Assert.StartsWith("moves " + GameLogic.Singleton.PlayingStageData.StepLimit + ", score " + ChallengeManager.CurrChallengeScore + ",", GameInput.Board());
+		Quit();
+		Assert.True(GameSession.StepUntil(() => GlobalVars.CurAppFlow == TAppFlow.Map && !GlobalVars.IsLoading, 600));
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
 	[Fact]
 	public void InDeveloperModeTheEditorOfAChallengeLevelChangesTheTappedCell()
 	{
