@@ -583,7 +583,7 @@ public class UIGameEnd : UIWindow
                 DB.SetInt("IAPTest_UseCoinsIn16_30", LocalUser.Current.IAPTest_UseCoinsIn16_30);
             }
 
-            if (GlobalVars.CurStageNum < 40)
+            else if (GlobalVars.CurStageNum < 40)
             {
                 LocalUser.Current.IAPTest_UseCoinsIn31_40 += 1;
                 DB.SetInt("IAPTest_UseCoinsIn31_40", LocalUser.Current.IAPTest_UseCoinsIn31_40);
