@@ -110,7 +110,7 @@ public class UIGameEndConfirm : UIWindow
         {
             float watchVideoRes = watchVideoCD * 60 - (Timer.GetSysTimeSinceStartUp() - lastWatchVideoTime);
             labelVideo.text = StringHelper.GetTimeCountDownString((int)watchVideoRes);
-            if (watchVideoRes <= 0)
+            if (watchVideoRes <= 0 && GlobalVars.Ads.CanPlayVideo(videoId))
             {
                 buttonPlayWithVideo.SetState(UIButtonColor.State.Normal, true);
                 buttonPlayWithVideo.enabled = true;
