@@ -135,7 +135,7 @@ public class UIGameHeadRank : UIWindow
         Transform rulerBig = m_rankPanel.transform.Find("Ruler/Big"); 
         Transform rulerSmall = m_rankPanel.transform.Find("Ruler/Small");
         int viewHeight = (int)(m_rankPanel.GetViewSize().y / SCORE_HEIGHT);
-        int step = (int)(SCORE_RULER * SCORE_HEIGHT);
+        int step = (int)SCORE_RULER;
         int startScore = m_minScore - viewHeight / 2;
         startScore = startScore / step * step - step;
         int endScore = m_maxScore + viewHeight / 2;
@@ -275,8 +275,8 @@ public class UIGameHeadRank : UIWindow
             m_rankDatas[m_myRankIndex] = m_rankDatas[m_myRankIndex - 1];
             m_rankDatas[m_myRankIndex - 1] = t;
 
-            RefreshItem(m_rankItems[m_myRankIndex], false, m_myRankIndex);
             --m_myRankIndex;
+            RefreshItem(m_rankItems[m_myRankIndex + 1], false, m_myRankIndex + 1);
         }
         RefreshItem(m_rankItems[m_myRankIndex], false, m_myRankIndex);
 
