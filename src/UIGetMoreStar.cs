@@ -26,6 +26,7 @@ public class UIGetMoreStar : UIWindow
     
     public override void OnShow()
     {
+        Clear();
         int showCount = 0;
         for (int i = 0; i < LocalUser.Current.StageAvailableCount; ++i)
         {
