@@ -125,7 +125,7 @@ public class UIGiftGuide : UIWindow
             WindowSDKUtils.WatchADBegin();
             #endif
 			GlobalVars.Ads.ShowGiftAd(delegate {
-				GetReward(0.5f);
+				GetReward(1f);
 				#if UNITY_WEBGL
 	            WindowSDKUtils.WatchADEnd();
 	            #endif
@@ -384,7 +384,7 @@ public class UIGiftGuide : UIWindow
 			return;
 		}
 		Debug.Log("GuideRewards lenth = " + CustomConfig.GuideRewards.Count);
-		m_rewards = CustomConfig.GuideRewards [m_guidStage / 4 - 1];
+		m_rewards = CustomConfig.GuideRewards [Mathf.Min(m_guidStage / 4 - 1, CustomConfig.GuideRewards.Count - 1)];
 		for (int i = 0; i < 4; i++)
 		{
 			UIToolkits.FindComponent<Transform>(m_itemBoard, "Item" + (i + 1)).gameObject.SetActive(false);
