@@ -39,7 +39,7 @@ public class UIGroupTransform : MonoBehaviour
         {
             return;
         }
-        if (index > linkTrans.Count)
+        if (index >= groupDatas.Count)
         {
 
             Debug.LogError(this.gameObject.name +" UIGroupTransform 索引设置错误!");
