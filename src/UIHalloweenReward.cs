@@ -85,7 +85,7 @@ public class UIHalloweenReward : UIWindow
             rewardList.gameObject.SetActive(false);
             effectBoard.gameObject.SetActive(true);
             rewardBoard.gameObject.SetActive(false);
-            buttonGetReward.gameObject.SetActive(true);
+            buttonGetReward.gameObject.SetActive(false);
             buttonGetReward.isEnabled = true;
             PlayRewardEffect();
         }
