@@ -134,7 +134,10 @@ public class UIInviteFriendsPop : UIWindow
             limitCount = SocialDatas.Instance.FriendsOutsideGameList.Count;
         }
         m_socialHeads = new Transform[limitCount];
-        m_socialHeads[0] = m_friendTrans;
+        if (limitCount > 0)
+        {
+            m_socialHeads[0] = m_friendTrans;
+        }
 
         m_randomSelected = new bool[SocialDatas.Instance.FriendsOutsideGameList.Count];
         // Picks at random only when there are more friends than heads. Each draw starts at a
