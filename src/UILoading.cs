@@ -2,7 +2,8 @@
  * Shows and hides one shared loading overlay and watches it each frame for two ways of ending: a
  * polled condition and a deadline. ShowLoading and ShowLoadingWaitServer set GlobalVars.IsLoading
  * and show the window. When the timeout exceeds 0.1 s they also store an absolute deadline and a
- * callback, and they choose whether the tips panel is visible. OnUpdate polls the condition while
+ * callback (ShowLoadingWaitServer stores its callback for a Failed result in any case), and they
+ * choose whether the tips panel is visible. OnUpdate polls the condition while
  * the window is shown and checks the deadline. Either outcome goes through HideLoading, which
  * clears the deadline at once but clears IsLoading only after the hide finishes.
  */
@@ -103,6 +104,7 @@ public class UILoading : UIWindow
         else
         {
             UIWindowManager.Singleton.GetUIWindow<UILoading>().m_timeOutTime = 0;
+            UIWindowManager.Singleton.GetUIWindow<UILoading>().m_timeOutCallBack = timeOutFunc;
             if (MapController.Instance == null || GameLogic.Singleton == null)
             {
                 UIWindowManager.Singleton.GetUIWindow<UILoading>().RandSingleTip();
@@ -202,6 +204,7 @@ public class UILoading : UIWindow
                     // timeout branch.
                     HideLoading(null);
                     m_loadingCondition = null;
+                    m_timeOutCallBack = null;
                     break;
                 case LoadingResult.Failed:
                     // Failure reuses the timeout callback and clears it after the call.
@@ -226,6 +229,7 @@ public class UILoading : UIWindow
             // The deadline is zeroed before the callback runs, so the message box and callback
             // happen once even while the window is still hiding.
             m_timeOutTime = 0;
+            m_loadingCondition = null;
             if (m_timeOutCallBack != null)
             {
                 m_timeOutCallBack();
