@@ -238,9 +238,10 @@ public class UIMessageBox : UIWindow
         // however the box is closed.
         if (m_finishedFunc != null)
         {
-            m_finishedFunc();
+            var func = m_finishedFunc;
+            m_finishedFunc = null;
+            func();
         }
-        m_finishedFunc = null;
         UIToolkits.SetActive(m_Inistance.spriteGetItem, false);
     }
 
