@@ -86,7 +86,7 @@ public class UINewItem : UIWindow
         {
             UIWindowManager.Singleton.CreateWindow<UINewItem>();
         }
-        LocalUser.Current.Coins -= m_instance.m_addGold + goldNum;
+        LocalUser.Current.Coins -= goldNum;
 
         if (m_instance.m_addGold == 0 && goldNum > 0)
         {
@@ -114,7 +114,7 @@ public class UINewItem : UIWindow
         {
             UIWindowManager.Singleton.CreateWindow<UINewItem>();
         }
-        PetManager.Singleton.AddPetPoint(-(m_instance.m_addPetPoint + petPointNum));
+        PetManager.Singleton.AddPetPoint(-petPointNum);
 
         if (m_instance.m_addPetPoint == 0 && petPointNum > 0)
         {
