@@ -177,6 +177,8 @@ public class UINoMoreHearts : UIWindow
                     UIMessageBox.Show("数据为空", true, null, "通知");
                     LocalUser.Current.LastWatchHeartVideoTick = System.DateTime.Now.Ticks;
                     DB.SetLong("LastWatchHeartVideoTickL", LocalUser.Current.LastWatchHeartVideoTick);
+                    RefreshADBtn();
+                    RefreshHeartDisplay();
                 }, heartVideoId);
             }, Localization.Get("TitleFreeHeart"), Localization.Get("WatchGetHeart"), "Item_AddOneHeart", false);
         });
