@@ -33,6 +33,7 @@ public class UIPassOthers : UIWindow {
     float m_passingStartTime;
 
     float m_curStateStartTime;
+    bool m_endQueued;
 
     TweenAlpha m_alphaTweener;
 
@@ -98,6 +99,7 @@ public class UIPassOthers : UIWindow {
     {
         m_runState = state;
         m_curStateStartTime = Timer.GetSysTimeSinceStartUp();
+        m_endQueued = false;
         switch(state)
         {
             case RunState.Outside:
@@ -220,10 +222,14 @@ public class UIPassOthers : UIWindow {
             {
                 SceneMoveSpeed = 0f;
             }
-            Timer.AddDelayFunc(2f, () => {
-                SceneMoveSpeed = 0f;
-                ChangeRunState(RunState.End);
-            });
+            if (!m_endQueued)
+            {
+                m_endQueued = true;
+                Timer.AddDelayFunc(2f, () => {
+                    SceneMoveSpeed = 0f;
+                    ChangeRunState(RunState.End);
+                });
+            }
         }
 
         if(m_runState == RunState.End && SceneMoveSpeed > 0.1f)
@@ -310,7 +316,7 @@ public class UIPassOthers : UIWindow {
             {
                 float deltaTime = Timer.GetSysTimeSinceStartUp() - m_passingStartTime;
                 m_curShowingPos = m_fromPos + (int)((m_toPos - passedOtherCnt - m_fromPos) * deltaTime);
-                if(m_curShowingPos > m_toPos + passedOtherCnt)
+                if(m_curShowingPos < m_toPos + passedOtherCnt)
                 {
                     m_curShowingPos = m_toPos + passedOtherCnt;
                 }
