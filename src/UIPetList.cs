@@ -168,6 +168,8 @@ public class UIPetList : UIWindow
 
                 if (PetManager.Singleton.UsePetPoint(LocalUser.Current.PetPoint))
                 {
+                    m_levelUpBtn.isEnabled = false;
+                    m_levelUpGoldBtn.isEnabled = false;
                     PlayUnlockPetAim(DrawHidenPet);                    
                 }
             }

@@ -91,6 +91,48 @@ public class PetTests
 		GameSession.SetStageProgress(saved);
 	}
 
+	// A hidden pet drawn with coins for the missing pet points is paid once: its buttons stay off while the
+	// draw plays, so a second tap doesn't pay again.
+	[Fact]
+	public void AHiddenPetDrawnWithCoinsIsPaidOnceForADoubleTap()
+	{
+		GameSession.EnterMap();
+		int saved = GameSession.SetStageProgress(11);
+		DB.DeleteKey("Pets");
+		PetManager.Singleton.Reload();
+		PetManager pets = PetManager.Singleton;
+		try
+		{
+			pets.AddPetPoint(50 - LocalUser.Current.PetPoint);
+			PaymentManager.GetInstance().AddCoins(1000, false);
+			int coins = LocalUser.Current.Coins;
+			Assert.True(GameInput.Click("MyInfoBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIUserInfo>() != null, 100));
+			Assert.True(GameSession.Click<UIUserInfo>("PetCard1"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIPetList>() != null, 100));
+			// The cards list the pets that stages unlock first and the two hidden pets last.
+			Assert.True(GameInput.Click("Pet(Clone)", 6));
+			Assert.Equal("隐藏宠物伙伴", GameSession.Label<UIPetList>("PetName"));
+			Assert.True(GameSession.Click<UIPetList>("LevelUpGoldBtn"));
+			GameSession.Click<UIPetList>("LevelUpGoldBtn");
+			Assert.True(GameSession.StepUntil(() => pets.MyPets.Count > 2, 100));
+			GameSession.Step(50);
+			Assert.Equal(coins - 50, LocalUser.Current.Coins);
+			Assert.Equal(3, pets.MyPets.Count);
+
+			Assert.True(GameSession.Click<UIPetList>("CancelBtn"));
+			Assert.True(GameSession.StepUntil(() => GameSession.Window<UIPetList>() == null, 100));
+			Assert.True(GameSession.Click<UIUserInfo>("CancelBtn"));
+		}
+		finally
+		{
+			DB.DeleteKey("Pets");
+			PetManager.Singleton.Reload();
+			GameSession.SetStageProgress(saved);
+		}
+		Assert.DoesNotContain("Exception", GameSession.TakeErrors());
+	}
+
 	// Arriving at some stages the map shows a guide and drops the pop-ups queued before it (the riddle
 	// guide at the stage after riddle 1 opens), so the bear's pop-up comes on the stage after its own.
 	[Fact]
