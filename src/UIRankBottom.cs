@@ -190,6 +190,9 @@ public class UIRankBottom : UIWindow
 
             CloudStore.Instance.GetLevelScoreData(GlobalVars.CurStageNum, gamemode, list         =>
             {
+                if (m_displayFriend)
+                    return;
+
                 m_listWorldData = list;
 
                 RefreshMyInfo();
@@ -265,7 +268,7 @@ public class UIRankBottom : UIWindow
         {
             foreach (CloudLevelData fd in m_listWorldData)
             {
-                if (fd.Score < LocalUser.Current.StageScores[GlobalVars.CurStageNum - 1])
+                if ((fd.Score - (fd.Star * 10000000)) < LocalUser.Current.StageScores[GlobalVars.CurStageNum - 1])
                 {
                     rankSum++;
                 }
