@@ -727,7 +727,7 @@ public class UISocial : UIWindow
         m_message.gameObject.SetActive(false);
         m_emptyImg.transform.parent.gameObject.SetActive(false);
 
-        m_listMsg = CloudLoginManager.Instance.CurrentUser.Messages.Where(p => p.MsgType != KiiMsgType.AgreeUnLockHelp).Take(50).ToList();
+        m_listMsg = CloudLoginManager.Instance.CurrentUser.Messages.Where(p => p.MsgType != KiiMsgType.AgreeUnLockHelp && p.MsgType != KiiMsgType.SendReduceRiddleTime).Take(50).ToList();
         if (m_listMsg.Count > 0)
             SelectTab(1);
         else
