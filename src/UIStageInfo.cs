@@ -31,6 +31,7 @@ public class UIStageInfo : UIWindow
     private Transform m_targetBoard;
     private ShowSimpleUIEffect m_stageInfoEffect;
     private int m_adInterval;
+    private long m_giftRefreshedTick;
     private Transform activityStarsPanel;
     private Transform activityStarsBoard;
     private int m_collectcount;
@@ -110,9 +111,14 @@ public class UIStageInfo : UIWindow
         {
             long second = m_adInterval - (DateTime.Now.Ticks - LocalUser.Current.LastWatchGiftTick) / TimeSpan.TicksPerSecond;
 
-            if(second == -1)
+            if(second < 0)
             {
-                RefreshGiftAD();
+                // Once per watch, so an expired countdown doesn't ask for the ad every frame.
+                if (m_giftRefreshedTick != LocalUser.Current.LastWatchGiftTick)
+                {
+                    m_giftRefreshedTick = LocalUser.Current.LastWatchGiftTick;
+                    RefreshGiftAD();
+                }
             }
             else
             {
