@@ -153,7 +153,7 @@ public class UIUnlockItem : UIWindow
 			// Gold and pet points fly immediately. Item rewards are gathered into three parallel
 			// lists, where the same index holds the id, the source slot and the count, and they
 			// fly as one batch.
-			for (int i = 0; i < m_rewards.Count; ++i)
+			for (int i = 0; i < m_rewards.Count && i < m_items.Length; ++i)
 			{
 				switch (m_rewards[i].Type)
 				{
