@@ -69,6 +69,8 @@ namespace UnityStandardAssets.ImageEffects
 			if (HasMeshes() && currentTris == totalWidth * totalHeight)
 				return meshes;
 
+			Cleanup ();
+
 			const int maxTris = 21666;
 			int i = 0;
 			int totalTris = currentTris = totalWidth * totalHeight;
