@@ -49,14 +49,15 @@ public class XhanceSdk
         {
             try
             {
-                if (_plugin == null)
+                AndroidJavaClass plugin = _plugin;
+                if (plugin == null)
                 {
-                    _plugin = new AndroidJavaClass("com.adsforce.sdk.AdsforceSdk");
+                    plugin = new AndroidJavaClass("com.adsforce.sdk.AdsforceSdk");
                     AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
                     AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
                     AndroidJavaObject activity = jo.Call<AndroidJavaObject>("getApplication");
                 }
-                _plugin.CallStatic("googlePayWithProductPrice", price, currency, productid, productType);
+                plugin.CallStatic("googlePayWithProductPrice", price, currency, productid, productType);
             }
             catch (Exception ex)
             {
