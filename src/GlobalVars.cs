@@ -119,7 +119,7 @@ public static class GlobalVars
 
 	public static GameObject cameraUI;
 
-	// Stage editor state (GameLogic.2 reads it when a grid cell is clicked in edit mode).
+	// Stage editor state (GameLogic.Tap reads it when a grid cell is clicked in edit mode).
 	public static bool EditStageMode;
 
 	public static EditStageLoadMode StageMode;
