@@ -1,4 +1,4 @@
-// J14: achievements — counters reached on the map become rewards collected tier by tier in UIArchivement;
+// Achievements — counters reached on the map become rewards collected tier by tier in UIArchivement;
 // pieces matched on the board count for their colour; saved and server progress merge by the rules of
 // ArchivementManager.
 using Xunit;

@@ -1,4 +1,4 @@
-// Level play for the event tests (J19-J24): opens a map stage, waits for the board, swaps blocks into lines
+// Level play for the event tests: opens a map stage, waits for the board, swaps blocks into lines
 // through a drag on the screen, and wins through the game's own auto-pass switch (GlobalVars.AutoJumpStage).
 using System;
 using UnityEngine;

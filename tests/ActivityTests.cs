@@ -1,4 +1,4 @@
-// J24: the daily sign-in (UIDailyRewards), which the map offers a player who has not paid, from stage 8,
+// The daily sign-in (UIDailyRewards), which the map offers a player who has not paid, from stage 8,
 // once a day after a level (or a login): the next day of the week's seven rewards, or the first day of a
 // new week when a day was missed.
 using System;

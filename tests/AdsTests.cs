@@ -1,4 +1,4 @@
-// J11 rewarded video, interstitial and banner ads: the map's video pays its coins; an ad unit's display
+// Rewarded video, interstitial and banner ads: the map's video pays its coins; an ad unit's display
 // rule (AdsRule over its platform's SDKRule): opening stage, pop interval and daily pop count.
 using System;
 using UnityEngine;

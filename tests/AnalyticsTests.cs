@@ -1,4 +1,4 @@
-// J35: analytics in the background. A level's events reach the analytics stand-ins without faults, its
+// Analytics in the background. A level's events reach the analytics stand-ins without faults, its
 // statistics (StatisticsData) are saved to DB GameStatistics when the app pauses and read back as the
 // game loads them at start.
 using Xunit;

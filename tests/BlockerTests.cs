@@ -1,4 +1,4 @@
-// J3 map gates: the blocker at the end of a map area opens with enough stars, or with coins when stars
+// Map gates: the blocker at the end of a map area opens with enough stars, or with coins when stars
 // are short (a video counts one of the views that open it too); the next stage then opens.
 using System.Linq;
 using Xunit;

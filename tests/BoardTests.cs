@@ -1,4 +1,4 @@
-// J5 match-3 play and the board rules (issue 9): a level entered from the map and played by dragging
+// Match-3 play and the board rules: a level entered from the map and played by dragging
 // blocks on the screen, through EasyTouch into GameLogic and GameArea. Stage 1's seed makes its board
 // known: purple 1 at (0,0),(0,1) and (0,3) under a red 5 at (0,2); green 2 at (4,0),(4,2),(4,3) beside
 // (3,1).

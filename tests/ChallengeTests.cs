@@ -1,6 +1,6 @@
-// J16: the daily challenge: start with a chance from the challenge list, quit (also after a won stage,
+// The daily challenge: start with a chance from the challenge list, quit (also after a won stage,
 // back to a clean map), the result on the server; rooms (the list joins one), ranks, the daily rank
-// reward and the weekly rank list; against the server stand-in; the host's board of its rounds. J34: the
+// reward and the weekly rank list; against the server stand-in; the host's board of its rounds. The
 // stage editor of a challenge level in developer mode.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// J21: the chasing event. With the server's switch (ServerFlag OpenChasing=1) and from stage 2
+// The chasing event. With the server's switch (ServerFlag OpenChasing=1) and from stage 2
 // (ChasingConfig), it runs Monday to Thursday: winning the newest stage starts the chase, the stage
 // before the box stage wins the box and a key with a time limit, the stage before the key stage wins
 // the key, whose reward is claimed on the map. The game reads the weekday from the clock, which no game

@@ -1,4 +1,4 @@
-// J26: the cloud account (device account, token and account login, the retry when the server comes
+// The cloud account (device account, token and account login, the retry when the server comes
 // back), the merge of LocalUser's [CloudSyncFlag] fields with the profile, the backup of a profile an
 // older version saved and the rollback to a backup, and bucket queries with CloudClause, against the
 // server stand-in.

@@ -1,4 +1,4 @@
-// J20: the collection event. While it runs (CollectionActivity: from Monday for 168 hours, from stage 5),
+// The collection event. While it runs (CollectionActivity: from Monday for 168 hours, from stage 5),
 // blocks of its colours matched on the player's newest stage count toward milestones; reaching one pops
 // the event window on the map and its reward is claimed there, back to a working event window. The first
 // milestone's colour booster comes with minutes (CollectionReward), so it is free at every level start then.

@@ -1,4 +1,4 @@
-// J29: level and challenge comments through LevelCommentManager (no window of the game calls it yet):
+// Level and challenge comments through LevelCommentManager (no window of the game calls it yet):
 // posting, counting, rating, the best-rated unseen comment first; against the server stand-in.
 using System;
 using System.Collections.Generic;

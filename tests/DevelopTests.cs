@@ -1,4 +1,4 @@
-// J34 developer controls: in a build with OpenDevModeOnMobile the map's HUD shows the developers' panel,
+// Developer controls: in a build with OpenDevModeOnMobile the map's HUD shows the developers' panel,
 // which adds coins, jumps to a stage with its stars and makes levels pass by themselves.
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J19: festival events. Halloween and Christmas each open a festival map from the HUD (or the login push) while the build
+// Festival events. Halloween and Christmas each open a festival map from the HUD (or the login push) while the build
 // switch is on, the player has reached the opening level and the festival runs (it lasts as long as
 // its window, from the day the player first saw it: DB Key_User_Open_Date<name>); Christmas also
 // needs the server's switch (ServerFlag OpenChristmas=1). Festival stages are played on the

@@ -1,4 +1,4 @@
-// J28: friends and messages: friend requests to a recommended player and by player number, accepting one,
+// Friends and messages: friend requests to a recommended player and by player number, accepting one,
 // asking a friend for a heart, a heart gift, deleting a friend; against the server stand-in.
 using System;
 using System.Collections.Generic;

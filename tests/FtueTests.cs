@@ -1,4 +1,4 @@
-// J31: the tutorial (FtueManager with its Ftue config, UIFTUENew on the map, UIFTUE in the first levels and
+// The tutorial (FtueManager with its Ftue config, UIFTUENew on the map, UIFTUE in the first levels and
 // for the guides that the map shows when a feature opens).
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J10 gift bags / offers / starter pack: the server's offer reaches the HUD after login and its purchase
+// Gift bags / offers / starter pack: the server's offer reaches the HUD after login and its purchase
 // ends unpaid; the rules of when an offer may pop (GiftBagManager); the newbie gift guide's box opens
 // under the stage info after every four stages.
 using System;

@@ -1,4 +1,4 @@
-// J8 hearts / lives: out of hearts a tap on a stage offers refills instead of the stage; hearts come
+// Hearts / lives: out of hearts a tap on a stage offers refills instead of the stage; hearts come
 // back one an interval; an endless-heart time spares them until it ends.
 using System;
 using Xunit;

@@ -1,4 +1,4 @@
-// J6 in-game items: the four buttons under the board (hammer, resort, rainbow, exchange), each bought with
+// In-game items: the four buttons under the board (hammer, resort, rainbow, exchange), each bought with
 // coins when there is none and then used on stage 1's board without taking a move; the start items of the
 // stage information.
 using System.Linq;

@@ -1,4 +1,4 @@
-// J1: launch and loading reach the map offline.
+// Launch and loading reach the map offline.
 using Xunit;
 
 public class LaunchTests

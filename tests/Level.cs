@@ -1,4 +1,4 @@
-// The player's side of a level, shared by the level tests (J5-J7, J34): entering it from the map,
+// The player's side of a level, shared by the level tests: entering it from the map,
 // dragging and tapping blocks where they are shown, waiting for the board to settle, choosing moves, and
 // quitting back to the map.
 using System;

@@ -1,4 +1,4 @@
-// J7 level end: a stage ends as soon as its goals are met; a won stage records its stars and score and
+// Level end: a stage ends as soon as its goals are met; a won stage records its stars and score and
 // opens the next one (after the area story on
 // the map, the next stage's information); a stage out of moves offers five more for coins, then fails
 // with its reason and costs the heart that entering it took; a video there spins a wheel for five moves.

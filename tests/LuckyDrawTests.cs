@@ -1,4 +1,4 @@
-// J23: the lucky draw. From stage 25 the HUD opens the wheel; a spin takes a draw chance or 70 coins
+// The lucky draw. From stage 25 the HUD opens the wheel; a spin takes a draw chance or 70 coins
 // (the first coin spins stop on the slots that ActivityLuckyDrawRand lists), and its prize is taken or
 // sold for its price.
 using Xunit;

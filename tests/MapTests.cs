@@ -1,4 +1,4 @@
-// J2/J4: on the map, a tap on stage 1 opens its stage info window; a start after stage 1 was won tells the
+// On the map, a tap on stage 1 opens its stage info window; a start after stage 1 was won tells the
 // area's story and opens stage 2; every stage the map shows has its level.
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J36: item time limits. A reward of the colour booster with minutes (Name:1:minutes) is not stocked but
+// Item time limits. A reward of the colour booster with minutes (Name:1:minutes) is not stocked but
 // makes the booster free on every stage info for those minutes (DB Key_Limit_Start_Time / Key_Item_Limit_Time);
 // another such reward adds its minutes to what is left.
 using System;

@@ -1,4 +1,4 @@
-// J15: missions — the current mission shown from the HUD, its reward collected and the next one begun;
+// Missions — the current mission shown from the HUD, its reward collected and the next one begun;
 // progress counted only for the mission's own case and values.
 using Xunit;
 

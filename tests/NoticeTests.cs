@@ -1,4 +1,4 @@
-// J32 version, notices, rating: the new-version notice that the server's version info (kept in the
+// Version, notices, rating: the new-version notice that the server's version info (kept in the
 // DB) brings up when the player enters the map from the login screen, once a day unless the update is
 // forced; the rating that the head asks for on reaching stage 23; the toast notice on the map.
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J30 local notifications & push rewards: quitting with no hearts left saves the reminders of the
+// Local notifications & push rewards: quitting with no hearts left saves the reminders of the
 // Notification table that fit the player; when the player is back and logged in, a due one with a gift
 // pops on the map and pays it once.
 using System;

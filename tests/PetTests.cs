@@ -1,4 +1,4 @@
-// J12: pets — unlocked by clearing their stage, shown and levelled up from the profile, charged by block
+// Pets — unlocked by clearing their stage, shown and levelled up from the profile, charged by block
 // colours in a level.
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J13 piggy bank: stars fill the bank; the free bank opens from the HUD for its coins and items (no
+// Piggy bank: stars fill the bank; the free bank opens from the HUD for its coins and items (no
 // video without an ad service); a paid tier's opening ends unpaid and keeps the bank.
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J27: the profile (change name and head, view another player, praise) and the social login through
+// The profile (change name and head, view another player, praise) and the social login through
 // the Facebook stand-in, against the server stand-in.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// J17: riddles — three sub-levels that open a chest, the chest's countdown, opening it at once with gold,
+// Riddles — three sub-levels that open a chest, the chest's countdown, opening it at once with gold,
 // its rewards; the unlock pop-up that leads to the riddle.
 using System;
 using Xunit;

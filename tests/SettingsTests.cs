@@ -1,4 +1,4 @@
-// J33 settings, back key and quit: the HUD menu's music and sound switches; the back key closes the
+// Settings, back key and quit: the HUD menu's music and sound switches; the back key closes the
 // top window, then asks to quit the app and quits it; in a level it leaves through the pause menu.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// J9 coins, store & purchase: the HUD store's tabs, items bought with coins, and coin packs whose
+// Coins, store & purchase: the HUD store's tabs, items bought with coins, and coin packs whose
 // purchase the billing stand-in answers unpaid, so nothing is granted; a pack grants its coins once
 // when the device's pay SDK reports it paid (it answers unpaid; paid is answered by the test alone).
 using System.Linq;

@@ -1,4 +1,4 @@
-// J25 subscription (VIP): the offer from the HUD ends unpaid and records nothing; a recorded subscription
+// Subscription (VIP): the offer from the HUD ends unpaid and records nothing; a recorded subscription
 // is valid for 30 days, then only while the store reports it; its daily reward; the store's expiry and
 // cancel reports end it.
 using System;

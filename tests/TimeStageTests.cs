@@ -1,4 +1,4 @@
-// J18: the time-limited stages event — started past stage 29, shown under the stage info and on the map's
+// The time-limited stages event — started past stage 29, shown under the stage info and on the map's
 // reward boards, a target stage reached pays its tier.
 using System;
 using System.Linq;

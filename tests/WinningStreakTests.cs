@@ -1,4 +1,4 @@
-// J22: the winning streak. While it runs (WinningStreakConfig: from stage 3, 48 hours from each listed
+// The winning streak. While it runs (WinningStreakConfig: from stage 3, 48 hours from each listed
 // weekday's start, DB Win_Key_Last_Active), each newest stage won in a row raises the streak level; the
 // next newest stage starts with that level's bonus blocks, and quitting it after a move breaks the streak.
 using System;
