@@ -113,78 +113,78 @@ public class PetManager : BaseManager
 
 	private void ReadConfig()
 	{
-		string text = ResourceManager.Singleton.LoadTextFile("PetData");
-		if (text != string.Empty)
+		string config = ResourceManager.Singleton.LoadTextFile("PetData");
+		if (config != string.Empty)
 		{
-			using (StringReader stringReader = new StringReader(text))
+			using (StringReader stringReader = new StringReader(config))
 			{
-				string text2;
-				while ((text2 = stringReader.ReadLine()) != null)
+				string line;
+				while ((line = stringReader.ReadLine()) != null)
 				{
-					if (text2.Contains("//"))
+					if (line.Contains("//"))
 					{
 						continue;
 					}
-					if (string.IsNullOrEmpty(text2))
+					if (string.IsNullOrEmpty(line))
 					{
 						continue;
 					}
-					string[] array = text2.Split(new string[2] { "\t", " " }, StringSplitOptions.RemoveEmptyEntries);
-					if (array.Length > 0)
+					string[] fields = line.Split(new string[2] { "\t", " " }, StringSplitOptions.RemoveEmptyEntries);
+					if (fields.Length > 0)
 					{
 						PetData petData = new PetData();
-						int @int = array[0].ToInt();
-						petData.id = (PetEnum)@int;
-						petData.name = Localization.Get("PetName" + @int);
-						List<int> list = new List<int>();
-						string[] array2 = array[2].Split(',');
-						foreach (string text3 in array2)
+						int petId = fields[0].ToInt();
+						petData.id = (PetEnum)petId;
+						petData.name = Localization.Get("PetName" + petId);
+						List<int> exps = new List<int>();
+						string[] expValues = fields[2].Split(',');
+						foreach (string exp in expValues)
 						{
-							list.Add(text3.ToInt());
+							exps.Add(exp.ToInt());
 						}
-						petData.exps = list;
-						List<int> list2 = new List<int>();
-						string[] array3 = array[3].Split(',');
-						foreach (string text4 in array3)
+						petData.exps = exps;
+						List<int> golds = new List<int>();
+						string[] goldValues = fields[3].Split(',');
+						foreach (string gold in goldValues)
 						{
-							list2.Add(text4.ToInt());
+							golds.Add(gold.ToInt());
 						}
-						petData.golds = list2;
-						petData.type = (PetType)array[4].ToInt();
-						petData.rarity = array[5].ToInt();
-						if (array[6].StartsWith("stage"))
+						petData.golds = golds;
+						petData.type = (PetType)fields[4].ToInt();
+						petData.rarity = fields[5].ToInt();
+						if (fields[6].StartsWith("stage"))
 						{
-							petData.openStage = array[6].Substring(6, array[6].Length - 6).ToInt();
+							petData.openStage = fields[6].Substring(6, fields[6].Length - 6).ToInt();
 						}
-						else if (array[6].StartsWith("gold"))
+						else if (fields[6].StartsWith("gold"))
 						{
 							petData.unlock = new PetUnlock();
 							petData.unlock.condition = PetUnlock.PetUnlockCondition.Gold;
-							petData.unlock.param = array[6].Substring(5, array[6].Length - 5).ToInt();
+							petData.unlock.param = fields[6].Substring(5, fields[6].Length - 5).ToInt();
 							petData.openStage = 9999;
 						}
-						else if (array[6].StartsWith("petpoint"))
+						else if (fields[6].StartsWith("petpoint"))
 						{
 							petData.unlock = new PetUnlock();
 							petData.unlock.condition = PetUnlock.PetUnlockCondition.PetPoint;
-							petData.unlock.param = array[6].Substring(9, array[6].Length - 9).ToInt();
+							petData.unlock.param = fields[6].Substring(9, fields[6].Length - 9).ToInt();
 							petData.openStage = 9999;
 						}
-						else if (array[6].StartsWith("challengerank"))
+						else if (fields[6].StartsWith("challengerank"))
 						{
 							petData.unlock = new PetUnlock();
 							petData.unlock.condition = PetUnlock.PetUnlockCondition.ChallengeRank;
-							petData.unlock.param = array[6].Substring(14, array[6].Length - 14).ToInt();
+							petData.unlock.param = fields[6].Substring(14, fields[6].Length - 14).ToInt();
 							petData.openStage = 9999;
 						}
 						else
 						{
-							petData.openStage = array[6].ToInt();
+							petData.openStage = fields[6].ToInt();
 						}
-						petData.needPowerPoint = array[7].ToInt();
-						petData.collectColor = (TBlockColor)array[8].ToInt();
-						petData.canUseInChallenge = array[9].ToInt();
-						petData.weight = array[10].ToInt();
+						petData.needPowerPoint = fields[7].ToInt();
+						petData.collectColor = (TBlockColor)fields[8].ToInt();
+						petData.canUseInChallenge = fields[9].ToInt();
+						petData.weight = fields[10].ToInt();
 						for (int k = 0; k < petData.weight; k++)
 						{
 							m_weightsIds.Add(petData.id);
@@ -203,15 +203,15 @@ public class PetManager : BaseManager
 	private void LoadSaved()
 	{
 		MyPets = GetPetsMap(DB.GetString("Pets"), MyNoDataPets);
-		string @string = DB.GetString("PetsInChallenge");
-		if (!string.IsNullOrEmpty(@string))
+		string petsInChallenge = DB.GetString("PetsInChallenge");
+		if (!string.IsNullOrEmpty(petsInChallenge))
 		{
-			int num = 0;
-			string[] array = @string.Split(new string[1] { "," }, StringSplitOptions.RemoveEmptyEntries);
-			for (int i = 0; i < array.Length; i++)
+			int slot = 0;
+			string[] petIds = petsInChallenge.Split(new string[1] { "," }, StringSplitOptions.RemoveEmptyEntries);
+			for (int i = 0; i < petIds.Length; i++)
 			{
-				PetsUsedInChallenge[num] = (PetEnum)array[i].ToInt();
-				num++;
+				PetsUsedInChallenge[slot] = (PetEnum)petIds[i].ToInt();
+				slot++;
 			}
 		}
 		else if (LocalUser.Current.ChallengeTakePetCount >= 1 && LocalUser.Current.FinishedStageCount >= 40)
@@ -222,60 +222,60 @@ public class PetManager : BaseManager
 
 	public void Save()
 	{
-		string text = string.Empty;
+		string petsStr = string.Empty;
 		foreach (KeyValuePair<PetEnum, PetObj> myPet in MyPets)
 		{
-			text = text + (int)myPet.Key + "," + myPet.Value.level + ",";
+			petsStr = petsStr + (int)myPet.Key + "," + myPet.Value.level + ",";
 		}
-		DB.SetString("Pets", text);
-		string text2 = string.Empty;
+		DB.SetString("Pets", petsStr);
+		string petsInChallengeStr = string.Empty;
 		foreach (PetEnum item in PetsUsedInChallenge)
 		{
-			if (text2.Length > 0)
+			if (petsInChallengeStr.Length > 0)
 			{
-				text2 += ",";
+				petsInChallengeStr += ",";
 			}
-			text2 += (int)item;
+			petsInChallengeStr += (int)item;
 		}
-		DB.SetString("PetsInChallenge", text2);
+		DB.SetString("PetsInChallenge", petsInChallengeStr);
 		SaveNewPets();
 	}
 
 	public void SaveNewPets()
 	{
-		PetEnum[] array = NewPets.ToArray();
-		int[] array2 = new int[array.Length];
-		for (int i = 0; i < array.Length; i++)
+		PetEnum[] newPets = NewPets.ToArray();
+		int[] newPetIds = new int[newPets.Length];
+		for (int i = 0; i < newPets.Length; i++)
 		{
-			array2[i] = (int)array[i];
+			newPetIds[i] = (int)newPets[i];
 		}
-		DB.SetIntArray("PetsNew", array2);
+		DB.SetIntArray("PetsNew", newPetIds);
 	}
 
 	public Dictionary<PetEnum, PetObj> GetPetsMap(string petStr, HashSet<PetEnum> myNoDataPets = null)
 	{
-		Dictionary<PetEnum, PetObj> dictionary = new Dictionary<PetEnum, PetObj>();
+		Dictionary<PetEnum, PetObj> petsMap = new Dictionary<PetEnum, PetObj>();
 		if (string.IsNullOrEmpty(petStr))
 		{
-			return dictionary;
+			return petsMap;
 		}
-		string[] array = petStr.Split(new string[1] { "," }, StringSplitOptions.RemoveEmptyEntries);
-		for (int i = 0; i < array.Length / 2; i++)
+		string[] fields = petStr.Split(new string[1] { "," }, StringSplitOptions.RemoveEmptyEntries);
+		for (int i = 0; i < fields.Length / 2; i++)
 		{
 			PetObj petObj = new PetObj();
-			int num = Convert.ToInt32(array[i * 2]);
-			petObj.level = Convert.ToInt32(array[i * 2 + 1]);
-			petObj.petData = GetPetData((PetEnum)num);
+			int petId = Convert.ToInt32(fields[i * 2]);
+			petObj.level = Convert.ToInt32(fields[i * 2 + 1]);
+			petObj.petData = GetPetData((PetEnum)petId);
 			if (petObj.petData != null)
 			{
-				dictionary.Add((PetEnum)num, petObj);
+				petsMap.Add((PetEnum)petId, petObj);
 			}
 			else if (myNoDataPets != null)
 			{
-				myNoDataPets.Add((PetEnum)num);
+				myNoDataPets.Add((PetEnum)petId);
 			}
 		}
-		return dictionary;
+		return petsMap;
 	}
 
 	public void LoadServerPets(string petstr)
@@ -296,34 +296,34 @@ public class PetManager : BaseManager
 
 	public string GetBetterPetStr(string serverPets)
 	{
-		string text = string.Empty;
+		string result = string.Empty;
 		SortedDictionary<PetEnum, int> sortedDictionary = new SortedDictionary<PetEnum, int>();
 		if (!string.IsNullOrEmpty(serverPets))
 		{
-			string[] array = serverPets.Split(new string[1] { "," }, StringSplitOptions.RemoveEmptyEntries);
-			for (int i = 0; i < array.Length / 2; i++)
+			string[] fields = serverPets.Split(new string[1] { "," }, StringSplitOptions.RemoveEmptyEntries);
+			for (int i = 0; i < fields.Length / 2; i++)
 			{
-				int key = Convert.ToInt32(array[i * 2]);
-				int value = Convert.ToInt32(array[i * 2 + 1]);
-				sortedDictionary.Add((PetEnum)key, value);
+				int key = Convert.ToInt32(fields[i * 2]);
+				int level = Convert.ToInt32(fields[i * 2 + 1]);
+				sortedDictionary.Add((PetEnum)key, level);
 			}
 		}
-		foreach (PetObj value in MyPets.Values)
+		foreach (PetObj myPet in MyPets.Values)
 		{
-			if (sortedDictionary.ContainsKey(value.petData.id))
+			if (sortedDictionary.ContainsKey(myPet.petData.id))
 			{
-				sortedDictionary[value.petData.id] = Math.Max(value.level, sortedDictionary[value.petData.id]);
+				sortedDictionary[myPet.petData.id] = Math.Max(myPet.level, sortedDictionary[myPet.petData.id]);
 			}
 			else
 			{
-				sortedDictionary.Add(value.petData.id, value.level);
+				sortedDictionary.Add(myPet.petData.id, myPet.level);
 			}
 		}
-		foreach (PetEnum key2 in sortedDictionary.Keys)
+		foreach (PetEnum petId in sortedDictionary.Keys)
 		{
-			text = text + (int)key2 + "," + sortedDictionary[key2] + ",";
+			result = result + (int)petId + "," + sortedDictionary[petId] + ",";
 		}
-		return text;
+		return result;
 	}
 
 	public PurchasedItem GetItemByPet(PetEnum petid)
@@ -350,12 +350,12 @@ public class PetManager : BaseManager
 		for (int i = PetEnum.Pet_Goat.ToInt(); i <= petData.id.ToInt(); i++)
 		{
 			PetEnum petid = (PetEnum)i;
-			PetData petData2 = PetsList.FirstOrDefault((PetData p) => p.id == petid);
-			if (petData2 != null && !MyPets.ContainsKey(petid) && petData2.openStage <= LocalUser.Current.FinishedStageCount)
+			PetData candidate = PetsList.FirstOrDefault((PetData p) => p.id == petid);
+			if (candidate != null && !MyPets.ContainsKey(petid) && candidate.openStage <= LocalUser.Current.FinishedStageCount)
 			{
 				PetObj petObj = new PetObj();
 				petObj.level = 1;
-				petObj.petData = petData2;
+				petObj.petData = candidate;
 				MyPets.Add(petid, petObj);
 				NewPets.Add(petid);
 			}
@@ -378,20 +378,20 @@ public class PetManager : BaseManager
 
 	public PetObj DrawHidenPet()
 	{
-		List<PetEnum> list = new List<PetEnum>();
+		List<PetEnum> weightedIds = new List<PetEnum>();
 		foreach (PetData item in PetsList.Where((PetData p) => p.weight > 0))
 		{
 			if (!MyPets.ContainsKey(item.id))
 			{
-				list.AddRange(m_weightsIds.Where((PetEnum p) => p == item.id));
+				weightedIds.AddRange(m_weightsIds.Where((PetEnum p) => p == item.id));
 			}
 		}
-		if (list.Count == 0)
+		if (weightedIds.Count == 0)
 		{
 			return null;
 		}
 		MyRandom myRandom = new MyRandom(DateTime.Now.Second);
-		PetEnum petEnum = list[myRandom.Next(0, list.Count)];
+		PetEnum petEnum = weightedIds[myRandom.Next(0, weightedIds.Count)];
 		PetObj petObj = new PetObj();
 		petObj.level = 1;
 		petObj.petData = PetsList[(int)petEnum - 1];
@@ -478,12 +478,12 @@ public class PetManager : BaseManager
 
 	private void SumPetLevel()
 	{
-		int num = 0;
+		int totalLevel = 0;
 		foreach (PetObj value in MyPets.Values)
 		{
-			num += value.level;
+			totalLevel += value.level;
 		}
-		LocalUser.Current.GameStatistics.PetTotalLevel = num;
+		LocalUser.Current.GameStatistics.PetTotalLevel = totalLevel;
 	}
 
 	public void GetLevelUpNeed(PetEnum pet, out int needGold, out int needPoint, out int basePoint)
@@ -494,20 +494,20 @@ public class PetManager : BaseManager
 		basePoint = 0;
 		if (MyPets.TryGetValue(pet, out value))
 		{
-			if (value.level >= 5)
+			if (value.level >= MAX_LEVEL)
 			{
 				return;
 			}
-			double num = value.petData.exps[value.level - 1];
-			basePoint = (int)num;
-			if (LocalUser.Current.PetPoint < num)
+			double needExp = value.petData.exps[value.level - 1];
+			basePoint = (int)needExp;
+			if (LocalUser.Current.PetPoint < needExp)
 			{
-				needPoint = (int)num - LocalUser.Current.PetPoint;
+				needPoint = (int)needExp - LocalUser.Current.PetPoint;
 				needGold = needPoint;
 			}
 			else
 			{
-				needPoint = (int)num;
+				needPoint = (int)needExp;
 				needGold = 0;
 			}
 		}
@@ -557,10 +557,10 @@ public class PetManager : BaseManager
 	{
 		if (!PetsUsedInChallenge.Contains(pet))
 		{
-			int num = PetsUsedInChallenge.FindIndex((PetEnum p) => p == PetEnum.None);
-			if (num != -1)
+			int emptySlot = PetsUsedInChallenge.FindIndex((PetEnum p) => p == PetEnum.None);
+			if (emptySlot != -1)
 			{
-				PetsUsedInChallenge[num] = pet;
+				PetsUsedInChallenge[emptySlot] = pet;
 				Save();
 			}
 		}
@@ -713,8 +713,7 @@ public class PetManager : BaseManager
 		PetObj value;
 		if (!MyPets.TryGetValue(pet, out value))
 		{
-			PetObj result = value;
-			return result;
+			return value;
 		}
 		return value;
 	}
@@ -744,102 +743,99 @@ public class PetManager : BaseManager
 		skillcurrent = string.Empty;
 		skillnext = string.Empty;
 		PetData petData = GetPetData(petid);
-		int num = 0;
-		int num2 = 1;
+		int curStep = 0;
+		int nextStep = 1;
 		PetObj petObj = GetPetObj(petid);
 		if (petObj != null)
 		{
-			num = Math.Max(0, petObj.level - 1);
-			num2 = num + 1;
+			curStep = Math.Max(0, petObj.level - 1);
+			nextStep = curStep + 1;
 		}
 		string petUnlockInfo = Localization.GetPetUnlockInfo(petid.ToInt());
 		petUnlockInfo = petUnlockInfo.Replace("@", "\n");
 		switch (petData.id)
 		{
 		case PetEnum.Pet_Goat:
-		{
-			int num3 = 1;
-			skillcurrent = string.Format(petUnlockInfo, num3 + num);
+			skillcurrent = string.Format(petUnlockInfo, 1 + curStep);
 			if (petObj == null)
 			{
 				skillnext = skillcurrent;
 			}
 			else
 			{
-				skillnext = string.Format(petUnlockInfo, num3 + num2);
+				skillnext = string.Format(petUnlockInfo, 1 + nextStep);
 			}
 			break;
-		}
 		case PetEnum.Pet_Bear:
 		case PetEnum.Pet_Octopus:
 		case PetEnum.Pet_Duck:
 		case PetEnum.Pet_Crocodile:
-			skillcurrent = string.Format(petUnlockInfo, petData.needPowerPoint - num * 20);
+			skillcurrent = string.Format(petUnlockInfo, petData.needPowerPoint - curStep * 20);
 			if (petObj == null)
 			{
 				skillnext = skillcurrent;
 			}
 			else
 			{
-				skillnext = string.Format(petUnlockInfo, petData.needPowerPoint - num2 * 20);
+				skillnext = string.Format(petUnlockInfo, petData.needPowerPoint - nextStep * 20);
 			}
 			break;
 		case PetEnum.Pet_Joke:
-			skillcurrent = string.Format(petUnlockInfo, 1 + num);
+			skillcurrent = string.Format(petUnlockInfo, 1 + curStep);
 			if (petObj == null)
 			{
 				skillnext = skillcurrent;
 			}
 			else
 			{
-				skillnext = string.Format(petUnlockInfo, 1 + num2);
+				skillnext = string.Format(petUnlockInfo, 1 + nextStep);
 			}
 			break;
 		case PetEnum.Pet_Rabbit:
-			skillcurrent = string.Format(petUnlockInfo, 1 + num);
+			skillcurrent = string.Format(petUnlockInfo, 1 + curStep);
 			if (petObj == null)
 			{
 				skillnext = skillcurrent;
 			}
 			else
 			{
-				skillnext = string.Format(petUnlockInfo, 1 + num2);
+				skillnext = string.Format(petUnlockInfo, 1 + nextStep);
 			}
 			break;
 		case PetEnum.Pet_Pirate:
-			skillcurrent = string.Format(petUnlockInfo, (0.1 + (double)num * 0.05).ToString("0%"));
+			skillcurrent = string.Format(petUnlockInfo, (0.1 + curStep * 0.05).ToString("0%"));
 			if (petObj == null)
 			{
 				skillnext = skillcurrent;
 			}
 			else
 			{
-				skillnext = string.Format(petUnlockInfo, (0.1 + (double)num2 * 0.05).ToString("0%"));
+				skillnext = string.Format(petUnlockInfo, (0.1 + nextStep * 0.05).ToString("0%"));
 			}
 			break;
 		case PetEnum.Pet_Anole1:
 		case PetEnum.Pet_Anole2:
 		case PetEnum.Pet_Anole3:
 		case PetEnum.Pet_Anole4:
-			skillcurrent = string.Format(petUnlockInfo, (0.1 + (double)num * 0.1).ToString("0%"));
+			skillcurrent = string.Format(petUnlockInfo, (0.1 + curStep * 0.1).ToString("0%"));
 			if (petObj == null)
 			{
 				skillnext = skillcurrent;
 			}
 			else
 			{
-				skillnext = string.Format(petUnlockInfo, (0.1 + (double)num2 * 0.1).ToString("0%"));
+				skillnext = string.Format(petUnlockInfo, (0.1 + nextStep * 0.1).ToString("0%"));
 			}
 			break;
 		case PetEnum.Pet_Anole5:
-			skillcurrent = string.Format(petUnlockInfo, (0.2 + (double)num * 0.2).ToString("0%"));
+			skillcurrent = string.Format(petUnlockInfo, (0.2 + curStep * 0.2).ToString("0%"));
 			if (petObj == null)
 			{
 				skillnext = skillcurrent;
 			}
 			else
 			{
-				skillnext = string.Format(petUnlockInfo, (0.2 + (double)num2 * 0.2).ToString("0%"));
+				skillnext = string.Format(petUnlockInfo, (0.2 + nextStep * 0.2).ToString("0%"));
 			}
 			break;
 		}
@@ -850,45 +846,45 @@ public class PetManager : BaseManager
 		skillcurrent = string.Empty;
 		skillnext = string.Empty;
 		PetData petData = GetPetData(petid);
-		int num = Math.Max(0, petlevel - 1);
-		int num2 = num + 1;
+		int curStep = Math.Max(0, petlevel - 1);
+		int nextStep = curStep + 1;
 		string petUnlockInfo = Localization.GetPetUnlockInfo(petid.ToInt());
 		petUnlockInfo = petUnlockInfo.Replace("@", "\n");
 		switch (petData.id)
 		{
 		case PetEnum.Pet_Goat:
-			skillcurrent = string.Format(petUnlockInfo, 1 + num);
-			skillnext = string.Format(petUnlockInfo, 1 + num2);
+			skillcurrent = string.Format(petUnlockInfo, 1 + curStep);
+			skillnext = string.Format(petUnlockInfo, 1 + nextStep);
 			break;
 		case PetEnum.Pet_Bear:
 		case PetEnum.Pet_Octopus:
 		case PetEnum.Pet_Duck:
 		case PetEnum.Pet_Crocodile:
-			skillcurrent = string.Format(petUnlockInfo, petData.needPowerPoint - num * 20);
-			skillnext = string.Format(petUnlockInfo, petData.needPowerPoint - num2 * 20);
+			skillcurrent = string.Format(petUnlockInfo, petData.needPowerPoint - curStep * 20);
+			skillnext = string.Format(petUnlockInfo, petData.needPowerPoint - nextStep * 20);
 			break;
 		case PetEnum.Pet_Joke:
-			skillcurrent = string.Format(petUnlockInfo, 1 + num);
-			skillnext = string.Format(petUnlockInfo, 1 + num2);
+			skillcurrent = string.Format(petUnlockInfo, 1 + curStep);
+			skillnext = string.Format(petUnlockInfo, 1 + nextStep);
 			break;
 		case PetEnum.Pet_Rabbit:
-			skillcurrent = string.Format(petUnlockInfo, 1 + num);
-			skillnext = string.Format(petUnlockInfo, 1 + num2);
+			skillcurrent = string.Format(petUnlockInfo, 1 + curStep);
+			skillnext = string.Format(petUnlockInfo, 1 + nextStep);
 			break;
 		case PetEnum.Pet_Pirate:
-			skillcurrent = string.Format(petUnlockInfo, (0.1 + (double)num * 0.05).ToString("0%"));
-			skillnext = string.Format(petUnlockInfo, (0.1 + (double)num2 * 0.05).ToString("0%"));
+			skillcurrent = string.Format(petUnlockInfo, (0.1 + curStep * 0.05).ToString("0%"));
+			skillnext = string.Format(petUnlockInfo, (0.1 + nextStep * 0.05).ToString("0%"));
 			break;
 		case PetEnum.Pet_Anole1:
 		case PetEnum.Pet_Anole2:
 		case PetEnum.Pet_Anole3:
 		case PetEnum.Pet_Anole4:
-			skillcurrent = string.Format(petUnlockInfo, (0.1 + (double)num * 0.1).ToString("0%"));
-			skillnext = string.Format(petUnlockInfo, (0.1 + (double)num2 * 0.1).ToString("0%"));
+			skillcurrent = string.Format(petUnlockInfo, (0.1 + curStep * 0.1).ToString("0%"));
+			skillnext = string.Format(petUnlockInfo, (0.1 + nextStep * 0.1).ToString("0%"));
 			break;
 		case PetEnum.Pet_Anole5:
-			skillcurrent = string.Format(petUnlockInfo, (0.2 + (double)num * 0.2).ToString("0%"));
-			skillnext = string.Format(petUnlockInfo, (0.2 + (double)num2 * 0.2).ToString("0%"));
+			skillcurrent = string.Format(petUnlockInfo, (0.2 + curStep * 0.2).ToString("0%"));
+			skillnext = string.Format(petUnlockInfo, (0.2 + nextStep * 0.2).ToString("0%"));
 			break;
 		}
 	}
@@ -957,7 +953,7 @@ public class PetManager : BaseManager
 		{
 			return false;
 		}
-		if (value.level >= 5)
+		if (value.level >= MAX_LEVEL)
 		{
 			return false;
 		}
