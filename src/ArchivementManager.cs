@@ -116,13 +116,13 @@ public class ArchivementManager : BaseManager
     /// </summary>
     public void InitArchivement()
     {
-        var str1 = (string) null;
+        var defaultStr = (string) null;
         var archivementContent = ResourceManager.Singleton.LoadTextFile("Archivement");
-        BaseApplication.BaseSingleton.RunAsync(() => { str1 = LoadLocalArchivementString(archivementContent); }, () =>
+        BaseApplication.BaseSingleton.RunAsync(() => { defaultStr = LoadLocalArchivementString(archivementContent); }, () =>
         {
-            if (!DB.HasKey("ArchivementData")) DB.SetString("ArchivementData", str1);
-            var str2 = DB.GetString("ArchivementData");
-            BaseApplication.BaseSingleton.RunAsync(() => { LoadLocalSave(str2); }, () => { ArchivementManager.isInitFinished = true; });
+            if (!DB.HasKey("ArchivementData")) DB.SetString("ArchivementData", defaultStr);
+            var savedStr = DB.GetString("ArchivementData");
+            BaseApplication.BaseSingleton.RunAsync(() => { LoadLocalSave(savedStr); }, () => { ArchivementManager.isInitFinished = true; });
         });
     }
 
@@ -134,66 +134,65 @@ public class ArchivementManager : BaseManager
     {
         using (var input = new StringReader(archivementContent))
         {
-            var str1 = input.ReadLine();
-            var str2 = string.Empty;
-            while (str1 != null)
+            var line = input.ReadLine();
+            var defaultStr = string.Empty;
+            while (line != null)
             {
                 // Any line that contains "//" anywhere is skipped, not only lines that start with
                 // it.
-                if (str1.Contains("//"))
+                if (line.Contains("//"))
                 {
-                    str1 = input.ReadLine();
+                    line = input.ReadLine();
                 }
-                else if (string.IsNullOrEmpty(str1))
+                else if (string.IsNullOrEmpty(line))
                 {
-                    str1 = input.ReadLine();
+                    line = input.ReadLine();
                 }
                 else
                 {
                     // Tabs and spaces both separate fields, and runs of them collapse, so no field
                     // can contain a space.
-                    var strArray = str1.Split(new[]
+                    var fields = line.Split(new[]
                     {
                         "\t",
                         " "
                     }, StringSplitOptions.RemoveEmptyEntries);
                     // Field 0 is never read. A kept line needs at least nine fields or the
                     // indexing below throws.
-                    if (strArray.Length > 0)
+                    if (fields.Length > 0)
                     {
                         var archivementData = new ArchivementData();
-                        archivementData.id = (ArchivementIDEnum) strArray[1].ToInt();
+                        archivementData.id = (ArchivementIDEnum) fields[1].ToInt();
                         // In offline mode these four achievements are left out entirely, so they
                         // appear in neither the list, the dictionary nor the save string.
                         if (GameEnviroment.Instance.OffLineMode && (archivementData.id == ArchivementIDEnum.StartChallengeCount || archivementData.id == ArchivementIDEnum.PassChallengeCount || archivementData.id == ArchivementIDEnum.SentimentCount || archivementData.id == ArchivementIDEnum.PetTotalLevelUp))
                         {
-                            str1 = input.ReadLine();
+                            line = input.ReadLine();
                             continue;
                         }
 
                         // Targets come from a comma list, so "10,50,100" gives three tiers with
                         // indexes 0 to 2. The last index is the finishing tier everywhere else in
                         // this class.
-                        archivementData.targets = strArray[2].Split(',').Select(TypeExtend.ToInt).ToList();
-                        archivementData.showProgress = strArray[3].ToInt() == 1;
-                        archivementData.rewards = CapsConfig.TranslateStrToRewards(strArray[4]);
-                        archivementData.targetImg = strArray[5];
-                        archivementData.type = (ArchivementType) strArray[6].ToInt();
-                        archivementData.order = strArray[7].ToInt();
-                        archivementData.Color = (TBlockColor) strArray[8].ToInt();
+                        archivementData.targets = fields[2].Split(',').Select(TypeExtend.ToInt).ToList();
+                        archivementData.showProgress = fields[3].ToInt() == 1;
+                        archivementData.rewards = CapsConfig.TranslateStrToRewards(fields[4]);
+                        archivementData.targetImg = fields[5];
+                        archivementData.type = (ArchivementType) fields[6].ToInt();
+                        archivementData.order = fields[7].ToInt();
+                        archivementData.Color = (TBlockColor) fields[8].ToInt();
                         ArchivementList.Add(archivementData);
                         // Dictionary.Add throws if two table lines share an id.
                         m_archivement.Add((int) archivementData.id, archivementData);
-                        if (str2.Length > 0) str2 += "/";
-                        var str3 = str2;
-                        str2 = str3 + (int) archivementData.id + "," + archivementData.currentProgress + "," + archivementData.getNum + "," + (int) archivementData.state;
+                        if (defaultStr.Length > 0) defaultStr += "/";
+                        defaultStr = defaultStr + (int) archivementData.id + "," + archivementData.currentProgress + "," + archivementData.getNum + "," + (int) archivementData.state;
                     }
 
-                    str1 = input.ReadLine();
+                    line = input.ReadLine();
                 }
             }
 
-            return str2;
+            return defaultStr;
         }
     }
 
@@ -205,14 +204,14 @@ public class ArchivementManager : BaseManager
     {
         if (!string.IsNullOrEmpty(archivementStr))
         {
-            var source = archivementStr.Split(new string[1] {"/"}, StringSplitOptions.RemoveEmptyEntries);
-            foreach (var str in source)
+            var entries = archivementStr.Split(new string[1] {"/"}, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var entry in entries)
             {
-                var strArray = str.Split(',');
+                var fields = entry.Split(',');
                 ArchivementData archivementData;
-                if (m_archivement.TryGetValue(strArray[0].ToInt(), out archivementData))
+                if (m_archivement.TryGetValue(fields[0].ToInt(), out archivementData))
                 {
-                    archivementData.currentProgress = strArray[1].ToInt();
+                    archivementData.currentProgress = fields[1].ToInt();
                     // If the saved progress is past the last tier, it is clamped and marked
                     // Finished. Example: 3 targets and a saved progress of 5 give progress 2,
                     // Finished.
@@ -223,25 +222,25 @@ public class ArchivementManager : BaseManager
                     }
                     else
                     {
-                        var state2 = (ArchivementState) strArray[3].ToInt();
+                        var savedState = (ArchivementState) fields[3].ToInt();
                         // A Finished state saved for a tier below the last is rolled back to
                         // Collecting. Otherwise the numerically larger of the saved and current
                         // state is kept.
-                        if (state2 == ArchivementState.Finished && archivementData.currentProgress != (archivementData.targets.Count - 1))
+                        if (savedState == ArchivementState.Finished && archivementData.currentProgress != (archivementData.targets.Count - 1))
                             archivementData.state = ArchivementState.Collecting;
                         else
-                            archivementData.state = (ArchivementState) Math.Max(strArray[3].ToInt(), ((int) archivementData.state));
+                            archivementData.state = (ArchivementState) Math.Max(fields[3].ToInt(), ((int) archivementData.state));
                     }
 
-                    archivementData.getNum = strArray[2].ToInt();
+                    archivementData.getNum = fields[2].ToInt();
                 }
             }
         }
 
         // Runs even when the save string is empty. The color map and the 53 stage slots exist only
         // after this, so calling the method a second time would add duplicates.
-        foreach (var archivementData1 in ArchivementList.Where(p => p.Color != TBlockColor.None))
-            m_colorToArchivement.Add((int) archivementData1.Color, archivementData1);
+        foreach (var colorArchivement in ArchivementList.Where(p => p.Color != TBlockColor.None))
+            m_colorToArchivement.Add((int) colorArchivement.Color, colorArchivement);
         for (var index = 1; index < 54; ++index) m_eatBlocksInStage.Add(0);
     }
 
@@ -253,40 +252,40 @@ public class ArchivementManager : BaseManager
     {
         if (!string.IsNullOrEmpty(dataStr))
         {
-            var strArray1 = dataStr.Split(new string[1] {"/"}, StringSplitOptions.RemoveEmptyEntries);
-            foreach (var str in strArray1)
+            var entries = dataStr.Split(new string[1] {"/"}, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var entry in entries)
             {
-                var strArray2 = str.Split(',');
+                var fields = entry.Split(',');
                 ArchivementData archivementData;
-                if (m_archivement.TryGetValue(strArray2[0].ToInt(), out archivementData))
+                if (m_archivement.TryGetValue(fields[0].ToInt(), out archivementData))
                 {
-                    var currentProgress2 = archivementData.currentProgress;
-                    var int2 = strArray2[1].ToInt();
-                    var state2 = (ArchivementState) strArray2[3].ToInt();
-                    var state1 = archivementData.state;
+                    var localProgress = archivementData.currentProgress;
+                    var serverProgress = fields[1].ToInt();
+                    var serverState = (ArchivementState) fields[3].ToInt();
+                    var localState = archivementData.state;
                     // On the same tier, differing states resolve to the larger numeric value, and
                     // matching states keep the larger getNum. Otherwise the state of whichever
                     // side is further ahead wins. Example: local 1/Collecting and server
                     // 2/CanGetReward give 2/CanGetReward.
-                    if (int2 == currentProgress2)
+                    if (serverProgress == localProgress)
                     {
-                        if (state2 != state1)
-                            archivementData.state = (ArchivementState) Math.Max(((int) state2), ((int) state1));
+                        if (serverState != localState)
+                            archivementData.state = (ArchivementState) Math.Max(((int) serverState), ((int) localState));
                         else
-                            archivementData.getNum = Math.Max(archivementData.getNum, strArray2[2].ToInt());
+                            archivementData.getNum = Math.Max(archivementData.getNum, fields[2].ToInt());
                     }
-                    else if (int2 > currentProgress2)
+                    else if (serverProgress > localProgress)
                     {
-                        archivementData.state = state2;
+                        archivementData.state = serverState;
                     }
                     else
                     {
-                        archivementData.state = state1;
+                        archivementData.state = localState;
                     }
 
                     // Progress never goes backwards, and anything beyond the last tier is clamped
                     // and finished, as on local load.
-                    archivementData.currentProgress = Math.Max(currentProgress2, int2);
+                    archivementData.currentProgress = Math.Max(localProgress, serverProgress);
                     if (archivementData.currentProgress > (archivementData.targets.Count - 1))
                     {
                         archivementData.currentProgress = (archivementData.targets.Count - 1);
@@ -322,9 +321,9 @@ public class ArchivementManager : BaseManager
         // raise no in-game notice.
         for (var index = 0; index < LocalUser.Current.GameStatistics.TotalEatSomeBlocks.Count; ++index)
         {
-            var num = index + 1;
+            var color = index + 1;
             ArchivementData archivementData = null;
-            m_colorToArchivement.TryGetValue(num, out archivementData);
+            m_colorToArchivement.TryGetValue(color, out archivementData);
             if (archivementData != null && (archivementData.getNum = LocalUser.Current.GameStatistics.TotalEatSomeBlocks[index]) >= archivementData.targets[archivementData.currentProgress] && archivementData.state == ArchivementState.Collecting)
             {
                 archivementData.state = ArchivementState.CanGetReward;
@@ -335,249 +334,249 @@ public class ArchivementManager : BaseManager
         // Each block below follows one pattern: look the id up, copy one statistic into getNum,
         // compare it with the current tier's target, and on reaching it mark the entry claimable,
         // post a notice and flag a save.
-        ArchivementData archivementData0 = null;
+        ArchivementData archivement = null;
         if (m_archivement.ContainsKey(0))
         {
-            archivementData0 = m_archivement[0];
-            archivementData0.getNum = LocalUser.Current.FinishedStageCount;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[0];
+            archivement.getNum = LocalUser.Current.FinishedStageCount;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(1))
         {
-            archivementData0 = m_archivement[1];
-            archivementData0.getNum = LocalUser.Current.TotalStar;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[1];
+            archivement.getNum = LocalUser.Current.TotalStar;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(2))
         {
-            archivementData0 = m_archivement[2];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.ContinuousLoginCount;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[2];
+            archivement.getNum = LocalUser.Current.GameStatistics.ContinuousLoginCount;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(14))
         {
-            archivementData0 = m_archivement[14];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.ChallengeStageFinished[5];
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[14];
+            archivement.getNum = LocalUser.Current.GameStatistics.ChallengeStageFinished[5];
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(16))
         {
-            archivementData0 = m_archivement[16];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.PetTotalLevel;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[16];
+            archivement.getNum = LocalUser.Current.GameStatistics.PetTotalLevel;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(15))
         {
-            archivementData0 = m_archivement[15];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.TotalSentiment;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[15];
+            archivement.getNum = LocalUser.Current.GameStatistics.TotalSentiment;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(13))
         {
-            archivementData0 = m_archivement[13];
+            archivement = m_archivement[13];
             // Sums every ChallengeStageFinished entry, where the block above read only element 5.
             var challengeStarts = LocalUser.Current.GameStatistics.ChallengeStageFinished;
-            archivementData0.getNum = 0;
-            for (var index = 0; index < challengeStarts.Count; ++index) archivementData0.getNum += challengeStarts[index];
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement.getNum = 0;
+            for (var index = 0; index < challengeStarts.Count; ++index) archivement.getNum += challengeStarts[index];
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(19))
         {
-            archivementData0 = m_archivement[19];
+            archivement = m_archivement[19];
             // Enumerable.Max needs StageScores to hold at least one element.
-            archivementData0.getNum = LocalUser.Current.StageScores.Max();
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement.getNum = LocalUser.Current.StageScores.Max();
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(20))
         {
-            archivementData0 = m_archivement[20];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.MaxCombo;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[20];
+            archivement.getNum = LocalUser.Current.GameStatistics.MaxCombo;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(17))
         {
-            archivementData0 = m_archivement[17];
+            archivement = m_archivement[17];
             // A boolean statistic becomes 0 or 1, so a target of 1 is reached once HasPayment is
             // true.
-            archivementData0.getNum = LocalUser.Current.GameStatistics.HasPayment ? 1 : 0;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement.getNum = LocalUser.Current.GameStatistics.HasPayment ? 1 : 0;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(18))
         {
-            archivementData0 = m_archivement[18];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.HasPayment ? 1 : 0;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[18];
+            archivement.getNum = LocalUser.Current.GameStatistics.HasPayment ? 1 : 0;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(21))
         {
-            archivementData0 = m_archivement[21];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.TotalCostGold;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[21];
+            archivement.getNum = LocalUser.Current.GameStatistics.TotalCostGold;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(29))
         {
-            archivementData0 = m_archivement[29];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.MaxUseHammerInGame;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[29];
+            archivement.getNum = LocalUser.Current.GameStatistics.MaxUseHammerInGame;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(27))
         {
-            archivementData0 = m_archivement[27];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatBottle;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[27];
+            archivement.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatBottle;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(25))
         {
-            archivementData0 = m_archivement[25];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatCage;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[25];
+            archivement.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatCage;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(24))
         {
-            archivementData0 = m_archivement[24];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatColorBomb;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[24];
+            archivement.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatColorBomb;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(23))
         {
-            archivementData0 = m_archivement[23];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatCream;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[23];
+            archivement.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatCream;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(22))
         {
-            archivementData0 = m_archivement[22];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatIce;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[22];
+            archivement.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatIce;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(26))
         {
-            archivementData0 = m_archivement[26];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatTimeBomb;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[26];
+            archivement.getNum = LocalUser.Current.GameStatistics.MaxOneStepEatTimeBomb;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
 
         if (m_archivement.ContainsKey(28))
         {
-            archivementData0 = m_archivement[28];
-            archivementData0.getNum = LocalUser.Current.GameStatistics.LeftZeroStepInGame;
-            if (archivementData0.getNum >= archivementData0.targets[archivementData0.currentProgress] && archivementData0.state == ArchivementState.Collecting)
+            archivement = m_archivement[28];
+            archivement.getNum = LocalUser.Current.GameStatistics.LeftZeroStepInGame;
+            if (archivement.getNum >= archivement.targets[archivement.currentProgress] && archivement.state == ArchivementState.Collecting)
             {
-                archivementData0.state = ArchivementState.CanGetReward;
-                InGameNoticeManager.Instance.AddAchivement(archivementData0);
+                archivement.state = ArchivementState.CanGetReward;
+                InGameNoticeManager.Instance.AddAchivement(archivement);
                 m_needUploadData = true;
             }
         }
@@ -671,27 +670,25 @@ public class ArchivementManager : BaseManager
     /// </summary>
     public void Save()
     {
-        var str = string.Empty;
+        var archivementStr = string.Empty;
         foreach (var archivementData in ArchivementList)
         {
-            if (str.Length > 0) str += "/";
-            var str2 = str;
-            str = str2 + (int) archivementData.id + "," + archivementData.currentProgress + "," + archivementData.getNum + "," + (int) archivementData.state;
+            if (archivementStr.Length > 0) archivementStr += "/";
+            archivementStr = archivementStr + (int) archivementData.id + "," + archivementData.currentProgress + "," + archivementData.getNum + "," + (int) archivementData.state;
         }
 
-        DB.SetString("ArchivementData", str);
+        DB.SetString("ArchivementData", archivementStr);
     }
 
     public string GetArchivementStr()
     {
-        var str = string.Empty;
+        var archivementStr = string.Empty;
         foreach (var archivementData in ArchivementList)
         {
-            if (str.Length > 0) str += "/";
-            var str2 = str;
-            str = str2 + (int) archivementData.id + "," + archivementData.currentProgress + "," + archivementData.getNum + "," + (int) archivementData.state;
+            if (archivementStr.Length > 0) archivementStr += "/";
+            archivementStr = archivementStr + (int) archivementData.id + "," + archivementData.currentProgress + "," + archivementData.getNum + "," + (int) archivementData.state;
         }
 
-        return str;
+        return archivementStr;
     }
 }
