@@ -53,12 +53,12 @@ public class UIChallengeRuleAndReward : UIWindow
 		this.GetChildComponent<UILabel>("Title").text = "奖励>".Replace(">", string.Empty);
 		this.GetChildComponent<Transform>("rule").gameObject.SetActive(false);
 		this.GetChildComponent<Transform>("reward").gameObject.SetActive(true);
-		bool flag = false;
-		int num = 0;
-		while (num < this.m_reward.Length)
+		bool rankMarked = false;
+		int index = 0;
+		while (index < this.m_reward.Length)
 		{
 			string spriteName = string.Empty;
-			if (num % 2 == 0)
+			if (index % 2 == 0)
 			{
 				spriteName = "bg-wt-ranklist_dark";
 			}
@@ -67,58 +67,58 @@ public class UIChallengeRuleAndReward : UIWindow
 				spriteName = string.Empty;
 			}
 			Transform transform;
-			if (this.m_list.Count <= num)
+			if (this.m_list.Count <= index)
 			{
-				if (num > 0)
+				if (index > 0)
 				{
-					Transform childComponent = this.GetChildComponent<Transform>("item1");
-					Transform transform2 = UnityEngine.Object.Instantiate<Transform>(childComponent);
-					transform2.parent = childComponent.parent;
-					transform2.localPosition = childComponent.localPosition;
-					transform2.localScale = childComponent.localScale;
+					Transform template = this.GetChildComponent<Transform>("item1");
+					Transform clone = UnityEngine.Object.Instantiate<Transform>(template);
+					clone.parent = template.parent;
+					clone.localPosition = template.localPosition;
+					clone.localScale = template.localScale;
 					if (GameEnviroment.Instance.CurSkin == SkinName.BillingCrush)
 					{
-						transform2.LocalPositionY(60f - 36f * (float)num);
+						clone.LocalPositionY(60f - 36f * index);
 					}
 					else
 					{
-						transform2.LocalPositionY(-20f - 32f * (float)num);
+						clone.LocalPositionY(-20f - 32f * index);
 					}
-					transform = transform2;
+					transform = clone;
 				}
 				else
 				{
-					transform = this.GetChildComponent<Transform>("item" + (num + 1));
+					transform = this.GetChildComponent<Transform>("item" + (index + 1));
 					if (GameEnviroment.Instance.CurSkin == SkinName.BillingCrush)
 					{
-						transform.LocalPositionY(60f - 36f * (float)num);
+						transform.LocalPositionY(60f - 36f * index);
 					}
 					else
 					{
-						transform.LocalPositionY(-20f - 32f * (float)num);
+						transform.LocalPositionY(-20f - 32f * index);
 					}
 				}
 				this.m_list.Add(transform);
 			}
 			else
 			{
-				transform = this.m_list[num];
+				transform = this.m_list[index];
 			}
-			int num2;
-			int num3;
-			int num4;
-			int num5;
-			int num6;
-			ChallengeManager.GetChallengeReward(RankManager.Singleton.CurrChallengeUserCount, this.m_reward[num], out num2, out num3, out num4, out num5, out num6);
-			UIToolkits.FindComponent<UILabel>(transform, "GoldTxt").text = num2.ToString();
-			UIToolkits.FindComponent<UILabel>(transform, "ReputationTxt").text = num3.ToString();
-			UIToolkits.FindComponent<UILabel>(transform, "PetPointTxt").text = num3.ToString();
+			int gold;
+			int reputation;
+			int nextRank;
+			int nextGold;
+			int nextReputation;
+			ChallengeManager.GetChallengeReward(RankManager.Singleton.CurrChallengeUserCount, this.m_reward[index], out gold, out reputation, out nextRank, out nextGold, out nextReputation);
+			UIToolkits.FindComponent<UILabel>(transform, "GoldTxt").text = gold.ToString();
+			UIToolkits.FindComponent<UILabel>(transform, "ReputationTxt").text = reputation.ToString();
+			UIToolkits.FindComponent<UILabel>(transform, "PetPointTxt").text = reputation.ToString();
 			UIToolkits.FindComponent<UISprite>(transform, "bg").spriteName = spriteName;
-			if (!flag)
+			if (!rankMarked)
 			{
-				if (RankManager.Singleton.MyRank <= this.m_reward[num] && RankManager.Singleton.MyRank > 0)
+				if (RankManager.Singleton.MyRank <= this.m_reward[index] && RankManager.Singleton.MyRank > 0)
 				{
-					flag = true;
+					rankMarked = true;
 					UIToolkits.FindComponent<UISprite>(transform, "select").gameObject.SetActive(true);
 				}
 				else
@@ -130,36 +130,36 @@ public class UIChallengeRuleAndReward : UIWindow
 			{
 				UIToolkits.FindComponent<UISprite>(transform, "select").gameObject.SetActive(false);
 			}
-			UILabel uilabel = UIToolkits.FindComponent<UILabel>(transform, "code");
-			if (num < 5)
+			UILabel codeLabel = UIToolkits.FindComponent<UILabel>(transform, "code");
+			if (index < 5)
 			{
-				uilabel.text = "No." + (num + 1);
+				codeLabel.text = "No." + (index + 1);
 			}
-			else if (num == 5)
+			else if (index == 5)
 			{
-				uilabel.text = "No.6~10";
+				codeLabel.text = "No.6~10";
 			}
-			else if (num == 6)
+			else if (index == 6)
 			{
-				uilabel.text = "No.11~20";
+				codeLabel.text = "No.11~20";
 			}
-			else if (num == 7)
+			else if (index == 7)
 			{
-				uilabel.text = "No.21~50";
+				codeLabel.text = "No.21~50";
 			}
-			else if (num == 8)
+			else if (index == 8)
 			{
-				uilabel.text = "No.51~100";
+				codeLabel.text = "No.51~100";
 			}
-			else if (num == 9)
+			else if (index == 9)
 			{
-				uilabel.text = "No.101~200";
+				codeLabel.text = "No.101~200";
 			}
-			else if (num == 10)
+			else if (index == 10)
 			{
-				uilabel.text = "No.>200";
+				codeLabel.text = "No.>200";
 			}
-			num++;
+			index++;
 		}
 	}
 
