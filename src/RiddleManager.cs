@@ -92,10 +92,10 @@ public class RiddleManager : BaseManager
     public static void ReadConfig()
     {
         m_datas.Clear();
-        string path = ResourceManager.Singleton.LoadTextFile("BoxStage");
-        if (path != string.Empty)
+        string content = ResourceManager.Singleton.LoadTextFile("BoxStage");
+        if (content != string.Empty)
         {
-            using (System.IO.StringReader reader = new System.IO.StringReader(path))
+            using (System.IO.StringReader reader = new System.IO.StringReader(content))
             {
                 var line = reader.ReadLine();
                 while (line != null)
@@ -144,10 +144,10 @@ public class RiddleManager : BaseManager
 
     private void ReadRuleConfig()
     {
-        string path = ResourceManager.Singleton.LoadTextFile("BoxStageRule");
-        if (path != string.Empty)
+        string content = ResourceManager.Singleton.LoadTextFile("BoxStageRule");
+        if (content != string.Empty)
         {
-            using (System.IO.StringReader reader = new System.IO.StringReader(path))
+            using (System.IO.StringReader reader = new System.IO.StringReader(content))
             {
                 var line = reader.ReadLine();
                 while (line != null)
@@ -530,8 +530,8 @@ public class RiddleManager : BaseManager
     {
         int count = GetCountDownLeftTime(CurStageNum);
         int hour = count / 3600;
-        int leftMin = count % 3600;
-        if (leftMin != 0)
+        int leftSec = count % 3600;
+        if (leftSec != 0)
         {
             hour += 1;
         }
@@ -624,13 +624,13 @@ public class RiddleManager : BaseManager
     // 能请求几个好友解锁宝箱
     public int GetHelpFriendCount()
     {
-        int num = 1;
+        int helpCount = 1;
         for (int i = 0; i < LocalUser.Current.RiddleRewardProgress[CurStageNum-1]; i++)
         {
-            num *= 2;
+            helpCount *= 2;
         }
         
-        return num;
+        return helpCount;
     }
 
     public RiddleRuleData GetCurrentRuleData()
@@ -742,9 +742,9 @@ public class RiddleManager : BaseManager
 
     private void AddAskedHelpFriends(int stageNum, string userId)
     {
-        int num = CurStageNum * 10;
-        num += LocalUser.Current.RiddleRewardProgress[CurStageNum - 1];
-        _AddAskedHelpFriends(num, userId);
+        int riddleBoxNum = CurStageNum * 10;
+        riddleBoxNum += LocalUser.Current.RiddleRewardProgress[CurStageNum - 1];
+        _AddAskedHelpFriends(riddleBoxNum, userId);
     }
 
     private void _AddAskedHelpFriends(int riddleBoxNum, string userId)
@@ -758,9 +758,9 @@ public class RiddleManager : BaseManager
 
     private void AddRecievedHelpFriends(int stageNum, string userId)
     {
-        int num = stageNum * 10;
-        num += LocalUser.Current.RiddleRewardProgress[stageNum - 1];   // 第几个宝箱
-        _AddRecievedHelpFriends(num, userId);
+        int riddleBoxNum = stageNum * 10;
+        riddleBoxNum += LocalUser.Current.RiddleRewardProgress[stageNum - 1];   // 第几个宝箱
+        _AddRecievedHelpFriends(riddleBoxNum, userId);
     }
     private void _AddRecievedHelpFriends(int riddleBoxNum, string userId)
     {
@@ -789,10 +789,10 @@ public class RiddleManager : BaseManager
         StringBuilder sb = new StringBuilder();
         foreach (var item in map)
         {
-            int num = item.Key;
+            int riddleBoxNum = item.Key;
             foreach (string userId in item.Value)
             {
-                sb.Append(num);
+                sb.Append(riddleBoxNum);
                 sb.Append("|");
                 sb.Append(userId);
                 sb.Append(",");
@@ -804,24 +804,24 @@ public class RiddleManager : BaseManager
     // 当前关卡的宝箱已经分享过的朋友
     public HashSet<string> GetAskedHelpFriends(int stageNum)
     {
-        int num = stageNum * 10;
-        num += LocalUser.Current.RiddleRewardProgress[stageNum - 1];
+        int riddleBoxNum = stageNum * 10;
+        riddleBoxNum += LocalUser.Current.RiddleRewardProgress[stageNum - 1];
 
-        if (m_askedHelpFriends.ContainsKey(num))
+        if (m_askedHelpFriends.ContainsKey(riddleBoxNum))
         {
-            return m_askedHelpFriends[num];
+            return m_askedHelpFriends[riddleBoxNum];
         }
         return new HashSet<string>();
     }
 
     public HashSet<string> GetRecievedHelpFriends(int stageNum)
     {
-        int num = stageNum * 10;
-        num += LocalUser.Current.RiddleRewardProgress[stageNum - 1];
+        int riddleBoxNum = stageNum * 10;
+        riddleBoxNum += LocalUser.Current.RiddleRewardProgress[stageNum - 1];
 
-        if (m_recievedHelpFriends.ContainsKey(num))
+        if (m_recievedHelpFriends.ContainsKey(riddleBoxNum))
         {
-            return m_recievedHelpFriends[num];
+            return m_recievedHelpFriends[riddleBoxNum];
         }
 
         return new HashSet<string>();
