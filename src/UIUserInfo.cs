@@ -150,34 +150,34 @@ public class UIUserInfo : UIWindow
 		{
 			BaseApplication.BaseSingleton.mCurGameState.PopUpSubWindow(UIWindowManager.Singleton.GetUIWindow<UIChangeName>());
 		});
-		int num = 0;
+		int index = 0;
 		// PetCard1 is the template. The first pet reuses it, and each further pet gets a clone
 		// under the same parent, at the same scale and start position, because RefreshPetList
 		// positions them later.
 		m_petcard = GetChildComponent<Transform>("PetCard1");
 		for (int i = 0; i < PetManager.Singleton.PetsList.Count; i++)
 		{
-			GameObject gameObject = null;
-			if (num == 0)
+			GameObject card = null;
+			if (index == 0)
 			{
-				gameObject = m_petcard.gameObject;
+				card = m_petcard.gameObject;
 			}
 			else
 			{
-				gameObject = UnityEngine.Object.Instantiate(m_petcard.gameObject);
-				gameObject.transform.parent = m_petcard.transform.parent;
-				gameObject.transform.localScale = m_petcard.transform.localScale;
-				gameObject.transform.localPosition = m_petcard.transform.localPosition;
+				card = UnityEngine.Object.Instantiate(m_petcard.gameObject);
+				card.transform.parent = m_petcard.transform.parent;
+				card.transform.localScale = m_petcard.transform.localScale;
+				card.transform.localPosition = m_petcard.transform.localPosition;
 			}
-			gameObject.GetComponent<UIButton>().normalSprite = "BlockNone";
-			m_petBtns.Add(gameObject.transform);
-			num++;
+			card.GetComponent<UIButton>().normalSprite = "BlockNone";
+			m_petBtns.Add(card.transform);
+			index++;
 		}
 		// Fills the pool with the local pets right away, so the window starts out showing the
 		// player's own pets.
 		RefreshPetList(PetManager.Singleton.MyPets);
-		num = 0;
-		Transform transform = GetChildComponent<Transform>("Head1");
+		index = 0;
+		Transform headTemplate = GetChildComponent<Transform>("Head1");
 		// Builds the 3 by 2 avatar grid from Head1, shifting each clone 85 units right per column
 		// and 85 down per row. For example, j=1, k=1 gives index 3, sprite "Head4", and an offset
 		// of (+85, -85).
@@ -185,28 +185,24 @@ public class UIUserInfo : UIWindow
 		{
 			for (int k = 0; k < 2; k++)
 			{
-				GameObject gameObject2 = null;
+				GameObject head = null;
 				if (j == 0 && k == 0)
 				{
-					gameObject2 = transform.gameObject;
+					head = headTemplate.gameObject;
 				}
 				else
 				{
-					gameObject2 = UnityEngine.Object.Instantiate(transform.gameObject);
-					gameObject2.transform.parent = transform.parent;
-					gameObject2.transform.localPosition = transform.localPosition;
-					gameObject2.transform.localScale = transform.localScale;
-					GameObject obj = gameObject2;
-					Vector3 localPosition = transform.localPosition;
-					obj.LocalPositionX(localPosition.x + (float)(k * 85));
-					GameObject obj2 = gameObject2;
-					Vector3 localPosition2 = transform.localPosition;
-					obj2.LocalPositionY(localPosition2.y - (float)(j * 85));
+					head = UnityEngine.Object.Instantiate(headTemplate.gameObject);
+					head.transform.parent = headTemplate.parent;
+					head.transform.localPosition = headTemplate.localPosition;
+					head.transform.localScale = headTemplate.localScale;
+					head.LocalPositionX(headTemplate.localPosition.x + k * 85);
+					head.LocalPositionY(headTemplate.localPosition.y - j * 85);
 				}
-				m_heads[num] = gameObject2.GetComponent<UIButton>();
-				m_heads[num].normalSprite = "Head" + (num + 1);
-				num++;
-				UIToolkits.AddChildComponentMouseClick(gameObject2, SelectHead);
+				m_heads[index] = head.GetComponent<UIButton>();
+				m_heads[index].normalSprite = "Head" + (index + 1);
+				index++;
+				UIToolkits.AddChildComponentMouseClick(head, SelectHead);
 			}
 		}
 	}
@@ -256,54 +252,46 @@ public class UIUserInfo : UIWindow
 	public void RefreshPetList(Dictionary<PetEnum, PetObj> petsMap)
 	{
 		m_scrollview.ResetPosition();
-		int num = 0;
+		int index = 0;
 		using (Dictionary<PetEnum, PetObj>.Enumerator enumerator = petsMap.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				KeyValuePair<PetEnum, PetObj> current = enumerator.Current;
-				GameObject gameObject = m_petBtns[num].gameObject;
-				gameObject.SetActive(value: true);
-				UILabel component = gameObject.transform.FindComponent<UILabel>("LevelTxt");
+				KeyValuePair<PetEnum, PetObj> entry = enumerator.Current;
+				GameObject card = m_petBtns[index].gameObject;
+				card.SetActive(value: true);
+				UILabel levelLabel = card.transform.FindComponent<UILabel>("LevelTxt");
 				if (petsMap.Count > 8)
 				{
-					Transform transform = gameObject.transform;
-					Vector3 localPosition = m_petcard.transform.localPosition;
-					transform.LocalPositionY(localPosition.y - (float)(num % 2) * 124f);
-					Transform transform2 = gameObject.transform;
-					Vector3 localPosition2 = m_petcard.transform.localPosition;
-					transform2.LocalPositionX(localPosition2.x + (float)(num / 2) * 108f);
+					card.transform.LocalPositionY(m_petcard.transform.localPosition.y - (index % 2) * 124f);
+					card.transform.LocalPositionX(m_petcard.transform.localPosition.x + (index / 2) * 108f);
 				}
 				else
 				{
-					Transform transform3 = gameObject.transform;
-					Vector3 localPosition3 = m_petcard.transform.localPosition;
-					transform3.LocalPositionY(localPosition3.y - (float)(num / 4) * 124f);
-					Transform transform4 = gameObject.transform;
-					Vector3 localPosition4 = m_petcard.transform.localPosition;
-					transform4.LocalPositionX(localPosition4.x + (float)(num % 4) * 108f);
+					card.transform.LocalPositionY(m_petcard.transform.localPosition.y - (index / 4) * 124f);
+					card.transform.LocalPositionX(m_petcard.transform.localPosition.x + (index % 4) * 108f);
 				}
-				PetData pet = current.Value.petData;
+				PetData pet = entry.Value.petData;
 				// The card sprite is "Block" plus the pet's enum number. Cards keep "BlockNone"
 				// from OnCreate until first used.
-				gameObject.GetComponent<UIButton>().normalSprite = "Block" + current.Key.ToInt();
-				component.text = "Lv" + current.Value.level;
-				UIToolkits.AddChildComponentMouseClick(gameObject, delegate
+				card.GetComponent<UIButton>().normalSprite = "Block" + entry.Key.ToInt();
+				levelLabel.text = "Lv" + entry.Value.level;
+				UIToolkits.AddChildComponentMouseClick(card, delegate
 				{
 					// Opening the pet list is allowed only on the player's own profile and while
 					// the challenge list is not visible.
 					if (string.IsNullOrEmpty(m_currendUserId) && !UIWindowManager.Singleton.IsVisible<UIChallengeList>())
 					{
 						GetChildComponent<UISprite>("PopDark").gameObject.SetActive(false);
-						UIPetList uIWindow = UIWindowManager.Singleton.GetUIWindow<UIPetList>();
-						uIWindow.SetShowPet(pet.id);
-						BaseApplication.BaseSingleton.mCurGameState.PopUpSubWindow(uIWindow);
+						UIPetList petList = UIWindowManager.Singleton.GetUIWindow<UIPetList>();
+						petList.SetShowPet(pet.id);
+						BaseApplication.BaseSingleton.mCurGameState.PopUpSubWindow(petList);
 					}
 				});
-				num++;
+				index++;
 			}
 		}
-		for (int i = num; i < m_petBtns.Count; i++)
+		for (int i = index; i < m_petBtns.Count; i++)
 		{
 			m_petBtns[i].gameObject.SetActive(value: false);
 		}
@@ -317,13 +305,12 @@ public class UIUserInfo : UIWindow
 	/// </summary>
 	private void SelectHead()
 	{
-		UIButton[] heads = m_heads;
-		foreach (UIButton uIButton in heads)
+		foreach (UIButton head in m_heads)
 		{
-			uIButton.isEnabled = true;
+			head.isEnabled = true;
 		}
-		int num = Array.IndexOf(m_heads, UIButton.current);
-		LocalUser.Current.LocalHead = (num + 1).ToString();
+		int headIndex = Array.IndexOf(m_heads, UIButton.current);
+		LocalUser.Current.LocalHead = (headIndex + 1).ToString();
 		DB.SetString("LocalHead", LocalUser.Current.LocalHead);
 		if (CloudLoginManager.Instance.ChangeHead(LocalUser.Current.LocalHead))
 		{
@@ -481,8 +468,7 @@ public class UIUserInfo : UIWindow
 	public override void OnUpdate()
 	{
 		base.OnUpdate();
-		bool isLogin = false;
-		isLogin = SocialLoginManager.Instance.HasLogined();
+		bool isLogin = SocialLoginManager.Instance.HasLogined();
 		// Once cloud login succeeds without a social login, the own profile's reputation and pet
 		// points are re-read from LocalUser a single time.
 		if (CloudLoginManager.Instance.CurrLoginState == KiiLoginState.LoginSuccess && !isLogin && string.IsNullOrEmpty(m_currendUserId) && !m_hasSyncPetPoint)
