@@ -17,19 +17,19 @@ public class UIDevelopControl : UIWindow
 		});
 		base.AddChildComponentMouseClick("OKBtn4", delegate
 		{
-			UIInput child = base.GetChildComponent<UIInput>("StageTxt1");
-			UIInput child2 = base.GetChildComponent<UIInput>("StarNum");
-			if (!string.IsNullOrEmpty(child.value) && !string.IsNullOrEmpty(child2.value))
+			UIInput stageInput = base.GetChildComponent<UIInput>("StageTxt1");
+			UIInput starInput = base.GetChildComponent<UIInput>("StarNum");
+			if (!string.IsNullOrEmpty(stageInput.value) && !string.IsNullOrEmpty(starInput.value))
 			{
-				int num = Math.Min(3, child2.value.ToInt());
-				int num2 = child.value.ToInt() - 1;
-				if (num2 <= 12)
+				int stars = Math.Min(3, starInput.value.ToInt());
+				int stage = stageInput.value.ToInt() - 1;
+				if (stage <= 12)
 				{
 					DB.SetInt("GiftGuidStage", 4);
 					DB.SetInt("GiftGuidProgress", 0);
 					DB.SetInt("GetGiftGuidReward", 0);
 				}
-				LocalUser.Current.FinishedStageCount = Math.Min(CapsConfig.TotalStageCount, num2);
+				LocalUser.Current.FinishedStageCount = Math.Min(CapsConfig.TotalStageCount, stage);
 				if (LocalUser.Current.FinishedStageCount == CapsConfig.TotalStageCount)
 				{
 					LocalUser.Current.StageAvailableCount = LocalUser.Current.FinishedStageCount;
@@ -38,13 +38,13 @@ public class UIDevelopControl : UIWindow
 				{
 					LocalUser.Current.StageAvailableCount = LocalUser.Current.FinishedStageCount + 1;
 				}
-				num2 = LocalUser.Current.StageAvailableCount;
+				stage = LocalUser.Current.StageAvailableCount;
 				for (int i = 0; i < CapsConfig.TotalStageCount; i++)
 				{
 					if (i < LocalUser.Current.FinishedStageCount)
 					{
 						LocalUser.Current.StageScores[i] = 99999;
-						LocalUser.Current.StageStars[i] = num;
+						LocalUser.Current.StageStars[i] = stars;
 					}
 					else
 					{
@@ -60,68 +60,68 @@ public class UIDevelopControl : UIWindow
 				GlobalVars.CurStageNum = LocalUser.Current.StageAvailableCount;
 				CloudLoginManager.Instance.CurrentUser.ClearCustomerData(false);
 				CloudLoginManager.Instance.UploadUserData(null, null);
-				int mapAreaIndex = MapController.Instance.GetMapAreaIndex(num2);
+				int mapAreaIndex = MapController.Instance.GetMapAreaIndex(stage);
 				ArchivementManager.Instance.RefreshArchivement();
 				MapController.Instance.ChangeMapArea(mapAreaIndex, true);
-				MapController.Instance.MoveToStage(num2, null);
-				child.value = string.Empty;
+				MapController.Instance.MoveToStage(stage, null);
+				stageInput.value = string.Empty;
 				LoginState.Instance.ClosePopUpWindow(true, false);
 			}
 		});
 		base.AddChildComponentMouseClick("OKBtn1", delegate
 		{
-			UIInput child = base.GetChildComponent<UIInput>("StageTxt");
-			if (!string.IsNullOrEmpty(child.value))
+			UIInput areaInput = base.GetChildComponent<UIInput>("StageTxt");
+			if (!string.IsNullOrEmpty(areaInput.value))
 			{
-				int num = child.value.ToInt();
-				if (num <= 1)
+				int mapArea = areaInput.value.ToInt();
+				if (mapArea <= 1)
 				{
-					num = 1;
+					mapArea = 1;
 				}
-				int num2 = CapsConfig.TotalStageCount / 40;
-				if (num2 < num)
+				int mapAreaCount = CapsConfig.TotalStageCount / 40;
+				if (mapAreaCount < mapArea)
 				{
-					num = num2;
+					mapArea = mapAreaCount;
 				}
-				MapController.Instance.ChangeMapArea(num - 1, true);
-				MapController.Instance.MoveToStage((num - 1) * 40 + 1, null);
+				MapController.Instance.ChangeMapArea(mapArea - 1, true);
+				MapController.Instance.MoveToStage((mapArea - 1) * 40 + 1, null);
 			}
 		});
 		base.AddChildComponentMouseClick("OKBtn2", delegate
 		{
-			UIInput child = base.GetChildComponent<UIInput>("GoldTxt");
-			if (!string.IsNullOrEmpty(child.value))
+			UIInput input = base.GetChildComponent<UIInput>("GoldTxt");
+			if (!string.IsNullOrEmpty(input.value))
 			{
-				PaymentManager.GetInstance().AddCoins(child.value.ToInt(), true);
-				child.value = string.Empty;
+				PaymentManager.GetInstance().AddCoins(input.value.ToInt(), true);
+				input.value = string.Empty;
 			}
 		});
 		base.AddChildComponentMouseClick("OKBtn3", delegate
 		{
-			UIInput child = base.GetChildComponent<UIInput>("PetPointTxt");
-			if (!string.IsNullOrEmpty(child.value))
+			UIInput input = base.GetChildComponent<UIInput>("PetPointTxt");
+			if (!string.IsNullOrEmpty(input.value))
 			{
-				PetManager.Singleton.AddPetPoint(child.value.ToInt());
-				child.value = string.Empty;
+				PetManager.Singleton.AddPetPoint(input.value.ToInt());
+				input.value = string.Empty;
 			}
 		});
 		base.AddChildComponentMouseClick("OKBtn5", delegate
 		{
-			UIInput child = base.GetChildComponent<UIInput>("HardScoreTxt");
-			if (!string.IsNullOrEmpty(child.value))
+			UIInput input = base.GetChildComponent<UIInput>("HardScoreTxt");
+			if (!string.IsNullOrEmpty(input.value))
 			{
-				LocalUser.Current.HardScore = child.value.ToInt();
+				LocalUser.Current.HardScore = input.value.ToInt();
 				DB.SetFloat("HardScore", LocalUser.Current.HardScore);
-				child.value = string.Empty;
+				input.value = string.Empty;
 			}
 		});
 		base.AddChildComponentMouseClick("OKBtn6", delegate
 		{
-			UIInput child = base.GetChildComponent<UIInput>("AdSpaceTxt");
-			if (!string.IsNullOrEmpty(child.value))
+			UIInput input = base.GetChildComponent<UIInput>("AdSpaceTxt");
+			if (!string.IsNullOrEmpty(input.value))
 			{
-				GlobalVars.ShowFullScreenADInterval = child.value.ToInt();
-				child.value = string.Empty;
+				GlobalVars.ShowFullScreenADInterval = input.value.ToInt();
+				input.value = string.Empty;
 			}
 		});
 		base.AddChildComponentMouseClick("TestABtn", delegate
@@ -156,9 +156,9 @@ public class UIDevelopControl : UIWindow
 		});
 		base.AddChildComponentMouseClick("OKBtn7", delegate
 		{
-			UIInput child = base.GetChildComponent<UIInput>("MissionTxt");
-			int @event = child.value.ToInt();
-			MissionManager.Instance.ChangeMission(@event);
+			UIInput input = base.GetChildComponent<UIInput>("MissionTxt");
+			int missionId = input.value.ToInt();
+			MissionManager.Instance.ChangeMission(missionId);
 		});
 		base.AddChildComponentMouseClick("ClearDataBtn", delegate
 		{
@@ -177,9 +177,9 @@ public class UIDevelopControl : UIWindow
 		});
 		base.AddChildComponentMouseClick("OKBtn8", delegate
 		{
-			UIInput child = base.GetChildComponent<UIInput>("ChallengeDay");
+			UIInput input = base.GetChildComponent<UIInput>("ChallengeDay");
 			DateTime dateTime = DateTime.MinValue;
-			if (DateTime.TryParse(child.value, out dateTime))
+			if (DateTime.TryParse(input.value, out dateTime))
 			{
 				Debug.Log(ChallengeManager.GetChallengeStageStr(dateTime));
 			}
@@ -198,8 +198,8 @@ public class UIDevelopControl : UIWindow
 		});
 		base.AddChildComponentMouseClick("SetOrganic", delegate
 		{
-			int @int = DB.GetInt("organic");
-			if (@int == 1)
+			int organic = DB.GetInt("organic");
+			if (organic == 1)
 			{
 				DB.SetInt("organic", 0);
 			}
@@ -207,8 +207,8 @@ public class UIDevelopControl : UIWindow
 			{
 				DB.SetInt("organic", 1);
 			}
-			@int = DB.GetInt("organic");
-			if (@int == 1)
+			organic = DB.GetInt("organic");
+			if (organic == 1)
 			{
 				base.GetChildComponent<UIButton>("SetOrganic").normalSprite = "switch-on";
 			}
@@ -238,8 +238,8 @@ public class UIDevelopControl : UIWindow
 		{
 			base.GetChildComponent<UIButton>("OpenAutoJumpBtn").normalSprite = "switch-off";
 		}
-		int @int = DB.GetInt("organic");
-		if (@int == 1)
+		int organic = DB.GetInt("organic");
+		if (organic == 1)
 		{
 			base.GetChildComponent<UIButton>("SetOrganic").normalSprite = "switch-on";
 		}
