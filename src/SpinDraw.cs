@@ -25,39 +25,39 @@ public class SpinDraw
 				}
 			});
 		}
-		Transform transform = this.m_wheel.Find("Fan");
+		Transform fanTemplate = this.m_wheel.Find("Fan");
 		for (int i = 0; i < 12; i++)
 		{
-			Transform transform2 = transform;
+			Transform fan = fanTemplate;
 			if (i != 0)
 			{
-				GameObject gameObject = Object.Instantiate<GameObject>(transform.gameObject);
-				gameObject.transform.parent = transform.parent;
-				gameObject.transform.localPosition = Vector3.zero;
-				gameObject.transform.localScale = Vector3.one;
-				transform2 = gameObject.transform;
+				GameObject clone = Object.Instantiate<GameObject>(fanTemplate.gameObject);
+				clone.transform.parent = fanTemplate.parent;
+				clone.transform.localPosition = Vector3.zero;
+				clone.transform.localScale = Vector3.one;
+				fan = clone.transform;
 			}
-			transform2.localRotation = Quaternion.Euler(new Vector3(0f, 0f, (float)(180 + 30 * i)));
-			UISprite uisprite = UI_Extensions.FindChild<UISprite>(transform2, "BG");
+			fan.localRotation = Quaternion.Euler(new Vector3(0f, 0f, 180 + 30 * i));
+			UISprite bg = UI_Extensions.FindChild<UISprite>(fan, "BG");
 			if (i < this.rewards.Count && this.rewards[i].isGoldBoard)
 			{
-				uisprite.spriteName = "ActivityFan3";
+				bg.spriteName = "ActivityFan3";
 			}
 			else
 			{
-				uisprite.spriteName = ((i % 2 == 0) ? "ActivityFan1" : "ActivityFan2");
+				bg.spriteName = ((i % 2 == 0) ? "ActivityFan1" : "ActivityFan2");
 			}
-			Transform transform3 = transform2.Find("Item");
+			Transform item = fan.Find("Item");
 			if (i < this.rewards.Count)
 			{
-				transform3.gameObject.SetActive(true);
-				this.RefreshItem(transform3, this.rewards[i]);
+				item.gameObject.SetActive(true);
+				this.RefreshItem(item, this.rewards[i]);
 			}
 			else
 			{
-				transform3.gameObject.SetActive(false);
+				item.gameObject.SetActive(false);
 			}
-			this.m_itemNums.Add(UI_Extensions.FindChild<UILabel>(transform3, "Count"));
+			this.m_itemNums.Add(UI_Extensions.FindChild<UILabel>(item, "Count"));
 		}
 	}
 
@@ -78,39 +78,39 @@ public class SpinDraw
 		{
 			this.RefreshIcon(icon, name, reward);
 		}
-		UILabel uilabel = UI_Extensions.FindChild<UILabel>(trans, "Count");
-		Transform transform = trans.Find("LimitTimeImg");
+		UILabel countLabel = UI_Extensions.FindChild<UILabel>(trans, "Count");
+		Transform limitTimeImg = trans.Find("LimitTimeImg");
 		if (reward.rewards != null && reward.rewards.Items.Count > 0)
 		{
-			uilabel.gameObject.SetActive(reward.rewards.Items[0].Type != GameRewardType.Gift);
+			countLabel.gameObject.SetActive(reward.rewards.Items[0].Type != GameRewardType.Gift);
 			if (reward.rewards.Items[0].ItemId == PurchasedItem.Item_InfiniteHeart || reward.rewards.Items[0].ItemId == PurchasedItem.ItemPreGame_AddEatColor)
 			{
-				transform.gameObject.SetActive(false);
+				limitTimeImg.gameObject.SetActive(false);
 			}
 			else
 			{
-				transform.gameObject.SetActive(reward.rewards.Items[0].TimeLimit > 0);
+				limitTimeImg.gameObject.SetActive(reward.rewards.Items[0].TimeLimit > 0);
 			}
 			if (reward.rewards.Items[0].TimeLimit > 0)
 			{
 				if (reward.rewards.Items[0].TimeLimit > 5)
 				{
-					uilabel.text = "0:" + reward.rewards.Items[0].TimeLimit;
+					countLabel.text = "0:" + reward.rewards.Items[0].TimeLimit;
 				}
 				else
 				{
-					uilabel.text = reward.rewards.Items[0].TimeLimit + ":00";
+					countLabel.text = reward.rewards.Items[0].TimeLimit + ":00";
 				}
 			}
 			else
 			{
-				uilabel.text = "x" + (reward.rewards.Items[0].Value * this.drawMultipleTime).ToString();
+				countLabel.text = "x" + (reward.rewards.Items[0].Value * this.drawMultipleTime).ToString();
 			}
 		}
 		else
 		{
-			uilabel.gameObject.SetActive(false);
-			transform.gameObject.SetActive(false);
+			countLabel.gameObject.SetActive(false);
+			limitTimeImg.gameObject.SetActive(false);
 		}
 	}
 
@@ -178,8 +178,8 @@ public class SpinDraw
 	{
 		this.rewardTrans.gameObject.SetActive(true);
 		this.randReward = this.rewards[this.m_rewardIndex];
-		Transform transform = this.rewardTrans.Find("Item");
-		this.RefreshItem(transform, this.randReward);
+		Transform item = this.rewardTrans.Find("Item");
+		this.RefreshItem(item, this.randReward);
 		this.m_bgAnim["lucklightcelebrate"].time = 0f;
 		this.m_bgAnim.Sample();
 		this.m_bgAnim.Play("lucklightcelebrate");
@@ -239,9 +239,9 @@ public class SpinDraw
 			}
 			else if (this.m_curTime > this.m_beginAccelerateTime)
 			{
-				float num = this.m_curTime + Time.deltaTime - this.m_beginAccelerateTime;
-				float num2 = this.startSpeed * num + this.a * num * num / 2f;
-				this.m_curRotate = this.m_accelerateRotate + num2;
+				float elapsed = this.m_curTime + Time.deltaTime - this.m_beginAccelerateTime;
+				float distance = this.startSpeed * elapsed + this.a * elapsed * elapsed / 2f;
+				this.m_curRotate = this.m_accelerateRotate + distance;
 			}
 			else if (this.m_curTime + Time.deltaTime > this.m_beginAccelerateTime)
 			{
@@ -273,7 +273,7 @@ public class SpinDraw
 		this.spinTrans.gameObject.SetActive(true);
 		if (this.m_drawTotalCount <= 5)
 		{
-			this.a = CustomConfig.LuckyDrawAccelerate - (float)(30 * this.m_drawTotalCount);
+			this.a = CustomConfig.LuckyDrawAccelerate - 30 * this.m_drawTotalCount;
 		}
 		else
 		{
@@ -284,12 +284,12 @@ public class SpinDraw
 		this.m_curRotate = 0f;
 		this.isRotating = true;
 		this.m_rewardIndex = rewardIndex;
-		this.m_endRotate = (float)(1080 - (12 - this.m_rewardIndex) * 30);
-		float num = Mathf.Abs(this.startSpeed / this.a);
-		float num2 = this.startSpeed * num + this.a * num * num / 2f;
-		this.m_accelerateRotate = this.m_endRotate - num2;
+		this.m_endRotate = 1080 - (12 - this.m_rewardIndex) * 30;
+		float decelTime = Mathf.Abs(this.startSpeed / this.a);
+		float decelDistance = this.startSpeed * decelTime + this.a * decelTime * decelTime / 2f;
+		this.m_accelerateRotate = this.m_endRotate - decelDistance;
 		this.m_beginAccelerateTime = this.m_accelerateRotate / this.startSpeed;
-		this.m_endTime = num + this.m_beginAccelerateTime;
+		this.m_endTime = decelTime + this.m_beginAccelerateTime;
 		this.m_bgAnim["lucklightrotate"].time = 0f;
 		this.m_bgAnim.Sample();
 		this.m_bgAnim.Play("lucklightrotate");
