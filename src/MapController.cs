@@ -431,8 +431,8 @@ public class MapController {
 
 	public void TryMoveToArrivedStage()
 	{
-		int indexStage = GetMapAreaIndex (LocalUser.Current.StageAvailableCount);
-		if (indexStage == m_curMapIndex) {
+		int areaIndex = GetMapAreaIndex (LocalUser.Current.StageAvailableCount);
+		if (areaIndex == m_curMapIndex) {
 			MoveToStage (LocalUser.Current.StageAvailableCount);
 		}
 	}
@@ -1605,10 +1605,10 @@ public class MapController {
         }
     }
 
-	string GetStrDes(string index)
+	string GetStrDes(string describe)
 	{
 		string str = string.Empty;
-		switch (index) {
+		switch (describe) {
 		case "RewardDescribeMission":
 			{
 				str = "解锁[bd8d8d]甜蜜任务[-]";
@@ -1867,8 +1867,8 @@ public class MapController {
             }
 			return;
         }
-        var frinedList = CloudLoginManager.Instance.CurrentUser.Friends.Where(p => p.AvailabeStage == stage).ToList();
-        if (frinedList.Count == 0)
+        var friendList = CloudLoginManager.Instance.CurrentUser.Friends.Where(p => p.AvailabeStage == stage).ToList();
+        if (friendList.Count == 0)
         {
             if (m_SocialHeadsMap.ContainsKey(stage))
             {
@@ -1877,8 +1877,7 @@ public class MapController {
             return;
         }
 
-        var pos = Vector3.zero;
-        pos = m_mapStages[GetIndexFromStageNum(stage)].position;
+        var pos = m_mapStages[GetIndexFromStageNum(stage)].position;
 
 		Transform stageObj;
 		if (m_SocialHeadsMap.ContainsKey (stage)) {
@@ -1894,15 +1893,15 @@ public class MapController {
         stageObj.gameObject.SetActive(true);
         stageObj.position = pos;
         stageObj.localPosition = new Vector3(stageObj.localPosition.x + HeadXOffset, stageObj.localPosition.y + HeadYOffset, stageObj.localPosition.z  + HeadZOffset);
-        var _max = frinedList.Count <= 9 ? frinedList.Count : 9;
+        var _max = friendList.Count <= 9 ? friendList.Count : 9;
         for (int i = 0; i < 9; ++i)
         {
             var socialHeads = UIToolkits.FindComponent<Transform>(stageObj, "SocialHead"+ i);
             if (i < _max)
             {
-                var frindData = frinedList[i];
+                var friendData = friendList[i];
                 socialHeads.LocalPositionX(UIToolkits.FindComponent<Transform>(m_socialHeadItem, "SocialHead" + i).localPosition.x + i * 0.3f);
-                TransformDataManager.Instance.SetTransData(socialHeads, frindData);
+                TransformDataManager.Instance.SetTransData(socialHeads, friendData);
 
                 socialHeads.gameObject.SetActive(true);
                 var meshObj = UIToolkits.FindComponent<Transform>(socialHeads, "SocialHead3d");
@@ -1911,11 +1910,11 @@ public class MapController {
 
                 var netImg = meshObj.GetComponent<Renderer>();
                 int _indexOfMap = CurrentMapIndex;
-                if (!string.IsNullOrEmpty(frindData.HeadUrl) && frindData.HeadUrl.Contains("http"))
+                if (!string.IsNullOrEmpty(friendData.HeadUrl) && friendData.HeadUrl.Contains("http"))
                 {
                     meshObj.gameObject.SetActive(true);
                     loadingObj.gameObject.SetActive(true);
-                    CloudLoginManager.Instance.DownLoadHead(frindData.HeadUrl, (Texture2D img) =>
+                    CloudLoginManager.Instance.DownLoadHead(friendData.HeadUrl, (Texture2D img) =>
                     {
                         if (_indexOfMap == CurrentMapIndex)
                         {
@@ -1929,9 +1928,9 @@ public class MapController {
                     if(headMeshAtlas != null)
                     {
                         headMeshAtlas.gameObject.SetActive(true);
-                        if (!string.IsNullOrEmpty(frindData.HeadUrl))
+                        if (!string.IsNullOrEmpty(friendData.HeadUrl))
                         {
-                            headMeshAtlas.spriteName = "Head" + frindData.HeadUrl;
+                            headMeshAtlas.spriteName = "Head" + friendData.HeadUrl;
                         }
                         else
                         {
