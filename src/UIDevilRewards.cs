@@ -35,8 +35,8 @@ public class UIDevilRewards : UIWindow
 		this.m_nextLevelBtn.isEnabled = true;
 		this.m_closeBtn.gameObject.SetActive(false);
 		this.m_hardStage = CapsConfig.GetHardStage(18);
-		int num = Math.Max(this.m_hardStage.Rewards.Items.Count, this.m_rewards.Count);
-		for (int i = 0; i < num; i++)
+		int slotCount = Math.Max(this.m_hardStage.Rewards.Items.Count, this.m_rewards.Count);
+		for (int i = 0; i < slotCount; i++)
 		{
 			if (i < this.m_rewards.Count && i < this.m_hardStage.Rewards.Items.Count)
 			{
@@ -44,14 +44,14 @@ public class UIDevilRewards : UIWindow
 				UIMission.RefreshReward(this.m_rewards[i], this.m_hardStage.Rewards.Items[i]);
 				if (this.m_hardStage.Rewards.Items[i].Type == GameRewardType.Item)
 				{
-					UILabel child = this.m_rewards[i].FindComponent<UILabel>("ItemName");
-					string text = Localization.GetItemName(TypeExtend.ToInt(this.m_hardStage.Rewards.Items[i].ItemId));
-					child.text = text;
+					UILabel nameLabel = this.m_rewards[i].FindComponent<UILabel>("ItemName");
+					string itemName = Localization.GetItemName(TypeExtend.ToInt(this.m_hardStage.Rewards.Items[i].ItemId));
+					nameLabel.text = itemName;
 				}
 				else if (this.m_hardStage.Rewards.Items[i].Type == GameRewardType.Gold)
 				{
-					UILabel child2 = this.m_rewards[i].FindComponent<UILabel>("ItemName");
-					child2.text = "金币";
+					UILabel nameLabel = this.m_rewards[i].FindComponent<UILabel>("ItemName");
+					nameLabel.text = "金币";
 				}
 			}
 			else if (this.m_rewards.Count > i)
@@ -105,26 +105,26 @@ public class UIDevilRewards : UIWindow
 		this.m_CPWhenGetReward = 0;
 		foreach (GameRewards.RewardValue rewardValue in reward.Items)
 		{
-			GameRewards.RewardValue m_v = rewardValue;
+			GameRewards.RewardValue capturedValue = rewardValue;
 			if (rewardValue.Type == GameRewardType.Gold)
 			{
-				this.m_goldWhenGetReward += m_v.Value;
+				this.m_goldWhenGetReward += capturedValue.Value;
 				Timer.AddDelayFunc(1f, delegate()
 				{
-					PaymentManager.GetInstance().AddCoins(m_v.Value, true);
+					PaymentManager.GetInstance().AddCoins(capturedValue.Value, true);
 				});
 			}
 			else if (rewardValue.Type == GameRewardType.PetPoint)
 			{
-				this.m_CPWhenGetReward += m_v.Value;
+				this.m_CPWhenGetReward += capturedValue.Value;
 				Timer.AddDelayFunc(1f, delegate()
 				{
-					PetManager.Singleton.AddPetPoint(m_v.Value);
+					PetManager.Singleton.AddPetPoint(capturedValue.Value);
 				});
 			}
 			else if (rewardValue.Type == GameRewardType.Item)
 			{
-				GameUserItemManager.Instance.AddItem(rewardValue.ItemId, m_v.Value, rewardValue.TimeLimit);
+				GameUserItemManager.Instance.AddItem(rewardValue.ItemId, capturedValue.Value, rewardValue.TimeLimit);
 			}
 		}
 	}
@@ -178,19 +178,19 @@ public class UIDevilRewards : UIWindow
 	{
 		this.m_nextLevelBtn.isEnabled = false;
 		this.m_doubleBtn.isEnabled = false;
-		bool flag = false;
+		bool hasItemFly = false;
 		this.GetRewards(this.m_hardStage.Rewards);
 		for (int i = 0; i < this.m_rewards.Count && i < this.m_hardStage.Rewards.Items.Count; i++)
 		{
 			if (this.m_hardStage.Rewards.Items[i].Type == GameRewardType.Item)
 			{
 				Action onFinished = null;
-				if (!flag)
+				if (!hasItemFly)
 				{
 					onFinished = new Action(this.RefreshVideoBtn);
 				}
 				HudManager.Instance.PlayFlyItem(this.m_hardStage.Rewards.Items[i].ItemId, this.m_rewards[i], this.m_hardStage.Rewards.Items[i].Value, onFinished);
-				flag = true;
+				hasItemFly = true;
 			}
 			else if (this.m_hardStage.Rewards.Items[i].Type == GameRewardType.PetPoint)
 			{
@@ -201,7 +201,7 @@ public class UIDevilRewards : UIWindow
 				HudManager.Instance.PlayFlyEffect(HudFlyEffect.Gold, this.m_rewards[i], this.m_goldWhenGetReward);
 			}
 		}
-		if (!flag)
+		if (!hasItemFly)
 		{
 			Timer.AddDelayFunc(1.5f, delegate()
 			{
