@@ -12,8 +12,8 @@ internal struct ShowingNumberEffect
 
     public void Init(GameObject numInstance)
     {
-        GameObject obj2 = UnityEngine.Object.Instantiate(numInstance) as GameObject;
-        this.trans = obj2.transform;
+        GameObject clone = UnityEngine.Object.Instantiate(numInstance) as GameObject;
+        this.trans = clone.transform;
         this.trans.parent = numInstance.transform.parent;
         this.trans.localScale = numInstance.transform.localScale;
         this.label = this.trans.GetComponent<UILabel>();
@@ -58,8 +58,8 @@ internal struct ShowingNumberEffect
                 break;
         }
         this.trans.gameObject.SetActive(true);
-        this.tweenPos.from = new Vector3((float) x, (float) -y);
-        this.tweenPos.to = new Vector3((float) x, (float) -(y - 30));
+        this.tweenPos.from = new Vector3(x, -y);
+        this.tweenPos.to = new Vector3(x, -(y - 30));
         this.tweenPos.ResetToBeginning();
         this.tweenAlpha.ResetToBeginning();
         this.tweenScale.ResetToBeginning();
@@ -67,7 +67,7 @@ internal struct ShowingNumberEffect
         this.tweenAlpha.Play(true);
         this.tweenScale.Play(true);
         this.label.text = num.ToString();
-        this.trans.localPosition = new Vector3((float) x, (float) -y, -120f);
+        this.trans.localPosition = new Vector3(x, -y, -120f);
         this.startTime = Timer.millisecondNow();
     }
 
