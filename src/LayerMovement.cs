@@ -18,13 +18,13 @@ public class LayerMovement : MonoBehaviour
 
 	private void Update()
 	{
-		float num = base.transform.localPosition.x + speed * UIPassOthers.SceneMoveSpeed * Time.deltaTime;
-		if (num < EndX)
+		float x = base.transform.localPosition.x + speed * UIPassOthers.SceneMoveSpeed * Time.deltaTime;
+		if (x < EndX)
 		{
 			// For example, with EndX at -510, a step to -515 overshoots by 5 and lands at 505.
-			float num2 = EndX - num;
-			num = StartX - num2;
+			float overshoot = EndX - x;
+			x = StartX - overshoot;
 		}
-		base.transform.localPosition = new Vector3(num, base.transform.localPosition.y, base.transform.localPosition.z);
+		base.transform.localPosition = new Vector3(x, base.transform.localPosition.y, base.transform.localPosition.z);
 	}
 }
