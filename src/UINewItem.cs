@@ -98,11 +98,11 @@ public class UINewItem : UIWindow
         m_instance.m_addGold += goldNum;
 
         var item = m_instance.m_items[m_instance.m_goldIndex].GetComponent<UISprite>();
-        var itembg = item.transform.FindComponent<UILabel>("BuffTime");
+        var buffTime = item.transform.FindComponent<UILabel>("BuffTime");
         var itemNum = item.transform.FindComponent<UILabel>("ItemNum");
-        if (itembg != null)
+        if (buffTime != null)
         {
-            itembg.gameObject.SetActive(false);
+            buffTime.gameObject.SetActive(false);
         }
         item.spriteName = "BoxGold";
         itemNum.text = "x" + m_instance.m_addGold;
@@ -127,10 +127,10 @@ public class UINewItem : UIWindow
 
         var item = m_instance.m_items[m_instance.m_petPointIndex].GetComponent<UISprite>();
         var itemNum = item.transform.FindComponent<UILabel>("ItemNum");
-        var itembg = item.transform.FindComponent<UILabel>("BuffTime");
-        if (itembg != null)
+        var buffTime = item.transform.FindComponent<UILabel>("BuffTime");
+        if (buffTime != null)
         {
-            itembg.gameObject.SetActive(false);
+            buffTime.gameObject.SetActive(false);
         }
         item.spriteName = "BoxPetPoint";
         itemNum.text = "x" + m_instance.m_addPetPoint;
@@ -155,20 +155,20 @@ public class UINewItem : UIWindow
         }
 
         var itemTemp = m_instance.m_items[m_instance.m_itemIndexMap[item]].GetComponent<UISprite>();
-        var itembg = itemTemp.transform.FindComponent<UILabel>("BuffTime");
+        var buffTime = itemTemp.transform.FindComponent<UILabel>("BuffTime");
         var itemNum = itemTemp.transform.FindComponent<UILabel>("ItemNum");
-        if (itembg != null)
+        if (buffTime != null)
         {
-            itembg.gameObject.SetActive(false);
+            buffTime.gameObject.SetActive(false);
         }
 
         string itemLabel = string.Empty;
         if (item == PurchasedItem.Item_InfiniteHeart)
         {
-            if (itembg != null)
+            if (buffTime != null)
             {
-                itembg.gameObject.SetActive(true);
-                itembg.text = timelimit.ToString()+"h";
+                buffTime.gameObject.SetActive(true);
+                buffTime.text = timelimit.ToString()+"h";
             }else
             {
                 itemLabel = "(" + timelimit.ToString() + "h)";
@@ -235,8 +235,8 @@ public class UINewItem : UIWindow
 
         for (int i = 0; i < rowCount; i++)
         {
-            int t = i + 1;
-            if (t < rowCount)
+            int rowNumber = i + 1;
+            if (rowNumber < rowCount)
             {
                 ItemArrangeNromal(i);
             }
@@ -249,24 +249,24 @@ public class UINewItem : UIWindow
 
     private static void ItemArrangeNromal(int row)
     {
-        int t = row * m_base;
+        int firstIndex = row * m_base;
         for (int i = 0; i < m_base; i++)
         {
-            m_instance.m_items[t + i].gameObject.transform.localPosition = new Vector3(-220 + 220 * i, 220 * row, 0f);
+            m_instance.m_items[firstIndex + i].gameObject.transform.localPosition = new Vector3(-220 + 220 * i, 220 * row, 0f);
         }
     }
 
-    private static void ItemArrangeSpecial(int row, int num)
+    private static void ItemArrangeSpecial(int row, int restNum)
     {
-        int t = row * m_base;
-        if (num == 1)
+        int firstIndex = row * m_base;
+        if (restNum == 1)
         {
-            m_instance.m_items[t].gameObject.transform.localPosition = new Vector3(0f, 220 * row, 0f);
+            m_instance.m_items[firstIndex].gameObject.transform.localPosition = new Vector3(0f, 220 * row, 0f);
         }
-        else if (num == 2)
+        else if (restNum == 2)
         {
-            m_instance.m_items[t].gameObject.transform.localPosition = new Vector3(-110, 220 * row, 0f);
-            m_instance.m_items[t + 1].gameObject.transform.localPosition = new Vector3(110, 220 * row, 0f);
+            m_instance.m_items[firstIndex].gameObject.transform.localPosition = new Vector3(-110, 220 * row, 0f);
+            m_instance.m_items[firstIndex + 1].gameObject.transform.localPosition = new Vector3(110, 220 * row, 0f);
         }
         else
         {
