@@ -164,10 +164,10 @@ public class FtueManager : BaseManager
 
     private FtueProgress GetFtueData(int stage, FtueType type)
     {
-        int num = type.ToInt();
-        if (this.FtueMap.ContainsKey(stage + "_" + num))
+        int typeId = type.ToInt();
+        if (this.FtueMap.ContainsKey(stage + "_" + typeId))
         {
-            return this.FtueMap[stage + "_" + num];
+            return this.FtueMap[stage + "_" + typeId];
         }
         return null;
     }
@@ -179,22 +179,22 @@ public class FtueManager : BaseManager
 
     public void ChangeUIParent(bool toNgui = false)
     {
-        UIFTUENew unew = UIWindowManager.Singleton.GetUIWindow<UIFTUENew>();
-        Transform transform = null;
+        UIFTUENew ftueWindow = UIWindowManager.Singleton.GetUIWindow<UIFTUENew>();
+        Transform centerAnchor = null;
         if (toNgui)
         {
-            transform = GameObject.Find("NGUIRootUI").transform.FindComponent<Transform>("CenterAnchor");
-            unew.mUIObject.transform.parent = transform;
-            NGUITools.MarkParentAsChanged(unew.mUIObject);
+            centerAnchor = GameObject.Find("NGUIRootUI").transform.FindComponent<Transform>("CenterAnchor");
+            ftueWindow.mUIObject.transform.parent = centerAnchor;
+            NGUITools.MarkParentAsChanged(ftueWindow.mUIObject);
         }
         else
         {
-            transform = GameObject.Find("NGUIRootGameArea").transform.FindComponent<Transform>("CenterAnchor");
-            unew.mUIObject.transform.parent = transform;
-            NGUITools.MarkParentAsChanged(unew.mUIObject);
+            centerAnchor = GameObject.Find("NGUIRootGameArea").transform.FindComponent<Transform>("CenterAnchor");
+            ftueWindow.mUIObject.transform.parent = centerAnchor;
+            NGUITools.MarkParentAsChanged(ftueWindow.mUIObject);
         }
-        unew.mUIObject.transform.localScale = new Vector3(1f, 1f, 1f);
-        unew.mUIObject.transform.localPosition = Vector3.zero;
+        ftueWindow.mUIObject.transform.localScale = new Vector3(1f, 1f, 1f);
+        ftueWindow.mUIObject.transform.localPosition = Vector3.zero;
     }
 
     public enum LoadingProgress
