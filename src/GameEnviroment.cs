@@ -225,12 +225,12 @@ public class GameEnviroment : MonoBehaviour
                 AndroidJavaObject localPackageManager = context.Call<AndroidJavaObject>("getPackageManager");
 
                 string str_packageName = localPackageName.Call<string>("toString");
-                int flag = 128;//PackageManager.GET_META_DATA;
+                int getMetaDataFlag = 128;//PackageManager.GET_META_DATA;
 
                 AndroidJavaObject localApplicationInfo = localPackageManager.Call<AndroidJavaObject>(
                     "getApplicationInfo", new object[] {
                         str_packageName,
-                        flag
+                        getMetaDataFlag
                     });
                 string key = "LandeTro_Channel";
                 AndroidJavaObject metaData = localApplicationInfo.Get<AndroidJavaObject>("metaData");
@@ -301,11 +301,11 @@ public class GameEnviroment : MonoBehaviour
         AndroidJavaObject localPackageManager = context.Call<AndroidJavaObject>("getPackageManager");
 
         string str_packageName = localPackageName.Call<string>("toString");
-        int flag = 128;
+        int getMetaDataFlag = 128;
         AndroidJavaObject localApplicationInfo = localPackageManager.Call<AndroidJavaObject>(
             "getApplicationInfo", new object[] {
                 str_packageName,
-                flag
+                getMetaDataFlag
             });
            
         AndroidJavaObject metaData = localApplicationInfo.Get<AndroidJavaObject>("metaData");
