@@ -25,15 +25,15 @@ public class blockerSelectorLayer : MonoBehaviour
 		float x = localPosition.x;
 		// Example: factor 0.5, range 100, and base moved 300 gives 150, capped to 100, so x =
 		// SelfPosX - 100.
-		float num = (x - basePosX) * factor;
-		if (num > range)
+		float offset = (x - basePosX) * factor;
+		if (offset > range)
 		{
-			num = range;
+			offset = range;
 		}
-		if (num < 0f - range)
+		if (offset < 0f - range)
 		{
-			num = 0f - range;
+			offset = 0f - range;
 		}
-		base.transform.LocalPositionX(SelfPosX - num);
+		base.transform.LocalPositionX(SelfPosX - offset);
 	}
 }
