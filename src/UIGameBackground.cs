@@ -16,13 +16,13 @@ public class UIGameBackground : UIWindow {
 
 		m_gameAreaParticle = UIToolkits.FindChild(GlobalVars.cameraGame.transform,"BgDust").gameObject;
 
-	    GameObject obj = GameObject.Find("LoadingPanel");
+	    GameObject loadingPanel = GameObject.Find("LoadingPanel");
 		if (GameEnviroment.Instance.CurSkin != SkinName.PirateCrush) {
 			if (Match3Application.Singleton.IsWideMode) {
-				var scale = (float) (BaseApplication.BaseSingleton.Width / 640.0f);
+				var scale = BaseApplication.BaseSingleton.Width / 640.0f;
 				mUIObject.transform.localScale = new Vector3(scale, scale, 1f);
 			} else {
-				var scale = (float) (BaseApplication.BaseSingleton.Height / 1136.0f);
+				var scale = BaseApplication.BaseSingleton.Height / 1136.0f;
 				mUIObject.transform.localScale = new Vector3(scale, scale, 1f);
 			}
 		}
@@ -51,11 +51,11 @@ public class UIGameBackground : UIWindow {
 	}
 	public void ShowDark(){
 		if(GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal || GlobalVars.CurAppFlow == TAppFlow.GameMode_Riddle){
-			var tt = GetChildComponent<UITweener>("Background1");
-			tt.PlayForward();
+			var backgroundTween = GetChildComponent<UITweener>("Background1");
+			backgroundTween.PlayForward();
 		}else{
-			var tt = GetChildComponent<UITweener>("Background2");
-			tt.PlayForward();
+			var backgroundTween = GetChildComponent<UITweener>("Background2");
+			backgroundTween.PlayForward();
 		}
 	}
 }
