@@ -47,10 +47,10 @@ public class UIGiftBag : UIWindow
                 item.gameObject.SetActive(true);
                 item.FindComponent<UISprite>("ItemImg").spriteName = giftBag.Rewards.Items[i].ItemId.ToString();
 
-                var obj = item.FindComponent<Transform>("TimeLimited");
-                var lt = item.FindChild<UILabel>("ItemNum");
-                obj.gameObject.SetActive(giftBag.Rewards.Items[i].TimeLimit > 0);
-                lt.text = giftBag.Rewards.Items[i].Value.ToString();
+                var timeLimitedMark = item.FindComponent<Transform>("TimeLimited");
+                var itemNumLabel = item.FindChild<UILabel>("ItemNum");
+                timeLimitedMark.gameObject.SetActive(giftBag.Rewards.Items[i].TimeLimit > 0);
+                itemNumLabel.text = giftBag.Rewards.Items[i].Value.ToString();
             }
             else
             {
