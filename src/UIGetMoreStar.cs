@@ -32,15 +32,15 @@ public class UIGetMoreStar : UIWindow
         {
             if (LocalUser.Current.StageStars[i] < 3)
             {
-                GameObject obj = GameObject.Instantiate(m_levelItem.gameObject);
-                obj.transform.parent = m_levelItem.transform.parent;
-                obj.transform.localPosition = m_levelItem.transform.localPosition;
-                obj.transform.localScale = m_levelItem.transform.localScale;
-                obj.transform.LocalPositionX(m_levelItem.transform.localPosition.x + (showCount % 3) * 120);
-                obj.transform.LocalPositionY(m_levelItem.transform.localPosition.y - (showCount / 3) * 150);
-                obj.SetActive(true);
+                GameObject levelObj = GameObject.Instantiate(m_levelItem.gameObject);
+                levelObj.transform.parent = m_levelItem.transform.parent;
+                levelObj.transform.localPosition = m_levelItem.transform.localPosition;
+                levelObj.transform.localScale = m_levelItem.transform.localScale;
+                levelObj.transform.LocalPositionX(m_levelItem.transform.localPosition.x + (showCount % 3) * 120);
+                levelObj.transform.LocalPositionY(m_levelItem.transform.localPosition.y - (showCount / 3) * 150);
+                levelObj.SetActive(true);
 
-                UIButton button = obj.GetComponent<UIButton>();
+                UIButton button = levelObj.GetComponent<UIButton>();
                 InitItem(button, i);
 
                 m_levels.Add(button);
