@@ -82,12 +82,12 @@ public class UIRiddleBottom : UIWindow {
         m_items = new Transform[m_rewards.Count];
         for (int i = 0; i < m_rewards.Count; ++i)
         {
-            GameObject obj = GameObject.Instantiate(itemTrans.gameObject) as GameObject;
-            obj.transform.parent = itemTrans.parent;
-            obj.transform.localScale = Vector3.one;
-            obj.transform.localPosition = new Vector3(-180 + i % 4 * 120, 70 - i / 4 * 140);
-            obj.SetActive(true);
-            m_items[i] = obj.transform;
+            GameObject itemObj = GameObject.Instantiate(itemTrans.gameObject);
+            itemObj.transform.parent = itemTrans.parent;
+            itemObj.transform.localScale = Vector3.one;
+            itemObj.transform.localPosition = new Vector3(-180 + i % 4 * 120, 70 - i / 4 * 140);
+            itemObj.SetActive(true);
+            m_items[i] = itemObj.transform;
         }
 
         m_boxRewardCount = new int[RiddleManager.Singleton.GetCurStageRewardCount()];
