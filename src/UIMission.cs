@@ -162,33 +162,32 @@ public class UIMission : UIWindow
     {
         GlobalVars.ResourceSource = "Mission";
 
-        int mutiplyValue = 1;
+        int multiplier = 1;
         if (isDouble)
         {
-            mutiplyValue = 2;
+            multiplier = 2;
         }
 
 		foreach (GameRewards.RewardValue rewardvalue in reward.Items)
 		{
-			var tempReward = rewardvalue;
 			if (rewardvalue.Type == GameRewardType.Gold) {
 				
-				m_goldWhenGetReward += tempReward.Value * mutiplyValue;
-                PaymentManager.GetInstance().AddCoins(tempReward.Value * mutiplyValue, true);
-                UINewItem.AppendGold(tempReward.Value * mutiplyValue);
-                TDGAVirtualCurrency.OnReward(tempReward.Value * mutiplyValue, "Mission");
+				m_goldWhenGetReward += rewardvalue.Value * multiplier;
+                PaymentManager.GetInstance().AddCoins(rewardvalue.Value * multiplier, true);
+                UINewItem.AppendGold(rewardvalue.Value * multiplier);
+                TDGAVirtualCurrency.OnReward(rewardvalue.Value * multiplier, "Mission");
                 
             } else if (rewardvalue.Type == GameRewardType.PetPoint) {
 				
-				m_CPWhenGetReward += tempReward.Value * mutiplyValue;
+				m_CPWhenGetReward += rewardvalue.Value * multiplier;
 				
-                PetManager.Singleton.AddPetPoint( tempReward.Value * mutiplyValue);
-                UINewItem.AppendPetPoint(tempReward.Value * mutiplyValue);
+                PetManager.Singleton.AddPetPoint( rewardvalue.Value * multiplier);
+                UINewItem.AppendPetPoint(rewardvalue.Value * multiplier);
             } else if (rewardvalue.Type == GameRewardType.Item) {
 				
-                GameUserItemManager.Instance.AddItem(rewardvalue.ItemId, tempReward.Value * mutiplyValue, rewardvalue.TimeLimit);
+                GameUserItemManager.Instance.AddItem(rewardvalue.ItemId, rewardvalue.Value * multiplier, rewardvalue.TimeLimit);
 
-                UINewItem.AppendItem(rewardvalue.ItemId, tempReward.Value * mutiplyValue, rewardvalue.TimeLimit);
+                UINewItem.AppendItem(rewardvalue.ItemId, rewardvalue.Value * multiplier, rewardvalue.TimeLimit);
             }
 
 		}
@@ -220,9 +219,9 @@ public class UIMission : UIWindow
         m_rewardTrans.gameObject.SetActive(true);
         m_missionBoard.gameObject.SetActive(true);
 
-        int num = Math.Max(m_missionRewards.Items.Count, m_rewards.Count);
+        int slotCount = Math.Max(m_missionRewards.Items.Count, m_rewards.Count);
 
-        for (int i = 0; i < num; ++i)
+        for (int i = 0; i < slotCount; ++i)
         {
             if (i < m_missionRewards.Items.Count && i < m_rewards.Count)
             {
@@ -265,8 +264,8 @@ public class UIMission : UIWindow
         }
         else
         {
-            int num_t = 0;
-            if (!MissionManager.Instance.CurrentIsRiddleMission() && MissionManager.Instance.GetCurMissionJumpTo(out num_t) == MissionManager.MissionJumpTo.None)
+            int jumpStageNumber = 0;
+            if (!MissionManager.Instance.CurrentIsRiddleMission() && MissionManager.Instance.GetCurMissionJumpTo(out jumpStageNumber) == MissionManager.MissionJumpTo.None)
             {
                 okBtnLabel.text = "了解！";
                 m_okBtn.GetComponent<Animation>().enabled = false;
