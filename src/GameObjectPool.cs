@@ -257,19 +257,19 @@ public class GameObjectPool
             if (nowTime - m_lastFreeUpdateTime > 1f)
             {
                 m_lastFreeUpdateTime = nowTime;
-                foreach (var obj in m_usingObjs.Keys)
+                foreach (var cacheId in m_usingObjs.Keys)
                 {
-                    if (m_usingObjs[obj].UsingStartTime > 0)
+                    if (m_usingObjs[cacheId].UsingStartTime > 0)
                     {
-                        if (nowTime - m_usingObjs[obj].UsingStartTime > 10)
+                        if (nowTime - m_usingObjs[cacheId].UsingStartTime > 10)
                         {
-                            if(m_usingObjs[obj].Cache == null)
+                            if(m_usingObjs[cacheId].Cache == null)
                             {
-                                m_removeIds.Add(obj);
+                                m_removeIds.Add(cacheId);
                             }
-                            else if (!m_usingObjs[obj].Cache.activeInHierarchy)
+                            else if (!m_usingObjs[cacheId].Cache.activeInHierarchy)
                             {
-                                m_autoFrees.Add(m_usingObjs[obj].Cache);
+                                m_autoFrees.Add(m_usingObjs[cacheId].Cache);
                             }
                         }
                     }
