@@ -169,15 +169,15 @@ public class BaseApplication
 		// login on day 365 of a 365-day year and today is day 1 gives (1-365+365)%365 = 1, which
 		// continues the streak.
 		int daysInLastYear = DateTime.IsLeapYear(GlobalVars.TimeNow.Year - 1) ? 366 : 365;
-		int num = (dayOfYear - LastLoginDay + daysInLastYear) % daysInLastYear;
+		int daysSinceLastLogin = (dayOfYear - LastLoginDay + daysInLastYear) % daysInLastYear;
 		TodayLoginCount++;
-		if (num == 1)
+		if (daysSinceLastLogin == 1)
 		{
 			ContinuousLoginCount++;
 			DB.SetInt(CONTINUOUS_LOGIN_COUNT, ContinuousLoginCount);
 			OnContinuousLogin(interrupt: false);
 		}
-		else if (num > 1)
+		else if (daysSinceLastLogin > 1)
 		{
 			ContinuousLoginCount = 1;
 			DB.SetInt(CONTINUOUS_LOGIN_COUNT, ContinuousLoginCount);
@@ -185,14 +185,14 @@ public class BaseApplication
 		}
 		// A new day bumps the total and resets today's count to 1. A repeat login on the same day
 		// only raises TodayLoginCount.
-		if (num != 0)
+		if (daysSinceLastLogin != 0)
 		{
 			LastLoginDay = dayOfYear;
 			DB.SetInt(LAST_LOGIN_DAY, LastLoginDay);
 			TotalLoginCount++;
 			DB.SetInt(TOTAL_LOGIN_COUNT, TotalLoginCount);
 			TodayLoginCount = 1;
-			OnLoginDayChange(num);
+			OnLoginDayChange(daysSinceLastLogin);
 		}
 		DB.SetInt(TODAY_LOGIN_COUNT, TodayLoginCount);
 		OnTodayLogin();
@@ -216,51 +216,51 @@ public class BaseApplication
 	/// </summary>
 	public virtual void CalcWH()
 	{
-		UIRoot uIRoot = GameObject.Find("NGUIRootGameArea").GetComponent<UIRoot>();
-		UIRoot uIRoot2 = GameObject.Find("NGUIRootUI").GetComponent<UIRoot>();
-		int num;
-		int num2;
+		UIRoot gameAreaRoot = GameObject.Find("NGUIRootGameArea").GetComponent<UIRoot>();
+		UIRoot uiRoot = GameObject.Find("NGUIRootUI").GetComponent<UIRoot>();
+		int screenHeight;
+		int screenWidth;
 		if (Application.platform == RuntimePlatform.WindowsPlayer)
 		{
-			num = 768;
-			num2 = 1280;
-			UnityEngine.Screen.SetResolution(num2, num, fullscreen: false);
+			screenHeight = 768;
+			screenWidth = 1280;
+			UnityEngine.Screen.SetResolution(screenWidth, screenHeight, fullscreen: false);
 		}
 		else
 		{
-			num = UnityEngine.Screen.height;
-			num2 = UnityEngine.Screen.width;
+			screenHeight = UnityEngine.Screen.height;
+			screenWidth = UnityEngine.Screen.width;
 		}
-		float num3 = (float)num2 / (float)num;
+		float aspectRatio = (float)screenWidth / (float)screenHeight;
 		// A width-to-height ratio above 0.64 counts as wide. Example: 1536x2048 gives 0.75, so the
 		// height is fixed at 1136 and Width = 1536/(2048/1136) ≈ 852. IsWideMode is only ever set
 		// to true here.
-		if ((double)num3 > 0.64)
+		if (aspectRatio > 0.64)
 		{
 			IsWideMode = true;
 		}
 		if (IsWideMode)
 		{
-			float num4 = (float)num / (float)HeightWhenWideMode;
-			uIRoot.manualHeight = HeightWhenWideMode;
-			uIRoot.maximumHeight = HeightWhenWideMode;
-			uIRoot.minimumHeight = HeightWhenWideMode;
-			uIRoot2.manualHeight = HeightWhenWideMode;
-			uIRoot2.maximumHeight = HeightWhenWideMode;
-			uIRoot2.minimumHeight = HeightWhenWideMode;
-			Width = (int)((float)num2 / num4);
+			float heightScale = (float)screenHeight / (float)HeightWhenWideMode;
+			gameAreaRoot.manualHeight = HeightWhenWideMode;
+			gameAreaRoot.maximumHeight = HeightWhenWideMode;
+			gameAreaRoot.minimumHeight = HeightWhenWideMode;
+			uiRoot.manualHeight = HeightWhenWideMode;
+			uiRoot.maximumHeight = HeightWhenWideMode;
+			uiRoot.minimumHeight = HeightWhenWideMode;
+			Width = (int)((float)screenWidth / heightScale);
 		}
 		else
 		{
 			// Narrow screens are scaled by width. Example: 720x1440 gives a scale of 1.125, a root
 			// height of 1280 and a Width of 640.
-			float num5 = (float)num2 / (float)WidthWhenNotWideMode;
-			uIRoot.manualHeight = (int)((float)num / num5);
-			uIRoot.maximumHeight = uIRoot.manualHeight;
-			uIRoot.minimumHeight = uIRoot.manualHeight;
-			uIRoot2.manualHeight = (int)((float)num / num5);
-			uIRoot2.maximumHeight = uIRoot2.manualHeight;
-			uIRoot2.minimumHeight = uIRoot2.manualHeight;
+			float widthScale = (float)screenWidth / (float)WidthWhenNotWideMode;
+			gameAreaRoot.manualHeight = (int)((float)screenHeight / widthScale);
+			gameAreaRoot.maximumHeight = gameAreaRoot.manualHeight;
+			gameAreaRoot.minimumHeight = gameAreaRoot.manualHeight;
+			uiRoot.manualHeight = (int)((float)screenHeight / widthScale);
+			uiRoot.maximumHeight = uiRoot.manualHeight;
+			uiRoot.minimumHeight = uiRoot.manualHeight;
 			Width = WidthWhenNotWideMode;
 		}
 		if (IsWideMode)
@@ -273,7 +273,7 @@ public class BaseApplication
 			CameraEffectManager.FocusFOV = 24f;
 			CameraEffectManager.BaseFOV = 28f;
 		}
-		Height = uIRoot2.manualHeight;
+		Height = uiRoot.manualHeight;
 		// Ratio of the wide-mode height to the real UI height. Example: a height of 1280 gives
 		// 1136/1280 ≈ 0.89, and wide mode gives 1.
 		Factor3D = (float)HeightWhenWideMode / (float)Height;
@@ -291,14 +291,14 @@ public class BaseApplication
 	/// </summary>
 	public float GetPlayTime()
 	{
-		float a = Time.realtimeSinceStartup - m_startAppTime;
-		return (float)(int)(m_playTime + a);
+		float sessionSeconds = Time.realtimeSinceStartup - m_startAppTime;
+		return (int)(m_playTime + sessionSeconds);
 	}
 
 	public float GetSinglePlayTime()
 	{
 		Debug.Log(Time.realtimeSinceStartup - m_startAppTime + "秒!");
-		return (float)(int)(Time.realtimeSinceStartup - m_startAppTime);
+		return (int)(Time.realtimeSinceStartup - m_startAppTime);
 	}
 
 	/// <summary>
@@ -447,14 +447,14 @@ public class BaseApplication
 	protected State CreateState(int statEnum)
 	{
 		CurStateEnum = (StateEnum)statEnum;
-		if (m_stageMap.TryGetValue(statEnum, out State value))
+		if (m_stageMap.TryGetValue(statEnum, out State state))
 		{
-			return value;
+			return state;
 		}
-		value = DoCreateState(statEnum);
-		value.OnCreate();
-		m_stageMap.Add(statEnum, value);
-		return value;
+		state = DoCreateState(statEnum);
+		state.OnCreate();
+		m_stageMap.Add(statEnum, state);
+		return state;
 	}
 
 	protected virtual State DoCreateState(int statEnum)
@@ -564,12 +564,12 @@ public class BaseApplication
 			}
 			// Walks backwards so that RemoveAt does not skip entries. Finished callbacks therefore
 			// run newest first.
-			for (int num = m_threadBinds.Count - 1; num >= 0; num--)
+			for (int i = m_threadBinds.Count - 1; i >= 0; i--)
 			{
-				if (m_threadBinds[num].isEnd || !m_threadBinds[num].thread.IsAlive)
+				if (m_threadBinds[i].isEnd || !m_threadBinds[i].thread.IsAlive)
 				{
-					Action callback = m_threadBinds[num].callback;
-					m_threadBinds.RemoveAt(num);
+					Action callback = m_threadBinds[i].callback;
+					m_threadBinds.RemoveAt(i);
 					if (callback != null)
 					{
 						callback();
@@ -578,9 +578,9 @@ public class BaseApplication
 			}
 			}
 		}
-		catch (Exception message)
+		catch (Exception exception)
 		{
-			Debug.LogError(message);
+			Debug.LogError(exception);
 		}
 	}
 }
