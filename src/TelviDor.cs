@@ -48,24 +48,24 @@ public class TelviDor : MBSingleton<TelviDor>
 			return this.m_sdkParameters[platform];
 		}
 
-		return (SdkParameter)null;
+		return null;
 	}
 
 	private void InitCallback(string result)
 	{
-		string[] array = result.Split('|');
+		string[] parts = result.Split('|');
 		Debug.Log(result);
-		AdPlatform adPlatform = (AdPlatform)Enum.Parse(typeof(AdPlatform), array[0]);
-		string text = array[1];
-		string message = array[2];
-		if (text == null)
+		AdPlatform adPlatform = (AdPlatform)Enum.Parse(typeof(AdPlatform), parts[0]);
+		string code = parts[1];
+		string message = parts[2];
+		if (code == null)
 		{
 			return;
 		}
 
-		if (!(text == "10000"))
+		if (!(code == "10000"))
 		{
-			if (text == "10001")
+			if (code == "10001")
 			{
 				this.m_sdkParameters[adPlatform].hasinit = false;
 				this.OnSdkInitFailed(adPlatform);
@@ -80,75 +80,75 @@ public class TelviDor : MBSingleton<TelviDor>
 
 	private void AdCallback(string result)
 	{
-		string[] array = result.Split('|');
-		Debug.Log((object)result);
-		AdPlatform adPlatform = (AdPlatform)Enum.Parse(typeof(AdPlatform), array[0]);
-		AdType adType = (AdType)TypeExtend.ToInt(array[1]);
-		string text = array[2];
-		string text2 = array[3];
-		if (string.IsNullOrEmpty(text2))
+		string[] parts = result.Split('|');
+		Debug.Log(result);
+		AdPlatform adPlatform = (AdPlatform)Enum.Parse(typeof(AdPlatform), parts[0]);
+		AdType adType = (AdType)TypeExtend.ToInt(parts[1]);
+		string code = parts[2];
+		string callbackId = parts[3];
+		if (string.IsNullOrEmpty(callbackId))
 		{
-			Debug.Log((object)("sdk " + adPlatform + " 的" + adType + " 消息没有传递回调id!"));
+			Debug.Log("sdk " + adPlatform + " 的" + adType + " 消息没有传递回调id!");
 		}
         try
         {
 			if (m_adParameters[adPlatform].ContainsKey(adType))
             {
-				if (text.Equals("10002"))                   //load Success
+				if (code.Equals("10002"))                   //load Success
                 {
-					this.m_adParameters[adPlatform][adType].SetAdState(AdState.Loaded, text2);
-					this.OnAdLoaded(adPlatform, adType, text2);
+					this.m_adParameters[adPlatform][adType].SetAdState(AdState.Loaded, callbackId);
+					this.OnAdLoaded(adPlatform, adType, callbackId);
 				}
-				else if (text.Equals("10006"))
+				else if (code.Equals("10006"))
                 {
-					this.m_adParameters[adPlatform][adType].SetAdState(AdState.Error, text2);
-					this.OnAdError(adPlatform, adType, text2);
+					this.m_adParameters[adPlatform][adType].SetAdState(AdState.Error, callbackId);
+					this.OnAdError(adPlatform, adType, callbackId);
                 }
                 else
                 {
-					string value = string.Empty;
+					string requestId = string.Empty;
 					switch (adType)
                     {
 						case AdType.Insert:
-							value = m_adParameters[adPlatform][adType].requestingInsertId;
+							requestId = m_adParameters[adPlatform][adType].requestingInsertId;
 							break;
 						case AdType.Video:
-							value = m_adParameters[adPlatform][adType].reuqestVideoId;
+							requestId = m_adParameters[adPlatform][adType].reuqestVideoId;
 							break;
 						case AdType.Banner:
-							value = m_adParameters[adPlatform][adType].requestBannerId;
+							requestId = m_adParameters[adPlatform][adType].requestBannerId;
 							break;
 						case AdType.Native:
-							value = m_adParameters[adPlatform][adType].requestNativeId;
+							requestId = m_adParameters[adPlatform][adType].requestNativeId;
 							break;
                     }
-					if (!string.IsNullOrEmpty(value) && value.Equals(text2))
+					if (!string.IsNullOrEmpty(requestId) && requestId.Equals(callbackId))
                     {
-						Debug.Log($"requestid:{value} id:{text2}");
-						switch (text)
+						Debug.Log($"requestid:{requestId} id:{callbackId}");
+						switch (code)
 						{
 							case "10003":
 								{
 									//click ad
-									this.OnAdClick(adPlatform, adType, text2);
+									this.OnAdClick(adPlatform, adType, callbackId);
 									break;
 								}
 							case "10004":
 								{
 									//play
-									this.OnAdPlayed(adPlatform, adType, text2);
+									this.OnAdPlayed(adPlatform, adType, callbackId);
 									break;
 								}
 							case "10005":
 								{
 									//closed
-									this.OnAdCancel(adPlatform, adType, text2);
+									this.OnAdCancel(adPlatform, adType, callbackId);
 									break;
 								}
 							case "10007":
 								{
 									//Reward
-									this.OnAdReward(adPlatform, adType, text2);
+									this.OnAdReward(adPlatform, adType, callbackId);
 									break;
 								}
 						}
@@ -160,9 +160,9 @@ public class TelviDor : MBSingleton<TelviDor>
 				Debug.Log($"sdk:{adPlatform}自动初始化了{adType}");
             }
         }
-        catch (Exception r)
+        catch (Exception exception)
         {
-			Debug.LogError(r);
+			Debug.LogError(exception);
 			Debug.LogError($"sdk:{adPlatform.ToString()} adtype:{adType}");
         }
 	}
@@ -510,12 +510,12 @@ public class TelviDor : MBSingleton<TelviDor>
                 try
                 {
 					m_sdklist.Clear();
-                    var lp = m_loaclPriority.Split(new string[1] { "-" }, StringSplitOptions.RemoveEmptyEntries);
-					if (lp != null && lp.Length > 0)
+                    var priorityNames = m_loaclPriority.Split(new string[1] { "-" }, StringSplitOptions.RemoveEmptyEntries);
+					if (priorityNames != null && priorityNames.Length > 0)
                     {
-						for (int i = 0; i < lp.Length; i++)
+						for (int i = 0; i < priorityNames.Length; i++)
 						{
-							this.m_sdklist.Add((AdPlatform)Enum.Parse(typeof(AdPlatform), lp[i]));
+							this.m_sdklist.Add((AdPlatform)Enum.Parse(typeof(AdPlatform), priorityNames[i]));
 						}
                     }
                 }
@@ -540,27 +540,27 @@ public class TelviDor : MBSingleton<TelviDor>
 				}
 				Debug.Log("sdk count " + this.m_sdklist.Count);
 			
-				JArray jArray = new JArray();
+				JArray sdkConfigs = new JArray();
 				foreach (AdPlatform adPlatform in this.m_sdklist)
 				{
 					if (this.m_sdkParameters.ContainsKey(adPlatform) && this.m_adParameters.ContainsKey(adPlatform))
 					{
-						JObject jObject = new JObject();
-						jObject["appid"] = this.m_sdkParameters[adPlatform].appid;
-						jObject["appkey"] = this.m_sdkParameters[adPlatform].appkey;
-						jObject["sdk"] = adPlatform.ToString().ToLower();
-						jObject["debug"] = ServerFlag.Instance.GetStringFlag("AdsDebug");
-                        jObject["deviceId"] = GlobalVars.GetDeviceId();
+						JObject sdkConfig = new JObject();
+						sdkConfig["appid"] = this.m_sdkParameters[adPlatform].appid;
+						sdkConfig["appkey"] = this.m_sdkParameters[adPlatform].appkey;
+						sdkConfig["sdk"] = adPlatform.ToString().ToLower();
+						sdkConfig["debug"] = ServerFlag.Instance.GetStringFlag("AdsDebug");
+                        sdkConfig["deviceId"] = GlobalVars.GetDeviceId();
 						foreach (AdType type in this.m_adParameters[adPlatform].Keys)
 						{
-							JArray jArray2 = new JArray();
+							JArray adIds = new JArray();
 							foreach (AdId adId in this.m_adParameters[adPlatform][type].Ids)
 							{
-								jArray2.Add(adId.id);
+								adIds.Add(adId.id);
 							}
-							jObject[type.ToString().ToLower()] = jArray2;
+							sdkConfig[type.ToString().ToLower()] = adIds;
 						}
-						jArray.Add(jObject);
+						sdkConfigs.Add(sdkConfig);
 						AnalyticsEvent.Custom("LandeTroNewAds:" + adPlatform + ":InitStart", null);
 					}
 				}
@@ -575,7 +575,7 @@ public class TelviDor : MBSingleton<TelviDor>
 						this.m_plugin.CallStatic("Init", new object[]
 						{
 						activity,
-						jArray.ToString(Formatting.None, new JsonConverter[0])
+						sdkConfigs.ToString(Formatting.None, new JsonConverter[0])
 						});
 					}
 					else
@@ -609,7 +609,7 @@ public class TelviDor : MBSingleton<TelviDor>
 			}
 			if (!this.m_adParameters[sdk].ContainsKey(type))
 			{
-				List<AdId> list2 = new List<AdId>();
+				List<AdId> adIds = new List<AdId>();
 				Debug.Log(string.Concat(new object[]
 				{
 					"sdk:",
@@ -621,7 +621,7 @@ public class TelviDor : MBSingleton<TelviDor>
 				}));
 				foreach (string item in list)
 				{
-					list2.Add(new AdId
+					adIds.Add(new AdId
 					{
 						id = item,
 						Rule = RuleFactory.CreateADSRule(m_sdkParameters[sdk].Rule, sdk, type, item, openRule)
@@ -629,7 +629,7 @@ public class TelviDor : MBSingleton<TelviDor>
 				}
 				this.m_adParameters[sdk].Add(type, new AdParameter
 				{
-					Ids = list2,
+					Ids = adIds,
 					type = type
 				});
 				return;
@@ -695,8 +695,8 @@ public class TelviDor : MBSingleton<TelviDor>
             }
 		}
 
-        AdsRuleState adRs = adId.Rule.ConditionMatch();
-        if (adRs == AdsRuleState.Success)
+        AdsRuleState ruleState = adId.Rule.ConditionMatch();
+        if (ruleState == AdsRuleState.Success)
         {
             m_adParameters[priority][AdType.Insert].requestingInsertId = insertId;
             m_adParameters[priority][AdType.Insert].insertCallback = callback;
@@ -765,8 +765,8 @@ public class TelviDor : MBSingleton<TelviDor>
 			}
 		}
 
-		AdsRuleState adRs = adId.Rule.ConditionMatch();
-		if (adRs == AdsRuleState.Success)
+		AdsRuleState ruleState = adId.Rule.ConditionMatch();
+		if (ruleState == AdsRuleState.Success)
 		{
 			m_adParameters[priority][AdType.Video].reuqestVideoId = videoId;
 			m_adParameters[priority][AdType.Video].videoCallback = callback;
