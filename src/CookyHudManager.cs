@@ -411,15 +411,15 @@ public class CookyHudManager : HudManager
     public override void FlyItem(PurchasedItem item, Transform from, int num, Action endCb)
     {
         base.FlyItem(item, from, num, endCb);
-        Camera c = UIWindowManager.Singleton.GetUIWindow<UIArchivement>().CurCamera;
-        Vector2 iconPos = UIToolkits.GetUIObjectScreenPos(from, c);
+        Camera uiCamera = UIWindowManager.Singleton.GetUIWindow<UIArchivement>().CurCamera;
+        Vector2 iconPos = UIToolkits.GetUIObjectScreenPos(from, uiCamera);
         Vector2 bagPos = Vector2.zero;
         UISprite effectTarget = m_flyBag.GetComponent<UISprite>();
 
         if (item == PurchasedItem.Item_InfiniteHeart)
-            bagPos = UIToolkits.GetUIObjectScreenPos(Heart.transform, c);
+            bagPos = UIToolkits.GetUIObjectScreenPos(Heart.transform, uiCamera);
         else
-            bagPos = UIToolkits.GetUIObjectScreenPos(m_flyBag.transform, c);
+            bagPos = UIToolkits.GetUIObjectScreenPos(m_flyBag.transform, uiCamera);
 
         int halfScreenX = BaseApplication.BaseSingleton.Width / 2;
         string spriteName = string.Empty;
@@ -455,9 +455,9 @@ public class CookyHudManager : HudManager
                 Animation anim = effectTarget.GetComponent<Animation>();
                 anim.Rewind();
                 anim.Play();
-                ParticleSystem ps = effectTarget.transform.FindChild<ParticleSystem>("ObtainItem");
-                ps.gameObject.SetActive(true);
-                ps.Play();
+                ParticleSystem obtainEffect = effectTarget.transform.FindChild<ParticleSystem>("ObtainItem");
+                obtainEffect.gameObject.SetActive(true);
+                obtainEffect.Play();
                 if (index == num - 1)
                 {
                     Timer.AddDelayFunc(m_menuBackDelay, () =>
@@ -487,7 +487,7 @@ public class CookyHudManager : HudManager
                             });
 
                         });
-                        ps.gameObject.SetActive(false);
+                        obtainEffect.gameObject.SetActive(false);
                     });
                 }
             });
