@@ -60,8 +60,8 @@ public class FlyEffectManager
 	{
 		if (FlyEffectManager.Singleton == null)
 		{
-			FlyEffectManager flyEffectManager = new FlyEffectManager();
-			EffectAnimationManager effectAnimationManager = new EffectAnimationManager();
+			new FlyEffectManager();
+			new EffectAnimationManager();
 		}
 	}
 
@@ -86,20 +86,19 @@ public class FlyEffectManager
 	public ParticleSystem GetAPartile(string name, Transform trans)
 	{
 		GameObject gameObject = null;
-		ParticleSystem component = null;
-		bool flag = false;
+		ParticleSystem particle = null;
+		bool firstLoad = false;
 		if (!GameObjectPool.Instance.IsCacheResource("Effects/" + name))
 		{
-			flag = true;
+			firstLoad = true;
 		}
 		gameObject = GameObjectPool.Instance.InstantiateResource("Effects/" + name, GameObjectPool.CacheLevel.NoRelease);
 		gameObject.transform.parent = trans;
-		component = gameObject.GetComponent<ParticleSystem>();
+		particle = gameObject.GetComponent<ParticleSystem>();
 		ParticleSystem[] componentsInChildren = gameObject.GetComponentsInChildren<ParticleSystem>();
-		if (flag)
+		if (firstLoad)
 		{
-			ParticleSystem[] array = componentsInChildren;
-			foreach (ParticleSystem particleSystem in array)
+			foreach (ParticleSystem particleSystem in componentsInChildren)
 			{
 				particleSystem.Stop();
 
@@ -109,7 +108,7 @@ public class FlyEffectManager
 			}
 		}
 		gameObject.SetActive(false);
-		return component;
+		return particle;
 	}
 
 	public ParticleSystem AddPartile(string name, string audio, int x, int y, Transform trans, float delay = 0f, int layer = 1)
@@ -124,51 +123,51 @@ public class FlyEffectManager
 		{
 			return null;
 		}
-		ParticleSystem aPartile = this.GetAPartile(name, trans);
-		if (aPartile == null)
+		ParticleSystem particle = this.GetAPartile(name, trans);
+		if (particle == null)
 		{
 			return null;
 		}
-		ParticleSystem.EmissionModule em = aPartile.emission;
+		ParticleSystem.EmissionModule em = particle.emission;
 		em.enabled = true;
-		aPartile.gameObject.SetActive(true);
+		particle.gameObject.SetActive(true);
 		float z = -200f;
 		if (layer == 0)
 		{
 			z = -150f;
 		}
-		aPartile.transform.localPosition = new Vector3((float)x, (float)(-(float)y), z);
+		particle.transform.localPosition = new Vector3(x, -(float)y, z);
 
-		aPartile.transform.localScale = scale;
+		particle.transform.localScale = scale;
 
-		List<DelayParticle> list;
-		if (!this.m_particleMap.TryGetValue(name, out list))
+		List<DelayParticle> particles;
+		if (!this.m_particleMap.TryGetValue(name, out particles))
 		{
-			list = new List<DelayParticle>();
-			this.m_particleMap.Add(name, list);
+			particles = new List<DelayParticle>();
+			this.m_particleMap.Add(name, particles);
 		}
 		DelayParticle delayParticle = new DelayParticle();
 		delayParticle.name = name;
-		delayParticle.par = aPartile;
+		delayParticle.par = particle;
 		if (delay == 0f)
 		{
-			aPartile.gameObject.SetActive(true);
-			aPartile.Play();
+			particle.gameObject.SetActive(true);
+			particle.Play();
 			if (!string.IsNullOrEmpty(audio))
 			{
 				AudioController.Play(audio);
 			}
 			delayParticle.startTime = 0f;
-			list.Add(delayParticle);
+			particles.Add(delayParticle);
 		}
 		else
 		{
-			aPartile.gameObject.SetActive(false);
+			particle.gameObject.SetActive(false);
 			delayParticle.startTime = Timer.GetGameTimeSinceStartUp() + delay;
 			delayParticle.audio = audio;
 			this.m_delayStartParticles.Add(delayParticle);
 		}
-		return aPartile;
+		return particle;
 	}
 
 	private float lastRemoveTime = 0f;
@@ -182,17 +181,17 @@ public class FlyEffectManager
 			{
 				while (enumerator.MoveNext())
 				{
-					KeyValuePair<string, List<DelayParticle>> current = enumerator.Current;
-					List<DelayParticle> value = current.Value;
-					for (int i = value.Count - 1; i >= 0; i--)
+					KeyValuePair<string, List<DelayParticle>> entry = enumerator.Current;
+					List<DelayParticle> particles = entry.Value;
+					for (int i = particles.Count - 1; i >= 0; i--)
 					{
-						DelayParticle delayParticle = value[i];
+						DelayParticle delayParticle = particles[i];
 						if (delayParticle.startTime == 0f && delayParticle.par.isStopped)
 						{
 							GameObjectPool.Instance.FreeToPool(delayParticle.par.gameObject);
 							delayParticle.par.Stop();
 							delayParticle.par.gameObject.SetActive(false);
-							value.RemoveAt(i);
+							particles.RemoveAt(i);
 						}
 					}
 
@@ -215,7 +214,7 @@ public class FlyEffectManager
 		}
 		if (this.m_effectList.Count > 0)
 		{
-			Vector2 b;
+			Vector2 position;
 			Vector2 vector = default(Vector2);
 			for (int i = 0; i < this.m_effectList.Count; i++)
 			{
@@ -229,17 +228,17 @@ public class FlyEffectManager
 					}
 					else
 					{
-						b = new Vector2(flyEffectData.trans.localPosition.x, flyEffectData.trans.localPosition.y);
+						position = new Vector2(flyEffectData.trans.localPosition.x, flyEffectData.trans.localPosition.y);
 						if (Time.realtimeSinceStartup > flyEffectData.attractor.startTime + flyEffectData.attractor.startAttractWaitTime)
 						{
 							flyEffectData.curSpeed *= 1f - Time.deltaTime * 2f;
-							float num = 1.5f;
-							vector = flyEffectData.attractor.attractor - b;
+							float attractStrength = 1.5f;
+							vector = flyEffectData.attractor.attractor - position;
 							if (vector.magnitude < 1500f)
 							{
-								num = (1500f - (flyEffectData.attractor.attractor - b).magnitude) / 300f;
+								attractStrength = (1500f - (flyEffectData.attractor.attractor - position).magnitude) / 300f;
 							}
-							flyEffectData.curSpeed += (flyEffectData.attractor.attractor - b).normalized * num * flyEffectData.attractor.attractorAcc * Time.deltaTime * 2f;
+							flyEffectData.curSpeed += (flyEffectData.attractor.attractor - position).normalized * attractStrength * flyEffectData.attractor.attractorAcc * Time.deltaTime * 2f;
 						}
 						else
 						{
@@ -250,8 +249,8 @@ public class FlyEffectManager
 							flyEffectData.curSpeed = flyEffectData.curSpeed.normalized * 600f;
 						}
 						flyEffectData.trans.localPosition = new Vector3(flyEffectData.trans.localPosition.x + flyEffectData.curSpeed.x * Time.deltaTime * 2f, flyEffectData.trans.localPosition.y + flyEffectData.curSpeed.y * Time.deltaTime * 2f, flyEffectData.trans.localPosition.z);
-						b = new Vector2(flyEffectData.trans.localPosition.x, flyEffectData.trans.localPosition.y);
-						if (b.y > flyEffectData.attractor.attractor.y)
+						position = new Vector2(flyEffectData.trans.localPosition.x, flyEffectData.trans.localPosition.y);
+						if (position.y > flyEffectData.attractor.attractor.y)
 						{
 							if (flyEffectData.effectSprite == EffectSprite.Particle)
 							{
@@ -285,12 +284,12 @@ public class FlyEffectManager
 						if (Time.realtimeSinceStartup > flyEffectData.attractor.startTime + flyEffectData.attractor.startAttractWaitTime)
 						{
 							flyEffectData.curSpeed *= 1f - Time.deltaTime * 2f;
-							float num = 1.5f;
+							float attractStrength = 1.5f;
 							if ((flyEffectData.attractor.attractor - vector).magnitude < 1500f)
 							{
-								num = (1500f - (flyEffectData.attractor.attractor - vector).magnitude) / 300f;
+								attractStrength = (1500f - (flyEffectData.attractor.attractor - vector).magnitude) / 300f;
 							}
-							flyEffectData.curSpeed += (flyEffectData.attractor.attractor - vector).normalized * num * flyEffectData.attractor.attractorAcc * Time.deltaTime * 2f;
+							flyEffectData.curSpeed += (flyEffectData.attractor.attractor - vector).normalized * attractStrength * flyEffectData.attractor.attractorAcc * Time.deltaTime * 2f;
 						}
 						else
 						{
@@ -326,43 +325,43 @@ public class FlyEffectManager
 				}
 				else if (flyEffectData.effectCase == EffectCase.Straight)
 				{
-					float num = (flyEffectData.effectSprite != EffectSprite.UIBoardSpriteOnUI && flyEffectData.effectSprite != EffectSprite.UISingleSpriteOnUI) ? Timer.GetGameTimeSinceStartUp() : Timer.GetSysTimeSinceStartUp();
-					if (num > flyEffectData.startTime)
+					float now = (flyEffectData.effectSprite != EffectSprite.UIBoardSpriteOnUI && flyEffectData.effectSprite != EffectSprite.UISingleSpriteOnUI) ? Timer.GetGameTimeSinceStartUp() : Timer.GetSysTimeSinceStartUp();
+					if (now > flyEffectData.startTime)
 					{
 						if (flyEffectData.particle != null && !flyEffectData.particle.gameObject.activeSelf)
 						{
 							flyEffectData.particle.gameObject.SetActive(true);
 							flyEffectData.particle.Play();
 						}
-						if (num > flyEffectData.startTime + flyEffectData.lifeTime + flyEffectData.effectWaitTime)
+						if (now > flyEffectData.startTime + flyEffectData.lifeTime + flyEffectData.effectWaitTime)
 						{
 							this.dataToRemoveList.Add(flyEffectData);
 						}
 						else
 						{
-							flyEffectData.trans.localPosition = Vector3.Lerp(flyEffectData.start, flyEffectData.end, (num - flyEffectData.startTime) / flyEffectData.duration);
+							flyEffectData.trans.localPosition = Vector3.Lerp(flyEffectData.start, flyEffectData.end, (now - flyEffectData.startTime) / flyEffectData.duration);
 							if (flyEffectData.sprite != null)
 							{
-								flyEffectData.sprite.alpha = 1f - (num - flyEffectData.startTime) / flyEffectData.duration;
+								flyEffectData.sprite.alpha = 1f - (now - flyEffectData.startTime) / flyEffectData.duration;
 							}
 						}
 					}
 				}
 				else if (flyEffectData.effectCase == EffectCase.TweenerFly)
 				{
-					float num = (flyEffectData.effectSprite != EffectSprite.UIBoardSpriteOnUI && flyEffectData.effectSprite != EffectSprite.UISingleSpriteOnUI) ? Timer.GetGameTimeSinceStartUp() : Timer.GetSysTimeSinceStartUp();
-					if (num > flyEffectData.startTime)
+					float now = (flyEffectData.effectSprite != EffectSprite.UIBoardSpriteOnUI && flyEffectData.effectSprite != EffectSprite.UISingleSpriteOnUI) ? Timer.GetGameTimeSinceStartUp() : Timer.GetSysTimeSinceStartUp();
+					if (now > flyEffectData.startTime)
 					{
-						if (num > flyEffectData.startTime + flyEffectData.lifeTime + flyEffectData.effectWaitTime)
+						if (now > flyEffectData.startTime + flyEffectData.lifeTime + flyEffectData.effectWaitTime)
 						{
 							this.dataToRemoveList.Add(flyEffectData);
 						}
-						else if (flyEffectData.displayDelyTime > 0f && num > flyEffectData.startTime + flyEffectData.displayDelyTime)
+						else if (flyEffectData.displayDelyTime > 0f && now > flyEffectData.startTime + flyEffectData.displayDelyTime)
 						{
 							flyEffectData.displayDelyTime = 0f;
 							flyEffectData.trans.gameObject.SetActive(true);
 						}
-						else if (flyEffectData.audioTime > 0f && num > flyEffectData.startTime + flyEffectData.audioTime)
+						else if (flyEffectData.audioTime > 0f && now > flyEffectData.startTime + flyEffectData.audioTime)
 						{
 							if (!string.IsNullOrEmpty(flyEffectData.audioName))
 							{
@@ -371,43 +370,42 @@ public class FlyEffectManager
 							}
 							flyEffectData.audioTime = 0f;
 						}
-						else if (flyEffectData.callbackTime > 0f && num > flyEffectData.startTime + flyEffectData.callbackTime)
+						else if (flyEffectData.callbackTime > 0f && now > flyEffectData.startTime + flyEffectData.callbackTime)
 						{
 							if (flyEffectData.action != null)
 							{
-								Action action = flyEffectData.action;
-								action();
+								flyEffectData.action();
 								flyEffectData.action = null;
 								flyEffectData.shadow.gameObject.SetActive(false);
 							}
 							if (flyEffectData.trailing != null && flyEffectData.playingTrailing && flyEffectData.finishedTweenerLifeTime > 0f)
 							{
-								List<ParticleSystem> list = new List<ParticleSystem>();
-								UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trailing, list);
-								foreach (ParticleSystem current2 in list)
+								List<ParticleSystem> trailingParticles = new List<ParticleSystem>();
+								UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trailing, trailingParticles);
+								foreach (ParticleSystem particle in trailingParticles)
 								{
-									ParticleSystem.EmissionModule emissionModule2 = current2.emission;
-									emissionModule2.enabled = false;
+									ParticleSystem.EmissionModule emission = particle.emission;
+									emission.enabled = false;
 								}
 								flyEffectData.playingTrailing = false;
 							}
-							float num2 = (flyEffectData.callbackTime != flyEffectData.lifeTime) ? flyEffectData.lifeTime : flyEffectData.callbackTime;
-							if (num > flyEffectData.startTime + num2 + flyEffectData.finishedTweenerLifeTime)
+							float lifeTime = (flyEffectData.callbackTime != flyEffectData.lifeTime) ? flyEffectData.lifeTime : flyEffectData.callbackTime;
+							if (now > flyEffectData.startTime + lifeTime + flyEffectData.finishedTweenerLifeTime)
 							{
-								List<UISprite> list2 = new List<UISprite>();
-								UIToolkits.FindComponents<UISprite>(flyEffectData.trans, list2);
-								foreach (UISprite current3 in list2)
+								List<UISprite> sprites = new List<UISprite>();
+								UIToolkits.FindComponents<UISprite>(flyEffectData.trans, sprites);
+								foreach (UISprite sprite in sprites)
 								{
-									current3.enabled = false;
+									sprite.enabled = false;
 								}
 								if (flyEffectData.effectWaitTime > 0f)
 								{
-									List<ParticleSystem> list3 = new List<ParticleSystem>();
-									UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trans, list3);
-									foreach (ParticleSystem current4 in list3)
+									List<ParticleSystem> particles = new List<ParticleSystem>();
+									UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trans, particles);
+									foreach (ParticleSystem particle in particles)
 									{
-										ParticleSystem.EmissionModule emissionModule3 = current4.emission;
-										emissionModule3.enabled = false;
+										ParticleSystem.EmissionModule emission = particle.emission;
+										emission.enabled = false;
 									}
 								}
 								flyEffectData.callbackTime = 0f;
@@ -418,14 +416,14 @@ public class FlyEffectManager
 				}
 				else if (flyEffectData.effectCase == EffectCase.TweenerAttach)
 				{
-					float num = (flyEffectData.effectSprite != EffectSprite.UIBoardSpriteOnUI && flyEffectData.effectSprite != EffectSprite.UISingleSpriteOnUI) ? Timer.GetGameTimeSinceStartUp() : Timer.GetSysTimeSinceStartUp();
-					if (num > flyEffectData.startTime)
+					float now = (flyEffectData.effectSprite != EffectSprite.UIBoardSpriteOnUI && flyEffectData.effectSprite != EffectSprite.UISingleSpriteOnUI) ? Timer.GetGameTimeSinceStartUp() : Timer.GetSysTimeSinceStartUp();
+					if (now > flyEffectData.startTime)
 					{
-						if (num > flyEffectData.startTime + flyEffectData.lifeTime + flyEffectData.effectWaitTime)
+						if (now > flyEffectData.startTime + flyEffectData.lifeTime + flyEffectData.effectWaitTime)
 						{
 							this.dataToRemoveList.Add(flyEffectData);
 						}
-						else if (flyEffectData.displayDelyTime > 0f && num > flyEffectData.startTime + flyEffectData.displayDelyTime)
+						else if (flyEffectData.displayDelyTime > 0f && now > flyEffectData.startTime + flyEffectData.displayDelyTime)
 						{
 							flyEffectData.displayDelyTime = 0f;
 							flyEffectData.trans.gameObject.SetActive(true);
@@ -434,7 +432,7 @@ public class FlyEffectManager
 								flyEffectData.tweenAttachTrans.gameObject.SetActive(false);
 							}
 						}
-						else if (flyEffectData.audioTime > 0f && num > flyEffectData.startTime + flyEffectData.audioTime)
+						else if (flyEffectData.audioTime > 0f && now > flyEffectData.startTime + flyEffectData.audioTime)
 						{
 							if (!string.IsNullOrEmpty(flyEffectData.audioName))
 							{
@@ -443,46 +441,44 @@ public class FlyEffectManager
 							}
 							flyEffectData.audioTime = 0f;
 						}
-						else if (flyEffectData.tweenParticleTime > 0f && flyEffectData.tweenParticle != null && num > flyEffectData.startTime + flyEffectData.tweenParticleTime && !flyEffectData.tweenParticle.gameObject.activeSelf)
+						else if (flyEffectData.tweenParticleTime > 0f && flyEffectData.tweenParticle != null && now > flyEffectData.startTime + flyEffectData.tweenParticleTime && !flyEffectData.tweenParticle.gameObject.activeSelf)
 						{
 							flyEffectData.tweenParticle.gameObject.SetActive(true);
-							Debug.Log("tweenParticle:" + num + " tween:" + (flyEffectData.startTime + flyEffectData.tweenParticleTime));
+							Debug.Log("tweenParticle:" + now + " tween:" + (flyEffectData.startTime + flyEffectData.tweenParticleTime));
 						}
-						else if (flyEffectData.callbackTime > 0f && flyEffectData.action != null && num > flyEffectData.startTime + flyEffectData.callbackTime)
+						else if (flyEffectData.callbackTime > 0f && flyEffectData.action != null && now > flyEffectData.startTime + flyEffectData.callbackTime)
 						{
 							flyEffectData.callbackTime = -1f;
-							Action action2 = flyEffectData.action;
-							action2();
+							flyEffectData.action();
 							flyEffectData.action = null;
 							if (flyEffectData.effectWaitTime > 0f)
 							{
-								List<ParticleSystem> list4 = new List<ParticleSystem>();
-								UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trans, list4);
-								foreach (ParticleSystem current5 in list4)
+								List<ParticleSystem> particles = new List<ParticleSystem>();
+								UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trans, particles);
+								foreach (ParticleSystem particle in particles)
 								{
-									ParticleSystem.EmissionModule emissionModule4 = current5.emission;
-									emissionModule4.enabled = false;
+									ParticleSystem.EmissionModule emission = particle.emission;
+									emission.enabled = false;
 								}
 							}
 						}
-						else if (flyEffectData.callbackTime == 0f && flyEffectData.effectWaitTime > 0f && num > flyEffectData.startTime + flyEffectData.lifeTime)
+						else if (flyEffectData.callbackTime == 0f && flyEffectData.effectWaitTime > 0f && now > flyEffectData.startTime + flyEffectData.lifeTime)
 						{
 							flyEffectData.callbackTime = -1f;
 							if (flyEffectData.action != null)
 							{
-								Action action3 = flyEffectData.action;
-								action3();
+								flyEffectData.action();
 								flyEffectData.action = null;
 							}
-							List<ParticleSystem> list5 = new List<ParticleSystem>();
-							UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trans, list5);
-							foreach (ParticleSystem current6 in list5)
+							List<ParticleSystem> particles = new List<ParticleSystem>();
+							UIToolkits.FindComponents<ParticleSystem>(flyEffectData.trans, particles);
+							foreach (ParticleSystem particle in particles)
 							{
-								ParticleSystem.EmissionModule emissionModule5 = current6.emission;
-								emissionModule5.enabled = false;
+								ParticleSystem.EmissionModule emission = particle.emission;
+								emission.enabled = false;
 							}
 						}
-						else if (flyEffectData.displayDelyTime == 0f && num < flyEffectData.startTime + flyEffectData.lifeTime)
+						else if (flyEffectData.displayDelyTime == 0f && now < flyEffectData.startTime + flyEffectData.lifeTime)
 						{
 							if (flyEffectData.tweenAttachTrans != null && flyEffectData.hideSelf && flyEffectData.tweenAttachTrans.gameObject.activeSelf)
 							{
@@ -514,7 +510,7 @@ public class FlyEffectManager
 	private void RemoveData(FlyEffectData data)
 	{
 		data.startTime = 0f;
-		bool flag = false;
+		bool freeTrans = false;
 		if (data.scaleTweener != null)
 		{
 			data.scaleTweener.onFinished.Clear();
@@ -568,7 +564,7 @@ public class FlyEffectManager
 		}
 		else if (data.trans != null)
 		{
-			flag = true;
+			freeTrans = true;
 		}
 		for (int i = 0; i < this.m_effectList.Count; i++)
 		{
@@ -587,9 +583,9 @@ public class FlyEffectManager
 		}
 		if (data.action != null)
 		{
-			Action action = data.action;
+			Action callback = data.action;
 			data.action = null;
-			action();
+			callback();
 		}
 		if (data.trailing != null)
 		{
@@ -605,7 +601,7 @@ public class FlyEffectManager
 			GameObjectPool.Instance.FreeToPool(data.tweenParticle);
 			data.tweenParticle = null;
 		}
-		if (flag)
+		if (freeTrans)
 		{
 			if(GameObjectPool.Instance.IsCacheObject(data.trans.gameObject))
 			{
@@ -637,38 +633,38 @@ public class FlyEffectManager
 		this.m_flyImgOnUICamera.gameObject.SetActive(false);
 		this.m_gameCamera = UIToolkits.FindComponent<Camera>(GameObject.Find("NGUIRootGameArea").transform, "Camera");
 		this.m_uiCamera = UIToolkits.FindComponent<Camera>(GameObject.Find("NGUIRootUI").transform, "CameraUI");
-		List<FlyEffectAnimationParameter> list = new List<FlyEffectAnimationParameter>();
-		UIToolkits.FindComponents<FlyEffectAnimationParameter>(this.m_curveManager.transform, list);
-		foreach (FlyEffectAnimationParameter current in list)
+		List<FlyEffectAnimationParameter> curveParameters = new List<FlyEffectAnimationParameter>();
+		UIToolkits.FindComponents<FlyEffectAnimationParameter>(this.m_curveManager.transform, curveParameters);
+		foreach (FlyEffectAnimationParameter curveParameter in curveParameters)
 		{
-			if (string.IsNullOrEmpty(current.curveName))
+			if (string.IsNullOrEmpty(curveParameter.curveName))
 			{
 				Debug.LogError("物件 CurvesManager/AnimationCurves 中有动画的CurveName未设定!");
 			}
-			if (!this.m_animCurveMaps.ContainsKey(current.curveName.ToLower()))
+			if (!this.m_animCurveMaps.ContainsKey(curveParameter.curveName.ToLower()))
 			{
-				this.m_animCurveMaps.Add(current.curveName.ToLower(), current);
+				this.m_animCurveMaps.Add(curveParameter.curveName.ToLower(), curveParameter);
 			}
 			else
 			{
-				Debug.LogError("物件 CurvesManager/AnimationCurves 中有重复的动画配置! " + current.curveName);
+				Debug.LogError("物件 CurvesManager/AnimationCurves 中有重复的动画配置! " + curveParameter.curveName);
 			}
 		}
-		List<TweenAttchmentParameter> list2 = new List<TweenAttchmentParameter>();
-		UIToolkits.FindComponents<TweenAttchmentParameter>(this.m_curveManager.transform, list2);
-		foreach (TweenAttchmentParameter current2 in list2)
+		List<TweenAttchmentParameter> attachmentParameters = new List<TweenAttchmentParameter>();
+		UIToolkits.FindComponents<TweenAttchmentParameter>(this.m_curveManager.transform, attachmentParameters);
+		foreach (TweenAttchmentParameter attachmentParameter in attachmentParameters)
 		{
-			if (string.IsNullOrEmpty(current2.attachName))
+			if (string.IsNullOrEmpty(attachmentParameter.attachName))
 			{
 				Debug.LogError("物件 CurvesManager/AttachmentCurves 中有动画的attachName未设定!");
 			}
-			if (!this.m_attchmentAnimMaps.ContainsKey(current2.attachName.ToLower()))
+			if (!this.m_attchmentAnimMaps.ContainsKey(attachmentParameter.attachName.ToLower()))
 			{
-				this.m_attchmentAnimMaps.Add(current2.attachName.ToLower(), current2);
+				this.m_attchmentAnimMaps.Add(attachmentParameter.attachName.ToLower(), attachmentParameter);
 			}
 			else
 			{
-				Debug.LogError("物件 CurvesManager/AttachmentCurves 中有重复的动画配置! " + current2.attachName);
+				Debug.LogError("物件 CurvesManager/AttachmentCurves 中有重复的动画配置! " + attachmentParameter.attachName);
 			}
 		}
 	}
@@ -740,11 +736,10 @@ public class FlyEffectManager
 			gameObject.transform.localPosition = Vector3.zero;
 			gameObject.transform.localEulerAngles = Vector3.zero;
 			Transform[] componentsInChildren = gameObject.GetComponentsInChildren<Transform>();
-			Transform[] array = componentsInChildren;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < componentsInChildren.Length; i++)
 			{
-				Transform transform = array[i];
-				transform.gameObject.SetActive(false);
+				Transform child = componentsInChildren[i];
+				child.gameObject.SetActive(false);
 			}
 			if (flyCase == EffectSprite.GameElemSprite || flyCase == EffectSprite.UISIngleSprite || flyCase == EffectSprite.UISingleSpriteOnUI)
 			{
@@ -890,21 +885,21 @@ public class FlyEffectManager
 		{
 			attachTrans.gameObject.SetActive(false);
 		}
-		Vector3 vector = Vector3.zero;
-		Vector3 vector2 = Vector3.zero;
+		Vector3 fromPos = Vector3.zero;
+		Vector3 toPos = Vector3.zero;
 		FlyEffectData flyEffectData = null;
 		if (!pars.justImg)
 		{
 			flyEffectData = new FlyEffectData();
 			GameObject gameObject = null;
 			gameObject = UIToolkits.Instantiate(attachTrans.gameObject);
-			ShowSimpleUIEffect component = gameObject.GetComponent<ShowSimpleUIEffect>();
-			if (component != null)
+			ShowSimpleUIEffect simpleEffect = gameObject.GetComponent<ShowSimpleUIEffect>();
+			if (simpleEffect != null)
 			{
-				UnityEngine.Object.Destroy(component);
+				UnityEngine.Object.Destroy(simpleEffect);
 			}
-			vector = attachTrans.localPosition;
-			vector2 = attachTrans.localPosition;
+			fromPos = attachTrans.localPosition;
+			toPos = attachTrans.localPosition;
 			flyEffectData.tweenAttachTrans = attachTrans;
 			flyEffectData.posTweener = gameObject.GetComponent<TweenPosition>();
 			if (flyEffectData.posTweener == null)
@@ -931,52 +926,52 @@ public class FlyEffectManager
 			{
 				gameObject.AddComponent<UIWidget>();
 			}
-			List<UIButton> list = new List<UIButton>();
-			UIToolkits.FindComponents<UIButton>(gameObject.transform, list);
-			foreach (UIButton current in list)
+			List<UIButton> buttons = new List<UIButton>();
+			UIToolkits.FindComponents<UIButton>(gameObject.transform, buttons);
+			foreach (UIButton button in buttons)
 			{
-				current.enabled = false;
+				button.enabled = false;
 			}
 			if (tweenerAttachmentParameter.depth > 0)
 			{
-				List<UIWidget> list2 = new List<UIWidget>();
-				UIToolkits.FindComponents<UIWidget>(flyEffectData.trans, list2);
-				for (int i = 0; i < list2.Count; i++)
+				List<UIWidget> widgets = new List<UIWidget>();
+				UIToolkits.FindComponents<UIWidget>(flyEffectData.trans, widgets);
+				for (int i = 0; i < widgets.Count; i++)
 				{
-					list2[i].depth += tweenerAttachmentParameter.depth;
-                    list2[i].depth += i;
+					widgets[i].depth += tweenerAttachmentParameter.depth;
+                    widgets[i].depth += i;
 				}
 			}
 		}
 		else
 		{
-			Vector3 vector3 = Vector3.zero;
+			Vector3 worldPos = Vector3.zero;
 			flyEffectData = this.GetFreeFlyEffect(pars.spriteAtlast, pars.imgName, null);
 			if (attachTrans != null)
 			{
 				if (flyEffectData.effectSprite == EffectSprite.GameElemSprite || flyEffectData.effectSprite == EffectSprite.UISIngleSprite || flyEffectData.effectSprite == EffectSprite.GameElemSprite1)
 				{
-					vector = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_gameCamera);
-					vector2 = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_gameCamera);
+					fromPos = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_gameCamera);
+					toPos = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_gameCamera);
 				}
 				else
 				{
-					vector = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_uiCamera);
-					vector2 = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_uiCamera);
+					fromPos = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_uiCamera);
+					toPos = UIToolkits.GetUIObjectScreenPos(attachTrans, this.m_uiCamera);
 				}
-				vector3 = attachTrans.position;
+				worldPos = attachTrans.position;
 			}
 			else
 			{
-				vector = pars.posFrom;
-				vector2 = pars.posFrom;
-				vector3 = vector;
+				fromPos = pars.posFrom;
+				toPos = pars.posFrom;
+				worldPos = fromPos;
 			}
 			flyEffectData.sprite.spriteName = pars.imgName;
 			flyEffectData.sprite.gameObject.SetActive(true);
 			flyEffectData.sprite.enabled = true;
 			flyEffectData.sprite.alpha = 1f;
-			flyEffectData.trans.position = vector3;
+			flyEffectData.trans.position = worldPos;
 			if (tweenerAttachmentParameter.spriteSize != Vector2.zero)
 			{
 				flyEffectData.sprite.width = (int)tweenerAttachmentParameter.spriteSize.x;
@@ -996,33 +991,33 @@ public class FlyEffectManager
 		flyEffectData.scaleTweener.enabled = false;
 		flyEffectData.alphaTweener.enabled = false;
 		flyEffectData.rotationTweener.enabled = false;
-		float num = 0f;
-		float num2 = 0f;
+		float maxDuration = 0f;
+		float maxDelay = 0f;
 		flyEffectData.action = pars.callback;
 		if (tweenerAttachmentParameter.particle != null)
 		{
-			GameObject gameObject2 = GameObjectPool.Instance.Instantiate(tweenerAttachmentParameter.particle, GameObjectPool.CacheLevel.Cache5min);
-			if (GameObjectPool.Instance.IsCacheObject(gameObject2))
+			GameObject particleObj = GameObjectPool.Instance.Instantiate(tweenerAttachmentParameter.particle, GameObjectPool.CacheLevel.Cache5min);
+			if (GameObjectPool.Instance.IsCacheObject(particleObj))
 			{
-				List<ParticleSystem> list3 = new List<ParticleSystem>();
-				UIToolkits.FindComponents<ParticleSystem>(gameObject2.transform, list3);
-				foreach (ParticleSystem current2 in list3)
+				List<ParticleSystem> particles = new List<ParticleSystem>();
+				UIToolkits.FindComponents<ParticleSystem>(particleObj.transform, particles);
+				foreach (ParticleSystem particle in particles)
 				{
-					ParticleSystem.EmissionModule emissionModule = current2.emission;
-					emissionModule.enabled = true;
+					ParticleSystem.EmissionModule emission = particle.emission;
+					emission.enabled = true;
 				}
 			}
 			if (pars.justImg)
 			{
-				gameObject2.transform.parent = flyEffectData.sprite.transform;
+				particleObj.transform.parent = flyEffectData.sprite.transform;
 			}
 			else
 			{
-				gameObject2.transform.parent = flyEffectData.trans;
+				particleObj.transform.parent = flyEffectData.trans;
 			}
-			gameObject2.transform.localScale = Vector3.one;
-			gameObject2.transform.localPosition = tweenerAttachmentParameter.particlePos;
-			flyEffectData.tweenParticle = gameObject2;
+			particleObj.transform.localScale = Vector3.one;
+			particleObj.transform.localPosition = tweenerAttachmentParameter.particlePos;
+			flyEffectData.tweenParticle = particleObj;
 			flyEffectData.tweenParticle.gameObject.SetActive(false);
 			flyEffectData.tweenParticleTime = tweenerAttachmentParameter.particleTime;
 			if (tweenerAttachmentParameter.totalTime > 1f)
@@ -1036,8 +1031,8 @@ public class FlyEffectManager
 		}
 		if (tweenerAttachmentParameter.useAlpha)
 		{
-			num = ((pars.alphaDuration != 0f) ? Mathf.Max(num, pars.alphaDuration) : Mathf.Max(num, tweenerAttachmentParameter.alphaDuration));
-			num2 = ((pars.alphaDely != 0f) ? Mathf.Max(num2, pars.alphaDely) : Mathf.Max(num2, tweenerAttachmentParameter.alphaDely));
+			maxDuration = ((pars.alphaDuration != 0f) ? Mathf.Max(maxDuration, pars.alphaDuration) : Mathf.Max(maxDuration, tweenerAttachmentParameter.alphaDuration));
+			maxDelay = ((pars.alphaDely != 0f) ? Mathf.Max(maxDelay, pars.alphaDely) : Mathf.Max(maxDelay, tweenerAttachmentParameter.alphaDely));
 			flyEffectData.alphaTweener.style = tweenerAttachmentParameter.alphaType;
 			if (pars.alphaFrom == 0f)
 			{
@@ -1077,31 +1072,31 @@ public class FlyEffectManager
 		}
 		if (tweenerAttachmentParameter.usePos)
 		{
-			num = ((pars.posDuration != 0f) ? Mathf.Max(num, pars.posDuration) : Mathf.Max(num, tweenerAttachmentParameter.posDuration));
-			num2 = ((pars.posDely != 0f) ? Mathf.Max(num2, pars.posDely) : Mathf.Max(num2, tweenerAttachmentParameter.posDely));
+			maxDuration = ((pars.posDuration != 0f) ? Mathf.Max(maxDuration, pars.posDuration) : Mathf.Max(maxDuration, tweenerAttachmentParameter.posDuration));
+			maxDelay = ((pars.posDely != 0f) ? Mathf.Max(maxDelay, pars.posDely) : Mathf.Max(maxDelay, tweenerAttachmentParameter.posDely));
 			flyEffectData.posTweener.style = tweenerAttachmentParameter.posType;
 			if (tweenerAttachmentParameter.posReverse)
 			{
 				if (pars.posFrom == Vector3.zero)
 				{
-					flyEffectData.posTweener.from = new Vector3(vector.x + tweenerAttachmentParameter.posMoveOffset.x, vector.y + tweenerAttachmentParameter.posMoveOffset.y, vector.z + tweenerAttachmentParameter.posMoveOffset.z);
+					flyEffectData.posTweener.from = new Vector3(fromPos.x + tweenerAttachmentParameter.posMoveOffset.x, fromPos.y + tweenerAttachmentParameter.posMoveOffset.y, fromPos.z + tweenerAttachmentParameter.posMoveOffset.z);
 				}
 				else
 				{
-					flyEffectData.posTweener.from = new Vector3(vector.x + pars.posFrom.x, vector.y + pars.posFrom.y, vector.z + pars.posFrom.z);
+					flyEffectData.posTweener.from = new Vector3(fromPos.x + pars.posFrom.x, fromPos.y + pars.posFrom.y, fromPos.z + pars.posFrom.z);
 				}
-				flyEffectData.posTweener.to = vector2;
+				flyEffectData.posTweener.to = toPos;
 			}
 			else
 			{
-				flyEffectData.posTweener.from = vector;
+				flyEffectData.posTweener.from = fromPos;
 				if (pars.posTo == Vector3.zero)
 				{
-					flyEffectData.posTweener.to = new Vector3(vector2.x + tweenerAttachmentParameter.posMoveOffset.x, vector2.y + tweenerAttachmentParameter.posMoveOffset.y, vector2.z + tweenerAttachmentParameter.posMoveOffset.z);
+					flyEffectData.posTweener.to = new Vector3(toPos.x + tweenerAttachmentParameter.posMoveOffset.x, toPos.y + tweenerAttachmentParameter.posMoveOffset.y, toPos.z + tweenerAttachmentParameter.posMoveOffset.z);
 				}
 				else
 				{
-					flyEffectData.posTweener.to = new Vector3(vector2.x + pars.posTo.x, vector2.y + pars.posTo.y, vector2.z + pars.posTo.z);
+					flyEffectData.posTweener.to = new Vector3(toPos.x + pars.posTo.x, toPos.y + pars.posTo.y, toPos.z + pars.posTo.z);
 				}
 			}
 			if (pars.posDuration == 0f)
@@ -1126,29 +1121,29 @@ public class FlyEffectManager
 		}
 		if (tweenerAttachmentParameter.useScale)
 		{
-			Vector3 one = Vector3.one;
+			Vector3 baseScale = Vector3.one;
 			if (attachTrans != null)
 			{
-				one = attachTrans.localScale;
+				baseScale = attachTrans.localScale;
 			}
-			num = ((pars.scaleDuration != 0f) ? Mathf.Max(num, pars.scaleDuration) : Mathf.Max(num, tweenerAttachmentParameter.scaleDuration));
-			num2 = ((pars.scaleDely != 0f) ? Mathf.Max(num2, pars.scaleDely) : Mathf.Max(num2, tweenerAttachmentParameter.scaleDely));
+			maxDuration = ((pars.scaleDuration != 0f) ? Mathf.Max(maxDuration, pars.scaleDuration) : Mathf.Max(maxDuration, tweenerAttachmentParameter.scaleDuration));
+			maxDelay = ((pars.scaleDely != 0f) ? Mathf.Max(maxDelay, pars.scaleDely) : Mathf.Max(maxDelay, tweenerAttachmentParameter.scaleDely));
 			flyEffectData.scaleTweener.style = tweenerAttachmentParameter.scaleType;
 			if (pars.scaleFrom != Vector3.zero)
 			{
-				flyEffectData.scaleTweener.from = new Vector3(pars.scaleFrom.x * one.x, pars.scaleFrom.y * one.y, pars.scaleFrom.z * one.z);
+				flyEffectData.scaleTweener.from = new Vector3(pars.scaleFrom.x * baseScale.x, pars.scaleFrom.y * baseScale.y, pars.scaleFrom.z * baseScale.z);
 			}
 			else
 			{
-				flyEffectData.scaleTweener.from = new Vector3(tweenerAttachmentParameter.scaleFrom.x * one.x, tweenerAttachmentParameter.scaleFrom.y * one.y, tweenerAttachmentParameter.scaleFrom.z * one.z);
+				flyEffectData.scaleTweener.from = new Vector3(tweenerAttachmentParameter.scaleFrom.x * baseScale.x, tweenerAttachmentParameter.scaleFrom.y * baseScale.y, tweenerAttachmentParameter.scaleFrom.z * baseScale.z);
 			}
 			if (pars.scaleTo != Vector3.zero)
 			{
-				flyEffectData.scaleTweener.to = new Vector3(pars.scaleTo.x * one.x, pars.scaleTo.y * one.y, pars.scaleTo.z * one.z);
+				flyEffectData.scaleTweener.to = new Vector3(pars.scaleTo.x * baseScale.x, pars.scaleTo.y * baseScale.y, pars.scaleTo.z * baseScale.z);
 			}
 			else
 			{
-				flyEffectData.scaleTweener.to = new Vector3(tweenerAttachmentParameter.scaleTo.x * one.x, tweenerAttachmentParameter.scaleTo.y * one.y, tweenerAttachmentParameter.scaleTo.z * one.z);
+				flyEffectData.scaleTweener.to = new Vector3(tweenerAttachmentParameter.scaleTo.x * baseScale.x, tweenerAttachmentParameter.scaleTo.y * baseScale.y, tweenerAttachmentParameter.scaleTo.z * baseScale.z);
 			}
 			if (pars.scaleDuration > 0f)
 			{
@@ -1172,8 +1167,8 @@ public class FlyEffectManager
 		}
 		if (tweenerAttachmentParameter.useRotation)
 		{
-			num = ((pars.roattionDuration != 0f) ? Mathf.Max(num, pars.roattionDuration) : Mathf.Max(num, tweenerAttachmentParameter.rotationDuration));
-			num2 = ((pars.rotationDely != 0f) ? Mathf.Max(num2, pars.rotationDely) : Mathf.Max(num2, tweenerAttachmentParameter.rotationDely));
+			maxDuration = ((pars.roattionDuration != 0f) ? Mathf.Max(maxDuration, pars.roattionDuration) : Mathf.Max(maxDuration, tweenerAttachmentParameter.rotationDuration));
+			maxDelay = ((pars.rotationDely != 0f) ? Mathf.Max(maxDelay, pars.rotationDely) : Mathf.Max(maxDelay, tweenerAttachmentParameter.rotationDely));
 			flyEffectData.rotationTweener.style = tweenerAttachmentParameter.rotationType;
 			if (pars.rotationFrom != Vector3.zero)
 			{
@@ -1222,7 +1217,7 @@ public class FlyEffectManager
 			}
 			else
 			{
-				flyEffectData.lifeTime = num2 + num + pars.delay;
+				flyEffectData.lifeTime = maxDelay + maxDuration + pars.delay;
 			}
 		}
 		else
@@ -1318,18 +1313,18 @@ public class FlyEffectManager
 		{
 			return -1f;
 		}
-		float num = paras.duration;
-		float num2 = paras.delay;
+		float flyDuration = paras.duration;
+		float startDelay = paras.delay;
 		if (paras.duration == 0f)
 		{
-			num = flyEffectParameters.flyDuration;
+			flyDuration = flyEffectParameters.flyDuration;
 		}
-		if (num2 == 0f)
+		if (startDelay == 0f)
 		{
-			num2 = flyEffectParameters.flyDely;
+			startDelay = flyEffectParameters.flyDely;
 		}
-		float num3 = num + num2;
-		data.displayDelyTime = num2;
+		float lifeTime = flyDuration + startDelay;
+		data.displayDelyTime = startDelay;
 		data.trans.localPosition = paras.posFrom;
 		data.flyTweenerLifeTime = flyEffectParameters.flyDuration;
 		if (flyEffectParameters.useMoving)
@@ -1346,22 +1341,22 @@ public class FlyEffectManager
 				data.sprite.width = (int)flyEffectParameters.flySize.x;
 				data.sprite.height = (int)flyEffectParameters.flySize.y;
 			}
-			int num4 = (int)(num3 * 30f);
-			if (data.sprite.depth != num4)
+			int depth = (int)(lifeTime * 30f);
+			if (data.sprite.depth != depth)
 			{
-				data.sprite.depth = num4;
+				data.sprite.depth = depth;
 			}
 			data.finishedTweenerLifeTime = 0f;
 			data.sprite.spriteName = paras.imgName;
 			data.posTweener.from = paras.posFrom;
 			data.posTweener.to = paras.posTo;
-			data.posTweener.duration = num;
+			data.posTweener.duration = flyDuration;
 			data.posTweener.animationCurve = flyEffectParameters.movingPos;
 			data.posTweener.onFinished.Clear();
 			if (flyEffectParameters.withCurveFly)
 			{
 				data.curvePosTweener.transform.localPosition = Vector3.zero;
-				data.curvePosTweener.duration = num;
+				data.curvePosTweener.duration = flyDuration;
 				data.curvePosTweener.animationCurve = flyEffectParameters.curvePos;
 				if (flyEffectParameters.curveFlyCase == CurveFlyCase.UpDown)
 				{
@@ -1380,12 +1375,12 @@ public class FlyEffectManager
 				GameObject gameObject = GameObjectPool.Instance.Instantiate(flyEffectParameters.trailing, GameObjectPool.CacheLevel.Cache5min);
 				if (GameObjectPool.Instance.IsCacheObject(gameObject))
 				{
-					List<ParticleSystem> list = new List<ParticleSystem>();
-					UIToolkits.FindComponents<ParticleSystem>(gameObject.transform, list);
-					foreach (ParticleSystem current in list)
+					List<ParticleSystem> trailingParticles = new List<ParticleSystem>();
+					UIToolkits.FindComponents<ParticleSystem>(gameObject.transform, trailingParticles);
+					foreach (ParticleSystem particle in trailingParticles)
 					{
-						ParticleSystem.EmissionModule emissionModule = current.emission;
-						emissionModule.enabled = true;
+						ParticleSystem.EmissionModule emission = particle.emission;
+						emission.enabled = true;
 					}
 				}
 				gameObject.transform.parent = data.sprite.transform;
@@ -1527,44 +1522,44 @@ public class FlyEffectManager
 				data.alphaTweener.PlayForward();
 				data.alphaTweener.enabled = true;
 			}
-			float num5 = 0f;
-			float num6 = 0f;
+			float finishedDuration = 0f;
+			float finishedDelay = 0f;
 			if (flyEffectParameters.useFinishedScale || flyEffectParameters.useFinishedAlpha || flyEffectParameters.useFinishedRotation || flyEffectParameters.arrivedEffect != null)
 			{
-				num5 = Math.Max(flyEffectParameters.finishedAlphaDuration, flyEffectParameters.finishedScaleDuration);
-				num5 = Math.Max(num5, flyEffectParameters.finishedRotationDuration);
-				num5 = Math.Max(num5, flyEffectParameters.finishedRotationDuration);
-				num6 = Math.Max(flyEffectParameters.finishedAlphaDely, flyEffectParameters.finishedScaleDely);
-				num6 = Math.Max(num6, flyEffectParameters.finishedRotationDely);
-				num3 += num6 + num5;
+				finishedDuration = Math.Max(flyEffectParameters.finishedAlphaDuration, flyEffectParameters.finishedScaleDuration);
+				finishedDuration = Math.Max(finishedDuration, flyEffectParameters.finishedRotationDuration);
+				finishedDuration = Math.Max(finishedDuration, flyEffectParameters.finishedRotationDuration);
+				finishedDelay = Math.Max(flyEffectParameters.finishedAlphaDely, flyEffectParameters.finishedScaleDely);
+				finishedDelay = Math.Max(finishedDelay, flyEffectParameters.finishedRotationDely);
+				lifeTime += finishedDelay + finishedDuration;
 				if (flyEffectParameters.arrivedEffect != null)
 				{
 					data.effectWaitTime = Math.Max(flyEffectParameters.arrivedDuration, data.effectWaitTime);
 				}
-				data.finishedTweenerLifeTime = num5;
+				data.finishedTweenerLifeTime = finishedDuration;
 				EventDelegate.Set(data.posTweener.onFinished, delegate {
 					data.rotationTweener.style = UITweener.Style.Once;
 					data.scaleTweener.style = UITweener.Style.Once;
 					data.alphaTweener.style = UITweener.Style.Once;
 					if (flyEffectParameters.arrivedEffect != null)
 					{
-						GameObject gameObject2 = GameObjectPool.Instance.Instantiate(flyEffectParameters.arrivedEffect, GameObjectPool.CacheLevel.Cache5min);
-						if (GameObjectPool.Instance.IsCacheObject(gameObject2))
+						GameObject arrivedObj = GameObjectPool.Instance.Instantiate(flyEffectParameters.arrivedEffect, GameObjectPool.CacheLevel.Cache5min);
+						if (GameObjectPool.Instance.IsCacheObject(arrivedObj))
 						{
-							List<ParticleSystem> list2 = new List<ParticleSystem>();
-							UIToolkits.FindComponents<ParticleSystem>(gameObject2.transform, list2);
-							foreach (ParticleSystem current2 in list2)
+							List<ParticleSystem> arrivedParticles = new List<ParticleSystem>();
+							UIToolkits.FindComponents<ParticleSystem>(arrivedObj.transform, arrivedParticles);
+							foreach (ParticleSystem particle in arrivedParticles)
 							{
-								ParticleSystem.EmissionModule emissionModule2 = current2.emission;
-								emissionModule2.enabled = true;
+								ParticleSystem.EmissionModule emission = particle.emission;
+								emission.enabled = true;
 							}
 						}
-						gameObject2.transform.parent = data.sprite.transform;
-						gameObject2.transform.localScale = Vector3.one;
-						gameObject2.transform.localPosition = Vector3.zero;
-						gameObject2.name = "arrived";
-						gameObject2.gameObject.SetActive(true);
-						data.arrivedEffect = gameObject2.transform;
+						arrivedObj.transform.parent = data.sprite.transform;
+						arrivedObj.transform.localScale = Vector3.one;
+						arrivedObj.transform.localPosition = Vector3.zero;
+						arrivedObj.name = "arrived";
+						arrivedObj.gameObject.SetActive(true);
+						data.arrivedEffect = arrivedObj.transform;
 					}
 					if (flyEffectParameters.useFinishedRotation)
 					{
@@ -1659,25 +1654,25 @@ public class FlyEffectManager
 			}
 			data.trans.localPosition = Vector3.zero;
 			data.sprite.gameObject.SetActive(false);
-			GameObject gameObject3 = UIToolkits.Instantiate(flyEffectParameters.movingObj);
-			gameObject3.transform.parent = data.trans;
-			gameObject3.transform.localScale = Vector3.one;
-			gameObject3.transform.localPosition = Vector3.zero;
-			gameObject3.name = "movingObj";
-			gameObject3.gameObject.SetActive(true);
-			ReplayTweener replayTweener = gameObject3.GetComponent<ReplayTweener>();
+			GameObject movingObj = UIToolkits.Instantiate(flyEffectParameters.movingObj);
+			movingObj.transform.parent = data.trans;
+			movingObj.transform.localScale = Vector3.one;
+			movingObj.transform.localPosition = Vector3.zero;
+			movingObj.name = "movingObj";
+			movingObj.gameObject.SetActive(true);
+			ReplayTweener replayTweener = movingObj.GetComponent<ReplayTweener>();
 			if (replayTweener == null)
 			{
-				replayTweener = gameObject3.AddComponent<ReplayTweener>();
+				replayTweener = movingObj.AddComponent<ReplayTweener>();
 			}
 			replayTweener.enabled = true;
 			TweenPosition tweenPosition = null;
-			UISprite uISprite = UIToolkits.FindComponent<UISprite>(gameObject3.transform, "MoveItem");
-			if (uISprite == null)
+			UISprite moveItem = UIToolkits.FindComponent<UISprite>(movingObj.transform, "MoveItem");
+			if (moveItem == null)
 			{
 				throw new Exception(flyEffectParameters.movingObj.name + "找不到 MoveItem!");
 			}
-			tweenPosition = gameObject3.transform.GetChild(0).GetComponent<TweenPosition>();
+			tweenPosition = movingObj.transform.GetChild(0).GetComponent<TweenPosition>();
 			if (tweenPosition == null)
 			{
 				throw new Exception(flyEffectParameters.movingObj.name + " 请保证 transform.GetChild(0) 可以获取到位移物件!");
@@ -1691,30 +1686,30 @@ public class FlyEffectManager
 			else if (tweenPosition.name == "Move-X")
 			{
 				tweenPosition.to = new Vector3(paras.posTo.x, 0f, 0f);
-				TweenPosition tweenPosition2 = UI_Extensions.FindChild<TweenPosition>(tweenPosition.transform, "Move-Y");
-				if (tweenPosition2 != null)
+				TweenPosition moveY = UI_Extensions.FindChild<TweenPosition>(tweenPosition.transform, "Move-Y");
+				if (moveY != null)
 				{
-					tweenPosition2.from = Vector3.zero;
-					tweenPosition2.to = new Vector3(0f, paras.posTo.y, 0f);
+					moveY.from = Vector3.zero;
+					moveY.to = new Vector3(0f, paras.posTo.y, 0f);
 				}
 			}
 			else if (tweenPosition.name == "Move-Y")
 			{
 				tweenPosition.to = new Vector3(0f, paras.posTo.y, 0f);
-				TweenPosition tweenPosition3 = UI_Extensions.FindChild<TweenPosition>(tweenPosition.transform, "Move-X");
-				if (tweenPosition3 != null)
+				TweenPosition moveX = UI_Extensions.FindChild<TweenPosition>(tweenPosition.transform, "Move-X");
+				if (moveX != null)
 				{
-					tweenPosition3.from = Vector3.zero;
-					tweenPosition3.to = new Vector3(paras.posTo.x, 0f, 0f);
+					moveX.from = Vector3.zero;
+					moveX.to = new Vector3(paras.posTo.x, 0f, 0f);
 				}
 			}
-			Transform transform = UIToolkits.FindComponent<Transform>(gameObject3.transform, "Target");
-			if (transform != null)
+			Transform target = UIToolkits.FindComponent<Transform>(movingObj.transform, "Target");
+			if (target != null)
 			{
-				transform.localPosition = paras.posTo;
+				target.localPosition = paras.posTo;
 			}
-			uISprite.spriteName = paras.imgName;
-			uISprite.enabled = true;
+			moveItem.spriteName = paras.imgName;
+			moveItem.enabled = true;
 		}
 		data.effectSprite = paras.spriteAtlast;
 		data.action = paras.callback;
@@ -1729,14 +1724,14 @@ public class FlyEffectManager
 			data.startTime = Timer.GetGameTimeSinceStartUp();
 		}
 		data.effectCase = EffectCase.TweenerFly;
-		data.lifeTime = num3;
+		data.lifeTime = lifeTime;
 		if (flyEffectParameters.callbackTime > 0f)
 		{
 			data.callbackTime = flyEffectParameters.callbackTime + data.displayDelyTime;
 		}
 		else
 		{
-			data.callbackTime = num3;
+			data.callbackTime = lifeTime;
 		}
 		data.attractor = null;
 		this.m_effectList.Add(data);
@@ -1810,24 +1805,24 @@ public class FlyEffectManager
 	}
 	public float angle_360(Vector3 from, Vector3 to)
 	{
-		float num = from.x - to.x;
-		float num2 = from.y - to.y;
-		float num3 = Mathf.Sqrt(Mathf.Pow(num, 2f) + Mathf.Pow(num2, 2f));
-		float num4 = num / num3;
-		float num5 = Mathf.Acos(num4);
-		float num6 = 180f / (3.14159274f / num5);
-		if (float.IsNaN(num6))
+		float dx = from.x - to.x;
+		float dy = from.y - to.y;
+		float distance = Mathf.Sqrt(Mathf.Pow(dx, 2f) + Mathf.Pow(dy, 2f));
+		float cos = dx / distance;
+		float radians = Mathf.Acos(cos);
+		float degrees = 180f / (Mathf.PI / radians);
+		if (float.IsNaN(degrees))
 		{
-			num6 = 0f;
+			degrees = 0f;
 		}
-		if (num2 < 0f)
+		if (dy < 0f)
 		{
-			num6 = -num6;
+			degrees = -degrees;
 		}
-		else if (num2 == 0f && num < 0f)
+		else if (dy == 0f && dx < 0f)
 		{
-			num6 = 180f;
+			degrees = 180f;
 		}
-		return num6 + 90f;
+		return degrees + 90f;
 	}
 }
