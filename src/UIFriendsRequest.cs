@@ -43,7 +43,7 @@ public class UIFriendsRequest : UIWindow
     public override void OnCreate()
     {
         base.OnCreate();
-        Transform childComponent = base.GetChildComponent<Transform>("Head1");
+        Transform headTemplate = base.GetChildComponent<Transform>("Head1");
         this.m_empty = base.GetChildComponent<Transform>("Empty");
         this.m_friend = base.GetChildComponent<Transform>("Friend");
         this.m_empty.gameObject.SetActive(false);
@@ -52,23 +52,22 @@ public class UIFriendsRequest : UIWindow
         // Builds 20 head slots. Slot 0 reuses the template, and the others are clones of it.
         for (int i = 0; i < 20; i++)
         {
-            Transform transform;
+            Transform slot;
             if (i > 0)
             {
-                transform = UIToolkits.Instantiate(childComponent.gameObject).transform;
+                slot = UIToolkits.Instantiate(headTemplate.gameObject).transform;
             }
             else
             {
-                transform = childComponent;
+                slot = headTemplate;
             }
-            Transform transform2 = transform;
             // Lays the slots out in rows of three, 150 apart horizontally and 160 apart
             // vertically. For example, i = 7 gives column 1 and row 2, so the slot sits at x +
             // 150, y - 320.
-            transform2.localPosition = new Vector3(childComponent.transform.localPosition.x + (float)(i % 3 * 150), childComponent.transform.localPosition.y - (float)(i / 3 * 160), 0f);
-            transform.gameObject.SetActive(false);
-            UIToolkits.AddChildComponentMouseClick(transform.GetComponent<UIButton>().gameObject, new EventDelegate.Callback(this.OnHeadClick));
-            this.m_listTrans.Add(transform);
+            slot.localPosition = new Vector3(headTemplate.transform.localPosition.x + (float)(i % 3 * 150), headTemplate.transform.localPosition.y - (float)(i / 3 * 160), 0f);
+            slot.gameObject.SetActive(false);
+            UIToolkits.AddChildComponentMouseClick(slot.GetComponent<UIButton>().gameObject, new EventDelegate.Callback(this.OnHeadClick));
+            this.m_listTrans.Add(slot);
         }
         this.AddChildComponentMouseClick("CloseBtn", new EventDelegate.Callback(delegate
         {
@@ -81,14 +80,13 @@ public class UIFriendsRequest : UIWindow
         }));
         this.AddChildComponentMouseClick("SendBtn", new EventDelegate.Callback(delegate
         {
-            bool flag = false;
+            bool anySelected = false;
             // Because RefreshFriends clears the flags of slots beyond the friend count, any index
             // still selected here has a matching entry in m_listFriendData.
             for (int i = 0; i < this.m_select.Length; i++)
             {
                 if (this.m_select[i])
                 {
-                    UIFriendsRequest uifriendsRequest = this;
                     // fd is declared inside the loop, so each save callback captures its own
                     // friend.
                     CloudFriendData fd = this.m_listFriendData[i];
@@ -109,15 +107,15 @@ public class UIFriendsRequest : UIWindow
                         // records the friend as asked for this riddle.
                         if (state.ResponseSuccess)
                         {
-                            if (uifriendsRequest.m_type == 0)
+                            if (this.m_type == 0)
                             {
                                 CloudStore.Instance.UploadGameMessage(fd.FriendUserId, KiiMsgType.AskHeart, null, null, string.Empty);
                             }
-                            else if (uifriendsRequest.m_type == 1)
+                            else if (this.m_type == 1)
                             {
                                 CloudStore.Instance.UploadGameMessage(fd.FriendUserId, KiiMsgType.AskUnLockHelp, null, null, GlobalVars.CurStageNum.ToString());
                             }
-                            if (uifriendsRequest.m_type == 2)
+                            if (this.m_type == 2)
                             {
                                 RiddleManager.Singleton.AddAskedHelpFriends(fd.FriendUserId);
                                 RiddleManager.Singleton.SaveAskedHelpFriendsData();
@@ -128,12 +126,12 @@ public class UIFriendsRequest : UIWindow
                             }
                         }
                     });
-                    flag = true;
+                    anySelected = true;
                 }
             }
             // The notice appears once, when at least one friend was selected. It does not wait for
             // the saves to finish.
-            if (flag)
+            if (anySelected)
             {
                 UIMessageBox.Show("请求已发送！", false, null, "通知");
             }
@@ -229,16 +227,16 @@ public class UIFriendsRequest : UIWindow
                 this.m_listTrans[i].gameObject.SetActive(true);
                 SocialHeadTexture socialHeadTexture = UIToolkits.FindComponent<SocialHeadTexture>(this.m_listTrans[i], "SocialHead");
                 socialHeadTexture.TryDisplayHead(this.m_listFriendData[i].HeadUrl);
-                UISprite uisprite = UIToolkits.FindComponent<UISprite>(this.m_listTrans[i], "Selected");
-                UILabel uilabel = UIToolkits.FindComponent<UILabel>(this.m_listTrans[i], "NameLabel");
-                uilabel.text = this.m_listFriendData[i].DisplayName;
+                UISprite selectedMarker = UIToolkits.FindComponent<UISprite>(this.m_listTrans[i], "Selected");
+                UILabel nameLabel = UIToolkits.FindComponent<UILabel>(this.m_listTrans[i], "NameLabel");
+                nameLabel.text = this.m_listFriendData[i].DisplayName;
                 if (this.m_select[i])
                 {
-                    uisprite.gameObject.SetActive(true);
+                    selectedMarker.gameObject.SetActive(true);
                 }
                 else
                 {
-                    uisprite.gameObject.SetActive(false);
+                    selectedMarker.gameObject.SetActive(false);
                 }
             }
             else
