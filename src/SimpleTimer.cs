@@ -13,15 +13,15 @@ public class SimpleTimer
 
     public bool IsEnd()
     {
-        bool flag;
+        bool ended;
         if (Time.realtimeSinceStartup > (this.m_interval + this.m_startTime))
         {
-            flag = true;
+            ended = true;
         }
         else
         {
-            flag = false;
+            ended = false;
         }
-        return flag;
+        return ended;
     }
 }
