@@ -17,16 +17,16 @@ public class ServerFlag
 	private void LoadServerExtend()
 	{
 		this.m_serverExtend.Clear();
-		string str = DB.GetString("ServerExtend");
-		if (!string.IsNullOrEmpty(str))
+		string savedExtend = DB.GetString("ServerExtend");
+		if (!string.IsNullOrEmpty(savedExtend))
 		{
-			string[] array2 = str.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] entries = savedExtend.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
-			foreach (var inf in array2)
+			foreach (var entry in entries)
 			{
 				try
 				{
-					var pair = inf.Split(',');
+					var pair = entry.Split(',');
 					this.m_serverExtend.Add(pair[0], pair[1]);
 				}
 				catch { }
