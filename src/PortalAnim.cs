@@ -51,17 +51,17 @@ public class PortalAnim : MonoBehaviour
 		float alpha = 1f;
 		float scale = 1f;
 		float posY = 1f;
-		float num = Time.realtimeSinceStartup - m_startTime;
-		if (num > 2f)
+		float cycleTime = Time.realtimeSinceStartup - m_startTime;
+		if (cycleTime > 2f)
 		{
-			num -= 2f;
+			cycleTime -= 2f;
 			m_startTime += 2f;
 		}
 		if (!isStartPortal)
 		{
-			num = 2f - num;
+			cycleTime = 2f - cycleTime;
 		}
-		Calc(num, out scale, out posY, out alpha);
+		Calc(cycleTime, out scale, out posY, out alpha);
 		if (!isStartPortal)
 		{
 			posY = 0f - posY;
@@ -71,12 +71,12 @@ public class PortalAnim : MonoBehaviour
 		portal1.alpha = alpha;
 		// Each following sprite adds half a second and wraps past 2, so 1.8 gives 0.3, 0.8 and 1.3
 		// for the next three.
-		num += 0.5f;
-		if (num > 2f)
+		cycleTime += 0.5f;
+		if (cycleTime > 2f)
 		{
-			num -= 2f;
+			cycleTime -= 2f;
 		}
-		Calc(num, out scale, out posY, out alpha);
+		Calc(cycleTime, out scale, out posY, out alpha);
 		if (!isStartPortal)
 		{
 			posY = 0f - posY;
@@ -84,12 +84,12 @@ public class PortalAnim : MonoBehaviour
 		portal2.transform.localScale = new Vector3(scale, scale);
 		portal2.transform.localPosition = new Vector3(0f, posY);
 		portal2.alpha = alpha;
-		num += 0.5f;
-		if (num > 2f)
+		cycleTime += 0.5f;
+		if (cycleTime > 2f)
 		{
-			num -= 2f;
+			cycleTime -= 2f;
 		}
-		Calc(num, out scale, out posY, out alpha);
+		Calc(cycleTime, out scale, out posY, out alpha);
 		if (!isStartPortal)
 		{
 			posY = 0f - posY;
@@ -97,12 +97,12 @@ public class PortalAnim : MonoBehaviour
 		portal3.transform.localScale = new Vector3(scale, scale);
 		portal3.transform.localPosition = new Vector3(0f, posY);
 		portal3.alpha = alpha;
-		num += 0.5f;
-		if (num > 2f)
+		cycleTime += 0.5f;
+		if (cycleTime > 2f)
 		{
-			num -= 2f;
+			cycleTime -= 2f;
 		}
-		Calc(num, out scale, out posY, out alpha);
+		Calc(cycleTime, out scale, out posY, out alpha);
 		if (!isStartPortal)
 		{
 			posY = 0f - posY;
