@@ -30,8 +30,8 @@ public class Framed3DAtlasSprite : MonoBehaviour
         {
             this.m_lastFrameTime = Timer.GetSysTimeSinceStartUp();
             this.curFrame++;
-            int num = (this.curFrame + this.randFrameStart) % this.frameCount;
-            this.m_sprite.spriteName = this.prefix + (num + 1);
+            int frameIndex = (this.curFrame + this.randFrameStart) % this.frameCount;
+            this.m_sprite.spriteName = this.prefix + (frameIndex + 1);
         }
     }
 }

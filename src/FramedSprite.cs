@@ -38,8 +38,8 @@ public class FramedSprite : MonoBehaviour
         {
             this.m_lastFrameTime = Timer.GetSysTimeSinceStartUp();
             this.curFrame++;
-            int num = (this.curFrame + this.randFrameStart) % this.frameCount;
-            this.m_sprite.spriteName = this.prefix + (num + 1);
+            int frameIndex = (this.curFrame + this.randFrameStart) % this.frameCount;
+            this.m_sprite.spriteName = this.prefix + (frameIndex + 1);
         }
     }
 }
