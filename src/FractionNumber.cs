@@ -18,8 +18,8 @@ public class FractionNumber : MonoBehaviour
         this.m_numbers = new UISprite[this.transform.childCount];
         for (int i = 0; i < this.m_numbers.Length; i++)
         {
-            Transform trans = this.transform.GetChild(i);
-            this.m_numbers[i] = trans.GetComponent<UISprite>();
+            Transform child = this.transform.GetChild(i);
+            this.m_numbers[i] = child.GetComponent<UISprite>();
             this.m_numbers[i].gameObject.SetActive(false);
         }
     }
@@ -66,23 +66,23 @@ public class FractionNumber : MonoBehaviour
         if (index < this.m_numbers.Length)
         {
             number %= 0x2710;
-            List<int> list = new List<int>();
+            List<int> digits = new List<int>();
             do
             {
-                int item = number % 10;
-                list.Add(item);
+                int digit = number % 10;
+                digits.Add(digit);
                 number /= 10;
             }
             while (number > 0);
-            while ((list.Count > 0) && (index < this.m_numbers.Length))
+            while ((digits.Count > 0) && (index < this.m_numbers.Length))
             {
-                int num3 = list[list.Count - 1];
+                int digit = digits[digits.Count - 1];
                 this.m_numbers[index].gameObject.SetActive(true);
-                this.m_numbers[index].spriteName = SurName + num3;
+                this.m_numbers[index].spriteName = SurName + digit;
                 this.m_numbers[index].LocalPositionX(posX);
                 index++;
                 posX += this.NumberXInterval;
-                list.RemoveAt(list.Count - 1);
+                digits.RemoveAt(digits.Count - 1);
             }
         }
     }

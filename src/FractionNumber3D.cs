@@ -17,8 +17,8 @@ public class FractionNumber3D : MonoBehaviour
     {
         for (int i = 0; (i < this.transform.childCount) && (i < 7); i++)
         {
-            Transform trans = this.transform.GetChild(i);
-            this.m_numbers[i] = trans.GetComponent<MeshAtlas>();
+            Transform child = this.transform.GetChild(i);
+            this.m_numbers[i] = child.GetComponent<MeshAtlas>();
             this.m_numbers[i].gameObject.SetActive(false);
         }
     }
@@ -65,23 +65,23 @@ public class FractionNumber3D : MonoBehaviour
     public void UpdateNum(int number, string SurName, ref int index, ref float posX)
     {
         number %= 0x3e8;
-        List<int> list = new List<int>();
+        List<int> digits = new List<int>();
         do
         {
-            int item = number % 10;
-            list.Add(item);
+            int digit = number % 10;
+            digits.Add(digit);
             number /= 10;
         }
         while (number > 0);
-        while (list.Count > 0)
+        while (digits.Count > 0)
         {
-            int num3 = list[list.Count - 1];
+            int digit = digits[digits.Count - 1];
             this.m_numbers[index].gameObject.SetActive(true);
-            this.m_numbers[index].spriteName = SurName + num3;
+            this.m_numbers[index].spriteName = SurName + digit;
             this.m_numbers[index].LocalPositionX(posX);
             index++;
             posX += this.NumberXInterval;
-            list.RemoveAt(list.Count - 1);
+            digits.RemoveAt(digits.Count - 1);
         }
     }
 }
