@@ -29,11 +29,11 @@ public class LabelColor : MonoBehaviour
 	/// </summary>
 	public static Color intToColor(uint val)
 	{
-		int val2 = (int)(val / 16777216);
-		int val3 = (int)(val / 65536 % 256);
-		int val4 = (int)(val / 256 % 256);
-		int val5 = (int)(val % 256);
-		return new Color((float)val2 / 255f, (float)val3 / 255f, (float)val4 / 255f, (float)val5 / 255f);
+		int red = (int)(val / 16777216);
+		int green = (int)(val / 65536 % 256);
+		int blue = (int)(val / 256 % 256);
+		int alpha = (int)(val % 256);
+		return new Color((float)red / 255f, (float)green / 255f, (float)blue / 255f, (float)alpha / 255f);
 	}
 
 	/// <summary>
@@ -42,35 +42,35 @@ public class LabelColor : MonoBehaviour
 	/// </summary>
 	public void RefreshColor()
 	{
-		UILabel component = GetComponent<UILabel>();
+		UILabel label = GetComponent<UILabel>();
 		if (GameEnviroment.Instance.CurSkin == SkinName.CandyWorld)
 		{
 			switch (MyColor)
 			{
 			case ColorEnum.MainBtn:
-				component.effectStyle = UILabel.Effect.Outline;
-				component.applyGradient = true;
-				component.gradientTop = intToColor(uint.MaxValue);
-				component.gradientBottom = intToColor(4291625215u);
-				component.effectColor = intToColor(1375731911u);
+				label.effectStyle = UILabel.Effect.Outline;
+				label.applyGradient = true;
+				label.gradientTop = intToColor(uint.MaxValue);
+				label.gradientBottom = intToColor(4291625215u);
+				label.effectColor = intToColor(1375731911u);
 				break;
 			case ColorEnum.BaseColor:
-				component.color = intToColor(2504208639u);
-				SkinColor = component.color;
+				label.color = intToColor(2504208639u);
+				SkinColor = label.color;
 				break;
 			case ColorEnum.BoardText:
-				component.gradientTop = intToColor(uint.MaxValue);
-				component.gradientBottom = intToColor(4290248959u);
-				component.applyGradient = true;
-				component.effectColor = intToColor(872415420u);
-				component.color = intToColor(uint.MaxValue);
-				SkinColor = component.color;
+				label.gradientTop = intToColor(uint.MaxValue);
+				label.gradientBottom = intToColor(4290248959u);
+				label.applyGradient = true;
+				label.effectColor = intToColor(872415420u);
+				label.color = intToColor(uint.MaxValue);
+				SkinColor = label.color;
 				break;
 			case ColorEnum.BoardText2:
-				component.color = intToColor(4294106111u);
-				component.applyGradient = false;
-				SkinColor = component.color;
-				component.effectColor = intToColor(1309873151u);
+				label.color = intToColor(4294106111u);
+				label.applyGradient = false;
+				SkinColor = label.color;
+				label.effectColor = intToColor(1309873151u);
 				break;
 			}
 		}
@@ -81,27 +81,27 @@ public class LabelColor : MonoBehaviour
 			switch (MyColor)
 			{
 			case ColorEnum.MainBtn:
-				component.effectStyle = UILabel.Effect.None;
-				component.applyGradient = false;
+				label.effectStyle = UILabel.Effect.None;
+				label.applyGradient = false;
 				break;
 			case ColorEnum.BaseColor:
-				component.color = intToColor(4294822655u);
-				component.applyGradient = false;
-				SkinColor = component.color;
+				label.color = intToColor(4294822655u);
+				label.applyGradient = false;
+				SkinColor = label.color;
 				break;
 			case ColorEnum.BoardText:
-				component.color = intToColor(1881800959u);
-				component.applyGradient = false;
-				SkinColor = component.color;
-				component.effectColor = intToColor(4293496575u);
+				label.color = intToColor(1881800959u);
+				label.applyGradient = false;
+				SkinColor = label.color;
+				label.effectColor = intToColor(4293496575u);
 				break;
 			case ColorEnum.BoardText2:
-				component.color = intToColor(uint.MaxValue);
-				component.gradientTop = intToColor(1495335167u);
-				component.gradientBottom = intToColor(1915289855u);
-				component.applyGradient = true;
-				SkinColor = component.color;
-				component.effectColor = intToColor(4293444863u);
+				label.color = intToColor(uint.MaxValue);
+				label.gradientTop = intToColor(1495335167u);
+				label.gradientBottom = intToColor(1915289855u);
+				label.applyGradient = true;
+				SkinColor = label.color;
+				label.effectColor = intToColor(4293444863u);
 				break;
 			}
 		}
@@ -110,27 +110,27 @@ public class LabelColor : MonoBehaviour
 			switch (MyColor)
 			{
 			case ColorEnum.MainBtn:
-				component.effectStyle = UILabel.Effect.None;
-				component.applyGradient = false;
+				label.effectStyle = UILabel.Effect.None;
+				label.applyGradient = false;
 				break;
 			case ColorEnum.BaseColor:
-				component.color = intToColor(1881800959u);
-				component.applyGradient = false;
-				SkinColor = component.color;
+				label.color = intToColor(1881800959u);
+				label.applyGradient = false;
+				SkinColor = label.color;
 				break;
 			case ColorEnum.BoardText:
-				component.color = intToColor(1881800959u);
-				component.applyGradient = false;
-				SkinColor = component.color;
-				component.effectColor = intToColor(4293496575u);
+				label.color = intToColor(1881800959u);
+				label.applyGradient = false;
+				SkinColor = label.color;
+				label.effectColor = intToColor(4293496575u);
 				break;
 			case ColorEnum.BoardText2:
-				component.color = intToColor(uint.MaxValue);
-				component.gradientTop = intToColor(1495335167u);
-				component.gradientBottom = intToColor(1915289855u);
-				component.applyGradient = true;
-				SkinColor = component.color;
-				component.effectColor = intToColor(4293444863u);
+				label.color = intToColor(uint.MaxValue);
+				label.gradientTop = intToColor(1495335167u);
+				label.gradientBottom = intToColor(1915289855u);
+				label.applyGradient = true;
+				SkinColor = label.color;
+				label.effectColor = intToColor(4293444863u);
 				break;
 			}
 		}
@@ -139,25 +139,25 @@ public class LabelColor : MonoBehaviour
 			switch (MyColor)
 			{
 			case ColorEnum.MainBtn:
-				component.effectStyle = UILabel.Effect.None;
-				component.applyGradient = false;
+				label.effectStyle = UILabel.Effect.None;
+				label.applyGradient = false;
 				break;
 			case ColorEnum.BaseColor:
-				component.color = intToColor(4294822655u);
+				label.color = intToColor(4294822655u);
 				break;
 			case ColorEnum.BoardText:
-				component.color = intToColor(1881800959u);
-				component.applyGradient = false;
-				SkinColor = component.color;
-				component.effectColor = intToColor(4293496575u);
+				label.color = intToColor(1881800959u);
+				label.applyGradient = false;
+				SkinColor = label.color;
+				label.effectColor = intToColor(4293496575u);
 				break;
 			case ColorEnum.BoardText2:
-				component.color = intToColor(uint.MaxValue);
-				component.gradientTop = intToColor(1495335167u);
-				component.gradientBottom = intToColor(1915289855u);
-				component.applyGradient = true;
-				SkinColor = component.color;
-				component.effectColor = intToColor(4293444863u);
+				label.color = intToColor(uint.MaxValue);
+				label.gradientTop = intToColor(1495335167u);
+				label.gradientBottom = intToColor(1915289855u);
+				label.applyGradient = true;
+				SkinColor = label.color;
+				label.effectColor = intToColor(4293444863u);
 				break;
 			}
 		}
