@@ -19,49 +19,49 @@ public class LabelFont2Localize : MonoBehaviour
 
 	public void RefreshColor()
 	{
-		UILabel component = GetComponent<UILabel>();
+		UILabel label = GetComponent<UILabel>();
 		// CookieBlast gets a flat color with a shadow. Every other skin gets an eight-direction
 		// outline with a vertical gradient, and CandyWorld differs from the rest only by an effect
 		// distance of one unit instead of two.
 		if (GameEnviroment.Instance.CurSkin == SkinName.CookieBlast)
 		{
-			component.effectStyle = UILabel.Effect.Shadow;
-			component.effectColor = LabelColor.intToColor(135732786u);
-			component.effectDistance = new Vector2(2f, 2f);
-			component.spacingX = 2;
-			component.applyGradient = false;
-			component.color = LabelColor.intToColor(1212696831u);
+			label.effectStyle = UILabel.Effect.Shadow;
+			label.effectColor = LabelColor.intToColor(135732786u);
+			label.effectDistance = new Vector2(2f, 2f);
+			label.spacingX = 2;
+			label.applyGradient = false;
+			label.color = LabelColor.intToColor(1212696831u);
 		}
 		else if (GameEnviroment.Instance.CurSkin == SkinName.CandyWorld)
 		{
-			component.effectStyle = UILabel.Effect.Outline8;
-			component.effectColor = new Color(0.3647059f, 0.02745098f, 0.05490196f);
-			component.effectDistance = new Vector2(1f, 1f);
-			component.spacingX = 2;
-			component.applyGradient = true;
-			component.gradientTop = new Color(1f, 0.9764706f, 0.28235295f);
-			component.gradientBottom = new Color(0.99607843f, 0.7058824f, 0.11372549f);
+			label.effectStyle = UILabel.Effect.Outline8;
+			label.effectColor = new Color(0.3647059f, 0.02745098f, 0.05490196f);
+			label.effectDistance = new Vector2(1f, 1f);
+			label.spacingX = 2;
+			label.applyGradient = true;
+			label.gradientTop = new Color(1f, 0.9764706f, 0.28235295f);
+			label.gradientBottom = new Color(0.99607843f, 0.7058824f, 0.11372549f);
 		}
 		else
 		{
-			component.effectStyle = UILabel.Effect.Outline8;
-			component.effectColor = new Color(0.3647059f, 0.02745098f, 0.05490196f);
-			component.effectDistance = new Vector2(2f, 2f);
-			component.spacingX = 2;
-			component.applyGradient = true;
-			component.gradientTop = new Color(1f, 0.9764706f, 0.28235295f);
-			component.gradientBottom = new Color(0.99607843f, 0.7058824f, 0.11372549f);
+			label.effectStyle = UILabel.Effect.Outline8;
+			label.effectColor = new Color(0.3647059f, 0.02745098f, 0.05490196f);
+			label.effectDistance = new Vector2(2f, 2f);
+			label.spacingX = 2;
+			label.applyGradient = true;
+			label.gradientTop = new Color(1f, 0.9764706f, 0.28235295f);
+			label.gradientBottom = new Color(0.99607843f, 0.7058824f, 0.11372549f);
 		}
 		if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
 		{
 			if (englishFontSize > 0)
 			{
-				component.fontSize = englishFontSize;
+				label.fontSize = englishFontSize;
 			}
 		}
 		else if (chineseFontSize > 0)
 		{
-			component.fontSize = chineseFontSize;
+			label.fontSize = chineseFontSize;
 		}
 	}
 

@@ -10,15 +10,15 @@ public class LabelFont3Localize : MonoBehaviour
 	{
 		if (GameEnviroment.Instance.CurLanguage == Language.Thailand)
 		{
-			UILabel component = GetComponent<UILabel>();
-			component.effectStyle = UILabel.Effect.Outline;
-			component.fontSize = 42;
-			component.spacingX = 0;
-			((Component)component).transform.localPosition = new Vector3(((Component)component).transform.localPosition.x, ((Component)component).transform.localPosition.y - 8f, ((Component)component).transform.localPosition.z);
-			component.effectColor = new Color(0.2f, 0.149f, 0.07f);
-			component.gradientTop = new Color(1f, 1f, 1f);
-			component.gradientBottom = new Color(0.854f, 0.66f, 0.27f);
-			component.applyGradient = true;
+			UILabel label = GetComponent<UILabel>();
+			label.effectStyle = UILabel.Effect.Outline;
+			label.fontSize = 42;
+			label.spacingX = 0;
+			label.transform.localPosition = new Vector3(label.transform.localPosition.x, label.transform.localPosition.y - 8f, label.transform.localPosition.z);
+			label.effectColor = new Color(0.2f, 0.149f, 0.07f);
+			label.gradientTop = new Color(1f, 1f, 1f);
+			label.gradientBottom = new Color(0.854f, 0.66f, 0.27f);
+			label.applyGradient = true;
 		}
 	}
 }
