@@ -249,11 +249,11 @@ public class LogicBlock
 
     public void InitLockState(long flag)
     {
-        if ((flag & 64L) > 0 && CurState != BlockState.Eating)
+        if ((flag & (long)GridFlag.Cage) > 0 && CurState != BlockState.Eating)
         {
             CurState = BlockState.Locked;
         }
-        if ((flag & 1073741824L) > 0 && CurState != BlockState.Eating)
+        if ((flag & (long)GridFlag.TreasureBox) > 0 && CurState != BlockState.Eating)
         {
             CurState = BlockState.Locked;
         }
