@@ -351,8 +351,8 @@ public class LocalUser
         {
             return false;
         }
-        string hasIxverixUsers = DB.GetString("HasSetSentiment");
-        string[] users = hasIxverixUsers.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+        string sentimentUsers = DB.GetString("HasSetSentiment");
+        string[] users = sentimentUsers.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
         if (users.Length < 1)
         {
             return true;
@@ -432,8 +432,8 @@ public class LocalUser
         SentimentChance--;
         DB.SetInt("SentimentChance", SentimentChance);
 
-        string hasIxverixUsers = DB.GetString("HasSetSentiment");
-        string[] users = hasIxverixUsers.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+        string sentimentUsers = DB.GetString("HasSetSentiment");
+        string[] users = sentimentUsers.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
         if (users.Length < 1)
         {
             DB.SetString("HasSetSentiment", otherUserAccount);
@@ -444,8 +444,8 @@ public class LocalUser
         {
             return false;
         }
-        hasIxverixUsers = hasIxverixUsers + "," + otherUserAccount;
-        DB.SetString("HasSetSentiment", hasIxverixUsers);
+        sentimentUsers = sentimentUsers + "," + otherUserAccount;
+        DB.SetString("HasSetSentiment", sentimentUsers);
         return true;
     }
 
