@@ -207,8 +207,8 @@ public class CameraEffectManager
 	m_frameEffect.startTime = Timer.GetSysTimeSinceStartUp();
 	m_frameEffect.endStateStartTime = 0.0f;
 	m_frameEffect.effect.enabled = true;
-	CameraFilterPack_TV_WideScreenHorizontal eq = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
-	eq.Size = FocusTime;
+	CameraFilterPack_TV_WideScreenHorizontal wideScreen = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
+	wideScreen.Size = FocusTime;
     }
 	public void EndFrameEffect() {
 	// Does nothing unless the opening phase was started and not yet ended. Otherwise it stops that
@@ -219,8 +219,8 @@ public class CameraEffectManager
 	}
 	m_frameEffect.startTime = 0.0f;
 	m_frameEffect.endStateStartTime = Timer.GetSysTimeSinceStartUp();
-	CameraFilterPack_TV_WideScreenHorizontal eq = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
-	eq.Size = 0.55f;
+	CameraFilterPack_TV_WideScreenHorizontal wideScreen = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
+	wideScreen.Size = 0.55f;
 
     }
     /// <summary>
@@ -241,12 +241,12 @@ public class CameraEffectManager
 	    m_focusEffect.startTime = 0.2f;
 	}
 	m_focusEffect.effect.enabled = true;
-	CameraFilterPack_Blur_Radial_Fast eq = m_focusEffect.effect as CameraFilterPack_Blur_Radial_Fast;
-	eq.Intensity = 0.0f;
+	CameraFilterPack_Blur_Radial_Fast radialBlur = m_focusEffect.effect as CameraFilterPack_Blur_Radial_Fast;
+	radialBlur.Intensity = 0.0f;
 	// Converts pixel coordinates, with y counted from the top, dividing both axes by Width. With
 	// Width 1080 and Height 1920, yPos 960 gives MovY 0.5 and yPos 0 gives about 1.39.
-	eq.MovX = xPos / (float)BaseApplication.BaseSingleton.Width;
-	eq.MovY = (-(yPos - BaseApplication.BaseSingleton.Height / 2)) / (float)BaseApplication.BaseSingleton.Width + 0.5f;
+	radialBlur.MovX = xPos / (float)BaseApplication.BaseSingleton.Width;
+	radialBlur.MovY = (-(yPos - BaseApplication.BaseSingleton.Height / 2)) / (float)BaseApplication.BaseSingleton.Width + 0.5f;
 
 	m_focusStartDuration = startDuration;
 	m_focusEndDuration = endDuration;
@@ -377,19 +377,19 @@ public class CameraEffectManager
 	{
 		for (int i = 0; i < m_sphereComponents.Count; i++)
 		{
-			CustomCameraEffect cce = m_sphereComponents[i];
-			if (cce.startTime > ShpereSize)
+			CustomCameraEffect twirlEffect = m_sphereComponents[i];
+			if (twirlEffect.startTime > ShpereSize)
 			{
-				float deltaTime = Timer.GetSysTimeSinceStartUp() - cce.startTime;
+				float deltaTime = Timer.GetSysTimeSinceStartUp() - twirlEffect.startTime;
 				if (deltaTime > ShpereTime)
 				{
-					cce.startTime = 0.0f;
-					UnityStandardAssets.ImageEffects.Twirl twirl = (UnityStandardAssets.ImageEffects.Twirl)cce.effect;
+					twirlEffect.startTime = 0.0f;
+					UnityStandardAssets.ImageEffects.Twirl twirl = (UnityStandardAssets.ImageEffects.Twirl)twirlEffect.effect;
 					twirl.enabled = false;
 				}
 				else
 				{
-					UnityStandardAssets.ImageEffects.Twirl twirl = (UnityStandardAssets.ImageEffects.Twirl)cce.effect;
+					UnityStandardAssets.ImageEffects.Twirl twirl = (UnityStandardAssets.ImageEffects.Twirl)twirlEffect.effect;
 					// Radius and angle shrink linearly to zero. Halfway, at 0.225 s, the radius is
 					// 0.05 and the angle 90.
 					float deltaSize = ShpereSize - deltaTime / ShpereTime * ShpereSize;
@@ -402,10 +402,10 @@ public class CameraEffectManager
 		// from shifting the loop, and other finished entries wait for later frames.
 		for (int i = 0; i < m_sphereComponents.Count; i++)
 		{
-			CustomCameraEffect cce = m_sphereComponents[i];
-			if (cce.startTime < ShpereSize)
+			CustomCameraEffect twirlEffect = m_sphereComponents[i];
+			if (twirlEffect.startTime < ShpereSize)
 			{
-				m_freeSphereComponents.Add(cce);
+				m_freeSphereComponents.Add(twirlEffect);
 				m_sphereComponents.RemoveAt(i);
 				break;
 			}
@@ -415,19 +415,19 @@ public class CameraEffectManager
 	//custom shock wave effects
 	if (m_shockWavesComponents.Count > 0) {
 		for (int i=0;i<m_shockWavesComponents.Count;i++) {
-			CustomCameraEffect cce = m_shockWavesComponents[i];
-			if (cce.startTime > ShpereSize) {
-				float deltaTime = Timer.GetSysTimeSinceStartUp() - cce.startTime;
+			CustomCameraEffect shockWave = m_shockWavesComponents[i];
+			if (shockWave.startTime > ShpereSize) {
+				float deltaTime = Timer.GetSysTimeSinceStartUp() - shockWave.startTime;
 				if (deltaTime > ShockWaveTime) {
-					cce.startTime = 0.0f;
-					cce.effect.enabled = false;
+					shockWave.startTime = 0.0f;
+					shockWave.effect.enabled = false;
 				}
 			}
 		}
 		for (int i = 0; i < m_shockWavesComponents.Count; i++) {
-			CustomCameraEffect cce = m_shockWavesComponents[i];
-			if (cce.startTime < ShpereSize) {
-				m_freeShockWavesComponents.Add(cce);
+			CustomCameraEffect shockWave = m_shockWavesComponents[i];
+			if (shockWave.startTime < ShpereSize) {
+				m_freeShockWavesComponents.Add(shockWave);
 				m_shockWavesComponents.RemoveAt(i);
 				break;
 			}
@@ -442,14 +442,14 @@ public class CameraEffectManager
 		m_focusEffect.effect.enabled = false;
 		m_focusEffect.startTime = 0.0f;
 	    } else {
-		CameraFilterPack_Blur_Radial_Fast eq = m_focusEffect.effect as CameraFilterPack_Blur_Radial_Fast;
+		CameraFilterPack_Blur_Radial_Fast radialBlur = m_focusEffect.effect as CameraFilterPack_Blur_Radial_Fast;
 		if (!(deltaTime < m_focusDelay))
 		{
 		    if (deltaTime < (m_focusStartDuration + m_focusDelay))
 		    {
-			eq.Intensity = m_focusIntensity * (deltaTime - m_focusDelay) / m_focusStartDuration;
+			radialBlur.Intensity = m_focusIntensity * (deltaTime - m_focusDelay) / m_focusStartDuration;
 		    } else {
-			eq.Intensity = m_focusIntensity * (m_focusStartDuration + m_focusEndDuration + m_focusDelay - deltaTime) / m_focusEndDuration;
+			radialBlur.Intensity = m_focusIntensity * (m_focusStartDuration + m_focusEndDuration + m_focusDelay - deltaTime) / m_focusEndDuration;
 		    }
 		}
 	    }
@@ -461,24 +461,24 @@ public class CameraEffectManager
 	    // Size is 0.8 - 0.5 * 0.25 = 0.675.
 	    float deltaTime = Timer.GetSysTimeSinceStartUp() - m_frameEffect.startTime;
 	    if (deltaTime > FrameEffectStartTime) {
-		CameraFilterPack_TV_WideScreenHorizontal eq = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
-		eq.Size = 0.55f;
+		CameraFilterPack_TV_WideScreenHorizontal wideScreen = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
+		wideScreen.Size = 0.55f;
 	    } else {
-		CameraFilterPack_TV_WideScreenHorizontal eq = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
-		eq.Size = FocusTime - deltaTime / FrameEffectStartTime * 0.25f;
+		CameraFilterPack_TV_WideScreenHorizontal wideScreen = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
+		wideScreen.Size = FocusTime - deltaTime / FrameEffectStartTime * 0.25f;
 	    }
 	}
 	if (m_frameEffect.endStateStartTime > ShpereSize) {
 	    float deltaTime = Timer.GetSysTimeSinceStartUp() - m_frameEffect.endStateStartTime;
 	    if (deltaTime > FrameEffectEndTime) {
 		m_frameEffect.endStateStartTime = 0.0f;
-		CameraFilterPack_TV_WideScreenHorizontal eq = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
-		eq.Size = FocusTime;
-		eq.enabled = false;
+		CameraFilterPack_TV_WideScreenHorizontal wideScreen = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
+		wideScreen.Size = FocusTime;
+		wideScreen.enabled = false;
 	    } else {
-		CameraFilterPack_TV_WideScreenHorizontal eq = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
+		CameraFilterPack_TV_WideScreenHorizontal wideScreen = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
 		// At 0.1 s into closing, Size is 0.55 + 0.5 * 0.25 = 0.675.
-		eq.Size = 0.55f + deltaTime / FrameEffectEndTime * 0.25f;
+		wideScreen.Size = 0.55f + deltaTime / FrameEffectEndTime * 0.25f;
 	    }
 	}
 	//custom shake camera
