@@ -520,8 +520,8 @@ public class SocialLoginManager
         LocalUser.Current.StageAvailableCount = 1;
         Match3Application.Singleton.LoadLocalData();
 
-        string str = DB.GetString("GameStatistics");
-        LocalUser.Current.InitStatisticsData(str);
+        string statistics = DB.GetString("GameStatistics");
+        LocalUser.Current.InitStatisticsData(statistics);
         LocalUser.Current.GameStatistics.Init();
 
 
