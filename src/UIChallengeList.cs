@@ -555,7 +555,7 @@ public class UIChallengeList : UIWindow
             UISprite tmpColor = tmpBtn.transform.FindComponent<UISprite>("Color");
             UILabel tmpLvTxt = levelupBtn.transform.FindComponent<UILabel>("PetLevelTxt");
             tmpLvTxt.text = string.Format("Lv {0}", tmpObj.level);
-            tmpColor.spriteName = "GamePetCollect" + ((int)tmpObj.petData.collectColor).ToInt();
+            tmpColor.spriteName = "GamePetCollect" + (int)tmpObj.petData.collectColor;
             if (LocalUser.Current.PetPoint >= addBlastRate && addBlastRate > 0)
             {
                 levelupBtn.isEnabled = true;
