@@ -299,34 +299,34 @@ public partial class GameArea
 
 	public int GetUnFinishedCountToCollect()
 	{
-		int num = 0;
+		int unfinishedCount = 0;
 		for (int i = 0; i < 4; i++)
 		{
 			if (PlayingStageData.CollectCount[i] < GlobalVars.CurStageData.CollectCount[i])
 			{
-				return num + (GlobalVars.CurStageData.CollectCount[i] - PlayingStageData.CollectCount[i]);
+				return unfinishedCount + (GlobalVars.CurStageData.CollectCount[i] - PlayingStageData.CollectCount[i]);
 			}
 		}
-		return num;
+		return unfinishedCount;
 	}
 
 	public int GetUnFinishedCollectColorCount()
 	{
-		int num = 0;
+		int unfinishedColorCount = 0;
 		for (int i = 0; i < 4; i++)
 		{
 			if (PlayingStageData.CollectCount[i] < GlobalVars.CurStageData.CollectCount[i])
 			{
-				num++;
+				unfinishedColorCount++;
 			}
 		}
-		return num;
+		return unfinishedColorCount;
 	}
 
 	public int EstimateAIScore()
 	{
 		int result = 0;
-		int num = 0;
+		int score = 0;
 		for (int i = GameLogic.BlockXStart; i <= GameLogic.BlockXEnd; i++)
 		{
 			for (int j = GameLogic.BlockYStart; j <= GameLogic.BlockYEnd; j++)
@@ -336,112 +336,108 @@ public partial class GameArea
 					Position pos = new Position(i, j);
 					for (TDirection tDirection = TDirection.EDir_Up; tDirection <= TDirection.EDir_Left; tDirection++)
 					{
-						Position position = GameLogic.GoTo(pos, tDirection);
-						if (CheckPosAvailable(position) && m_blocks[position.x, position.y] != null && m_blocks[position.x, position.y].SelectAble())
+						Position neighbourPos = GameLogic.GoTo(pos, tDirection);
+						if (CheckPosAvailable(neighbourPos) && m_blocks[neighbourPos.x, neighbourPos.y] != null && m_blocks[neighbourPos.x, neighbourPos.y].SelectAble())
 						{
-							TSpecialBlock tSpecialBlock = m_blocks[position.x, position.y].special;
-							TSpecialBlock tSpecialBlock2 = m_blocks[pos.x, pos.y].special;
-							if (tSpecialBlock == TSpecialBlock.TimeBomb || tSpecialBlock == TSpecialBlock.RandomBox || tSpecialBlock == TSpecialBlock.RandomItemBox)
+							TSpecialBlock neighbourSpecial = m_blocks[neighbourPos.x, neighbourPos.y].special;
+							TSpecialBlock special = m_blocks[pos.x, pos.y].special;
+							if (neighbourSpecial == TSpecialBlock.TimeBomb || neighbourSpecial == TSpecialBlock.RandomBox || neighbourSpecial == TSpecialBlock.RandomItemBox)
 							{
-								tSpecialBlock = TSpecialBlock.Normal;
+								neighbourSpecial = TSpecialBlock.Normal;
 							}
-							if (tSpecialBlock2 == TSpecialBlock.TimeBomb || tSpecialBlock2 == TSpecialBlock.RandomBox || tSpecialBlock2 == TSpecialBlock.RandomItemBox)
+							if (special == TSpecialBlock.TimeBomb || special == TSpecialBlock.RandomBox || special == TSpecialBlock.RandomItemBox)
 							{
-								tSpecialBlock2 = TSpecialBlock.Normal;
+								special = TSpecialBlock.Normal;
 							}
-							if (tSpecialBlock != tSpecialBlock2 || (tSpecialBlock != TSpecialBlock.Bee && tSpecialBlock != TSpecialBlock.WenXiang))
+							if (neighbourSpecial != special || (neighbourSpecial != TSpecialBlock.Bee && neighbourSpecial != TSpecialBlock.WenXiang))
 							{
-								bool flag = true;
-								if (tSpecialBlock == TSpecialBlock.WenXiang || tSpecialBlock2 == TSpecialBlock.WenXiang)
+								bool comboAllowed = true;
+								if (neighbourSpecial == TSpecialBlock.WenXiang || special == TSpecialBlock.WenXiang)
 								{
-									flag = false;
+									comboAllowed = false;
 								}
-								if (tSpecialBlock == TSpecialBlock.Bee || tSpecialBlock2 == TSpecialBlock.Bee)
+								if (neighbourSpecial == TSpecialBlock.Bee || special == TSpecialBlock.Bee)
 								{
-									flag = false;
+									comboAllowed = false;
 								}
-								if (tSpecialBlock == TSpecialBlock.Rainbow && flag && num < 100)
+								if (neighbourSpecial == TSpecialBlock.Rainbow && comboAllowed && score < 100)
 								{
-									num = 100;
+									score = 100;
 								}
-								if (tSpecialBlock != 0 && tSpecialBlock2 != 0 && flag && num < 200)
+								if (neighbourSpecial != 0 && special != 0 && comboAllowed && score < 200)
 								{
-									num = 200;
+									score = 200;
 								}
-								TBlockColor blockColor = GetBlockColor(pos);
-								TBlockColor blockColor2 = GetBlockColor(position);
-								if (blockColor != blockColor2)
+								TBlockColor color = GetBlockColor(pos);
+								TBlockColor neighbourColor = GetBlockColor(neighbourPos);
+								if (color != neighbourColor)
 								{
-									ExchangeBlock(position, pos);
+									ExchangeBlock(neighbourPos, pos);
 									TBlockColor unFinishedCollectColor = GetUnFinishedCollectColor();
-									int num2 = 0;
+									int collectedCount = 0;
 									TSpecialBlock specialType;
 									Position bombPos;
 									int basePoints;
 									int stageScore;
-									if (CheckEatLine(position, allEatBlockPos, out specialType, out bombPos, out basePoints, out result, out stageScore))
+									if (CheckEatLine(neighbourPos, allEatBlockPos, out specialType, out bombPos, out basePoints, out result, out stageScore))
 									{
 										allEatBlockPos[0] = pos;
 										if (unFinishedCollectColor == TBlockColor.Jelly)
 										{
-											Position[] array = allEatBlockPos;
-											foreach (Position position2 in array)
+											foreach (Position eatPos in allEatBlockPos)
 											{
-												long num3 = PlayingStageData.GridData[position2.x, position2.y];
-												bool flag2 = (num3 & 4L) > 0L;
-												bool flag3 = (num3 & 2L) > 0L;
-												if (flag2 || flag3)
+												long gridData = PlayingStageData.GridData[eatPos.x, eatPos.y];
+												bool hasJellyDouble = (gridData & (long)GridFlag.JellyDouble) > 0L;
+												bool hasJelly = (gridData & (long)GridFlag.Jelly) > 0L;
+												if (hasJellyDouble || hasJelly)
 												{
-													num2++;
+													collectedCount++;
 												}
 											}
 										}
 										else if (unFinishedCollectColor >= TBlockColor.Purple && unFinishedCollectColor <= TBlockColor.Cyan)
 										{
-											Position[] array = allEatBlockPos;
-											foreach (Position position3 in array)
+											foreach (Position eatPos in allEatBlockPos)
 											{
-												if (m_blocks[position3.x, position3.y].color == unFinishedCollectColor)
+												if (m_blocks[eatPos.x, eatPos.y].color == unFinishedCollectColor)
 												{
-													num2++;
+													collectedCount++;
 												}
 											}
 										}
 									}
 									if (CheckEatLine(pos, allEatBlockPos, out specialType, out bombPos, out basePoints, out result, out stageScore))
 									{
-										allEatBlockPos[0] = position;
+										allEatBlockPos[0] = neighbourPos;
 										if (unFinishedCollectColor == TBlockColor.Jelly)
 										{
-											Position[] array = allEatBlockPos;
-											foreach (Position position2 in array)
+											foreach (Position eatPos in allEatBlockPos)
 											{
-												long num4 = PlayingStageData.GridData[position2.x, position2.y];
-												bool flag2 = (num4 & 4L) > 0L;
-												bool flag3 = (num4 & 2L) > 0L;
-												if (flag2 || flag3)
+												long gridData = PlayingStageData.GridData[eatPos.x, eatPos.y];
+												bool hasJellyDouble = (gridData & (long)GridFlag.JellyDouble) > 0L;
+												bool hasJelly = (gridData & (long)GridFlag.Jelly) > 0L;
+												if (hasJellyDouble || hasJelly)
 												{
-													num2++;
+													collectedCount++;
 												}
 											}
 										}
 										else if (unFinishedCollectColor >= TBlockColor.Purple && unFinishedCollectColor <= TBlockColor.Cyan)
 										{
-											Position[] array = allEatBlockPos;
-											foreach (Position position3 in array)
+											foreach (Position eatPos in allEatBlockPos)
 											{
-												if (m_blocks[position3.x, position3.y].color == unFinishedCollectColor)
+												if (m_blocks[eatPos.x, eatPos.y].color == unFinishedCollectColor)
 												{
-													num2++;
+													collectedCount++;
 												}
 											}
 										}
 									}
-									if (num2 == GetUnFinishedCountToCollect())
+									if (collectedCount == GetUnFinishedCountToCollect())
 									{
 										return 999;
 									}
-									ExchangeBlock(position, pos);
+									ExchangeBlock(neighbourPos, pos);
 								}
 							}
 						}
@@ -449,7 +445,7 @@ public partial class GameArea
 				}
 			}
 		}
-		return num;
+		return score;
 	}
 
 	public void ProcessDelayProcessGrid()
@@ -507,18 +503,18 @@ public partial class GameArea
 
 	public int CalcAICode()
 	{
-		int num = 0;
+		int aiCode = 0;
 		for (int i = GameLogic.BlockYStart; i <= GameLogic.BlockYEnd; i++)
 		{
 			for (int j = GameLogic.BlockXStart; j <= GameLogic.BlockXEnd; j++)
 			{
 				if (m_blocks[j, i] != null)
 				{
-					num += (j + i) * (int)m_blocks[j, i].color;
+					aiCode += (j + i) * (int)m_blocks[j, i].color;
 				}
 			}
 		}
-		return num;
+		return aiCode;
 	}
 
 	public void ProcessPortalMoveEnd()
@@ -556,12 +552,12 @@ public partial class GameArea
 
 	public void ProcessEatUpdate()
 	{
-		int num = int.MinValue;
+		int fishBirthFlag = int.MinValue;
 		if (EatingBlockCount <= 0)
 		{
 			return;
 		}
-		bool flag = false;
+		bool anyEatEnded = false;
 		for (int i = GameLogic.BlockXStart; i <= GameLogic.BlockXEnd; i++)
 		{
 			for (int j = GameLogic.BlockYStart; j <= GameLogic.BlockYEnd; j++)
@@ -616,7 +612,7 @@ public partial class GameArea
 						{
 							HitFissionVirus(new Position(i, j));
 						}
-						flag = true;
+						anyEatEnded = true;
 						if (GameLogic.Singleton.IsStageFinish())
 						{
 							MakeBlockFree(i, j);
@@ -628,17 +624,17 @@ public partial class GameArea
 						continue;
 					}
 				}
-				else if (PlayingStageData.CheckFlag(i, j, (GridFlag)num))
+				else if (PlayingStageData.CheckFlag(i, j, (GridFlag)fishBirthFlag))
 				{
-					flag = true;
+					anyEatEnded = true;
 					HitFishBirth(new Position(i, j));
 					continue;
 				}
 				MakeBlockFree(i, j);
-				flag = true;
+				anyEatEnded = true;
 			}
 		}
-		if (flag)
+		if (anyEatEnded)
 		{
 			UpdateSwapLock();
 			m_needProcessDropDownEnd = true;
@@ -696,13 +692,13 @@ public partial class GameArea
 
 	private Position GetFlyBombTarget(Position startPos)
 	{
-		int num = 0;
-		List<Position> list = new List<Position>();
-		List<Position> list2 = new List<Position>();
-		List<Position> list3 = new List<Position>();
-		List<Position> list4 = new List<Position>();
-		int num2 = 0;
-		bool flag = GameLogic.Singleton.IsStageFinish();
+		int bestFarScore = 0;
+		List<Position> bestFarTargets = new List<Position>();
+		List<Position> zeroScoreTargets = new List<Position>();
+		List<Position> bestNearTargets = new List<Position>();
+		List<Position> idleTargets = new List<Position>();
+		int bestNearScore = 0;
+		bool stageFinished = GameLogic.Singleton.IsStageFinish();
 		for (int i = GameLogic.BlockXStart; i <= GameLogic.BlockXEnd; i++)
 		{
 			for (int j = GameLogic.BlockYStart; j <= GameLogic.BlockYEnd; j++)
@@ -727,92 +723,92 @@ public partial class GameArea
 				{
 					continue;
 				}
-				float num3 = Mathf.Sqrt(Mathf.Pow(startPos.x - i, 2f) + Mathf.Pow(startPos.y - j, 2f));
+				float distance = Mathf.Sqrt(Mathf.Pow(startPos.x - i, 2f) + Mathf.Pow(startPos.y - j, 2f));
 				int flyBomScore = GetFlyBomScore(i, j);
 				if (flyBomScore > 0)
 				{
-					if (num3 <= 5f)
+					if (distance <= 5f)
 					{
-						if (flyBomScore > num2)
+						if (flyBomScore > bestNearScore)
 						{
-							num2 = flyBomScore;
-							list3.Clear();
+							bestNearScore = flyBomScore;
+							bestNearTargets.Clear();
 						}
-						if (flyBomScore == num2)
+						if (flyBomScore == bestNearScore)
 						{
-							list3.Add(item);
+							bestNearTargets.Add(item);
 						}
 					}
 					else
 					{
-						if (flyBomScore > num)
+						if (flyBomScore > bestFarScore)
 						{
-							list.Clear();
-							num = flyBomScore;
+							bestFarTargets.Clear();
+							bestFarScore = flyBomScore;
 						}
-						if (flyBomScore == num)
+						if (flyBomScore == bestFarScore)
 						{
-							list.Add(item);
+							bestFarTargets.Add(item);
 						}
 					}
 				}
 				else
 				{
-					list2.Add(item);
+					zeroScoreTargets.Add(item);
 				}
 				if (m_gridDatas[i, j].noActionStep > 4)
 				{
-					list4.Add(item);
+					idleTargets.Add(item);
 				}
 			}
 		}
 		Position position = Position.UnAvailablePos;
-		List<Position> list5 = new List<Position>();
-		if (list.Count > 0 && num >= num2)
+		List<Position> idleBestTargets = new List<Position>();
+		if (bestFarTargets.Count > 0 && bestFarScore >= bestNearScore)
 		{
-			if (list4.Count > 0)
+			if (idleTargets.Count > 0)
 			{
-				foreach (Position item2 in list)
+				foreach (Position item2 in bestFarTargets)
 				{
-					if (list4.Contains(item2))
+					if (idleTargets.Contains(item2))
 					{
-						list5.Add(item2);
+						idleBestTargets.Add(item2);
 					}
 				}
 			}
-			if (list5.Count > 0)
+			if (idleBestTargets.Count > 0)
 			{
-				position = list5[m_gameSeed.Next(0, list5.Count)];
+				position = idleBestTargets[m_gameSeed.Next(0, idleBestTargets.Count)];
 			}
 			else
 			{
-				position = list[m_gameSeed.Next(0, list.Count)];
+				position = bestFarTargets[m_gameSeed.Next(0, bestFarTargets.Count)];
 			}
 		}
-		else if (list3.Count > 0)
+		else if (bestNearTargets.Count > 0)
 		{
-			if (list4.Count > 0)
+			if (idleTargets.Count > 0)
 			{
-				foreach (Position item3 in list3)
+				foreach (Position item3 in bestNearTargets)
 				{
-					if (list4.Contains(item3))
+					if (idleTargets.Contains(item3))
 					{
-						list5.Add(item3);
+						idleBestTargets.Add(item3);
 					}
 				}
 			}
-			if (list5.Count > 0)
+			if (idleBestTargets.Count > 0)
 			{
-				position = list5[m_gameSeed.Next(0, list5.Count)];
+				position = idleBestTargets[m_gameSeed.Next(0, idleBestTargets.Count)];
 			}
 			else
 			{
-				position = list3[m_gameSeed.Next(0, list3.Count)];
+				position = bestNearTargets[m_gameSeed.Next(0, bestNearTargets.Count)];
 			}
 		}
-		else if (list2.Count > 0)
+		else if (zeroScoreTargets.Count > 0)
 		{
-			position = list2[m_gameSeed.Next(0, list2.Count)];
+			position = zeroScoreTargets[m_gameSeed.Next(0, zeroScoreTargets.Count)];
 		}
 		else
 		{
@@ -828,7 +824,7 @@ public partial class GameArea
 			}
 			else
 			{
-				List<Position> list6 = new List<Position>();
+				List<Position> targetsBelow = new List<Position>();
 				for (int k = position.y + 1; k <= GameLogic.BlockYEnd; k++)
 				{
 					if (PlayingStageData.GridData[position.x, k] != 0L && m_gridDatas[position.x, k].hitBy != HitType.FlyBomb && !PlayingStageData.CheckFlag(position.x, k, (GridFlag)268959744L))
@@ -837,12 +833,12 @@ public partial class GameArea
 						{
 							if (m_blocks[position.x, k] == null || m_blocks[position.x, k].special != TSpecialBlock.Nut)
 							{
-								list6.Add(new Position(position.x, k));
+								targetsBelow.Add(new Position(position.x, k));
 							}
 						}
 					}
 				}
-				if (list6.Count == 0)
+				if (targetsBelow.Count == 0)
 				{
 					m_flyBombTargetExceptList.Add(position);
 					position = GetFlyBombTarget(startPos);
@@ -850,7 +846,7 @@ public partial class GameArea
 				}
 				else
 				{
-					position = list6[m_gameSeed.Next(0, list6.Count)];
+					position = targetsBelow[m_gameSeed.Next(0, targetsBelow.Count)];
 				}
 			}
 		}
