@@ -10,19 +10,19 @@ public partial class GameArea
 	public void EatAllByFlame(LogicBlock block)
 	{
 		Position position = new Position(block.x, block.y);
-		float num = (float)block.flameRiseCount * CapsConfig.Flame_EffectStartDelay;
+		float startDelay = block.flameRiseCount * CapsConfig.Flame_EffectStartDelay;
 		float unionEffectFlyDuration = CapsConfig.Flame_EffectFlyDuration;
-		int num2 = 0;
+		int gridCount = 0;
 		for (int i = GameLogic.BlockXStart; i <= GameLogic.BlockXEnd; i++)
 		{
 			for (int j = GameLogic.BlockYStart; j <= GameLogic.BlockYEnd; j++)
 			{
 				m_gridDatas[i, j].hasProcessThingsAround = true;
-				num2++;
+				gridCount++;
 			}
 		}
-		float num3 = CapsConfig.Flame_Eat_Duration / (float)num2;
-		int num4 = 0;
+		float eatInterval = CapsConfig.Flame_Eat_Duration / gridCount;
+		int effectIndex = 0;
 		for (int k = GameLogic.BlockXStart; k <= GameLogic.BlockXEnd; k++)
 		{
 			for (int l = GameLogic.BlockYStart; l <= GameLogic.BlockYEnd; l++)
@@ -31,9 +31,9 @@ public partial class GameArea
 				{
 					if (IsGameType())
 					{
-						GameLogic.Singleton.AddFlyParticleEffect("EatColorFlyEffect", "BombRainbowShot", position, new Position(k, l), unionEffectFlyDuration, num + num3 * (float)num4, CapsConfig.Flame_Eat_Duration);
+						GameLogic.Singleton.AddFlyParticleEffect("EatColorFlyEffect", "BombRainbowShot", position, new Position(k, l), unionEffectFlyDuration, startDelay + eatInterval * effectIndex, CapsConfig.Flame_Eat_Duration);
 					}
-					num4++;
+					effectIndex++;
 				}
 				if (m_blocks[k, l] != null)
 				{
@@ -45,7 +45,7 @@ public partial class GameArea
 		if (IsGameType())
 		{
 			GameLogic.Singleton.SetGameFlow(TGameFlow.EGameState_EffectTime);
-			GameLogic.Singleton.SetSpecialEffectState(TSpecialEffect.EEatAllByFlame, unionEffectFlyDuration * 2f + num + CapsConfig.Flame_Eat_Duration);
+			GameLogic.Singleton.SetSpecialEffectState(TSpecialEffect.EEatAllByFlame, unionEffectFlyDuration * 2f + startDelay + CapsConfig.Flame_Eat_Duration);
 			GameLogic.Singleton.SetSpecialEffectColorAndPos(TBlockColor.None, position);
 		}
 		if (block.CurState == BlockState.Locked)
@@ -91,7 +91,7 @@ public partial class GameArea
 			{
 				return;
 			}
-			bool flag = logicBlock.m_eatStartTime > CurTime + delay + 0.05f;
+			bool eatStartsLater = logicBlock.m_eatStartTime > CurTime + delay + 0.05f;
 			if (logicBlock.special != TSpecialBlock.Normal)
 			{
 				if (logicBlock.special == TSpecialBlock.Nut)
@@ -107,7 +107,7 @@ public partial class GameArea
 				SpecialCounter specialCounter = GetSpecialCounter(logicBlock.special);
 				if (specialCounter.config.changeSkin && logicBlock.specialHitCount == 0)
 				{
-					if (flag)
+					if (eatStartsLater)
 					{
 						logicBlock.Eat(delay);
 					}
@@ -115,16 +115,16 @@ public partial class GameArea
 					return;
 				}
 			}
-			if (logicBlock.CurState != BlockState.Moving && (logicBlock.CurState != BlockState.Eating || flag))
+			if (logicBlock.CurState != BlockState.Moving && (logicBlock.CurState != BlockState.Eating || eatStartsLater))
 			{
-				bool flag2 = HitToEatBlock(logicBlock);
-				bool flag3 = false;
-				if (flag2)
+				bool eaten = HitToEatBlock(logicBlock);
+				bool startedEating = false;
+				if (eaten)
 				{
 					if (logicBlock.CurState != BlockState.Eating)
 					{
 						logicBlock.SetEatEffect(eatEffectName, audioName, animName);
-						flag3 = true;
+						startedEating = true;
 					}
 					logicBlock.Eat(delay);
 					if (eatSpecial)
@@ -173,7 +173,7 @@ public partial class GameArea
 							logicBlock.SetEatEffect(CapsConfig.BombEffect, "BlockBomb", null);
 							break;
 						case TSpecialBlock.Rainbow:
-							if (flag3)
+							if (startedEating)
 							{
 								m_curEatingID++;
 								EatAColor(GetRandomColor(), position, false, delay);
@@ -184,7 +184,7 @@ public partial class GameArea
 							}
 							break;
 						default:
-							if (logicBlock.special == TSpecialBlock.FlyBomb && flag3)
+							if (logicBlock.special == TSpecialBlock.FlyBomb && startedEating)
 							{
 								StartFlyBomb(position, delay);
 							}
@@ -217,17 +217,17 @@ public partial class GameArea
 		bool result;
 		if (block.special != TSpecialBlock.Normal)
 		{
-			bool flag = false;
+			bool countsAsHit = false;
 			SpecialCounter specialCounter = GetSpecialCounter(block.special);
 			if (specialCounter.config.successionHit)
 			{
-				flag = (!specialCounter.config.onlyHitByBomb || block.hitBy == HitType.Bomb || block.hitBy == HitType.LineBomb || block.hitBy == HitType.Rainbow || block.hitBy == HitType.FlyBomb);
+				countsAsHit = (!specialCounter.config.onlyHitByBomb || block.hitBy == HitType.Bomb || block.hitBy == HitType.LineBomb || block.hitBy == HitType.Rainbow || block.hitBy == HitType.FlyBomb);
 			}
 			else if (!block.HasBeenHit)
 			{
-				flag = (!specialCounter.config.onlyHitByBomb || block.hitBy == HitType.Bomb || block.hitBy == HitType.LineBomb || block.hitBy == HitType.Rainbow || block.hitBy == HitType.FlyBomb);
+				countsAsHit = (!specialCounter.config.onlyHitByBomb || block.hitBy == HitType.Bomb || block.hitBy == HitType.LineBomb || block.hitBy == HitType.Rainbow || block.hitBy == HitType.FlyBomb);
 			}
-			if (flag && block.specialHitCount > 0)
+			if (countsAsHit && block.specialHitCount > 0)
 			{
 				block.HasBeenHit = true;
 				block.specialHitCount--;
@@ -268,8 +268,8 @@ public partial class GameArea
 
 	public TBlockColor GetNextColor(TBlockColor color)
 	{
-		int num = (int)(color - 1);
-		return (TBlockColor)((num + 1) % PlayingStageData.ColorCount + 1);
+		int colorIndex = (int)(color - 1);
+		return (TBlockColor)((colorIndex + 1) % PlayingStageData.ColorCount + 1);
 	}
 
 	public bool CheckPosCanDropIndirect(int x, int y)
@@ -348,8 +348,8 @@ public partial class GameArea
 	private void ProcessEatChanges(DelayProceedGrid processGrid)
 	{
 		bool isEatSyrup = false;
-		long num = PlayingStageData.GridData[processGrid.x, processGrid.y];
-		if (num != 0L)
+		long gridData = PlayingStageData.GridData[processGrid.x, processGrid.y];
+		if (gridData != 0L)
 		{
 			int x = processGrid.x;
 			int y = processGrid.y;
@@ -652,11 +652,11 @@ public partial class GameArea
 					return;
 				}
 			}
-			bool flag2;
+			bool hitGrid;
 			for (int i = 0; i < 4; i++)
 			{
 				Position position = GameLogic.GoTo(new Position(x, y), (TDirection)i);
-				flag2 = false;
+				hitGrid = false;
 				if (!CheckPosAvailable(position) || m_gridDatas[position.x, position.y].hasProcessThingsAround)
 				{
 					continue;
@@ -686,27 +686,27 @@ public partial class GameArea
 					if (PlayingStageData.CheckFlag(position.x, position.y, GridFlag.BigBlock))
 					{
 						HitBigGrid(position, true);
-						flag2 = true;
+						hitGrid = true;
 					}
 					else if (PlayingStageData.CheckFlag(position.x, position.y, GridFlag.Flower) && grid.block != null)
 					{
 						HitFlower(position, grid.block.color);
-						flag2 = true;
+						hitGrid = true;
 					}
 					else if (PlayingStageData.CheckFlag(position.x, position.y, GridFlag.JetBottle))
 					{
 						HitJetBottle(position.x, position.y);
-						flag2 = true;
+						hitGrid = true;
 					}
 					else if (PlayingStageData.CheckFlag(position.x, position.y, GridFlag.Chocolate))
 					{
 						HitChocolate(position);
-						flag2 = true;
+						hitGrid = true;
 					}
 					else if (PlayingStageData.CheckFlag(position.x, position.y, GridFlag.Stone | GridFlag.Stone2 | GridFlag.Stone3 | GridFlag.Stone4 | GridFlag.Stone5 | GridFlag.Stone6))
 					{
 						HitStone(position);
-						flag2 = true;
+						hitGrid = true;
 					}
 				}
 				LogicBlock logicBlock = m_blocks[position.x, position.y];
@@ -718,7 +718,7 @@ public partial class GameArea
 				{
 					continue;
 				}
-				if (!flag2)
+				if (!hitGrid)
 				{
 					if (logicBlock != null && logicBlock.special != TSpecialBlock.Normal && !logicBlock.IsEating() && !logicBlock.IsDroping())
 					{
@@ -775,17 +775,17 @@ public partial class GameArea
 				return;
 			}
 		}
-		long num = PlayingStageData.GridData[pos.x, pos.y];
-		bool flag = (num & 4L) > 0;
-		bool flag2 = (num & 2L) > 0;
-		if (flag || flag2)
+		long gridData = PlayingStageData.GridData[pos.x, pos.y];
+		bool hasJellyDouble = (gridData & (long)GridFlag.JellyDouble) > 0;
+		bool hasJelly = (gridData & (long)GridFlag.Jelly) > 0;
+		if (hasJellyDouble || hasJelly)
 		{
-			if (flag)
+			if (hasJellyDouble)
 			{
 				PlayingStageData.ClearFlag(pos.x, pos.y, GridFlag.JellyDouble);
 				PlayingStageData.AddFlag(pos.x, pos.y, GridFlag.Jelly);
 			}
-			else if (flag2)
+			else if (hasJelly)
 			{
 				PlayingStageData.ClearFlag(pos.x, pos.y, GridFlag.Jelly);
 			}
