@@ -150,13 +150,7 @@ public partial class GameArea
             m_bottleHitMap.Add(pos, 1);
         else
         {
-            Dictionary<Position, int> map;
-            Position key = new Position();
-            var obj = m_bottleHitMap;
-            map = obj;
-            var index = pos;
-            key = index;
-            obj[index] = map[key] + 1;
+            m_bottleHitMap[pos] = m_bottleHitMap[pos] + 1;
         }
 
         if (m_gridDatas[pos.x, pos.y].hp > 1)
