@@ -20,11 +20,11 @@ public partial class GameLogic
 					m_blocks[x, y].m_blockSprite.depth = 126;
 					if (m_blocks[x, y].special == TSpecialBlock.Rainbow)
 					{
-						List<UISprite> list = new List<UISprite>();
-						UIToolkits.FindComponents(m_blocks[x, y].m_blockSprite.transform, list);
-						for (int i = 0; i < list.Count; i++)
+						List<UISprite> rainbowSprites = new List<UISprite>();
+						UIToolkits.FindComponents(m_blocks[x, y].m_blockSprite.transform, rainbowSprites);
+						for (int i = 0; i < rainbowSprites.Count; i++)
 						{
-							list[i].depth = 150;
+							rainbowSprites[i].depth = 150;
 						}
 					}
 					if (m_blocks[x, y].special == TSpecialBlock.Virus)
@@ -67,11 +67,11 @@ public partial class GameLogic
 				}
 				if (m_gridBackImage[x, y].chocoMachine != null)
 				{
-					List<UISprite> list2 = new List<UISprite>();
-					UIToolkits.FindComponents(m_gridBackImage[x, y].chocoMachine, list2);
-					for (int k = 0; k < list2.Count; k++)
+					List<UISprite> chocoMachineSprites = new List<UISprite>();
+					UIToolkits.FindComponents(m_gridBackImage[x, y].chocoMachine, chocoMachineSprites);
+					for (int k = 0; k < chocoMachineSprites.Count; k++)
 					{
-						list2[k].depth = 150;
+						chocoMachineSprites[k].depth = 150;
 					}
 				}
 				if (m_gridBackImage[x, y].flowerBg != null)
@@ -119,11 +119,11 @@ public partial class GameLogic
 			m_blocks[x, y].m_blockSprite.depth = 3;
 			if (m_blocks[x, y].special == TSpecialBlock.Rainbow)
 			{
-				List<UISprite> list3 = new List<UISprite>();
-				UIToolkits.FindComponents(m_blocks[x, y].m_blockSprite.transform, list3);
-				for (int m = 0; m < list3.Count; m++)
+				List<UISprite> rainbowSprites = new List<UISprite>();
+				UIToolkits.FindComponents(m_blocks[x, y].m_blockSprite.transform, rainbowSprites);
+				for (int m = 0; m < rainbowSprites.Count; m++)
 				{
-					list3[m].depth = 30;
+					rainbowSprites[m].depth = 30;
 				}
 			}
 			if (m_blocks[x, y].special == TSpecialBlock.Virus)
@@ -179,25 +179,25 @@ public partial class GameLogic
 			{
 				UIToolkits.FindComponent<UISprite>(m_gridBackImage[x, y].bigGrid, "Life" + (n + 1)).depth = 6;
 			}
-			for (int num = 0; num < m_blockArea.m_gridDatas[x, y].bigGridData.Strenth - 1; num++)
+			for (int lifeIndex = 0; lifeIndex < m_blockArea.m_gridDatas[x, y].bigGridData.Strenth - 1; lifeIndex++)
 			{
-				UIToolkits.FindComponent<UISprite>(m_gridBackImage[x, y].bigGrid, "Life" + (num + 1)).depth = 6;
+				UIToolkits.FindComponent<UISprite>(m_gridBackImage[x, y].bigGrid, "Life" + (lifeIndex + 1)).depth = 6;
 			}
 		}
 		if (m_gridBackImage[x, y].chocoMachine != null)
 		{
-			List<UISprite> list4 = new List<UISprite>();
-			UIToolkits.FindComponents(m_gridBackImage[x, y].chocoMachine, list4);
-			for (int num2 = 0; num2 < list4.Count; num2++)
+			List<UISprite> chocoMachineSprites = new List<UISprite>();
+			UIToolkits.FindComponents(m_gridBackImage[x, y].chocoMachine, chocoMachineSprites);
+			for (int spriteIndex = 0; spriteIndex < chocoMachineSprites.Count; spriteIndex++)
 			{
-				list4[num2].depth = 30;
+				chocoMachineSprites[spriteIndex].depth = 30;
 			}
 		}
 		if (m_gridBackImage[x, y].flowerBg != null)
 		{
-			for (int num3 = 0; num3 < m_gridBackImage[x, y].flowerImgs.Count; num3++)
+			for (int flowerIndex = 0; flowerIndex < m_gridBackImage[x, y].flowerImgs.Count; flowerIndex++)
 			{
-				m_gridBackImage[x, y].flowerImgs[num3].depth = 20 + (num3 + 1);
+				m_gridBackImage[x, y].flowerImgs[flowerIndex].depth = 20 + (flowerIndex + 1);
 			}
 		}
 		if (m_gridBackImage[x, y].bottle != null)
@@ -206,9 +206,9 @@ public partial class GameLogic
 		}
 		if (m_gridBackImage[x, y].ropes != null && m_gridBackImage[x, y].ropes.Count > 0)
 		{
-			foreach (KeyValuePair<TDirection, UISprite> rope2 in m_gridBackImage[x, y].ropes)
+			foreach (KeyValuePair<TDirection, UISprite> rope in m_gridBackImage[x, y].ropes)
 			{
-				rope2.Value.depth = 7;
+				rope.Value.depth = 7;
 			}
 		}
 	}
@@ -262,31 +262,31 @@ public partial class GameLogic
 
 	public void BombExplodeEffect(Position position, int eatRange, int impactRange, bool needFlash = true)
 	{
-		int num = eatRange + impactRange;
-		for (int i = position.x - num; i <= position.x + num; i++)
+		int totalRange = eatRange + impactRange;
+		for (int i = position.x - totalRange; i <= position.x + totalRange; i++)
 		{
-			for (int j = position.y - num; j <= position.y + num; j++)
+			for (int j = position.y - totalRange; j <= position.y + totalRange; j++)
 			{
-				int num2 = Mathf.Abs(i - position.x) + Mathf.Abs(j - position.y);
-				if (num2 <= eatRange && needFlash)
+				int distance = Mathf.Abs(i - position.x) + Mathf.Abs(j - position.y);
+				if (distance <= eatRange && needFlash)
 				{
-					AddGridFlash(new Position(i, j), CapsConfig.BombEffectInterval * num2);
+					AddGridFlash(new Position(i, j), CapsConfig.BombEffectInterval * distance);
 				}
-				else if (num2 <= num)
+				else if (distance <= totalRange)
 				{
 					Position p = new Position(i, j);
 					if (m_blockArea.CheckPosAvailable(p) && m_blocks[i, j] != null)
 					{
-						Vector2 vector = new Vector2(i - position.x, j - position.y);
-						if (num2 == num)
+						Vector2 impact = new Vector2(i - position.x, j - position.y);
+						if (distance == totalRange)
 						{
-							vector *= 25f;
+							impact *= 25f;
 						}
 						else
 						{
-							vector = ((num2 != num - 1) ? (vector * 100f) : (vector * 50f));
+							impact = ((distance != totalRange - 1) ? (impact * 100f) : (impact * 50f));
 						}
-						m_blocks[i, j].AddImpact(vector, CapsConfig.BombEffectInterval * (num2 - 1));
+						m_blocks[i, j].AddImpact(impact, CapsConfig.BombEffectInterval * (distance - 1));
 					}
 				}
 			}
@@ -315,8 +315,8 @@ public partial class GameLogic
 					Position eatPos = new Position(i, j);
 					FlyEffectManager.Singleton.AddTweenerAnim("ItemAColor", block.m_blockTransform, 0f, delegate
 					{
-						Vector2 uIObjectScreenPos = UIToolkits.GetUIObjectScreenPos(block.m_blockTransform, m_gameHeadUI.CurCamera);
-						FlyEffectManager.Singleton.AddFlyEffect(EffectSprite.GameElemSprite1, block.m_blockSprite.spriteName, "ItemAColor", uIObjectScreenPos, to, 0f, 0f, null);
+						Vector2 blockScreenPos = UIToolkits.GetUIObjectScreenPos(block.m_blockTransform, m_gameHeadUI.CurCamera);
+						FlyEffectManager.Singleton.AddFlyEffect(EffectSprite.GameElemSprite1, block.m_blockSprite.spriteName, "ItemAColor", blockScreenPos, to, 0f, 0f, null);
 						m_blockArea.EatBlock(eatPos, CapsConfig.EatEffect);
 					});
 				}
@@ -358,10 +358,10 @@ public partial class GameLogic
 		m_isUsingExchangeItem = true;
 		m_exchangingBlock = m_blocks[m_firstSelectedExchangePos.x, m_firstSelectedExchangePos.y].m_blockTransform;
 		m_exchangeItemHand.gameObject.SetActive(true);
-		float num = m_firstSelectedExchangePos.x - pos.x;
-		float num2 = m_firstSelectedExchangePos.y - pos.y;
-		float num3 = Mathf.Sqrt(num * num + num2 * num2);
-		m_exchangeMoveTime = CapsConfig.Instance.ExchangeItemMoveTimePerBlock * num3;
+		float dx = m_firstSelectedExchangePos.x - pos.x;
+		float dy = m_firstSelectedExchangePos.y - pos.y;
+		float distance = Mathf.Sqrt(dx * dx + dy * dy);
+		m_exchangeMoveTime = CapsConfig.Instance.ExchangeItemMoveTimePerBlock * distance;
 		m_blockArea.ExchangeBlock(m_firstSelectedExchangePos, pos);
 		m_changeBack = true;
 		timerMoveBlock.Play();
@@ -397,18 +397,18 @@ public partial class GameLogic
 		Object.Destroy(m_firstSelectedExchangeEffect);
 		m_firstSelectedExchangeEffect = null;
 		m_firstSelectedExchangePos.MakeItUnAvailable();
-		bool flag = true;
+		bool needProcessTempBlocks = true;
 		for (int i = BlockXStart; i <= BlockXEnd; i++)
 		{
 			for (int j = BlockYStart; j <= BlockYEnd; j++)
 			{
 				if (m_blockArea.EatLine(new Position(i, j)))
 				{
-					flag = true;
+					needProcessTempBlocks = true;
 				}
 			}
 		}
-		if (flag)
+		if (needProcessTempBlocks)
 		{
 			ProcessTempBlocks();
 		}
@@ -442,7 +442,7 @@ public partial class GameLogic
 		{
 			return 0f;
 		}
-		return (float)gameDifficulty.DropAmplification / 100f;
+		return gameDifficulty.DropAmplification / 100f;
 	}
 
 	public void TriggerGetBomb()
@@ -564,42 +564,42 @@ public partial class GameLogic
 		{
 			return pos;
 		}
-		int num = pos.x;
-		int num2 = pos.y;
+		int x = pos.x;
+		int y = pos.y;
 		switch (direction)
 		{
 		case TDirection.EDir_Up:
-			num2--;
+			y--;
 			break;
 		case TDirection.EDir_Right:
-			num++;
+			x++;
 			break;
 		case TDirection.EDir_Down:
-			num2++;
+			y++;
 			break;
 		case TDirection.EDir_Left:
-			num--;
+			x--;
 			break;
 		case TDirection.EDir_UpRight:
-			num++;
-			num2--;
+			x++;
+			y--;
 			break;
 		case TDirection.EDir_DownRight:
-			num++;
-			num2++;
+			x++;
+			y++;
 			break;
 		case TDirection.EDir_LeftDown:
-			num--;
-			num2++;
+			x--;
+			y++;
 			break;
 		case TDirection.EDir_LeftUp:
-			num--;
-			num2--;
+			x--;
+			y--;
 			break;
 		}
 		Position position = default(Position);
-		position.x = num;
-		position.y = num2;
+		position.x = x;
+		position.y = y;
 		if (step - 1 > 0)
 		{
 			return GoTo(position, direction, step - 1);
@@ -620,27 +620,27 @@ public partial class GameLogic
 	public void AddCombo(int totalSameCount, Position pos, int kItem)
 	{
 		int kflag = 0;
-		int num;
+		int kQuality;
 		if (totalSameCount >= CapsConfig.Instance.MaxKQuanlity)
 		{
-			num = CapsConfig.Instance.KQuanlityTable[CapsConfig.Instance.MaxKQuanlity - 3];
+			kQuality = CapsConfig.Instance.KQuanlityTable[CapsConfig.Instance.MaxKQuanlity - 3];
 		}
 		else
 		{
-			num = CapsConfig.Instance.KQuanlityTable[totalSameCount - 3];
+			kQuality = CapsConfig.Instance.KQuanlityTable[totalSameCount - 3];
 		}
-		int num2;
+		int kCombo;
 		if (m_comboCount + 1 >= CapsConfig.Instance.MaxKCombo)
 		{
-			num2 = CapsConfig.Instance.KComboTable[CapsConfig.Instance.MaxKCombo - 1];
+			kCombo = CapsConfig.Instance.KComboTable[CapsConfig.Instance.MaxKCombo - 1];
 		}
 		else
 		{
-			num2 = CapsConfig.Instance.KComboTable[m_comboCount];
+			kCombo = CapsConfig.Instance.KComboTable[m_comboCount];
 		}
 		if (PetManager.Singleton != null && m_blocks[pos.x, pos.y] != null)
 		{
-			m_scoreToShow[pos.x, pos.y] += PetManager.Singleton.AddPetScore(m_blocks[pos.x, pos.y].color, 50 * num * (num2 + kItem + kflag + 1));
+			m_scoreToShow[pos.x, pos.y] += PetManager.Singleton.AddPetScore(m_blocks[pos.x, pos.y].color, 50 * kQuality * (kCombo + kItem + kflag + 1));
 		}
 		m_comboCount++;
 		if (m_comboCount > 1 && m_comboCount > m_comboSoundCount && Timer.GetGameTimeSinceStartUp() - m_comboSoundPlayTime > 0.3f)
@@ -698,9 +698,9 @@ public partial class GameLogic
 
 	public float AddFlyTweenerAnim(string imgName, string effectName, Position from, Position to, Action callback = null)
 	{
-		Vector2 uIObjectScreenPos = UIToolkits.GetUIObjectScreenPos(m_gridBackImage[from.x, from.y].trans, m_gameHeadUI.CurCamera);
-		Vector2 to2 = UIToolkits.GetUIObjectScreenPos(m_gridBackImage[to.x, to.y].trans, m_gameHeadUI.CurCamera);
-		return FlyEffectManager.Singleton.AddFlyEffect(EffectSprite.GameElemSprite1, imgName, effectName, uIObjectScreenPos, to2, 0f, 0f, callback);
+		Vector2 fromScreenPos = UIToolkits.GetUIObjectScreenPos(m_gridBackImage[from.x, from.y].trans, m_gameHeadUI.CurCamera);
+		Vector2 toScreenPos = UIToolkits.GetUIObjectScreenPos(m_gridBackImage[to.x, to.y].trans, m_gameHeadUI.CurCamera);
+		return FlyEffectManager.Singleton.AddFlyEffect(EffectSprite.GameElemSprite1, imgName, effectName, fromScreenPos, toScreenPos, 0f, 0f, callback);
 	}
 
 	public float AddFlyTweenerAnim(AnimParameter pars, Position from, Position to)
