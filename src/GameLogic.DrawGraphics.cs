@@ -8,19 +8,19 @@ public partial class GameLogic{
 		
 		//缘处理飘数字
 		if( this.m_showingNumberEffectList.Count > 0 ){
-			List<ShowingNumberEffect> list=new List<ShowingNumberEffect>();
+			List<ShowingNumberEffect> endedEffects=new List<ShowingNumberEffect>();
 			foreach(var showingNumberEffect in this.m_showingNumberEffectList){
 				if(showingNumberEffect.IsEnd()){
 					showingNumberEffect.SetFree();
 					this.m_freeNumberList.Add( showingNumberEffect );
-					list.Add( showingNumberEffect );
+					endedEffects.Add( showingNumberEffect );
 				}
 			}
-			if(list.Count>0){
-				for(int i=0;i<list.Count;i++){
-					this.m_showingNumberEffectList.Remove( list[i] );
+			if(endedEffects.Count>0){
+				for(int i=0;i<endedEffects.Count;i++){
+					this.m_showingNumberEffectList.Remove( endedEffects[i] );
 				}
-				list.Clear();
+				endedEffects.Clear();
 			}
 		}
 		
@@ -577,11 +577,11 @@ public partial class GameLogic{
 							}
                             if (gameBlock.y_move < 0 && gameBlock.x_move == 0)
                             {
-                                float num5 = (float)(-(float)gameBlock.y_move) / (float)BLOCKHEIGHT - 0.001f;
-                                int num6 = n - (int)Mathf.Ceil(num5);
+                                float rowsAbove = -(float)gameBlock.y_move / BLOCKHEIGHT - 0.001f;
+                                int rowY = n - (int)Mathf.Ceil(rowsAbove);
                                 gameBlock.m_blockSprite.fillAmount = 1f;
                                 gameBlock.m_blockSprite.type = UIBasicSprite.Type.Filled;
-                                if (num6 < gameBlock.m_invisibleBeforeY)
+                                if (rowY < gameBlock.m_invisibleBeforeY)
                                 {
                                     gameBlock.m_blockSprite.fillAmount = 0f;
                                     gameBlock.m_blockSprite.transform.localScale = new Vector3(0.7f, 1f, 1f);
@@ -589,27 +589,27 @@ public partial class GameLogic{
                                 else
                                 {
                                     gameBlock.m_invisibleBeforeY = -1;
-                                    if (num6 == -1 || PlayingStageData.GridData[m, num6] == 0L)
+                                    if (rowY == -1 || PlayingStageData.GridData[m, rowY] == 0L)
                                     {
-                                        if (PlayingStageData.GridData[m, num6 + 1] != 0L)
+                                        if (PlayingStageData.GridData[m, rowY + 1] != 0L)
                                         {
-                                            float num7 = num5 - Mathf.Floor(num5);
-                                            gameBlock.m_blockSprite.fillAmount = 1f - num7;
+                                            float hiddenPart = rowsAbove - Mathf.Floor(rowsAbove);
+                                            gameBlock.m_blockSprite.fillAmount = 1f - hiddenPart;
                                             if (PlayingStageData.CheckFlag(m, n, GridFlag.PortalEnd) && gameBlock.m_mirrorSprite != null)
                                             {
                                                 gameBlock.m_mirrorSprite.fillAmount = 1f - gameBlock.m_blockSprite.fillAmount;
                                                 Position position=PlayingStageData.PortalToMap[n*10+m].from;
                                                 gameBlock.m_mirrorSprite.transform.localPosition = new Vector3(GetXPos(position.x), -(gameBlock.y_move + GetYPos(position.x, position.y+1)), 0f);
-                                                float num8;
+                                                float mirrorScaleX;
                                                 if (gameBlock.m_mirrorSprite.fillAmount >= 0.5f)
                                                 {
-                                                    num8 = gameBlock.m_mirrorSprite.fillAmount * 0.45f + 0.55f;
+                                                    mirrorScaleX = gameBlock.m_mirrorSprite.fillAmount * 0.45f + 0.55f;
                                                 }
                                                 else
                                                 {
-                                                    num8 = 1f - gameBlock.m_mirrorSprite.fillAmount * 0.45f;
+                                                    mirrorScaleX = 1f - gameBlock.m_mirrorSprite.fillAmount * 0.45f;
                                                 }
-                                                gameBlock.m_mirrorSprite.transform.localScale = new Vector3(num8, 1f, 1f);
+                                                gameBlock.m_mirrorSprite.transform.localScale = new Vector3(mirrorScaleX, 1f, 1f);
                                             }
                                             float x;
                                             if (gameBlock.m_blockSprite.fillAmount > 0.25f)
