@@ -862,12 +862,12 @@ public partial class GameLogic
 
             Timer.AddDelayFunc((BlockXEnd - BlockXStart)*0.06f + 0.4f, delegate()
             {
-                var component = m_gameArea.GetComponent<TweenPosition>();
-                component.duration = 0.6f;
-                component.to = new Vector3(0, component.to.y, 0);
-                component.from = new Vector3(-800,component.from.y, 0);
+                var areaTween = m_gameArea.GetComponent<TweenPosition>();
+                areaTween.duration = 0.6f;
+                areaTween.to = new Vector3(0, areaTween.to.y, 0);
+                areaTween.from = new Vector3(-800,areaTween.from.y, 0);
 
-                component.Play(false);
+                areaTween.Play(false);
             });
 			
             // logic
@@ -891,12 +891,12 @@ public partial class GameLogic
         }
         else
         {
-            var component = m_gameArea.GetComponent<TweenPosition>();
-            component.to = new Vector3(0, component.to.y, 0);
-            component.from = new Vector3(-800, component.from.y, 0);
+            var areaTween = m_gameArea.GetComponent<TweenPosition>();
+            areaTween.to = new Vector3(0, areaTween.to.y, 0);
+            areaTween.from = new Vector3(-800, areaTween.from.y, 0);
 
-            component.duration = 0.8f;
-            component.Play(false);
+            areaTween.duration = 0.8f;
+            areaTween.Play(false);
         }
     }
 
