@@ -109,7 +109,7 @@ public class GameTransporter
 					{
 						gridSprites.portalFrom = (UnityEngine.Object.Instantiate(portalStartPrefab) as GameObject);
 						gridSprites.portalFrom.transform.parent = this.m_gridInstance.transform.parent;
-						gridSprites.portalFrom.transform.localPosition = new Vector3((float)GameLogic.GetXPos(portalEntry.Value.from.x), (float)(-(float)GameLogic.GetYPos(portalEntry.Value.from.x, portalEntry.Value.from.y) - 50), 0f);
+						gridSprites.portalFrom.transform.localPosition = new Vector3(GameLogic.GetXPos(portalEntry.Value.from.x), -GameLogic.GetYPos(portalEntry.Value.from.x, portalEntry.Value.from.y) - 50, 0f);
 						gridSprites.portalFrom.transform.localScale = new Vector3(1f, 1f, 1f);
 						this.m_gridBackImage[portalEntry.Value.from.x, portalEntry.Value.from.y].portalFrom = gridSprites.portalFrom;
 					}
@@ -118,7 +118,7 @@ public class GameTransporter
 					{
 						gridSprites.portalTo = (UnityEngine.Object.Instantiate(portalEndPrefab) as GameObject);
 						gridSprites.portalTo.transform.parent = this.m_gridInstance.transform.parent;
-						gridSprites.portalTo.transform.localPosition = new Vector3((float)GameLogic.GetXPos(portalEntry.Value.to.x), (float)(-(float)GameLogic.GetYPos(portalEntry.Value.to.x, portalEntry.Value.to.y) + 70), 0f);
+						gridSprites.portalTo.transform.localPosition = new Vector3(GameLogic.GetXPos(portalEntry.Value.to.x), -GameLogic.GetYPos(portalEntry.Value.to.x, portalEntry.Value.to.y) + 70, 0f);
 						gridSprites.portalTo.transform.localScale = new Vector3(1f, 1f, 1f);
 						this.m_gridBackImage[portalEntry.Value.to.x, portalEntry.Value.to.y].portalTo = gridSprites.portalTo;
 					}
@@ -273,67 +273,67 @@ public class GameTransporter
 
 	private void GeneratePortalSideLeft(Position pos, bool reverseArrow)
 	{
-		GameObject gameObject = GameObject.Instantiate<GameObject>(this.m_transporterLeft);
-		gameObject.name = "TransporterSideLeft_" + pos.x + "_" + pos.y;
-		gameObject.transform.parent = this.m_transporterLeft.transform.parent;
-		gameObject.transform.localScale = this.m_transporterLeft.transform.localScale;
-		gameObject.transform.localPosition = new Vector3((float)GameLogic.GetXPos(pos.x), (float)(-(float)GameLogic.GetYPos(pos.x, pos.y)), 0f);
-		this.m_transporterSides.Add(gameObject);
+		GameObject side = GameObject.Instantiate<GameObject>(this.m_transporterLeft);
+		side.name = "TransporterSideLeft_" + pos.x + "_" + pos.y;
+		side.transform.parent = this.m_transporterLeft.transform.parent;
+		side.transform.localScale = this.m_transporterLeft.transform.localScale;
+		side.transform.localPosition = new Vector3(GameLogic.GetXPos(pos.x), -GameLogic.GetYPos(pos.x, pos.y), 0f);
+		this.m_transporterSides.Add(side);
 		if (reverseArrow)
 		{
-			gameObject.transform.Find("Arrow").localRotation = Quaternion.Euler(0f, 0f, 270f);
+			side.transform.Find("Arrow").localRotation = Quaternion.Euler(0f, 0f, 270f);
 		}
 	}
 
 	private void GeneratePortalSideRight(Position pos, bool reverseArrow)
 	{
-		GameObject gameObject = GameObject.Instantiate<GameObject>(this.m_transporterRight);
-		gameObject.name = "TransporterSideRight_" + pos.x + "_" + pos.y;
-		gameObject.transform.parent = this.m_transporterRight.transform.parent;
-		gameObject.transform.localScale = this.m_transporterRight.transform.localScale;
-		gameObject.transform.localPosition = new Vector3((float)GameLogic.GetXPos(pos.x), (float)(-(float)GameLogic.GetYPos(pos.x, pos.y)), 0f);
-		this.m_transporterSides.Add(gameObject);
+		GameObject side = GameObject.Instantiate<GameObject>(this.m_transporterRight);
+		side.name = "TransporterSideRight_" + pos.x + "_" + pos.y;
+		side.transform.parent = this.m_transporterRight.transform.parent;
+		side.transform.localScale = this.m_transporterRight.transform.localScale;
+		side.transform.localPosition = new Vector3(GameLogic.GetXPos(pos.x), -GameLogic.GetYPos(pos.x, pos.y), 0f);
+		this.m_transporterSides.Add(side);
 		if (reverseArrow)
 		{
-			gameObject.transform.Find("Arrow").localRotation = Quaternion.Euler(0f, 0f, -270f);
+			side.transform.Find("Arrow").localRotation = Quaternion.Euler(0f, 0f, -270f);
 		}
 	}
 
 	private void GeneratePortalSideTop(Position pos, bool reverseArrow)
 	{
-		GameObject gameObject = GameObject.Instantiate<GameObject>(this.m_transporterTop);
-		gameObject.name = "TransporterSideTop_" + pos.x + "_" + pos.y;
-		gameObject.transform.parent = this.m_transporterTop.transform.parent;
-		gameObject.transform.localScale = this.m_transporterTop.transform.localScale;
-		gameObject.transform.localPosition = new Vector3((float)GameLogic.GetXPos(pos.x), (float)(-(float)GameLogic.GetYPos(pos.x, pos.y)), 0f);
-		this.m_transporterSides.Add(gameObject);
+		GameObject side = GameObject.Instantiate<GameObject>(this.m_transporterTop);
+		side.name = "TransporterSideTop_" + pos.x + "_" + pos.y;
+		side.transform.parent = this.m_transporterTop.transform.parent;
+		side.transform.localScale = this.m_transporterTop.transform.localScale;
+		side.transform.localPosition = new Vector3(GameLogic.GetXPos(pos.x), -GameLogic.GetYPos(pos.x, pos.y), 0f);
+		this.m_transporterSides.Add(side);
 		if (reverseArrow)
 		{
-			gameObject.transform.Find("Arrow").localRotation = Quaternion.Euler(0f, 0f, 180f);
+			side.transform.Find("Arrow").localRotation = Quaternion.Euler(0f, 0f, 180f);
 		}
 	}
 
 	private void GeneratePortalSideBottom(Position pos, bool reverseArrow)
 	{
-		GameObject gameObject = GameObject.Instantiate<GameObject>(this.m_transporterBottom);
-		gameObject.name = "TransporterSideBottom_" + pos.x + "_" + pos.y;
-		gameObject.transform.parent = this.m_transporterBottom.transform.parent;
-		gameObject.transform.localScale = this.m_transporterBottom.transform.localScale;
-		gameObject.transform.localPosition = new Vector3((float)GameLogic.GetXPos(pos.x), (float)(-(float)GameLogic.GetYPos(pos.x, pos.y)), 0f);
-		this.m_transporterSides.Add(gameObject);
+		GameObject side = GameObject.Instantiate<GameObject>(this.m_transporterBottom);
+		side.name = "TransporterSideBottom_" + pos.x + "_" + pos.y;
+		side.transform.parent = this.m_transporterBottom.transform.parent;
+		side.transform.localScale = this.m_transporterBottom.transform.localScale;
+		side.transform.localPosition = new Vector3(GameLogic.GetXPos(pos.x), -GameLogic.GetYPos(pos.x, pos.y), 0f);
+		this.m_transporterSides.Add(side);
 		if (reverseArrow)
 		{
-			gameObject.transform.Find("Arrow").localRotation = Quaternion.Euler(0f, 0f, 180f);
+			side.transform.Find("Arrow").localRotation = Quaternion.Euler(0f, 0f, 180f);
 		}
 	}
 
 	private void GeneratePortalCorner(Position currPos, Position fromPos, Position toPos, int groupId)
 	{
-		this.m_gridBackImage[currPos.x, currPos.y].transporter = (GameObject.Instantiate<GameObject>(this.m_TransPorterAni2.gameObject).GetComponent<UISprite>() as UISprite);
+		this.m_gridBackImage[currPos.x, currPos.y].transporter = GameObject.Instantiate<GameObject>(this.m_TransPorterAni2.gameObject).GetComponent<UISprite>();
 		this.m_gridBackImage[currPos.x, currPos.y].transporter.name = "Transporter2_" + currPos.x + "_" + currPos.y;
 		this.m_gridBackImage[currPos.x, currPos.y].transporter.transform.parent = this.m_TransPorterAni2.transform.parent;
 		this.m_gridBackImage[currPos.x, currPos.y].transporter.transform.localScale = this.m_TransPorterAni2.transform.localScale;
-		this.m_gridBackImage[currPos.x, currPos.y].transporter.transform.localPosition = new Vector3((float)GameLogic.GetXPos(currPos.x), (float)(-(float)GameLogic.GetYPos(currPos.x, currPos.y)), 0f);
+		this.m_gridBackImage[currPos.x, currPos.y].transporter.transform.localPosition = new Vector3(GameLogic.GetXPos(currPos.x), -GameLogic.GetYPos(currPos.x, currPos.y), 0f);
 		this.m_gridBackImage[currPos.x, currPos.y].transporter.depth = 1;
 		FramedSprite framedSprite = this.m_gridBackImage[currPos.x, currPos.y].transporter.GetComponent<FramedSprite>();
 		framedSprite.prefix = "Transportation2_";
@@ -423,11 +423,11 @@ public class GameTransporter
 
 	private void GeneratePortalLine(Position currPos, Position fromPos, Position toPos, int groupId)
 	{
-		this.m_gridBackImage[currPos.x, currPos.y].transporter = (GameObject.Instantiate<GameObject>(this.m_TransPorterAni1.gameObject).GetComponent<UISprite>() as UISprite);
+		this.m_gridBackImage[currPos.x, currPos.y].transporter = GameObject.Instantiate<GameObject>(this.m_TransPorterAni1.gameObject).GetComponent<UISprite>();
 		this.m_gridBackImage[currPos.x, currPos.y].transporter.name = "Transporter1_" + currPos.x + "_" + currPos.y;
 		this.m_gridBackImage[currPos.x, currPos.y].transporter.transform.parent = this.m_TransPorterAni1.transform.parent;
 		this.m_gridBackImage[currPos.x, currPos.y].transporter.transform.localScale = this.m_TransPorterAni1.transform.localScale;
-		this.m_gridBackImage[currPos.x, currPos.y].transporter.transform.localPosition = new Vector3((float)GameLogic.GetXPos(currPos.x), (float)(-(float)GameLogic.GetYPos(currPos.x, currPos.y)), 0f);
+		this.m_gridBackImage[currPos.x, currPos.y].transporter.transform.localPosition = new Vector3(GameLogic.GetXPos(currPos.x), -GameLogic.GetYPos(currPos.x, currPos.y), 0f);
 		this.m_gridBackImage[currPos.x, currPos.y].transporter.depth = 1;
 		FramedSprite framedSprite = this.m_gridBackImage[currPos.x, currPos.y].transporter.GetComponent<FramedSprite>();
 		this.m_transporterFramed.Add(currPos, framedSprite);
