@@ -70,16 +70,16 @@ public class StageData
 
     public void LoadStageData(int stageNum, bool testB)
     {
-        TextAsset text = null;
+        TextAsset stageAsset = null;
         if (testB)
         {
-            text = Resources.Load(StagePath + "TestB/Stage" + stageNum) as TextAsset;
+            stageAsset = Resources.Load(StagePath + "TestB/Stage" + stageNum) as TextAsset;
         }
-        if (text == null)
+        if (stageAsset == null)
         {
-            text = Resources.Load(StagePath + "Stage" + stageNum) as TextAsset;
+            stageAsset = Resources.Load(StagePath + "Stage" + stageNum) as TextAsset;
         }
-        Load(text, "Stage" + stageNum);
+        Load(stageAsset, "Stage" + stageNum);
         LoadedStageNum = stageNum;
     }
 
@@ -96,14 +96,14 @@ public class StageData
         Load(Resources.Load(StagePath + name) as TextAsset, name);
     }
 
-    private void Load(TextAsset text, string name)
+    private void Load(TextAsset stageAsset, string name)
     {
-        if (text == null)
+        if (stageAsset == null)
         {
             Debug.LogError("Stage file not found: " + name);
             return;
         }
-        JObject level = JObject.Parse(text.text);
+        JObject level = JObject.Parse(stageAsset.text);
         JToken rows;
         if (level.TryGetValue("Grid", out rows))
         {
