@@ -705,10 +705,10 @@ public partial class GameLogic
 
 	public float AddFlyTweenerAnim(AnimParameter pars, Position from, Position to)
 	{
-		Vector2 uIObjectScreenPos = UIToolkits.GetUIObjectScreenPos(m_gridBackImage[from.x, from.y].trans, m_gameHeadUI.CurCamera);
-		Vector2 uIObjectScreenPos2 = UIToolkits.GetUIObjectScreenPos(m_gridBackImage[to.x, to.y].trans, m_gameHeadUI.CurCamera);
-		pars.posFrom = uIObjectScreenPos;
-		pars.posTo = uIObjectScreenPos2;
+		Vector2 fromScreenPos = UIToolkits.GetUIObjectScreenPos(m_gridBackImage[from.x, from.y].trans, m_gameHeadUI.CurCamera);
+		Vector2 toScreenPos = UIToolkits.GetUIObjectScreenPos(m_gridBackImage[to.x, to.y].trans, m_gameHeadUI.CurCamera);
+		pars.posFrom = fromScreenPos;
+		pars.posTo = toScreenPos;
 		return FlyEffectManager.Singleton.AddFlyEffect(pars);
 	}
 }
