@@ -74,14 +74,11 @@ public class SpinDraw
 	{
 		UISprite icon = UI_Extensions.FindChild<UISprite>(trans, "Icon");
 		UILabel name = UI_Extensions.FindChild<UILabel>(trans, "ItemName");
-		if (reward.rewards != null && reward.rewards.Items.Count > 0)
-		{
-			this.RefreshIcon(icon, name, reward);
-		}
 		UILabel countLabel = UI_Extensions.FindChild<UILabel>(trans, "Count");
 		Transform limitTimeImg = trans.Find("LimitTimeImg");
 		if (reward.rewards != null && reward.rewards.Items.Count > 0)
 		{
+			this.RefreshIcon(icon, name, reward);
 			countLabel.gameObject.SetActive(reward.rewards.Items[0].Type != GameRewardType.Gift);
 			if (reward.rewards.Items[0].ItemId == PurchasedItem.Item_InfiniteHeart || reward.rewards.Items[0].ItemId == PurchasedItem.ItemPreGame_AddEatColor)
 			{
