@@ -276,7 +276,6 @@ public partial class GameLogic
 				this.m_showTimeUI.ShowWindow (() => {
 					Timer.AddDelayFunc (GameEnviroment.Instance.ShowTimeDuration, () => {
 						this.m_showTimeUI.HideWindow ();
-						HeartManager.HeartCount += 5;
 					});
 				});
                 

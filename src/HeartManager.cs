@@ -325,7 +325,7 @@ public class HeartManager
     {
         if (HeartManager.isRedueceHeartTemporary)
         {
-            HeartManager.AddHeart(1);
+            HeartManager.AddHeart(5);
         }
     }
 }

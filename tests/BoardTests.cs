@@ -36,7 +36,7 @@ public class BoardTests
 	[Fact]
 	public void SwapThatMatchesNothingSwapsBack()
 	{
-		Level.Enter(1);
+		int hearts = Level.Enter(1);
 		int[,] before = Level.Colors();
 
 		Level.Drag(1, 0, 2, 0);
@@ -48,6 +48,8 @@ public class BoardTests
 		Level.AssertShownAsPlayed();
 
 		Assert.Equal(TGameFailReason.None, Level.Quit());
+		// Leaving with no move taken gives back the hearts that entering took.
+		Assert.Equal(hearts, HeartManager.HeartCount);
 	}
 
 	[Fact]

@@ -16,6 +16,9 @@ public class LevelEndTests
 		LocalUser.Current.StageScores[0] = 0;
 		Level.SetProgress(1, 0);
 		int hearts = Level.Enter(1);
+		// A won stage gives back the hearts that entering took, no more, also below full hearts.
+		HeartManager.HeartCount -= 10;
+		hearts -= 10;
 
 		// The goals are met with moves left while the last pieces still fly to them: the result board comes
 		// with no further move.
