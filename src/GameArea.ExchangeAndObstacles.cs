@@ -292,6 +292,29 @@ public partial class GameArea
 					EatDirLine(hasBombPos, CapsConfig.EatLineEffectStartDelay, CapsConfig.EatLineEffectInterval, TDirection.EDir_LeftUp);
 					logicBlock.SetEatEffect("XBombEffect", "BombX", CapsConfig.BombEatAnim);
 				}
+				// 飞弹，从飞弹位置飞出
+				else if( t0 == TSpecialBlock.FlyBomb || t1 == TSpecialBlock.FlyBomb )
+				{
+					if( t0 == TSpecialBlock.FlyBomb )
+					{
+						hasBombPos = p0;
+						normalPos = p1;
+					}
+					else
+					{
+						hasBombPos = p1;
+						normalPos = p0;
+					}
+
+					logicBlock = m_blocks[hasBombPos.x,hasBombPos.y];
+					if( m_isExchangeMatch && IsGameType() )
+					{
+						GameLogic.Singleton.ClearNoBombCount();
+					}
+					m_curEatingID ++;
+					StartFlyBomb(hasBombPos);
+					logicBlock.SetEatEffect(CapsConfig.EatEffect);
+				}
 				// 炸弹和水平，消除炸弹中心的垂直
 				// 炸弹和垂直，消除炸弹中心的水平
 				else if( t0 == TSpecialBlock.EatLineDir0 || t1 == TSpecialBlock.EatLineDir0 )

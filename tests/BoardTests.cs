@@ -102,6 +102,25 @@ public class BoardTests
 		Level.Quit();
 	}
 
+	// Stage 1's blue (4,4) made a plane bomb and swapped with the red below it, which matches nothing: the bomb
+	// flies at one block, and the row it lands in is not cleared.
+	[Fact]
+	public void APlaneBombSwappedWithAPlainBlockFliesAtOneBlock()
+	{
+		Level.Enter(1);
+		GameLogic.Singleton.m_blocks[4, 4].special = TSpecialBlock.FlyBomb;
+
+		Level.Drag(4, 4, 4, 5);
+		Assert.True(GameSession.StepUntil(() => GameLogic.Singleton.PlayingStageData.StepLimit < 20, 100));
+		Assert.Contains(Enumerable.Range(0, 81), i => GameLogic.Singleton.m_blockArea.m_gridDatas[i % 9, i / 9].hitBy == HitType.FlyBomb);
+		for (int i = 0; i < 30; i++)
+		{
+			GameSession.Step();
+			Assert.All(Enumerable.Range(0, 9).Where(x => x != 4), x => Assert.False(GameLogic.Singleton.m_blocks[x, 5].IsEating()));
+		}
+		Level.Quit();
+	}
+
 	// Stage 4 sets a rainbow block at (4,4) above a cyan one; the blocks of other colours fall in order.
 	[Fact]
 	public void RainbowSwappedWithABlockEatsEveryBlockOfThatColour()
