@@ -587,14 +587,13 @@ public partial class GameArea
 			{
 				EatingBlockCount--;
 			}
-			m_blocks[pos.x, pos.y].CurState = BlockState.Normal;
 			m_blocks[pos.x, pos.y].m_eatStartTime = 0f;
 			m_blocks[pos.x, pos.y].hitBy = HitType.Bomb;
 			if (m_blocks[pos.x, pos.y].IsDroping())
 			{
 				DropingBlockCount--;
-				m_blocks[pos.x, pos.y].CurState = BlockState.Normal;
 			}
+			m_blocks[pos.x, pos.y].CurState = BlockState.Normal;
 			SetIdleStateEatPos(new Position(pos.x, pos.y));
 			PlayingStageData.ClearFlag(pos.x, pos.y, GridFlag.Cage);
 			if (EatingBlockCount == 0 && DropingBlockCount == 0)
