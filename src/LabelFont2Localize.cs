@@ -52,7 +52,7 @@ public class LabelFont2Localize : MonoBehaviour
 			label.gradientTop = new Color(1f, 0.9764706f, 0.28235295f);
 			label.gradientBottom = new Color(0.99607843f, 0.7058824f, 0.11372549f);
 		}
-		if (GameEnviroment.Instance.CurLanguage == Language.Chinese)
+		if (GameEnviroment.Instance.CurLanguage != Language.Chinese)
 		{
 			if (englishFontSize > 0)
 			{
